@@ -1,0 +1,17 @@
+using CoreFramework;
+
+namespace HardwareInterface
+{
+    public class REQ_GET_BAT_CAPABILITY_CMD : HardwareCommandBase
+    {
+
+    }
+    public class RSP_GET_BAT_CAPABILITY_CMD : HardwareCommandBase
+    {
+
+        protected override sealed void SendMessage()
+        {
+            Message.Send<RSP_GET_BAT_CAPABILITY_CMD>(this);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using CoreFramework;
+namespace HardwareInterface
+{
+
+    public class REQ_GET_IQPARAM_CMD : HardwareCommandBase
+    {
+
+    }
+
+    public class RSP_GET_IQPARAM_CMD : HardwareCommandBase
+    {
+
+        protected override sealed void SendMessage()
+        {
+            Message.Send<RSP_GET_IQPARAM_CMD>(this);
+        }
+    }
+}

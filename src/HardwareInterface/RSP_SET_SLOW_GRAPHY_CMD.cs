@@ -1,0 +1,20 @@
+using CoreFramework;
+using UnityEngine;
+namespace HardwareInterface
+{
+
+    public class REQ_SET_SLOW_GRAPHY_CMD : HardwareCommandBase
+    {
+
+    }
+
+    public class RSP_SET_SLOW_GRAPHY_CMD : HardwareCommandBase
+    {
+        public bool _Success;
+
+        protected override sealed void SendMessage()
+        {
+            Message.Send<RSP_SET_SLOW_GRAPHY_CMD>(this);
+        }
+    }
+}

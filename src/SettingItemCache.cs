@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ImageChangeHelper;
+
+public class SettingItemCache : SettingItemTemplate
+{
+}

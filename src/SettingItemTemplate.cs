@@ -1,0 +1,48 @@
+using UnityEngine;
+using UnityEngine.UI;
+using ImageChangeHelper;
+
+public class SettingItemTemplate : SettingItemBase
+{
+    public GameObject _OptionMenuPrefab;
+
+    private SettingItemTemplateMenu _CurrentItemMenu;
+
+    private SettingMainMenu _CurrentMainMenu;
+
+    private Transform _ParentRoot;
+
+    protected override void OnMainClick()
+    {
+        GameObject obj = Instantiate(_OptionMenuPrefab);
+        obj.SetActive(true);
+        _CurrentItemMenu = obj.GetComponent<SettingItemTemplateMenu>();
+        _CurrentMainMenu = gameObject.GetComponentInParent<SettingMainMenu>();
+        _ParentRoot = _CurrentMainMenu.transform.parent;
+        if (_CurrentItemMenu)
+        {
+            _CurrentItemMenu.transform.SetParent(_ParentRoot);
+            _CurrentItemMenu.gameObject.transform.localScale = Vector3.one;
+            _CurrentItemMenu._ParentItem = (this);
+            _CurrentItemMenu.GetComponent<RectTransform>().anchorMin = Vector3.zero;
+            _CurrentItemMenu.GetComponent<RectTransform>().anchorMax = Vector3.one;
+            _CurrentItemMenu.GetComponent<RectTransform>().offsetMin = Vector3.zero;
+            _CurrentItemMenu.GetComponent<RectTransform>().offsetMax = Vector3.zero;
+            _CurrentMainMenu.gameObject.SetActive(false);
+        }
+
+        for (int i = 0; i < _Data._ValueList.Count; i++)
+        {
+            string v = _Data._ValueList[i];
+            string vn = _Data._ValueLocalizationTextList[i];
+
+            GameObject obj1 = Instantiate(_Data._ValuePrefabList[i]);
+            obj1.SetActive(true);
+            obj1.transform.SetParent(_CurrentItemMenu._MainContentTrans);
+            obj1.transform.localScale = Vector3.one;
+            obj1.GetComponent<SettingValueBaseItem>().SetData(vn, v, _Data);
+        }
+
+
+    }
+}

@@ -1,0 +1,513 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections;
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+
+public class VideoInfoView : MonoBehaviour
+{
+	const string dllName = "Mp4Analyzer";
+
+	string mFilePath;
+
+	public GameObject mScrollViewObj;
+
+	public GameObject mLodingObj;
+	
+	public Button mUnflodBtn;
+
+	public Button mFlodBtn;
+
+	public Button mCopyBtn;
+
+	public InputField mFileName;
+
+	public InputField mPath;
+
+	public InputField mCreatTime;
+
+	public InputField mModifyTime;
+
+	public InputField mDuration;
+
+	public InputField mSize;
+
+	public InputField mResolution;
+
+	public InputField mFps;
+
+	public InputField mBitrate;
+
+	public InputField mCodeType;
+
+	public InputField mMoledCamera;
+
+	public InputField mSN;
+
+	public InputField mMake;
+
+	public InputField mSoftware;
+
+	public InputField mIsPano;
+
+	public InputField mProjectionType;
+
+	public InputField mStitchFocus;
+
+	public Text mStitchParam;
+
+	Thread mThread;
+
+	public float moveSpeed = 3;
+
+	Vector2 _hidePos;
+	Vector2 _showPos;
+	RectTransform _rectTransfrom;
+	
+	[HideInInspector]
+	public bool _isShow;
+
+	public UIFade mToast;
+
+	private IntPtr OutObj;
+
+	Mp4File f;
+
+	bool mIsFinishOpen = false;
+
+	[DllImport(dllName, EntryPoint = "PiMp4Analyzer_Create")]
+	public static extern Int32 PiMp4Analyzer_Create(
+		out IntPtr ppObj,
+		IntPtr path);
+
+	[DllImport(dllName, EntryPoint = "PiMp4Analyzer_Release")]
+	public static extern Int32 PiMp4Analyzer_Release(IntPtr Obj);
+
+	[DllImport(dllName, EntryPoint = "PiMp4Analyzer_GetResolution")]
+	public static extern Int32 PiMp4Analyzer_GetResolution(IntPtr Obj,
+		IntPtr pWidth, IntPtr pHeight);
+
+	[DllImport(dllName, EntryPoint = "PiMp4Analyzer_GetDuration")]
+	public static extern Int32 PiMp4Analyzer_GetDuration(IntPtr Obj, 
+		IntPtr duration);
+
+
+	[DllImport(dllName, EntryPoint = "PiMp4Analyzer_GetCreateionTime")]
+	public static extern Int32 PiMp4Analyzer_GetCreateionTime(IntPtr Obj, 
+		IntPtr createionTime);
+
+
+	[DllImport(dllName, EntryPoint = "PiMp4Analyzer_GetModificationTime")]
+	public static extern Int32 PiMp4Analyzer_GetModificationTime(IntPtr Obj,
+		IntPtr modificationTime);
+
+	[DllImport(dllName, EntryPoint = "PiMp4Analyzer_GetFrameCount")]
+	public static extern Int32 PiMp4Analyzer_GetFrameCount(IntPtr Obj, 
+		IntPtr frameCount);
+
+
+	[DllImport(dllName, EntryPoint = "PiMp4Analyzer_GetFileSize")]
+	public static extern Int32 PiMp4Analyzer_GetFileSize(IntPtr Obj, 
+		IntPtr fileSize);
+
+	[DllImport(dllName, EntryPoint = "PiMp4Analyzer_GetFps")]
+	public static extern Int32 PiMp4Analyzer_GetFps(IntPtr Obj, 
+		IntPtr fps);
+
+	[DllImport(dllName, EntryPoint = "PiMp4Analyzer_GetVideoCode")]
+	public static extern IntPtr PiMp4Analyzer_GetVideoCode(IntPtr Obj);
+
+	[DllImport(dllName, EntryPoint = "PiMp4Analyzer_GetMak")]
+	public static extern IntPtr PiMp4Analyzer_GetMak(IntPtr Obj);
+
+	[DllImport(dllName, EntryPoint = "PiMp4Analyzer_GetMod")]
+	public static extern IntPtr PiMp4Analyzer_GetMod(IntPtr Obj);
+
+	[DllImport(dllName, EntryPoint = "PiMp4Analyzer_GetFirm")]
+	public static extern IntPtr PiMp4Analyzer_GetFirm(IntPtr Obj);
+
+	void Awake()
+	{
+		_rectTransfrom = gameObject.GetComponent<RectTransform>();
+		_hidePos = new Vector2(_rectTransfrom.offsetMax.x/2,_hidePos.y);
+		_showPos = new Vector2(_hidePos.x - _rectTransfrom.offsetMax.x,_hidePos.y);
+		_isShow = false;
+	}
+
+	void Start()
+	{
+		mUnflodBtn.onClick.AddListener(OnUnflod);
+		mFlodBtn.onClick.AddListener(OnFlod);
+		mCopyBtn.onClick.AddListener(OnCopyParam);
+	}
+
+	void OnDestroy()
+	{
+		mUnflodBtn.onClick.RemoveListener(OnUnflod);
+		mFlodBtn.onClick.RemoveListener(OnFlod);
+		mCopyBtn.onClick.RemoveListener(OnCopyParam);
+	}
+
+	void OnEnable ()
+	{
+	}
+	
+	void OnDisable ()
+	{
+	}
+
+	// Update is called once per frame
+	void Update () {
+
+		if (mIsFinishOpen) {
+			mIsFinishOpen = false;
+		}
+
+	}
+
+	
+	void OpenVideoFile()
+	{
+		f = new Mp4File ();
+		f.Open (mFilePath);
+		mIsFinishOpen = true;
+
+	}
+
+	public static string ParseTimeSeconds(int duration) {
+		TimeSpan t = new TimeSpan(0, 0, duration);
+
+		int days = 0;
+		if (t.Days > 0) {
+			days = t.Days * 24;
+		}
+
+		string timeSeconds = "";
+		if (t.Hours > 0)
+			timeSeconds = String.Format("{0:00}", t.Hours + days) + ":" + String.Format("{0:00}", t.Minutes)
+				+ ":" + String.Format("{0:00}", t.Seconds);
+
+		if (t.Hours == 0 && t.Minutes > 0) {
+			timeSeconds = "00:";
+
+			if (days > 0) {
+				timeSeconds =  String.Format("{0:00}", t.Hours + days) + ":";
+			}
+
+			timeSeconds += String.Format("{0:00}", t.Minutes)
+				+ ":" + String.Format("{0:00}", t.Seconds);
+		}
+
+		if (t.Hours == 0 && t.Minutes == 0) {
+			timeSeconds = "00";
+			if (days > 0) {
+				timeSeconds = String.Format("{0:00}", t.Hours + days);
+			}
+			timeSeconds += ":00" + ":" + String.Format("{0:00}", t.Seconds);
+		}
+
+		return timeSeconds;
+	}
+
+	void OnUnflod(){
+		mUnflodBtn.gameObject.SetActive(false);
+		mFlodBtn.gameObject.SetActive(true);
+		mStitchParam.text = Marshal.PtrToStringAnsi(PiFileInfo.getPiStitchParam(mFilePath));
+	}
+	
+	void OnFlod(){
+		mFlodBtn.gameObject.SetActive(false);
+
+		if (Marshal.PtrToStringAnsi (PiFileInfo.getPiStitchParam (mFilePath)).IsNullOrEmpty()) {
+			mUnflodBtn.gameObject.SetActive(false);
+
+		} else {
+			if(MonoSingleton<AppMain>.Instance.mCurrentScreenType != AppMain.SCREENTYPE._720P){
+				
+				if(MonoSingleton<AppMain>.Instance.mCurrentScreenType == AppMain.SCREENTYPE._2K){
+					mStitchParam.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(Marshal.PtrToStringAnsi(PiFileInfo.getPiStitchParam(mFilePath)), 549,mStitchParam);
+				}
+			
+				else if(MonoSingleton<AppMain>.Instance.mCurrentScreenType == AppMain.SCREENTYPE._4K){
+					mStitchParam.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(Marshal.PtrToStringAnsi(PiFileInfo.getPiStitchParam(mFilePath)), 732,mStitchParam);	
+					}
+			}
+			else{
+				mStitchParam.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(Marshal.PtrToStringAnsi(PiFileInfo.getPiStitchParam(mFilePath)), 366,mStitchParam);		
+			}
+				mUnflodBtn.gameObject.SetActive(true);
+		}
+	}
+
+	void OnCopyParam(){
+		StartCoroutine(ShowToast());
+		TextEditor text2Copy = new TextEditor ();
+
+		text2Copy.text = Marshal.PtrToStringAnsi (PiFileInfo.getPiStitchParam (mFilePath));
+
+		text2Copy.OnFocus ();
+		text2Copy.SelectAll ();
+		text2Copy.Copy ();
+	}
+
+	IEnumerator ShowToast(){
+
+		mToast.UIShow();
+		yield return new WaitForSeconds(1.3f);
+		mToast.UIHide();
+	}
+	
+
+	public unsafe void ShowMenu()
+	{
+		if (HardwareInterface.PIPlayer.PiPlayerService.mInstance.mPlayerFileUrl.IsNullOrEmpty()) {
+			return;
+		}
+
+		StartCoroutine(Appear());
+        mLodingObj.SetActive (true);
+		mScrollViewObj.SetActive (false);
+
+		mFilePath = HardwareInterface.PIPlayer.PiPlayerService.mInstance.mPlayerFileUrl;
+		
+		mFileName.text = HardwareInterface.HardwareInterfaceManager.getFileNameFromAllPath (mFilePath);
+
+		mPath.text = mFilePath;
+
+		if(MonoSingleton<AppMain>.Instance.mCurrentScreenType == AppMain.SCREENTYPE._720P){
+			mPath.GetComponent<RectTransform>().sizeDelta = new Vector2(198, (Convert.ToInt32(mFilePath.Length / 30f) + 1) * 19);
+		}
+		else if(MonoSingleton<AppMain>.Instance.mCurrentScreenType == AppMain.SCREENTYPE._2K){
+			mPath.GetComponent<RectTransform>().sizeDelta = new Vector2(300, (Convert.ToInt32(mFilePath.Length / 30f) + 1) * 33);
+		}
+		else if(MonoSingleton<AppMain>.Instance.mCurrentScreenType == AppMain.SCREENTYPE._4K){
+			mPath.GetComponent<RectTransform>().sizeDelta = new Vector2(400, (Convert.ToInt32(mFilePath.Length / 30f) + 1) * 48);
+		}
+
+		
+		
+		
+		UTF8Encoding convert = new UTF8Encoding();
+		mFilePath = convert.GetString(convert.GetBytes(mFilePath));
+
+		OutObj =new IntPtr();
+		
+		if (PiMp4Analyzer_Create(out OutObj, Marshal.StringToHGlobalAnsi(mFilePath)) == 0) {
+			uint createtimetemp;
+
+			IntPtr createtimeptr = new IntPtr((void*)&createtimetemp);
+			PiMp4Analyzer_GetCreateionTime (OutObj, createtimeptr);
+
+			DateTime date1904 = new DateTime (1904, 1, 1);
+
+			date1904 = date1904.AddSeconds (createtimetemp);
+
+
+
+			DateTime clientTime = date1904.ToLocalTime ();
+
+			if (createtimetemp != 0) {
+				mCreatTime.text = clientTime.ToString ("yyyy-MM-dd HH:mm:ss");
+			} else {
+				mCreatTime.text = "";
+			}
+
+			uint stempModificationTime;
+			IntPtr stempModificationTimePrt = new IntPtr((void*)&stempModificationTime);
+			PiMp4Analyzer_GetModificationTime(OutObj, stempModificationTimePrt);
+
+			date1904 = new DateTime (1904, 1, 1);
+
+			date1904 = date1904.AddSeconds (stempModificationTime);
+
+
+
+			DateTime clientTime2 = date1904.ToLocalTime ();
+
+			if (stempModificationTime != 0) {
+				mModifyTime.text = clientTime2.ToString ("yyyy-MM-dd HH:mm:ss");
+			} else {
+				mModifyTime.text = "";
+			}
+
+			uint duration;
+
+			IntPtr outf = new IntPtr((void*)&duration);
+			PiMp4Analyzer_GetDuration(OutObj, outf);
+
+			mDuration.text = ParseTimeSeconds ((int)duration / 1000);
+		
+			IntPtr fileSize;
+			long temFileSize;
+		
+			fileSize = new IntPtr((void*)&temFileSize);
+			PiMp4Analyzer_GetFileSize (OutObj, fileSize);
+			
+			if (temFileSize > 1024 * 1024 * 1024) {
+				mSize.text = HardwareInterface.HardwareInterfaceManager.getFileSizeInByte2G (temFileSize);
+			}
+			else {
+				mSize.text = HardwareInterface.HardwareInterfaceManager.getFileSizeInByte2M (temFileSize);
+			}
+
+		
+			int width, height;
+
+			IntPtr widthf = new IntPtr((void*)&width);
+			IntPtr heightf = new IntPtr((void*)&height);
+
+			PiMp4Analyzer_GetResolution (OutObj, widthf, heightf);
+
+			mResolution.text = width+"*"+height;
+
+			double fpsrate;
+			IntPtr pfpsrate = new IntPtr((void*)&fpsrate);
+			PiMp4Analyzer_GetFps (OutObj, pfpsrate);
+
+
+			mFps.text = fpsrate.ToString ("f2") + " fps";
+
+			float fsize2 = (temFileSize * 8L / 1024f / 1024f);
+			float ftime2 = (float)duration / 1000f;
+
+			mBitrate.text = (fsize2 / ftime2).ToString ("f2") + " Mbps";
+
+						
+			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (OutObj)).IsNullOrEmpty()){
+				if (Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (OutObj)) == "avc1")
+					mCodeType.text = "H.264";
+				else if (Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (OutObj)) == "hvc1")
+					mCodeType.text = "H.265";
+				}
+			else{
+				mCodeType.text = "";
+			}
+
+			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMod (OutObj)).IsNullOrEmpty()){
+				mMoledCamera.text = Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMod (OutObj));
+			}else{
+				mMoledCamera.text = "";
+			}
+
+			mSN.text = Marshal.PtrToStringAnsi (PiFileInfo.getDeviceSN (mFilePath));
+			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMak (OutObj)).IsNullOrEmpty()){
+				mMake.text = Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMak (OutObj));
+			}else{
+				mMake.text = "";
+			}
+			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetFirm (OutObj)).IsNullOrEmpty()){
+				mSoftware.text = Marshal.PtrToStringAnsi (PiMp4Analyzer_GetFirm (OutObj));
+			}else{
+				mSoftware.text = "";
+			}
+
+
+			if (width > 0) {
+				if (width / height == 2) {
+					mIsPano.text = Singleton<LocalizationConfig>.Instance.GetStringByName ("info_pano_true");
+					mProjectionType.text = "equirectangular";
+				} else {
+					mIsPano.text = Singleton<LocalizationConfig>.Instance.GetStringByName ("info_pano_false");
+					mProjectionType.text = "";
+				}
+			} else {
+				mIsPano.text = "";
+				mProjectionType.text = "";
+			}
+			
+			string tempStitchFocus;
+			tempStitchFocus = PiFileInfo.GetStitchFocus (mFilePath);
+
+			if (!tempStitchFocus.IsNullOrEmpty ()) {
+				if (Convert.ToSingle (tempStitchFocus) == -1) {
+					mStitchFocus.text = Singleton<LocalizationConfig>.Instance.GetStringByName ("info_value_auto");
+				} else {
+					mStitchFocus.text = tempStitchFocus;
+				}
+			} else {
+				mStitchFocus.text = null;
+			}
+
+			if (!Marshal.PtrToStringAnsi (PiFileInfo.getPiStitchParam (mFilePath)).IsNullOrEmpty()) {
+				
+				if(MonoSingleton<AppMain>.Instance.mCurrentScreenType != AppMain.SCREENTYPE._720P){
+				
+					if(MonoSingleton<AppMain>.Instance.mCurrentScreenType == AppMain.SCREENTYPE._2K){
+						mStitchParam.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(Marshal.PtrToStringAnsi(PiFileInfo.getPiStitchParam(mFilePath)), 549,mStitchParam);
+					}
+			
+					else if(MonoSingleton<AppMain>.Instance.mCurrentScreenType == AppMain.SCREENTYPE._4K){
+						mStitchParam.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(Marshal.PtrToStringAnsi(PiFileInfo.getPiStitchParam(mFilePath)), 732,mStitchParam);	
+					}
+				}
+				else{
+					mStitchParam.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(Marshal.PtrToStringAnsi(PiFileInfo.getPiStitchParam(mFilePath)), 366,mStitchParam);		
+				}
+				
+				mUnflodBtn.gameObject.SetActive (true);
+				mFlodBtn.gameObject.SetActive (false);
+				mCopyBtn.gameObject.SetActive (true);
+			} else {
+				mStitchParam.text = null;
+				mUnflodBtn.gameObject.SetActive (false);
+				mFlodBtn.gameObject.SetActive (false);
+				mCopyBtn.gameObject.SetActive (false);
+			}
+
+			PiMp4Analyzer_Release (OutObj);
+
+			mLodingObj.SetActive (false);
+			mScrollViewObj.SetActive (true);
+
+			mScrollViewObj.GetComponent<ScrollRect> ().content.localPosition
+				= new Vector3 (mScrollViewObj.GetComponent<ScrollRect> ().content.localPosition.x, 
+				0,
+				mScrollViewObj.GetComponent<ScrollRect> ().content.localPosition.z);
+
+
+
+		} else {
+		    Debug.Log ("PiMp4Analyzer_Create:" + mFilePath + "###ret=" + PiMp4Analyzer_Create(out OutObj, Marshal.StringToHGlobalAnsi(mFilePath)));
+            PIChoiceMessageView.mInstance.ShowConfirm("file_tip_title", "open_failed_unknow", null, "app_ok_btn", null);
+        }
+	}
+
+	public void HideMenu()
+	{
+		OnFlod();
+		
+		StartCoroutine(Disappear());
+	}
+
+	IEnumerator Disappear()
+	{
+		_isShow = false;
+		float time = Time.time;
+		float timeDiff = 0f;
+		while (timeDiff < 1)
+		{
+			timeDiff = (Time.time - time) * moveSpeed;
+			Vector2 pos = Vector2.Lerp(_showPos,_hidePos,timeDiff);
+			_rectTransfrom.anchoredPosition = pos;
+			yield return new WaitForEndOfFrame();
+		}
+	}
+
+	IEnumerator Appear()
+	{
+		float time = Time.time;
+		float timeDiff = 0f;
+		while (timeDiff < 1)
+		{
+			timeDiff = (Time.time - time) * moveSpeed;
+			Vector2 pos = Vector2.Lerp(_hidePos,_showPos,timeDiff);
+			_rectTransfrom.anchoredPosition = pos;
+			yield return new WaitForEndOfFrame();
+		}	
+		_isShow = true;
+		
+	}
+
+}
