@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using HardwareInterface;
+using HardwareInterface.PIPlayer;
 using UnityEngine;
 
 /// <summary>
@@ -63,24 +65,158 @@ public class AppMain : MonoSingleton<AppMain>
         if (mSceneBuilt)
             return;
         mSceneBuilt = true;
-        GameObject canvas = new GameObject("UI");
-        canvas.AddComponent<Canvas>();
-        canvas.AddComponent<UnityEngine.UI.CanvasScaler>();
-        canvas.AddComponent<UnityEngine.UI.GraphicRaycaster>();
-        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
-        AddView<PIWaitingView>(canvas, "PIWaitingView");
+        GameObject ui = new GameObject("UI", typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler), typeof(UnityEngine.UI.GraphicRaycaster));
+        new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
+        new GameObject("ServerVersionCheck", typeof(ServerVersionCheck));
+        new GameObject("OSCApiUtility", typeof(OSCAPI.OSCApiUtility));
+        new GameObject("UNDLTool", typeof(UNDLTool));
+
+        // The device manager; Init activates the child named after the device service.
+        GameObject manager = new GameObject("HardwareInterfaceManager", typeof(LocalDeviceServiceBase));
+        Inactive("PiPlayerService", manager).AddComponent<PiPlayerService>();
+        manager.AddComponent<HardwareInterfaceManager>();
+
+        BuildStreamView();
+        BuildFileView();
+
+        new GameObject("PIMainNavController", typeof(PIMainNavController));
+        new GameObject("MediaPlayerController", typeof(MediaPlayerController));
+        PIMainNavView nav = AddView<PIMainNavView>(ui, "PIMainNavView");
+        BuildHomePage(nav.gameObject);
+        Inactive("PlayerView", nav.gameObject).AddComponent<PlayerView>();
+        AddView<PIChoiceMessageView>(ui, "PIChoiceMessageView");
+        AddView<PIWaitingView>(ui, "PIWaitingView");
+        AddView<PIUpdateVersionView>(ui, "PIUpdateVersionView");
+    }
+
+    // The home page, shown at load: per screen type, the closed stream URL panel with its history list, the closed
+    // history panel, the settings panel and the label of the new-version button.
+    private void BuildHomePage(GameObject nav)
+    {
+        HomePageView home = Inactive("HomePageView", nav).AddComponent<HomePageView>();
+        home.mRtmpInputObj.ForEach(panel => panel.SetActive(false));
+        home.mRecodeViewObj.ForEach(panel => panel.SetActive(false));
+        for (int i = 0; i < 3; i++)
+        {
+            home.mRtmpInputObj[i].AddComponent<RtmpLinkListView>().RecodeListItem.gameObject.SetActive(false);
+            home.mRecodeViewObj[i].AddComponent<RecodeListView>().RecodeListItem.gameObject.SetActive(false);
+            home.mSettingViewObj[i].AddComponent<MainSettingView>();
+            Child("Label", home.mVersionUpdateBtn[i]).AddComponent<LocalizedText>();
+        }
+        // The page the scene opens with: it hears the language loaded by the device service's Init.
+        home.gameObject.SetActive(true);
+    }
+
+    // The live view: one sphere that the sphere, gyro and plane controllers take turns to move, and the
+    // stream player with the mesh that MakePano builds under it.
+    private void BuildStreamView()
+    {
+        GameObject go = Inactive("PiPanoView_8k", null);
+        PiPanoView_8k view = go.AddComponent<PiPanoView_8k>();
+        GameObject sphere = view._SphereController.gameObject;
+        sphere.name = "Sphere";
+        Share(ref view._GyroSphereController, sphere.AddComponent<GyroSphere>());
+        Share(ref view._PlaneController, sphere.AddComponent<ScrollPlaneMeshController>());
+        Camera camera = NewCamera(go, "MainCamera");
+        view._PlaneController._PlaneCamera = camera;
+
+        GameObject stream = Child("MultiFisheyePlayer", sphere);
+        MultiFisheyePlayer player = stream.AddComponent<MultiFisheyePlayer>();
+        MakePano pano = stream.AddComponent<MakePano>();
+        stream.AddComponent<MeshController>();
+        // MakePano's children are its meshes, so the player's logo object lives beside it.
+        player.mLogoObj.transform.SetParent(sphere.transform, false);
+
+        SphereMode_8k asteroid = Child("EPM_SPHEREASTEROID", go).AddComponent<SphereMode_8k>();
+        Share(ref asteroid._SphereController, view._SphereController);
+        asteroid.mIsFishMode = true;
+        NewFovController(asteroid.gameObject, camera);
+        GyroSphereMode_8k sphereIn = Child("EPM_SPHEREIN", go).AddComponent<GyroSphereMode_8k>();
+        Share(ref sphereIn._GyroSphereController, view._GyroSphereController);
+        NewFovController(sphereIn.gameObject, camera).gameObject.AddComponent<GyroController>();
+        RawPlaneMode_8k plane = Child("EPM_RAWPLANE", go).AddComponent<RawPlaneMode_8k>();
+        Share(ref plane._Controller, view._PlaneController);
+        Share(ref plane._CameraFovController, NewFovController(plane.gameObject, camera));
+        Share(ref plane.mRenderModleObj, pano);
+        go.SetActive(true);
+    }
+
+    // The file view: the picture on a sphere turned by the gyro sphere mode, and the compare sphere beside it.
+    private void BuildFileView()
+    {
+        GameObject go = Inactive("PIPanoView", null);
+        go.AddComponent<PIPanoView>();
+        GameObject asteroid = Child("EPM_SPHEREASTEROID", go);
+        NewFovController(asteroid, NewCamera(asteroid, "Untagged")).gameObject.AddComponent<GyroController>();
+        GameObject sphere = Child("Sphere", asteroid);
+        sphere.AddComponent<GyroSphere>();
+        sphere.AddComponent<MeshFilter>();
+        sphere.AddComponent<MeshRenderer>();
+        NewCamera(go, "FullCamera_Compare");
+        GameObject compare = Child("CompareSphere", go);
+        compare.tag = "SphereMesh_Compare";
+        compare.AddComponent<MeshFilter>();
+        compare.AddComponent<MeshRenderer>().tag = "SphereMesh_Compare";
+        asteroid.AddComponent<GyroSphereMode>();
+        go.SetActive(true);
+    }
+
+    private static Camera NewCamera(GameObject parent, string tag)
+    {
+        GameObject go = Child(tag == "Untagged" ? "Camera" : tag, parent);
+        go.tag = tag;
+        return go.AddComponent<Camera>();
+    }
+
+    private static CameraFovController NewFovController(GameObject parent, Camera camera)
+    {
+        GameObject go = Inactive("CameraFovController", parent);
+        CameraFovController fov = go.AddComponent<CameraFovController>();
+        fov._ControlCamera = camera;
+        go.SetActive(true);
+        return fov;
+    }
+
+    // Points a field that the scene filled with a fresh object at the object the scene shares, and drops the fresh one.
+    private static void Share<T>(ref T field, T shared) where T : Component
+    {
+        if (field != null && field != shared)
+            DestroyImmediate(field.gameObject);
+        field = shared;
+    }
+
+    private static GameObject Child(string name, GameObject parent)
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null)
+            go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    private static GameObject Inactive(string name, GameObject parent)
+    {
+        GameObject go = Child(name, parent);
+        go.SetActive(false);
+        return go;
     }
 
     // A view under the UI root, stretched over it.
     private T AddView<T>(GameObject parent, string name) where T : Component
     {
-        GameObject go = new GameObject(name);
+        GameObject go = Child(name, parent);
         RectTransform rt = (RectTransform)go.transform;
-        rt.SetParent(parent.transform, false);
         rt.anchorMin = Vector2.zero;
         rt.anchorMax = Vector2.one;
         rt.sizeDelta = Vector2.zero;
         return go.AddComponent<T>();
+    }
+
+    private void Start()
+    {
+        DeviceServiceSelector.GetDeviceService();
+        HardwareInterfaceManager.Instance.Init();
+        HardwareInterfaceManager.Instance.GetRemoteDeviceService().OnUILoadComplete();
+        Resources.FindObjectsOfTypeAll<PIMainNavView>()[0].ShowOneView<HomePageView>();
     }
 
     public void PushOnBack(Action onBack)

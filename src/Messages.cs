@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using CoreFramework;
+using HardwareInterface;
 using UnityEngine;
 
 // The messages that the views, controllers and services send each other.
@@ -46,4 +48,23 @@ public class N_Broadcast_ChangeDeviceOrientation : Message
 public class N_Broadcast_ChangeScreenOrientation : Message
 {
     public ScreenOrientation _Orientation;
+}
+
+// The files to play and the one to start with.
+public class C2C_Show_Player : Message
+{
+    public List<RawFile> _Files;
+    public int _StartIndex;
+}
+
+public class C2C_Play_File : Message
+{
+    public List<RawFile> _Files;
+    public int _StartIndex;
+}
+
+public class N_Broadcast_DeleteRemoteFile : Message
+{
+    public bool _Success;
+    public List<RawFile> _File;
 }

@@ -6,3 +6,4 @@ namespace _Script { }
 namespace AndriodInterface { }
 namespace CameraHandle { }
 namespace DeviceListManager { }
+namespace Ookii.Dialogs { }

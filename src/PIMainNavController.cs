@@ -6,7 +6,7 @@ using CoreFramework;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
-using OSCAPI.Camera.searchDevice;
+using static OSCAPI.Camera.searchDevice;
 using HardwareInterface;
 
 /// <summary>

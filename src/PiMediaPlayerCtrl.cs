@@ -107,7 +107,7 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 	CrudeElapsedTimer _ClickTimer = null;
 
 	public override DecoderManager.ENUMDECODERSTATE _DecoderState    {
-		get { return DecoderManager.ENUMDECODERSTATE.EDS_STREAM_FROM_MEMORY; }
+		get { return DecoderManager.ENUMDECODERSTATE.EDS_STREAM_FROM_FILE; }
 	}
 
 	public PiMediaPlayerCtrl(){

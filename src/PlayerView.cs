@@ -802,7 +802,7 @@ public class PlayerView : UIView
             if (MultiFisheyePlayer.mIsTryReplay == false)
             {
                 ShowOrHideRetryObj(false);
-                if (error != MultiFisheyePlayer.Error.RTMP_ERROR_SUCCESS &&
+                if (error != MultiFisheyePlayer.Error.NONE &&
                     error != MultiFisheyePlayer.Error.RTMP_ERROR_STREAM_END)
                 {
                     Debug.Log("GetState Error:" + error);
@@ -1876,7 +1876,7 @@ public class PlayerView : UIView
                 }
                 else
                 {
-                    PIChoiceMessageView.mInstance.ShowConfirm("file_tip_title", "open_failed_unknow");
+                    PIChoiceMessageView.mInstance.ShowConfirm("file_tip_title", "open_failed_unknow", null);
                 }
             }
             else if (VIDEO.Contains(fileExtension))
@@ -1899,7 +1899,7 @@ public class PlayerView : UIView
             }
             else
             {
-                PIChoiceMessageView.mInstance.ShowConfirm("file_tip_title", "open_failed_unknow");
+                PIChoiceMessageView.mInstance.ShowConfirm("file_tip_title", "open_failed_unknow", null);
             }
             PiPlayerService.mInstance.mCompareFileUrl = null;
         }

@@ -41,7 +41,7 @@ public class RawPlaneMode_8k : PanoModeBase
         base.OnEnable();
         // The shared mesh is built flat while this mode is enabled and rebuilt as a sphere on
         // disable.
-        MakePano.getSingle().SetIsSphere(b: false);
+        MakePano.getSingle().SetIsSphere(isSphere: false);
         MakePano.getSingle().GenerateMesh();
         SetRawPlaneScale();
         FixPositionRaw();
@@ -50,7 +50,7 @@ public class RawPlaneMode_8k : PanoModeBase
     protected override void OnDisable()
     {
         base.OnDisable();
-        MakePano.getSingle().SetIsSphere(b: true);
+        MakePano.getSingle().SetIsSphere(isSphere: true);
         MakePano.getSingle().GenerateMesh();
         // Sizes and rotation are zeroed so the next enable starts unrotated and recomputes the
         // camera size.

@@ -199,7 +199,7 @@ public class ServerVersionCheck : MonoBehaviour
 
     private string GetPlatformUrl()
     {
-        var url = "https://updates.example/api/pilot_piplayer/update?";
+        var url = HttpUpdateHelper.UpdateUrl;
         return url;
     }
 

@@ -397,7 +397,7 @@ namespace HardwareInterface
                 }
             }
             GetLocalDeviceService().ClearNotExist();
-            List<RawFile> filters = GetLocalDeviceService().GetFiles(RawFile.LocationFlags.Local | RawFile.LocationFlags.Remote, RawFile.FileType.PHOTO_AND_VIDEO);
+            List<RawFile> filters = GetLocalDeviceService().GetFiles(RawFile.LocationFlags.Local | RawFile.LocationFlags.Remote, RawFile.FileType.TYPE_PHOTO | RawFile.FileType.TYPE_VIDEO);
             if (filters.Count == 0)
             {
                 MonoSingleton<HardwareInterfaceManager>.Instance.GetLocalDeviceService()._LatestFile = null;

@@ -1,6 +1,7 @@
 using Ookii.Dialogs;
 using System.Collections.Generic;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 using System.IO;
 using System.Security.Policy;
 using UnityEngine;
@@ -444,7 +445,7 @@ namespace HardwareInterface
 
         public List<RawFile> GetFiles(
             RawFile.LocationFlags loc = RawFile.LocationFlags.Local | RawFile.LocationFlags.Remote,
-            RawFile.FileType type = RawFile.FileType.PHOTO | RawFile.FileType.VIDEO)
+            RawFile.FileType type = RawFile.FileType.TYPE_PHOTO | RawFile.FileType.TYPE_VIDEO)
         {
             HashMap<string, List<RawFile>> map = GetFilesDicByCreateDay(loc, type);
             List<RawFile> list = new List<RawFile>();

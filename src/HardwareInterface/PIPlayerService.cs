@@ -7,7 +7,6 @@ using HardwareInterface.OSCA;
 using Ookii.Dialogs;
 using System.Collections.Generic;
 using System.Collections;
-using MiniJSON;
 using DG.Tweening;
 using System.Linq;
 using AOT;
@@ -665,7 +664,7 @@ namespace HardwareInterface
                             }
                             // An unsupported path clears the drag flag so the next drop starts
                             // fresh, then tells the user and returns false.
-                            PIChoiceMessageView.mInstance.ShowConfirm("file_tip_title", "open_failed_unknow");
+                            PIChoiceMessageView.mInstance.ShowConfirm("file_tip_title", "open_failed_unknow", null);
                         }
                         return false;
                     }
@@ -711,7 +710,7 @@ namespace HardwareInterface
                         }
                         else
                         {
-                            PIChoiceMessageView.mInstance.ShowConfirm("file_tip_title", "open_failed_unknow");
+                            PIChoiceMessageView.mInstance.ShowConfirm("file_tip_title", "open_failed_unknow", null);
                         }
                         return false;
                     }
@@ -722,7 +721,7 @@ namespace HardwareInterface
                     }
                     else
                     {
-                        PIChoiceMessageView.mInstance.ShowConfirm("file_tip_title", "open_failed_unknow");
+                        PIChoiceMessageView.mInstance.ShowConfirm("file_tip_title", "open_failed_unknow", null);
                         return false;
                     }
                 }
@@ -758,7 +757,7 @@ namespace HardwareInterface
                         // 如果没有 创建 session 则不响应 组包
                         if (reqType != "rsp_getHeart"
                             && reqType != "rspstartSession"
-                            && HardwareInterface.OSCAPI.OSCApiUtility._CurrentSessionID == null)
+                            && global::OSCAPI.OSCApiUtility._CurrentSessionID == null)
                             return;
 
                         // Several requests share one reply name. The static etype on the request
@@ -839,7 +838,7 @@ namespace HardwareInterface
                             {
                                 ProcessPackage(OSCType.rsp_setProfessionalDistance, json);
                             }
-                            else if (OSCAPI.Camera._setProfessionalEx.etype == OSCAPI.Camera._setProfessionalEx.EType.ET_SS)
+                            else if (OSCAPI.Camera._setProfessionalEx.etype == OSCAPI.Camera._setProfessionalEx.EType.ET_EVTIME)
                             {
                                 ProcessPackage(OSCType.rsp_setProfessionalEvTime, json);
                             }
@@ -863,8 +862,8 @@ namespace HardwareInterface
                         string type = cmd.name.Replace("camera.", "rsp");
                         // Session loss only acts while online. It cancels downloads and goes
                         // offline once.
-                        if (cmd.errors.code == HardwareInterface.OSCAPI.Error.ERROR_CODE_SESSION_NULL ||
-                            cmd.errors.code == HardwareInterface.OSCAPI.Error.ERROR_CODE_SESSION_TIME_OUT)
+                        if (cmd.errors.code == global::Error.ERROR_CODE_SESSION_NULL ||
+                            cmd.errors.code == global::Error.ERROR_CODE_SESSION_TIME_OUT)
                         {
                             if (MonoSingleton<HardwareInterfaceManager>.Instance.IsOnline())
                             {
@@ -873,7 +872,7 @@ namespace HardwareInterface
                                 MonoSingleton<HardwareInterfaceManager>.Instance.SetOnline(false, true);
                             }
                         }
-                        else if (cmd.errors.code == HardwareInterface.OSCAPI.Error.ERROR_CODE_CAMERA_BUSY)
+                        else if (cmd.errors.code == global::Error.ERROR_CODE_CAMERA_BUSY)
                         {
                             // A busy reply to startSession names the selected device in a dialog.
                             // Every busy reply takes the app offline.
@@ -887,19 +886,19 @@ namespace HardwareInterface
                             ATrace.Log("OnReciveHttpData:" + cmd.errors.code);
                             MonoSingleton<HardwareInterfaceManager>.Instance.SetOnline(false, true);
                         }
-                        else if (cmd.errors.code == HardwareInterface.OSCAPI.Error.ERROR_CODE_CAMERA_IN_EXCLUSIVE_USE)
+                        else if (cmd.errors.code == global::Error.ERROR_CODE_CAMERA_IN_EXCLUSIVE_USE)
                         {
                             //相机忙：拍照、录像、Beam
                             CoreFramework.Message.Send<C2C_CameraIsBusy>(new C2C_CameraIsBusy());
                         }
-                        else if (cmd.errors.code == HardwareInterface.OSCAPI.Error.ERROR_CODE_UNKNOWN_COMMAND)
+                        else if (cmd.errors.code == global::Error.ERROR_CODE_UNKNOWN_COMMAND)
                         {
                             // An unknown command marks the camera as old firmware and ends any
                             // pending wait before the notice is shown.
                             MonoSingleton<HardwareInterfaceManager>.Instance._IsOldVersion = true;
                             PIWaitingView.mInstance.StopWait();
                             ATrace.Log("ERROR_CODE_UNKNOWN_COMMAND:" + cmd.errors.message);
-                            PIChoiceMessageView.mInstance.ShowConfirm("file_tip_title", "capture_pilot_old_version");
+                            PIChoiceMessageView.mInstance.ShowConfirm("file_tip_title", "capture_pilot_old_version", null);
                         }
                         else
                         {

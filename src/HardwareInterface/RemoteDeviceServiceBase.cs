@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using Ookii.Dialogs;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 using System.Security.Policy;
 using UnityEngine.Networking;
 using UnityEngine;

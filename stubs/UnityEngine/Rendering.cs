@@ -288,6 +288,7 @@ namespace UnityEngine
         public Rect rect = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture;
         public float aspect { get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; } }
+        public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
         public Vector3 WorldToScreenPoint(Vector3 p) { return p; }

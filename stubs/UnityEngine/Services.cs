@@ -28,7 +28,25 @@ namespace UnityEngine
             string text = message == null ? "Null" : message.ToString();
             string prefix = type == LogType.Log ? "" : "[" + type + "] ";
             try { Out.WriteLine(prefix + text); } catch (ObjectDisposedException) { }
+            WritePlayerLog(prefix + text + (type == LogType.Exception ? "\n" + stack : ""));
             Application.RaiseLog(text, stack ?? (type == LogType.Log || type == LogType.Warning ? "" : StackTraceUtility.ExtractStackTrace()), type);
+        }
+        // The player log, persistentDataPath/Player.log, as the player writes it.
+        static StreamWriter s_PlayerLog;
+        static readonly object s_LogLock = new object();
+        static Debug() { Engine.OnReset(() => { lock (s_LogLock) { s_PlayerLog?.Dispose(); s_PlayerLog = null; } }); }
+        static void WritePlayerLog(string line)
+        {
+            lock (s_LogLock)
+            {
+                try
+                {
+                    if (s_PlayerLog == null)
+                        s_PlayerLog = new StreamWriter(new FileStream(Path.Combine(Application.persistentDataPath, "Player.log"), FileMode.Create, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete)) { AutoFlush = true };
+                    s_PlayerLog.WriteLine(line);
+                }
+                catch (IOException) { }
+            }
         }
         public static void Log(object message) { Write(LogType.Log, message); }
         public static void Log(object message, Object context) { Write(LogType.Log, message, context); }
@@ -42,7 +60,7 @@ namespace UnityEngine
         public static void LogException(Exception exception) { LogException(exception, null); }
         public static void LogException(Exception exception, Object context)
         {
-            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, context, exception.StackTrace ?? "");
+            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace, context, exception.StackTrace ?? "");
         }
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }

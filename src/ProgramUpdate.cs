@@ -1,0 +1,65 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Security.Cryptography;
+using UnityEngine;
+using UnityEngine.Networking;
+
+/// <summary>
+/// Downloads the new installer, checks its MD5 against the server's, and opens it.
+/// </summary>
+public class ProgramUpdate
+{
+    public static ProgramUpdate mInstance = new ProgramUpdate();
+
+    // 0..1 while the installer downloads.
+    public float mProgress;
+    public bool mIsDownloading;
+    public string mError;
+
+    public void StartUpdate(string url, string md5)
+    {
+        if (mIsDownloading)
+            return;
+        MonoSingleton<TimerManager>.Instance.StartCoroutine(Download(url, md5));
+    }
+
+    private IEnumerator Download(string url, string md5)
+    {
+        mIsDownloading = true;
+        mError = null;
+        mProgress = 0;
+        string file = Path.Combine(Application.persistentDataPath, "Update", Path.GetFileName(new Uri(url).LocalPath));
+        UnityWebRequest request = new UnityWebRequest(url, "GET", new DownloadHandlerFile(file), null);
+        UnityWebRequestAsyncOperation op = request.SendWebRequest();
+        while (!op.isDone)
+        {
+            mProgress = request.downloadProgress;
+            yield return null;
+        }
+        mProgress = 1;
+        if (request.isNetworkError || request.isHttpError)
+            mError = request.error;
+        else if (FileMD5(file) != md5.ToLower())
+            mError = "md5 mismatch";
+        request.Dispose();
+        mIsDownloading = false;
+        if (mError == null)
+        {
+            Application.OpenURL("file://" + file);
+        }
+        else
+        {
+            Debug.LogError("ProgramUpdate: " + mError);
+            if (File.Exists(file))
+                File.Delete(file);
+        }
+    }
+
+    private static string FileMD5(string path)
+    {
+        using (MD5 md5 = MD5.Create())
+        using (FileStream fs = File.OpenRead(path))
+            return BitConverter.ToString(md5.ComputeHash(fs)).Replace("-", "").ToLower();
+    }
+}

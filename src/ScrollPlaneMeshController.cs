@@ -1,0 +1,40 @@
+using UnityEngine;
+
+/// <summary>
+/// Pans the flat panorama under its camera: a drag moves the plane, which wraps round horizontally.
+/// </summary>
+public class ScrollPlaneMeshController : MonoBehaviour
+{
+    public Camera _PlaneCamera;
+    // World units per pixel of drag.
+    public float mSpeed = 0.05f;
+    public float mWrapWidth = 0f;
+
+    private void Awake()
+    {
+        if (_PlaneCamera == null)
+            _PlaneCamera = GetComponentInChildren<Camera>(true);
+    }
+
+    // null: no drag, or one that began over the UI.
+    public void OnDrag(DragGesture gesture)
+    {
+        if (gesture == null || gesture.Phase != ContinuousGesturePhase.Updated)
+            return;
+        Vector3 p = transform.localPosition;
+        p.x += gesture.DeltaMove.x * mSpeed;
+        if (mWrapWidth > 0f)
+            p.x = Mathf.Repeat(p.x + mWrapWidth / 2f, mWrapWidth) - mWrapWidth / 2f;
+        transform.localPosition = p;
+    }
+
+    public void OnSimpleFingerDown(object v)
+    {
+
+    }
+
+    public void OnSimpleFingerUp(object v)
+    {
+
+    }
+}
