@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using HardwareInterface;
 using HardwareInterface.PIPlayer;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The class the engine starts: the root of the main scene. The scene file is not kept, so the start builds its objects.
@@ -33,6 +34,11 @@ public class AppMain : MonoSingleton<AppMain>
 
     private readonly Stack<Action> mOnBackStack = new Stack<Action>();
     private bool mSceneBuilt = false;
+    // What the compass reads of the two pano views.
+    private CameraFovController mFileCamera, mStreamCamera;
+    private PiPanoView_8k mStreamView;
+    private GyroSphere mFileCompassMesh;
+    private SphereController mFileMesh;
 
     public override void Awake()
     {
@@ -83,10 +89,42 @@ public class AppMain : MonoSingleton<AppMain>
         new GameObject("MediaPlayerController", typeof(MediaPlayerController));
         PIMainNavView nav = AddView<PIMainNavView>(ui, "PIMainNavView");
         BuildHomePage(nav.gameObject);
-        Inactive("PlayerView", nav.gameObject).AddComponent<PlayerView>();
+        BuildPlayerPage(nav.gameObject);
         AddView<PIChoiceMessageView>(ui, "PIChoiceMessageView");
-        AddView<PIWaitingView>(ui, "PIWaitingView");
+        PIWaitingView waiting = AddView<PIWaitingView>(ui, "PIWaitingView", false);
+        waiting._UIObjectText.ForEach(text => text.AddComponent<LocalizedText>());
+        waiting.gameObject.SetActive(true);
         AddView<PIUpdateVersionView>(ui, "PIUpdateVersionView");
+    }
+
+    // The player page, hidden until a file or stream opens: the grid's line templates and rows, the
+    // bar's background, the compare label, and the canvas groups that the toasts fade.
+    private void BuildPlayerPage(GameObject nav)
+    {
+        PlayerView player = Inactive("PlayerView", nav).AddComponent<PlayerView>();
+        foreach (GameObject line in new[] { player.mGridHorItem, player.mGridVerItem })
+        {
+            line.AddComponent<Image>();
+            line.SetActive(false);
+        }
+        Child("Horizontal", player.mGridObj).AddComponent<HorizontalLayoutGroup>();
+        Child("Vertical", player.mGridObj).AddComponent<VerticalLayoutGroup>();
+        player.mUIObj.AddComponent<Image>();
+        Child("Text", player.mCompareModeBG).AddComponent<Text>();
+        foreach (UIFade fade in player.GetComponentsInChildren<UIFade>(true))
+            fade.gameObject.AddComponent<CanvasGroup>();
+        // One compass a screen type, shown by the player for the current one.
+        player.mCompassObj.ForEach(compass => compass.SetActive(false));
+        for (int i = 0; i < 3; i++)
+        {
+            CompassInfo compass = player.mCompassObj[i].AddComponent<CompassInfo>();
+            Share(ref compass.mFileCamera, mFileCamera);
+            Share(ref compass.mStreamCamera, mStreamCamera);
+            Share(ref compass.mFileCompassMesh, mFileCompassMesh);
+            Share(ref compass.mFileMesh, mFileMesh);
+            Share(ref compass.mStreamCompassMesh, mStreamView._GyroSphereController);
+            Share(ref compass.mStreamMesh, mStreamView._SphereController);
+        }
     }
 
     // The home page, shown at load: per screen type, the closed stream URL panel with its history list, the closed
@@ -100,7 +138,13 @@ public class AppMain : MonoSingleton<AppMain>
         {
             home.mRtmpInputObj[i].AddComponent<RtmpLinkListView>().RecodeListItem.gameObject.SetActive(false);
             home.mRecodeViewObj[i].AddComponent<RecodeListView>().RecodeListItem.gameObject.SetActive(false);
-            home.mSettingViewObj[i].AddComponent<MainSettingView>();
+            MainSettingView setting = home.mSettingViewObj[i].AddComponent<MainSettingView>();
+            Group(setting.gameObject, "LanguageGroup", setting.mLanguageToggles[0], setting.mLanguageToggles[1], setting.mLanguageToggles[2]);
+            for (int j = 0; j < 4; j += 2)
+            {
+                Group(setting.gameObject, "VideoEncodingGroup", setting.mLocalVideoEncodingToggles[j], setting.mLocalVideoEncodingToggles[j + 1]);
+                Group(setting.gameObject, "StreamEncodingGroup", setting.mStreamEncodingToggles[j], setting.mStreamEncodingToggles[j + 1]);
+            }
             Child("Label", home.mVersionUpdateBtn[i]).AddComponent<LocalizedText>();
         }
         // The page the scene opens with: it hears the language loaded by the device service's Init.
@@ -113,6 +157,7 @@ public class AppMain : MonoSingleton<AppMain>
     {
         GameObject go = Inactive("PiPanoView_8k", null);
         PiPanoView_8k view = go.AddComponent<PiPanoView_8k>();
+        mStreamView = view;
         GameObject sphere = view._SphereController.gameObject;
         sphere.name = "Sphere";
         Share(ref view._GyroSphereController, sphere.AddComponent<GyroSphere>());
@@ -130,7 +175,7 @@ public class AppMain : MonoSingleton<AppMain>
         SphereMode_8k asteroid = Child("EPM_SPHEREASTEROID", go).AddComponent<SphereMode_8k>();
         Share(ref asteroid._SphereController, view._SphereController);
         asteroid.mIsFishMode = true;
-        NewFovController(asteroid.gameObject, camera);
+        mStreamCamera = NewFovController(asteroid.gameObject, camera);
         GyroSphereMode_8k sphereIn = Child("EPM_SPHEREIN", go).AddComponent<GyroSphereMode_8k>();
         Share(ref sphereIn._GyroSphereController, view._GyroSphereController);
         NewFovController(sphereIn.gameObject, camera).gameObject.AddComponent<GyroController>();
@@ -147,9 +192,12 @@ public class AppMain : MonoSingleton<AppMain>
         GameObject go = Inactive("PIPanoView", null);
         go.AddComponent<PIPanoView>();
         GameObject asteroid = Child("EPM_SPHEREASTEROID", go);
-        NewFovController(asteroid, NewCamera(asteroid, "Untagged")).gameObject.AddComponent<GyroController>();
+        mFileCamera = NewFovController(asteroid, NewCamera(asteroid, "Untagged"));
+        mFileCamera.gameObject.AddComponent<GyroController>();
         GameObject sphere = Child("Sphere", asteroid);
-        sphere.AddComponent<GyroSphere>();
+        mFileCompassMesh = sphere.AddComponent<GyroSphere>();
+        mFileMesh = sphere.AddComponent<SphereController>();
+        mFileMesh.enabled = false;
         sphere.AddComponent<MeshFilter>();
         sphere.AddComponent<MeshRenderer>();
         NewCamera(go, "FullCamera_Compare");
@@ -185,6 +233,14 @@ public class AppMain : MonoSingleton<AppMain>
         field = shared;
     }
 
+    // Toggles of which one is on at a time.
+    private static void Group(GameObject parent, string name, params Toggle[] toggles)
+    {
+        ToggleGroup group = Child(name, parent).AddComponent<ToggleGroup>();
+        foreach (Toggle toggle in toggles)
+            toggle.group = group;
+    }
+
     private static GameObject Child(string name, GameObject parent)
     {
         GameObject go = new GameObject(name);
@@ -201,9 +257,10 @@ public class AppMain : MonoSingleton<AppMain>
     }
 
     // A view under the UI root, stretched over it.
-    private T AddView<T>(GameObject parent, string name) where T : Component
+    private T AddView<T>(GameObject parent, string name, bool active = true) where T : Component
     {
         GameObject go = Child(name, parent);
+        go.SetActive(active);
         RectTransform rt = (RectTransform)go.transform;
         rt.anchorMin = Vector2.zero;
         rt.anchorMax = Vector2.one;

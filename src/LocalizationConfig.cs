@@ -15,9 +15,8 @@ public class N_Broadcast_ChangeLanguage : CoreFramework.Message { }
 public class LocalizationConfig : Singleton<LocalizationConfig>
 {
     public const string DEFAULT_PATH = "Xml/Hardware/Series/PiPlayer/localization";
-    // PlayerPrefs key of the chosen language. Not "languageToggleIndex": MainSettingView writes a
-    // stale value there right after SetLanguage.
-    public const string PREFS_KEY = "LocalizationLanguage";
+    // PlayerPrefs key of the chosen language, the one the settings panel writes.
+    public const string PREFS_KEY = "languageToggleIndex";
     public const int LANGUAGE_SYSTEM = 999;
     public const int LANGUAGE_CHINESE = 0;
     public const int LANGUAGE_ENGLISH = 1;

@@ -87,7 +87,7 @@ public class MainSettingView : CoreFramework.UIView
         if (b == true)
         {
             Singleton<LocalizationConfig>.Instance.SetLanguage(999);
-            PlayerPrefs.SetInt("languageToggleIndex", mLanguageToggleIndex);
+            PlayerPrefs.SetInt("languageToggleIndex", Singleton<LocalizationConfig>.Instance.GetLanguage());
             PlayerPrefs.Save();
             InitUIWithLanguage();
         }
@@ -97,7 +97,7 @@ public class MainSettingView : CoreFramework.UIView
         if (b == true)
         {
             Singleton<LocalizationConfig>.Instance.SetLanguage(0);
-            PlayerPrefs.SetInt("languageToggleIndex", mLanguageToggleIndex);
+            PlayerPrefs.SetInt("languageToggleIndex", Singleton<LocalizationConfig>.Instance.GetLanguage());
             PlayerPrefs.Save();
             InitUIWithLanguage();
         }
@@ -107,7 +107,7 @@ public class MainSettingView : CoreFramework.UIView
         if (b == true)
         {
             Singleton<LocalizationConfig>.Instance.SetLanguage(1);
-            PlayerPrefs.SetInt("languageToggleIndex", mLanguageToggleIndex);
+            PlayerPrefs.SetInt("languageToggleIndex", Singleton<LocalizationConfig>.Instance.GetLanguage());
             PlayerPrefs.Save();
             InitUIWithLanguage();
         }

@@ -709,7 +709,7 @@ public class PlayerView : UIView
             {
                 PIPanoView.Instance.FlipY(false);
                 PIPanoView.Instance.UpdatePositionRaw();
-                string filedir = photofileurl.Substring(0, photofileurl.LastIndexOf("\\"));
+                string filedir = photofileurl.Substring(0, photofileurl.LastIndexOfAny(new char[] { '/', '\\' }));
                 ControllerInstance<MediaPlayerController>().InitPlayPhotoList(filedir, photofileurl);
             }
             else
@@ -1664,7 +1664,7 @@ public class PlayerView : UIView
         {
             PIPanoView.Instance.FlipY(false);
             PIPanoView.Instance.UpdatePositionRaw();
-            string filedir = photofileurl.Substring(0, photofileurl.LastIndexOf("\\"));
+            string filedir = photofileurl.Substring(0, photofileurl.LastIndexOfAny(new char[] { '/', '\\' }));
             ControllerInstance<MediaPlayerController>().InitPlayVideoList(filedir, photofileurl);
         }
         else

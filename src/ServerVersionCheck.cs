@@ -206,7 +206,7 @@ public class ServerVersionCheck : MonoBehaviour
     private string GetLanguage()
     {
         var lang = Singleton<LocalizationConfig>.Instance.GetLanguage();
-        // A value outside 0..100 counts as unset and falls back to the system language. 1 means
+        // A value outside 0..100 counts as unset and falls back to the system language. 0 means
         // "cn" and every other value "en".
         if (lang < 0 || lang > 100)
         {
@@ -217,7 +217,7 @@ public class ServerVersionCheck : MonoBehaviour
             else
                 return "en";
         }
-        else if (lang == 1)
+        else if (lang == 0)
             return "cn";
         else
             return "en";

@@ -229,7 +229,7 @@ namespace HardwareInterface
         {
             if (allpath != null && allpath.Length > 0)
             {
-                string[] tempStr = allpath.Split('\\');
+                string[] tempStr = allpath.Split('\\', '/');
                 int tempIndex = tempStr.Length - 1;
                 return tempStr[tempIndex];
 

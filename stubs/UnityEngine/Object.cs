@@ -134,7 +134,8 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
         public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-        public Component GetComponentInChildren(Type type, bool includeInactive) { return ComponentsInChildren(type, includeInactive).FirstOrDefault(); }
+        // The object it is called on is always searched; its children only while active.
+        public Component GetComponentInChildren(Type type, bool includeInactive) { return ComponentsInChildren(type, includeInactive, true).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return ComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
@@ -149,9 +150,9 @@ namespace UnityEngine
                 if (includeInactive || t.m_GameObject.activeInHierarchy) list.AddRange(t.m_GameObject.GetComponents<T>());
             return list.ToArray();
         }
-        internal IEnumerable<Component> ComponentsInChildren(Type type, bool includeInactive)
+        internal IEnumerable<Component> ComponentsInChildren(Type type, bool includeInactive, bool searchSelf = false)
         {
-            if (!includeInactive && !activeInHierarchy) yield break;
+            if (!includeInactive && !searchSelf && !activeInHierarchy) yield break;
             foreach (Component c in m_Components.ToArray())
                 if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
             foreach (Transform child in m_Transform.m_Children.ToArray())

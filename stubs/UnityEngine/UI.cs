@@ -101,7 +101,7 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = "";
-        [SerializeField] Font m_Font;
+        [SerializeField] Font m_Font = new Font("Arial");
         [SerializeField] int m_FontSize = 14;
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
         public Font font { get { return m_Font; } set { m_Font = value; } }

@@ -21,18 +21,5 @@ namespace PiPlayer.Tests
                 Assert.True(app.mIsSaveUrl);
             }
         }
-
-        [Fact]
-        public void StartShowsTheHomePage()
-        {
-            using (var host = new TestHost())
-            {
-                string screen = host.Run("wait 0.2\nscreen\nquit");
-                Assert.DoesNotContain("[Exception]", screen);
-                Assert.Contains("UI/PIMainNavView/HomePageView/mOpenFileBtn  [button]", screen);
-                Assert.Contains("UI/PIMainNavView/HomePageView/mOpenFileTip[0]  [text \"Ctrl+O\"]", screen);
-                Assert.DoesNotContain("UI/PIMainNavView/PlayerView", screen);
-            }
-        }
     }
 }

@@ -34,10 +34,28 @@ namespace PiPlayer.Tests
         // Boots AppMain and runs the console commands; returns what the host printed.
         public string Run(string script)
         {
+            Boot();
+            return Continue(script);
+        }
+
+        public void Boot()
+        {
             new GameObject("AppMain").AddComponent<AppMain>();
+        }
+
+        public string Continue(string script)
+        {
             var output = new StringWriter();
             ConsoleHost.Run(new StringReader(script), output);
             return output.ToString();
+        }
+
+        // A second start on the same data folder.
+        public string Restart(string script)
+        {
+            Engine.Reset();
+            ResetStatics();
+            return Run(script);
         }
 
         public void Dispose()
