@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using HardwareInterface;
 using HardwareInterface.PIPlayer;
 using UnityEngine;
@@ -113,6 +114,9 @@ public class AppMain : MonoSingleton<AppMain>
         Child("Text", player.mCompareModeBG).AddComponent<Text>();
         foreach (UIFade fade in player.GetComponentsInChildren<UIFade>(true))
             fade.gameObject.AddComponent<CanvasGroup>();
+        // The info panels scroll their content back to the top.
+        foreach (GameObject scroll in player.mPhotoInfoViewObj.Select(v => v.mScrollViewObj).Concat(player.mVideoInfoViewObj.Select(v => v.mScrollViewObj)))
+            scroll.AddComponent<ScrollRect>().content = (RectTransform)Child("Content", scroll).transform;
         // One compass a screen type, shown by the player for the current one.
         player.mCompassObj.ForEach(compass => compass.SetActive(false));
         for (int i = 0; i < 3; i++)

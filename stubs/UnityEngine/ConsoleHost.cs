@@ -199,6 +199,15 @@ namespace UnityEngine
                 foreach (Transform c in t.m_Children.ToArray()) Walk(c, p);
             }
             foreach (GameObject r in Engine.Roots()) Walk(r.transform, "");
+            // The pano views (components with a _CurrentMode): their mode and the picture on their meshes.
+            foreach (GameObject r in Engine.Roots())
+                foreach (MonoBehaviour view in r.GetComponentsInChildren<MonoBehaviour>())
+                {
+                    var mode = view.GetType().GetField("_CurrentMode");
+                    if (mode == null) continue;
+                    Texture tex = view.GetComponentsInChildren<Renderer>(true).Select(m => m.sharedMaterial?.mainTexture).FirstOrDefault(t => t != null);
+                    sb.Append("pano " + view.name + " mode " + mode.GetValue(view) + " texture " + (tex != null ? tex.width + "x" + tex.height : "none") + "\n");
+                }
             foreach (Func<string> f in ScreenExtras.ToArray()) sb.Append(f()).Append('\n');
             return sb.ToString();
         }

@@ -1,4 +1,5 @@
 /* Stand-in for the maker's Mp4Analyzer library: parses the MP4/QuickTime boxes (mvhd, tkhd, mdhd, hdlr, stsd, stts, stsz, udta ©mak/©mod/FIRM, meta keys/ilst) of a file for VideoInfoView. */
+#define _GNU_SOURCE
 #define _FILE_OFFSET_BITS 64
 #include <stdint.h>
 #include <stdio.h>
