@@ -404,7 +404,9 @@ namespace UnityEngine
         // A fresh world: every object destroyed, the clocks, input and settings of the stand-in reset.
         public static void Reset()
         {
-            foreach (GameObject r in s_Roots.ToArray()) DestroyNow(r);
+            // Newest first, so the objects the start made go after the ones that use them.
+            for (int pass = 0; pass < 3 && s_Roots.Count > 0; pass++)
+                foreach (GameObject r in s_Roots.ToArray().Reverse()) DestroyNow(r);
             s_Roots.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_DestroyQueue.Clear(); s_Invokes.Clear();
             Time.s_Time = Time.s_DeltaTime = Time.s_UnscaledTime = Time.s_FixedTime = 0f;
             Time.s_Frame = 0; Time.timeScale = 1f;

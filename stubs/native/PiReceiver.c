@@ -1,5 +1,6 @@
 /* Stand-in for the maker's PiReceiver library: a libavformat/libavcodec file and stream player (MediaPlayer_*) that hands real-time paced I420 frames to the caller's decode callback. */
 #define _GNU_SOURCE
+#include <stdarg.h>
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
@@ -273,11 +274,21 @@ static int open_source(Player *p, const char *url) {
 
 /* One native symbol serves UNJniDecoder's three declarations: (…, decodeCb, ctx), (…, decodeCb, ctx, useHwDec) and
    (…, decodeCb, audioCb, lastPtsCb, seiCb, variableMsg, videoDecodeCtx, isMute, jSdkObject, isResample, isExport).
-   Argument 7 is the decode context in the short layouts and the (null) audio callback in the long one, so the
-   trailing arguments are read only when it is null. */
-EXPORT int MediaPlayer_Create(void **out, const char *url, int timeout_ms, state_cb scb, void *sctx, decode_cb dcb,
-                              void *a7, void *a8, void *a9, void *a10, void *a11, int is_mute, int64_t jsdk, int is_resample, int is_export) {
-    (void)a8; (void)a9; (void)a10; (void)is_mute; (void)is_resample; (void)is_export;
+   Argument 7 is the decode context in the short layouts and the (null) audio callback in the long one. The trailing
+   arguments are unnamed and read through va_arg only when it is null: named parameters past the 7th would let the
+   compiler store into stack slots that a short-layout caller never passed (its own frame). */
+EXPORT int MediaPlayer_Create(void **out, const char *url, int timeout_ms, state_cb scb, void *sctx, decode_cb dcb, void *a7, ...) {
+    void *dctx = a7;
+    int64_t jsdk = 0;
+    if (!a7) {
+        va_list ap;
+        va_start(ap, a7);
+        for (int i = 8; i <= 10; i++) (void)va_arg(ap, void *); /* lastPtsCb, seiCb, variableMsg */
+        dctx = va_arg(ap, void *);                              /* videoDecodeCtx */
+        (void)va_arg(ap, int);                                  /* isMute */
+        jsdk = va_arg(ap, int64_t);                             /* jSdkObject */
+        va_end(ap);
+    }
     pthread_once(&g_once, init_once);
     if (!out) return E_PARAMS;
     *out = NULL;
@@ -287,8 +298,7 @@ EXPORT int MediaPlayer_Create(void **out, const char *url, int timeout_ms, state
     pthread_mutex_init(&p->mu, NULL);
     pthread_condattr_t ca; pthread_condattr_init(&ca); pthread_condattr_setclock(&ca, CLOCK_MONOTONIC);
     pthread_cond_init(&p->cv, &ca); pthread_condattr_destroy(&ca);
-    p->scb = scb; p->sctx = sctx; p->dcb = dcb; p->timeout_ms = timeout_ms;
-    if (a7) p->dctx = a7; else { p->dctx = a11; p->jsdk = jsdk; }
+    p->scb = scb; p->sctx = sctx; p->dcb = dcb; p->dctx = dctx; p->jsdk = jsdk; p->timeout_ms = timeout_ms;
     int r = open_source(p, url);
     if (r == E_OK) {
         p->state = ST_RUNNING;
@@ -305,7 +315,7 @@ EXPORT int MediaPlayer_Create(void **out, const char *url, int timeout_ms, state
        state callback so the player's error dialog appears; connection failures are left to the retry loop. */
     int is_file = p->is_file;
     destroy(p);
-    if (scb && (is_file || (r != E_CANNOT_CONNECT && r != E_NO_MORE_INPUT))) scb(sctx, a7 ? 0 : jsdk, ST_STOPPED, r);
+    if (scb && (is_file || (r != E_CANNOT_CONNECT && r != E_NO_MORE_INPUT))) scb(sctx, jsdk, ST_STOPPED, r);
     return r;
 }
 

@@ -8,6 +8,8 @@
 #include <netdb.h>
 #include <errno.h>
 #include <stdio.h>
+#include <stdarg.h>
+#include <time.h>
 #include <stdlib.h>
 #include <string.h>
 
@@ -67,7 +69,8 @@ static int open_error(int r) {
     if (r == AVERROR_PROTOCOL_NOT_FOUND) return E_NO_PROTOCOL;
     if (r == AVERROR(ENOMEM)) return E_MEM;
     if (r == AVERROR_INVALIDDATA || r == AVERROR_STREAM_NOT_FOUND || r == AVERROR_EOF || r == AVERROR(ENOENT) ||
-        (r <= AVERROR_HTTP_BAD_REQUEST && r >= AVERROR_HTTP_OTHER_4XX) || r == AVERROR_HTTP_SERVER_ERROR) return E_OPEN_CONNECT_STREAM;
+        r == AVERROR_HTTP_BAD_REQUEST ||
+        r == AVERROR_HTTP_UNAUTHORIZED || r == AVERROR_HTTP_FORBIDDEN || r == AVERROR_HTTP_NOT_FOUND || r == AVERROR_HTTP_OTHER_4XX || r == AVERROR_HTTP_SERVER_ERROR) return E_OPEN_CONNECT_STREAM;
     return E_CONNECT;
 }
 
@@ -102,7 +105,7 @@ static void publish(AVFrame *f, struct SwsContext **sws, uint8_t **work, AVStrea
         char p[256];
         int n = snprintf(p, sizeof p, "param=\nwidth=%d\nheight=%d\nfps=%.2f\ncodec=%s\n", w, h, fr.den ? av_q2d(fr) : 0.0, avcodec_get_name(st->codecpar->codec_id));
         if (cb.param) cb.param(p, n, 1, w, h);
-        if (newtex && cb.tex) cb.tex(0, w, h, 1, tex, NULL, NULL);
+        if (cb.tex) cb.tex(0, w, h, 1, tex, NULL, NULL);
         logf_(0, "StreamReceiver: playing %dx%d", w, h);
     }
 }
@@ -189,7 +192,7 @@ static void *run(void *arg) {
         if (r == AVERROR(EAGAIN)) { av_usleep(5000); continue; }
         if (r < 0) {
             if (stop_req) break;
-            if (r == AVERROR_EOF || avio_feof(fc->pb)) ended = 1;
+            if (r == AVERROR_EOF || (fc->pb && avio_feof(fc->pb))) ended = 1;
             else { logf_(2, "StreamReceiver: read failed: %s", av_err2str(r)); set_error(r == AVERROR_EXIT || r == AVERROR(ETIMEDOUT) || r == AVERROR(EIO) || r == AVERROR(ECONNRESET) ? E_CONN_LOST : E_CORRUPT); break; }
             av_packet_unref(pkt); /* flush the decoder below */
         }
@@ -232,6 +235,8 @@ done:
     return NULL;
 }
 
+static void network_init(void) { avformat_network_init(); if (av_log_get_level() > AV_LOG_ERROR) av_log_set_level(AV_LOG_ERROR); }
+
 void Release(void) {
     pthread_mutex_lock(&mx); stop_req = 1; pthread_cond_broadcast(&cv); pthread_mutex_unlock(&mx);
     if (joinable) { pthread_join(worker, NULL); joinable = 0; }
@@ -245,7 +250,7 @@ void Release(void) {
 int Init(const char *u, int bufferTimeMs, int tryHWDecode, ParamCb p, TexCb t, AudioCfgCb a, BufCb w, DistCb d, EndCb e, LogCb l) {
     BufCb cmd = cb.cmd, diy = cb.diy;
     Release();
-    static pthread_once_t once = PTHREAD_ONCE_INIT; pthread_once(&once, (void (*)(void))avformat_network_init);
+    static pthread_once_t once = PTHREAD_ONCE_INIT; pthread_once(&once, network_init);
     if (!u) return -1;
     pthread_mutex_lock(&mx);
     url = strdup(u); if (bufferTimeMs > 0) buffer_ms = bufferTimeMs;
@@ -275,7 +280,9 @@ void *GetRenderEventFunc(void) { return (void *)on_render; }
 void GetState(int *s, int *e) { pthread_mutex_lock(&mx); if (s) *s = state; if (e) *e = error; pthread_mutex_unlock(&mx); }
 void GetDebugInfo(int *rtmpCount, int *decodedVideo, int *decodedAudio) {
     pthread_mutex_lock(&mx);
-    if (rtmpCount) *rtmpCount = pkts; if (decodedVideo) *decodedVideo = vframes; if (decodedAudio) *decodedAudio = aframes;
+    if (rtmpCount) *rtmpCount = pkts;
+    if (decodedVideo) *decodedVideo = vframes;
+    if (decodedAudio) *decodedAudio = aframes;
     pthread_mutex_unlock(&mx);
 }
 int IsDecoding(void) {

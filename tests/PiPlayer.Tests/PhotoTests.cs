@@ -1,0 +1,88 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace PiPlayer.Tests
+{
+    // Photos: open, show, info, navigate, neighbours, a bad file.
+    public class PhotoTests
+    {
+        const string Player = "UI/PIMainNavView/PlayerView/";
+
+        [Fact]
+        public void DroppedPhotoShowsOnTheFileViewAndIsRemembered()
+        {
+            using (var host = new TestHost())
+            {
+                string photo = TestMedia.Jpeg(host.DataDir, "room.jpg", 256, 128);
+                string screen = host.Run("drop " + photo + "\nwait 0.5\nscreen\nquit");
+                Assert.Contains("pano PIPanoView mode EPM_SPHEREASTEROID texture 256x128", screen);
+                Assert.Contains(Player + "mFileName  [text \"room.jpg\"]", screen);
+                Assert.Equal(256, PlayerPrefs.GetInt("FileWidth"));
+                Assert.Equal(128, PlayerPrefs.GetInt("FileHeight"));
+                Assert.Contains(photo, MonoSingleton<PiToolsManager>.Instance.ReadLinkData());
+            }
+        }
+
+        [Fact]
+        public void PhotoThatDoesNotDecodeShowsItsDialogWhoseOkGoesHome()
+        {
+            using (var host = new TestHost())
+            {
+                string bad = Path.Combine(host.DataDir, "broken.jpg");
+                File.WriteAllText(bad, "not a picture");
+                string screen = host.Run("drop " + bad + "\nwait 0.3\nscreen\nclick UI/PIChoiceMessageView/_BlueButton[0]\nwait 0.5\nscreen\nquit");
+                string[] parts = screen.Split("\nAppMain\n");
+                Assert.Contains("UI/PIChoiceMessageView/_Message[0]  [text \"" + Singleton<LocalizationConfig>.Instance.GetStringByName("open_failed_unknow") + "\"]", parts[1]);
+                Assert.Contains("UI/PIMainNavView/HomePageView\n", parts[2]);
+                Assert.DoesNotContain("UI/PIMainNavView/PlayerView", parts[2]);
+            }
+        }
+
+        [Fact]
+        public void InfoPanelShowsTheExifValues()
+        {
+            using (var host = new TestHost())
+            {
+                string photo = TestMedia.Jpeg(host.DataDir, "exif.jpg", 200, 100, "TestMake");
+                string screen = host.Run("drop " + photo + "\nwait 0.5\nclick " + Player + "mInfoBtn\nwait 0.5\nscreen\nquit");
+                const string Info = Player + "mPhotoInfoViewObj[0]/";
+                Assert.Contains(Info + "mResolution  [input \"200*100\"]", screen);
+                Assert.Contains(Info + "mMake  [input \"TestMake\"]", screen);
+                Assert.Contains(Info + "mModifyTime  [input \"2024", screen);
+                Assert.Contains(Info + "mPath  [input \"" + photo + "\"]", screen);
+            }
+        }
+
+        [Fact]
+        public void DragTurnsAndWheelZoomsTheFileView()
+        {
+            using (var host = new TestHost())
+            {
+                string photo = TestMedia.Jpeg(host.DataDir, "turn.jpg", 64, 32);
+                host.Run("drop " + photo + "\nwait 0.3\nmouse 100 300 down\nmouse 200 300\nmouse 300 300\nmouse 300 300 up\nwheel 2\nwait 0.3\nquit");
+                PIPanoView view = MonoSingleton<PIPanoView>.Instance;
+                Assert.NotEqual(0f, view.GetComponentInChildren<GyroSphere>(true).mManualTotalYaw);
+                Assert.NotEqual(90f, view.GetComponentInChildren<CameraFovController>(true)._ControlCamera.fieldOfView);
+            }
+        }
+
+        [Fact]
+        public void NextAndPreviousButtonsShowWhereANeighbourExists()
+        {
+            using (var host = new TestHost())
+            {
+                string dir = Directory.CreateDirectory(Path.Combine(host.DataDir, "album")).FullName;
+                string first = TestMedia.Jpeg(dir, "a.jpg", 64, 32);
+                TestMedia.Jpeg(dir, "b.jpg", 64, 32);
+                string screen = host.Run("drop " + first + "\nwait 0.5\nscreen\nclick " + Player + "mNextBtn[0]\nwait 0.5\nscreen\nquit");
+                string[] parts = screen.Split("\nAppMain\n");
+                Assert.DoesNotContain(Player + "mPreBtn[0]", parts[1]);
+                Assert.Contains(Player + "mNextBtn[0]", parts[1]);
+                Assert.Contains(Player + "mFileName  [text \"b.jpg\"]", parts[2]);
+                Assert.Contains(Player + "mPreBtn[0]", parts[2]);
+                Assert.DoesNotContain(Player + "mNextBtn[0]", parts[2]);
+            }
+        }
+    }
+}
