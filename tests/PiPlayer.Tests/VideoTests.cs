@@ -1,0 +1,78 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace PiPlayer.Tests
+{
+    // Video files through the file player stand-in: play, times, pause and seek, end and loop, info, errors.
+    public class VideoTests
+    {
+        const string Player = "UI/PIMainNavView/PlayerView/";
+        static readonly string Clip = Path.Combine(System.AppContext.BaseDirectory, "media", "clip.mp4");
+
+        [Fact]
+        public void VideoPlaysOnTheFileViewWithItsTimesAndInfo()
+        {
+            using (var host = new TestHost())
+            {
+                string screen = host.Run("drop " + Clip + "\nwait 0.8\nclick " + Player + "mInfoBtn\nwait 0.5\nscreen\nquit");
+                Assert.Contains("pano PIPanoView mode EPM_SPHEREASTEROID texture 128x64", screen);
+                Assert.Contains(Player + "mFpsText  [text \"128*64", screen);
+                Assert.Contains(Player + "mEndTime  [text \"00:02\"]", screen);
+                Assert.Contains(Player + "mCurrentTime  [text \"00:01\"]", screen);
+                const string Info = Player + "mVideoInfoViewObj[0]/";
+                Assert.Contains(Info + "mDuration  [input \"00:00:02\"]", screen);
+                Assert.Contains(Info + "mFps  [input \"10.00 fps\"]", screen);
+                Assert.Contains(Info + "mCodeType  [input \"H.264\"]", screen);
+                Assert.Contains(Info + "mMake  [input \"TestMake\"]", screen);
+                Assert.Contains(Info + "mMoledCamera  [input \"TestModel\"]", screen);
+                Assert.Contains("file://" + Clip, MonoSingleton<PiToolsManager>.Instance.ReadLinkData());
+            }
+        }
+
+        [Fact]
+        public void PauseHoldsThePositionAndTheSliderSeeks()
+        {
+            using (var host = new TestHost())
+            {
+                string screen = host.Run("drop " + Clip + "\nwait 0.5\nclick " + Player + "mPlayPauseButton\nwait 0.4\nscreen\nwait 0.6\nscreen\nset " + Player + "mProgress 0.9\nwait 0.3\nscreen\nquit");
+                string[] parts = screen.Split("\nAppMain\n");
+                string paused = Between(parts[1], Player + "mProgress ");
+                Assert.Equal(paused, Between(parts[2], Player + "mProgress "));
+                Assert.Contains(Player + "mCurrentTime  [text \"00:01\"]", parts[3]);
+            }
+        }
+
+        [Fact]
+        public void EndOfVideoStopsOrLoopsAsTheSettingSays()
+        {
+            foreach (bool loop in new[] { false, true })
+                using (var host = new TestHost())
+                {
+                    PlayerPrefs.SetString("SetVideoLoop", loop ? "true" : "false");
+                    string screen = host.Run("drop " + Clip + "\nwait 3\nscreen\nquit");
+                    Assert.Contains("OnFinishedPlaying mVideoLoop:" + loop, screen);
+                    Assert.Equal(loop, !screen.Contains(Player + "mCurrentTime  [text \"00:02\"]"));
+                }
+        }
+
+        [Fact]
+        public void MissingVideoShowsTheErrorDialogWhoseOkGoesHome()
+        {
+            using (var host = new TestHost())
+            {
+                string screen = host.Run("drop " + Path.Combine(host.DataDir, "gone.mp4") + "\nwait 0.5\nscreen\nclick UI/PIChoiceMessageView/_BlueButton[0]\nwait 0.5\nscreen\nquit");
+                string[] parts = screen.Split("\nAppMain\n");
+                Assert.Contains("UI/PIChoiceMessageView/_Title", parts[1]);
+                Assert.Contains("UI/PIMainNavView/HomePageView\n", parts[2]);
+                Assert.DoesNotContain("UI/PIChoiceMessageView", parts[2]);
+            }
+        }
+
+        static string Between(string screen, string line)
+        {
+            int i = screen.IndexOf(line);
+            return i < 0 ? null : screen.Substring(i, screen.IndexOf('\n', i) - i);
+        }
+    }
+}
