@@ -96,6 +96,14 @@ public class AppMain : MonoSingleton<AppMain>
         waiting._UIObjectText.ForEach(text => text.AddComponent<LocalizedText>());
         waiting.gameObject.SetActive(true);
         AddView<PIUpdateVersionView>(ui, "PIUpdateVersionView");
+        // The scene's multi-state buttons are two-state switches.
+        foreach (MultiStateButton button in Resources.FindObjectsOfTypeAll<MultiStateButton>())
+        {
+            button._StateImages.Skip(2).ToList().ForEach(image => DestroyImmediate(image.gameObject));
+            button._StateImages.RemoveRange(2, button._StateImages.Count - 2);
+            button._StateObject.Skip(2).ToList().ForEach(DestroyImmediate);
+            button._StateObject.RemoveRange(2, button._StateObject.Count - 2);
+        }
     }
 
     // The player page, hidden until a file or stream opens: the grid's line templates and rows, the
@@ -114,6 +122,12 @@ public class AppMain : MonoSingleton<AppMain>
         Child("Text", player.mCompareModeBG).AddComponent<Text>();
         foreach (UIFade fade in player.GetComponentsInChildren<UIFade>(true))
             fade.gameObject.AddComponent<CanvasGroup>();
+        // The patrol speed runs from 1 to 10.
+        foreach (PlayerSetting setting in player.mSettingViewObj)
+        {
+            setting.mPatrolSpeedSlider.maxValue = 10;
+            setting.mPatrolSpeedSlider.minValue = 1;
+        }
         // The info panels scroll their content back to the top.
         foreach (GameObject scroll in player.mPhotoInfoViewObj.Select(v => v.mScrollViewObj).Concat(player.mVideoInfoViewObj.Select(v => v.mScrollViewObj)))
             scroll.AddComponent<ScrollRect>().content = (RectTransform)Child("Content", scroll).transform;
@@ -204,6 +218,13 @@ public class AppMain : MonoSingleton<AppMain>
         mFileMesh.enabled = false;
         sphere.AddComponent<MeshFilter>();
         sphere.AddComponent<MeshRenderer>();
+        RawPlaneMode plane = Child("EPM_RAWPLANE", go).AddComponent<RawPlaneMode>();
+        plane._Controller.gameObject.AddComponent<MeshFilter>();
+        plane._Controller.gameObject.AddComponent<MeshRenderer>();
+        Camera flat = NewCamera(plane.gameObject, "Untagged");
+        flat.orthographic = true;
+        plane._Controller._PlaneCamera = flat;
+        NewFovController(plane.gameObject, flat);
         NewCamera(go, "FullCamera_Compare");
         GameObject compare = Child("CompareSphere", go);
         compare.tag = "SphereMesh_Compare";
@@ -278,6 +299,12 @@ public class AppMain : MonoSingleton<AppMain>
         HardwareInterfaceManager.Instance.Init();
         HardwareInterfaceManager.Instance.GetRemoteDeviceService().OnUILoadComplete();
         Resources.FindObjectsOfTypeAll<PIMainNavView>()[0].ShowOneView<HomePageView>();
+    }
+
+    // The compass needle turns with the patrol by the same step as the view each frame.
+    private void Update()
+    {
+        mPatrolAngle = mEnablePatrol ? Time.deltaTime * 4f * PiPlayerService.mInstance.mPatrolSpeed : 0;
     }
 
     public void PushOnBack(Action onBack)

@@ -1,4 +1,5 @@
 /* Stand-in for the maker's StreamReceiver library: receives rtmp/rtsp/http(s) streams with libavformat, decodes them with libavcodec on a worker thread and fills an ARGB32 texture in the render event. */
+#define _POSIX_C_SOURCE 200809L
 #include <libavformat/avformat.h>
 #include <libavcodec/avcodec.h>
 #include <libswscale/swscale.h>
@@ -28,7 +29,8 @@ enum { E_NONE = 0, E_OPEN_CONNECT_STREAM = -3, E_DNS = -6, E_SOCKET_CONNECT = -7
 static pthread_mutex_t mx = PTHREAD_MUTEX_INITIALIZER;
 static pthread_cond_t cv = PTHREAD_COND_INITIALIZER;
 static pthread_t worker;
-static int joinable, stop_req, state, error, pkts, vframes, aframes, bitrate, codec_id, buffer_ms = 3000;
+static volatile int stop_req;
+static int joinable, state, error, pkts, vframes, aframes, bitrate, codec_id, buffer_ms = 3000;
 static int64_t last_vframe_us, last_rate_us, io_start_us, io_limit_us;
 static char *url;
 static struct { ParamCb param; TexCb tex; AudioCfgCb audio; BufCb mark; DistCb dist; EndCb end; LogCb log; BufCb cmd, diy; } cb;
@@ -157,10 +159,13 @@ static void *run(void *arg) {
     av_dict_set_int(&opt, "rw_timeout", (int64_t)(tmo_ms + 2000) * 1000, 0);
     if (!strncmp(proto, "http", 4) || !strcmp(proto, "rtsp")) av_dict_set_int(&opt, "timeout", (int64_t)(tmo_ms + 2000) * 1000, 0);
     if (!strncmp(proto, "rtmp", 4)) av_dict_set_int(&opt, "rtmp_buffer", tmo_ms, 0);
+    av_dict_set_int(&opt, "analyzeduration", 1000000, 0);   /* live: start after a second of stream, not five */
     io_limit_us = (int64_t)(tmo_ms + 7000) * 1000; io_start_us = av_gettime_relative();
     r = avformat_open_input(&fc, url, NULL, &opt);
     if (r < 0) { logf_(2, "StreamReceiver: open %s failed: %s", url, av_err2str(r)); set_error(stop_req ? E_NONE : open_error(r)); fc = NULL; goto done; }
+    io_limit_us = (int64_t)(tmo_ms + 2000) * 1000; io_start_us = av_gettime_relative();   /* no data for that long: a stall */
     r = avformat_find_stream_info(fc, NULL);
+    io_start_us = 0;
     vi = av_find_best_stream(fc, AVMEDIA_TYPE_VIDEO, -1, -1, NULL, 0);
     if (stop_req) goto done;
     if (r < 0 || vi < 0) { logf_(2, "StreamReceiver: no video stream in %s", url); set_error(r == AVERROR_EXIT ? E_CONN_LOST : E_OPEN_CONNECT_STREAM); goto done; }
@@ -182,7 +187,6 @@ static void *run(void *arg) {
         } else { avcodec_free_context(&ac); ai = -1; }
     }
     logf_(0, "StreamReceiver: opened %s (%s%s)", url, avcodec_get_name(vst->codecpar->codec_id), ai >= 0 ? ", audio" : "");
-    io_limit_us = (int64_t)(tmo_ms + 2000) * 1000;
     int64_t base_pts = AV_NOPTS_VALUE, base_wall = 0, rate_bytes = 0;
     last_rate_us = av_gettime_relative();
     while (!stop_req) {
@@ -192,8 +196,13 @@ static void *run(void *arg) {
         if (r == AVERROR(EAGAIN)) { av_usleep(5000); continue; }
         if (r < 0) {
             if (stop_req) break;
-            if (r == AVERROR_EOF || (fc->pb && avio_feof(fc->pb))) ended = 1;
-            else { logf_(2, "StreamReceiver: read failed: %s", av_err2str(r)); set_error(r == AVERROR_EXIT || r == AVERROR(ETIMEDOUT) || r == AVERROR(EIO) || r == AVERROR(ECONNRESET) ? E_CONN_LOST : E_CORRUPT); break; }
+            if (fc->pb && fc->pb->error < 0 && fc->pb->error != AVERROR_EOF) r = fc->pb->error;   /* an I/O error surfaces as EOF */
+            else if (r == AVERROR_EOF || (fc->pb && avio_feof(fc->pb))) ended = 1;
+            if (!ended) {
+                logf_(2, "StreamReceiver: read failed: %s", av_err2str(r));
+                set_error(r == AVERROR_EXIT || r == AVERROR(ETIMEDOUT) || r == AVERROR(EIO) || r == AVERROR(ECONNRESET) || r == AVERROR(EPIPE) ? E_CONN_LOST : E_CORRUPT);
+                break;
+            }
             av_packet_unref(pkt); /* flush the decoder below */
         }
         int64_t now = av_gettime_relative();

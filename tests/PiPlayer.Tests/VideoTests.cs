@@ -35,7 +35,7 @@ namespace PiPlayer.Tests
         {
             using (var host = new TestHost())
             {
-                string screen = host.Run("drop " + Clip + "\nwait 0.5\nclick " + Player + "mPlayPauseButton\nwait 0.4\nscreen\nwait 0.6\nscreen\nset " + Player + "mProgress 0.9\nwait 0.3\nscreen\nquit");
+                string screen = host.Run("drop " + Clip + "\nwait 0.5\nclick " + Player + "mPlayPauseButton\nwait 0.5\nscreen\nwait 0.5\nscreen\nset " + Player + "mProgress 0.9\nwait 0.3\nscreen\nquit");
                 string[] parts = screen.Split("\nAppMain\n");
                 string paused = Between(parts[1], Player + "mProgress ");
                 Assert.Equal(paused, Between(parts[2], Player + "mProgress "));

@@ -1,0 +1,72 @@
+using UnityEngine;
+using Xunit;
+
+namespace PiPlayer.Tests
+{
+    // The player page's own controls on an open photo.
+    public class PlayerControlTests
+    {
+        const string Player = "UI/PIMainNavView/PlayerView/";
+
+        static string Open(TestHost host, string commands)
+        {
+            string photo = TestMedia.Jpeg(host.DataDir, "view.jpg", 64, 32);
+            return host.Run("drop " + photo + "\nwait 0.5\n" + commands + "\nquit");
+        }
+
+        [Fact]
+        public void ViewModeSwitchesBetweenLittlePlanetAndFlatAndFlatRotates()
+        {
+            using (var host = new TestHost())
+            {
+                string screen = Open(host, "click " + Player + "mViewModeBtn\nwait 0.4\nscreen\nclick " + Player + "mRotateBtn\nwait 0.1\nclick " + Player + "mViewModeBtn\nwait 0.4\nscreen");
+                string[] parts = screen.Split("\nAppMain\n");
+                Assert.Contains("pano PIPanoView mode EPM_RAWPLANE", parts[1]);
+                Assert.Contains(Player + "mRotateBtn  [button]", parts[1]);
+                Assert.DoesNotContain(Player + "mPatrolBtn", parts[1]);
+                Assert.DoesNotContain(Player + "mCompassObj[0]", parts[1]);
+                Assert.Contains("pano PIPanoView mode EPM_SPHEREASTEROID", parts[2]);
+                Assert.Contains(Player + "mPatrolBtn", parts[2]);
+                Assert.Contains(Player + "mCompassObj[0]", parts[2]);
+            }
+        }
+
+        [Fact]
+        public void FlipAndPatrolReachAppMainAndTheSavedSpeed()
+        {
+            using (var host = new TestHost())
+            {
+                Open(host, "set " + Player + "mSettingViewObj[0]/mPatrolSpeedSlider 3\nclick " + Player + "mFlipHorizontalBtn\nclick " + Player + "mPatrolBtn\nwait 0.3");
+                AppMain app = MonoSingleton<AppMain>.Instance;
+                Assert.True(app.mHorizontalFlip);
+                Assert.True(app.mEnablePatrol);
+                Assert.True(app.mPatrolAngle > 0f);
+                Assert.Equal(3f, PlayerPrefs.GetFloat("PatrolSpeed"));
+            }
+        }
+
+        [Fact]
+        public void GridShowsItsLinesAndStopGoesHomeInTheHomeWindowSize()
+        {
+            using (var host = new TestHost())
+            {
+                string screen = Open(host, "click " + Player + "mGridBtn\nwait 0.1\nscreen\nclick " + Player + "mStopPlayBtn\nwait 1\nscreen");
+                string[] parts = screen.Split("\nAppMain\n");
+                Assert.Contains(Player + "mGridObj/Horizontal/mGridHorItem(Clone)", parts[1]);
+                Assert.Contains("UI/PIMainNavView/HomePageView\n", parts[2]);
+                Assert.Equal(800, Screen.width);
+                Assert.Equal(600, Screen.height);
+            }
+        }
+
+        [Fact]
+        public void FullScreenButtonTogglesTheWindow()
+        {
+            using (var host = new TestHost())
+            {
+                Open(host, "click " + Player + "mFullScreenBtn\nwait 0.1");
+                Assert.True(Screen.fullScreen);
+            }
+        }
+    }
+}
