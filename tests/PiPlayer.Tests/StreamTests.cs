@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using UnityEngine;
+using Xunit;
+
+namespace PiPlayer.Tests
+{
+    // Live streams through the stream receiver stand-in, served over http from this machine.
+    public class StreamTests
+    {
+        const string Home = "UI/PIMainNavView/HomePageView/";
+        const string Player = "UI/PIMainNavView/PlayerView/";
+
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        // Serves the short test stream to every request until disposed.
+        sealed class StreamServer : IDisposable
+        {
+            readonly HttpListener mListener = new HttpListener();
+            public readonly string Url;
+            public StreamServer()
+            {
+                int port = FreePort();
+                Url = "http://127.0.0.1:" + port + "/live.flv";
+                mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                mListener.Start();
+                byte[] flv = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "media", "clip.flv"));
+                Task.Run(async () =>
+                {
+                    while (mListener.IsListening)
+                    {
+                        try
+                        {
+                            HttpListenerContext c = await mListener.GetContextAsync();
+                            c.Response.ContentType = "video/x-flv";
+                            await c.Response.OutputStream.WriteAsync(flv, 0, flv.Length);
+                            c.Response.Close();
+                        }
+                        catch (Exception) { }
+                    }
+                });
+            }
+            public void Dispose() { mListener.Stop(); }
+        }
+
+        [Fact]
+        public void StreamUrlPlaysOnTheLiveViewWithItsInfo()
+        {
+            using (var server = new StreamServer())
+            using (var host = new TestHost())
+            {
+                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1.5\nclick " + Player + "mInfoBtn\nwait 1.2\nscreen\nclick " + Player + "mStopPlayBtn\nwait 0.5\nquit");
+                Assert.Contains("pano PiPanoView_8k mode EPM_SPHEREASTEROID texture 128x64", screen);
+                Assert.Contains(Player + "mFpsText  [text \"128*64", screen);
+                const string Info = Player + "mLiveInfoViewObj[0]/";
+                Assert.Contains(Info + "mUrlField  [input \"" + server.Url + "\"]", screen);
+                Assert.Contains(Info + "mResolution  [input \"128*64\"]", screen);
+                Assert.Contains(Info + "mCodeType  [input \"H.264\"]", screen);
+                Assert.DoesNotContain("UI/PIWaitingView/", screen);
+                Assert.Equal(server.Url, PlayerPrefs.GetString("filePath"));
+                Assert.Contains(server.Url, MonoSingleton<PiToolsManager>.Instance.ReadLinkData());
+            }
+        }
+
+        [Fact]
+        public void RefusedConnectionShowsTheConnectFailedDialog()
+        {
+            using (var host = new TestHost())
+            {
+                string url = "http://127.0.0.1:" + FreePort() + "/none.flv";
+                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + url + "\nclick " + Home + "mRtmpStartBtn\nwait 3\nscreen\nquit");
+                Assert.Contains("UI/PIChoiceMessageView/_Message[0]  [text \"" + Singleton<LocalizationConfig>.Instance.GetStringByName("open_failed_connect") + "\"]", screen);
+            }
+        }
+    }
+}
