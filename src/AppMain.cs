@@ -94,7 +94,16 @@ public class AppMain : MonoSingleton<AppMain>
         PIWaitingView waiting = AddView<PIWaitingView>(ui, "PIWaitingView", false);
         waiting._UIObjectText.ForEach(text => text.AddComponent<LocalizedText>());
         waiting.gameObject.SetActive(true);
-        AddView<PIUpdateVersionView>(ui, "PIUpdateVersionView");
+        PIUpdateVersionView update = AddView<PIUpdateVersionView>(ui, "PIUpdateVersionView");
+        // Per screen type, the dialog's titles and text in its panel, and the download's progress panel that confirm opens.
+        for (int i = 0; i < 3; i++)
+        {
+            foreach (Component c in new Component[] { update._NewVersionTitle[i], update._CurrentVersionTitle[i], update._Message[i] })
+                c.transform.SetParent(update._ViewObj[i].transform, false);
+            Child("Progress", update._MacUpdateView[i]).AddComponent<Slider>();
+            Child("Text", update._MacUpdateView[i]).AddComponent<Text>();
+            update._MacUpdateView[i].SetActive(false);
+        }
     }
 
     // The player page, hidden until a file or stream opens: the grid's line templates and rows, the
@@ -128,7 +137,7 @@ public class AppMain : MonoSingleton<AppMain>
     }
 
     // The home page, shown at load: per screen type, the closed stream URL panel with its history list, the closed
-    // history panel, the settings panel and the label of the new-version button.
+    // history panel, the settings panel, the label of the new-version button and the update check's buttons.
     private void BuildHomePage(GameObject nav)
     {
         HomePageView home = Inactive("HomePageView", nav).AddComponent<HomePageView>();
@@ -146,6 +155,9 @@ public class AppMain : MonoSingleton<AppMain>
                 Group(setting.gameObject, "StreamEncodingGroup", setting.mStreamEncodingToggles[j], setting.mStreamEncodingToggles[j + 1]);
             }
             Child("Label", home.mVersionUpdateBtn[i]).AddComponent<LocalizedText>();
+            // The version tip and the new-version button ask the update server.
+            home.mVersionTip[i].AddComponent<Button>().onClick.AddListener(home.ShowUpdatView);
+            home.mVersionUpdateBtn[i].AddComponent<Button>().onClick.AddListener(home.ShowUpdatView);
         }
         // The page the scene opens with: it hears the language loaded by the device service's Init.
         home.gameObject.SetActive(true);

@@ -4,6 +4,7 @@ using System.IO;
 using System.Security.Cryptography;
 using UnityEngine;
 using UnityEngine.Networking;
+using UnityEngine.UI;
 
 /// <summary>
 /// Downloads the new installer, checks its MD5 against the server's, and opens it.
@@ -35,6 +36,7 @@ public class ProgramUpdate
         while (!op.isDone)
         {
             mProgress = request.downloadProgress;
+            ShowProgress();
             yield return null;
         }
         mProgress = 1;
@@ -44,6 +46,7 @@ public class ProgramUpdate
             mError = "md5 mismatch";
         request.Dispose();
         mIsDownloading = false;
+        ShowProgress();
         if (mError == null)
         {
             Application.OpenURL("file://" + file);
@@ -54,6 +57,14 @@ public class ProgramUpdate
             if (File.Exists(file))
                 File.Delete(file);
         }
+    }
+
+    // The update view's progress panel for the screen type: its slider, and its text with the percentage or the error.
+    private void ShowProgress()
+    {
+        Transform panel = PIUpdateVersionView.mInstance._MacUpdateView[(int)MonoSingleton<AppMain>.Instance.mCurrentScreenType].transform;
+        panel.Find("Progress").GetComponent<Slider>().value = mProgress;
+        panel.Find("Text").GetComponent<Text>().text = mError ?? Mathf.RoundToInt(mProgress * 100) + "%";
     }
 
     private static string FileMD5(string path)

@@ -48,6 +48,11 @@ namespace UnityEngine
                 Frame(started);
             }
             Engine.Quit();
+            // Requests sent at quit (the crash-log upload) get frames for up to five seconds to finish and call back.
+            var until = DateTime.UtcNow.AddSeconds(5);
+            bool pending = false;
+            while (Networking.UnityWebRequest.Pending > 0 && DateTime.UtcNow < until) { Frame(DateTime.UtcNow); pending = true; }
+            if (pending) Frame(DateTime.UtcNow);
             Application.RaiseQuitting();
             s_Out.Flush();
             s_Lines = null;

@@ -168,10 +168,15 @@ namespace UnityEngine.Networking
         public string GetResponseHeader(string name) => responseHeaders != null && responseHeaders.TryGetValue(name, out var v) ? v : null;
         public Dictionary<string, string> GetResponseHeaders() => responseHeaders;
 
+        // Requests sent and not yet finished, for the host's last frames at quit.
+        static int s_Pending;
+        internal static int Pending => Volatile.Read(ref s_Pending);
+
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; cannot begin a request more than once");
             operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            Interlocked.Increment(ref s_Pending);
             cts = new CancellationTokenSource();
             if (timeout > 0) cts.CancelAfter(TimeSpan.FromSeconds(timeout));
             CancellationToken token = cts.Token;
@@ -268,6 +273,7 @@ namespace UnityEngine.Networking
                 try { if (r == Result.ConnectionError || r == Result.DataProcessingError) downloadHandler?.Fail(); else downloadHandler?.Complete(); }
                 catch (Exception e) { result = Result.DataProcessingError; error = e.Message; }
                 done = true;
+                Interlocked.Decrement(ref s_Pending);
             }
         }
 

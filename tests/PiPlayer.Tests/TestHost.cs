@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -12,12 +14,25 @@ namespace PiPlayer.Tests
     public sealed class TestHost : IDisposable
     {
         public string DataDir { get; }
+        // The stand-in update server, when asked for; the program is pointed at it, else at a closed local port.
+        public UpdateServer.UpdateServer Server { get; }
+        readonly string mOldUpdateUrl = Environment.GetEnvironmentVariable("PIPLAYER_UPDATE_URL");
 
-        public TestHost()
+        public TestHost(bool updateServer = false)
         {
             DataDir = Path.Combine(Path.GetTempPath(), "piplayer-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("PIPLAYER_DATA", DataDir);
+            int port = 1;
+            if (updateServer)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                Server = new UpdateServer.UpdateServer(port, Directory.CreateDirectory(Path.Combine(DataDir, "server")).FullName);
+            }
+            Environment.SetEnvironmentVariable("PIPLAYER_UPDATE_URL", UpdateServer.UpdateServer.UpdateUrl(port));
             Engine.Reset();
             ResetStatics();
         }
@@ -61,6 +76,8 @@ namespace PiPlayer.Tests
         public void Dispose()
         {
             Engine.Reset();
+            Server?.Dispose();
+            Environment.SetEnvironmentVariable("PIPLAYER_UPDATE_URL", mOldUpdateUrl);
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
         }
     }
