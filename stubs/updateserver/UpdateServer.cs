@@ -73,7 +73,7 @@ namespace PiPlayer.UpdateServer
             else if (req.HttpMethod == "GET" && path.StartsWith("/download/") && installer != null && Path.GetFileName(installer) == Uri.UnescapeDataString(path.Substring(10)))
             {
                 byte[] data = File.ReadAllBytes(installer);
-                if (req.QueryString["slow"] == null) { Send(ctx, data, "application/octet-stream"); return; }
+                if (req.Url.Query != "?slow") { Send(ctx, data, "application/octet-stream"); return; }
                 // ?slow sends 16 KB every 50 ms, for downloads that are still running when cancelled.
                 ctx.Response.ContentLength64 = data.Length;
                 for (int i = 0; i < data.Length; i += 16384)

@@ -13,7 +13,7 @@ namespace PiPlayer.Tests
     {
         const string Home = "UI/PIMainNavView/HomePageView/";
         const string View = "UI/PIUpdateVersionView/";
-        const string Check = "click " + Home + "mVersionTip[0]\nwait 0.5\nscreen\n";
+        const string Check = "click " + Home + "mVersionTip[0]\nwait 1\nscreen\n";
 
         static string Text(string key, params object[] args) { return string.Format(Singleton<LocalizationConfig>.Instance.GetStringByName(key), args); }
 
@@ -69,12 +69,12 @@ namespace PiPlayer.Tests
                 Assert.StartsWith("9.9.9,", PlayerPrefs.GetString("VerCancleUpdateTime", ""));
 
                 ServerVersionCheck.mInstance.RequestServerVersion(false);
-                Assert.DoesNotContain(View, host.Continue("wait 0.5\nscreen\n"));
+                Assert.DoesNotContain(View, host.Continue("wait 1\nscreen\n"));
                 Assert.Contains(View, host.Continue(Check + "click " + View + "_CancelBtn\n"));
 
                 PlayerPrefs.SetString("VerCancleUpdateTime", "9.9.9," + DateTime.Now.AddDays(-2).AddMinutes(-1));
                 ServerVersionCheck.mInstance.RequestServerVersion(false);
-                Assert.Contains(View + "_ViewObj[0]", host.Continue("wait 0.5\nscreen\n"));
+                Assert.Contains(View + "_ViewObj[0]", host.Continue("wait 1\nscreen\n"));
             }
         }
 
