@@ -47,6 +47,7 @@ public class LoopScrollViewItem : LoopControlItem {
 		p = parent.GetPosition(_DragV);
 		rect.localPosition = p;
 		color.a = parent.GetAlpha(_DragV);
+		if (_Img) _Img.color = color;
     sv = parent.GetScale(_DragV);
     s.x = sv;
     s.y = sv;

@@ -15,6 +15,7 @@ public class UIItemBase : UIView
 
     protected override void Start()
     {
+        _Selectable = GetComponent<Selectable>();
         SetOnClickCallback();
     }
 

@@ -437,9 +437,17 @@ namespace UnityEngine
                 // The engine's own components hold no scene references; scripts do.
                 for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (IsSerialized(f) && !f.IsDefined(typeof(HideInInspector), true)) FillField(c, f);
+                        if (IsSerialized(f)) { if (!f.IsDefined(typeof(HideInInspector), true)) FillField(c, f); else FillHidden(c, f); }
             }
             finally { t_Filling.RemoveAt(t_Filling.Count - 1); }
+        }
+
+        // A hidden list gets nothing from the scene, but Unity still deserializes it as an empty one.
+        static void FillHidden(Component c, FieldInfo f)
+        {
+            Type ft = f.FieldType;
+            if (f.GetValue(c) != null || !(ft.IsArray || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))) return;
+            f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
         }
 
         static void FillField(Component c, FieldInfo f)
