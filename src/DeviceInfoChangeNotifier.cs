@@ -90,5 +90,7 @@ public class DeviceInfoChangeNotifier : MonoBehaviour
 	void OnDestroy()
 	{
 		isAlive = false;
+		OnDeviceOrientationChange -= SendDeviceOrientationMsg;
+		OnScreenOrientationChange -= SendScreenOrientationMsg;
 	}
 }
