@@ -23,6 +23,7 @@ public class FileUtilityHelper
 
 			}
 		}
+		else File.Delete(file);
 	}
 
     /// <summary>

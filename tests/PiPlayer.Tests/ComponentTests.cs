@@ -143,6 +143,11 @@ namespace PiPlayer.Tests
                 long total = 0;
                 FileUtilityHelper.GetFileSize_Long(Path.Combine(host.DataDir, "d"), ref total);
                 Assert.Equal(8, total);
+                FileUtilityHelper.DeleteFile(Path.Combine(dir, "i.txt"));
+                Assert.False(File.Exists(Path.Combine(dir, "i.txt")));
+                File.WriteAllText(Path.Combine(dir, "i.txt"), "123");
+                FileUtilityHelper.DeleteFile(dir);
+                Assert.Empty(Directory.GetFiles(Path.Combine(host.DataDir, "d"), "*", SearchOption.AllDirectories));
                 FileUtilityHelper.DeleteFolder(Path.Combine(host.DataDir, "d"));
                 Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(host.DataDir, "d")));
 
