@@ -565,6 +565,7 @@ namespace TNet
 					}
 				}
 			}
+			else Disconnect();
 		}
 
 		/// <summary>
