@@ -60,7 +60,7 @@ namespace PiPlayer.Tests
             using (var host = new TestHost())
             {
                 string photo = TestMedia.Jpeg(host.DataDir, "turn.jpg", 64, 32);
-                host.Run("drop " + photo + "\nwait 1\nmouse 100 300 down\nmouse 200 300\nmouse 300 300\nmouse 300 300 up\nwheel 2\nwait 0.3\nquit");
+                host.Run("drop " + photo + "\nwait 1\nmouse 100 300 down\nwait 0.1\nmouse 200 300\nwait 0.1\nmouse 300 300\nwait 0.1\nmouse 300 300 up\nwheel 2\nwait 0.3\nquit");
                 PIPanoView view = MonoSingleton<PIPanoView>.Instance;
                 Assert.NotEqual(0f, view.GetComponentInChildren<GyroSphere>(true).mManualTotalYaw);
                 Assert.NotEqual(90f, view.GetComponentInChildren<CameraFovController>(true)._ControlCamera.fieldOfView);

@@ -60,6 +60,20 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
+        public void ControlsHideAfterTheDelayAndAClickShowsThem()
+        {
+            using (var host = new TestHost())
+            {
+                PlayerPrefs.SetInt("AutoHideUITime", 1);
+                string screen = Open(host, "mouse 100 100\nwait 0.5\nscreen\nwait 1.5\nscreen\nmouse 120 100 down\nmouse 120 100 up\nwait 0.3\nscreen");
+                string[] parts = screen.Split("\nAppMain\n");
+                Assert.Contains(Player + "mUIObj", parts[1]);
+                Assert.DoesNotContain(Player + "mUIObj", parts[2]);
+                Assert.Contains(Player + "mUIObj", parts[3]);
+            }
+        }
+
+        [Fact]
         public void FullScreenButtonTogglesTheWindow()
         {
             using (var host = new TestHost())

@@ -73,6 +73,25 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
+        public void VolumeAndMuteAreSavedAndRestoredOnTheNextStream()
+        {
+            using (var server = new StreamServer())
+            using (var host = new TestHost())
+            {
+                string open = "key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1.5\n";
+                host.Run(open + "set " + Player + "mSoundSlider 0.4\nwait 0.1\nquit");
+                Assert.Equal(0.4f, MultiFisheyePlayer.mAudioSource.volume, 3);
+                Assert.Equal(0.4f, PlayerPrefs.GetFloat("SoundValue"), 3);
+                host.Restart(open + "set " + Player + "mSoundToggle true\nwait 0.1\nquit");
+                Assert.Equal(0, PlayerPrefs.GetInt("toggleValue"));
+                Assert.Equal(0f, MultiFisheyePlayer.mAudioSource.volume);
+                string screen = host.Restart(open + "screen\nquit");
+                Assert.Contains(Player + "mSoundToggle  [toggle on]", screen);
+                Assert.Contains(Player + "mSoundSlider  [slider 0.4]", screen);
+            }
+        }
+
+        [Fact]
         public void RefusedConnectionShowsTheConnectFailedDialog()
         {
             using (var host = new TestHost())
