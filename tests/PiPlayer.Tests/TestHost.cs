@@ -44,6 +44,8 @@ namespace PiPlayer.Tests
             ((System.Collections.IDictionary)listeners.GetValue(null)).Clear();
             foreach (Type t in new[] { typeof(Singleton<LocalizationConfig>), typeof(Singleton<AppInfoConfig>) })
                 t.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            PanoModeBase.mEnablePatrol = false;
+            PanoModeBase._IsCompareMode = false;
         }
 
         // Boots AppMain and runs the console commands; returns what the host printed.
