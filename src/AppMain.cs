@@ -131,11 +131,19 @@ public class AppMain : MonoSingleton<AppMain>
         Child("Text", player.mCompareModeBG).AddComponent<Text>();
         foreach (UIFade fade in player.GetComponentsInChildren<UIFade>(true))
             fade.gameObject.AddComponent<CanvasGroup>();
-        // The patrol speed runs from 1 to 10.
+        // The patrol speed runs from 1 to 10; the window presets are toggles of one group.
         foreach (PlayerSetting setting in player.mSettingViewObj)
         {
             setting.mPatrolSpeedSlider.maxValue = 10;
             setting.mPatrolSpeedSlider.minValue = 1;
+            ToggleGroup presets = Child("Windows", setting.gameObject).AddComponent<ToggleGroup>();
+            for (WindowsSetting.WINDOWSTYPE type = 0; type < WindowsSetting.WINDOWSTYPE.NONE; type++)
+            {
+                GameObject preset = Child(type.ToString(), presets.gameObject);
+                preset.AddComponent<Toggle>().group = presets;
+                Child("BG", preset).AddComponent<RawImage>();
+                preset.AddComponent<WindowsSetting>().mWindowsType = type;
+            }
         }
         // The info panels scroll their content back to the top.
         foreach (GameObject scroll in player.mPhotoInfoViewObj.Select(v => v.mScrollViewObj).Concat(player.mVideoInfoViewObj.Select(v => v.mScrollViewObj)))

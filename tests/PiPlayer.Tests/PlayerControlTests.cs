@@ -74,6 +74,20 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
+        public void WindowPresetResizesAndIsKeptForTheNextFile()
+        {
+            using (var host = new TestHost())
+            {
+                string photo = TestMedia.Jpeg(host.DataDir, "size.jpg", 64, 32);
+                Open(host, "click " + Player + "mSettingViewObj[0]/Windows/_4_3\nwait 0.3\nclick " + Player + "mStopPlayBtn\nwait 1\ndrop " + photo + "\nwait 1");
+                Assert.Equal("_4_3", PlayerPrefs.GetString("WindowsType"));
+                Assert.Equal(960, PlayerPrefs.GetInt("PlayerWidth"));
+                Assert.Equal(960, Screen.width);
+                Assert.Equal(720, Screen.height);
+            }
+        }
+
+        [Fact]
         public void FullScreenButtonTogglesTheWindow()
         {
             using (var host = new TestHost())
