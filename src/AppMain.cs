@@ -77,6 +77,7 @@ public class AppMain : MonoSingleton<AppMain>
         new GameObject("ServerVersionCheck", typeof(ServerVersionCheck));
         new GameObject("OSCApiUtility", typeof(OSCAPI.OSCApiUtility));
         new GameObject("UNDLTool", typeof(UNDLTool));
+        new GameObject("ThumbDownloader", typeof(ThumbDownloader));
 
         // The device manager; Init activates the child named after the device service.
         GameObject manager = new GameObject("HardwareInterfaceManager", typeof(LocalDeviceServiceBase));
@@ -317,6 +318,9 @@ public class AppMain : MonoSingleton<AppMain>
     private void Update()
     {
         mPatrolAngle = mEnablePatrol ? Time.deltaTime * 4f * PiPlayerService.mInstance.mPatrolSpeed : 0;
+        // Escape is the back key: the newest back handler runs.
+        if (Input.GetKeyDown(KeyCode.Escape) && mOnBackStack.Count > 0)
+            mOnBackStack.Pop().Invoke();
     }
 
     public void PushOnBack(Action onBack)

@@ -30,17 +30,21 @@ namespace CoreFramework
                 list.Remove(listener);
         }
 
-        // Delivered by the message's own class, so Send<HardwareCommandBase>(rsp) reaches the listeners of the RSP class.
+        // Delivered by the message's own class and its base classes up to T, so Send<HardwareCommandBase>(rsp)
+        // reaches the listeners of the RSP class, and a device's own subclass of a command those of the command.
         public static void Send<T>(T msg) where T : Message
         {
             if (msg == null) return;
-            List<Delegate> list;
-            if (!mListeners.TryGetValue(msg.GetType(), out list)) return;
-            foreach (Delegate d in list.ToArray())
+            for (Type t = msg.GetType(); t != null; t = t == typeof(T) ? null : t.BaseType)
             {
-                // A listener taken off by an earlier one during this send is not called.
-                if (list.Contains(d))
-                    d.DynamicInvoke(msg);
+                List<Delegate> list;
+                if (!mListeners.TryGetValue(t, out list)) continue;
+                foreach (Delegate d in list.ToArray())
+                {
+                    // A listener taken off by an earlier one during this send is not called.
+                    if (list.Contains(d))
+                        d.DynamicInvoke(msg);
+                }
             }
         }
 

@@ -484,12 +484,15 @@ public class RSP_TIME_TAKE_VIDEO_CMD : HardwareInterface.HardwareCommandBase
                 if (msgdata.state == "done")
                 {
                     ATrace.Log("RSP_TIME_TAKE_PHOTO_CMD done");
-                    base.ProcessRsp(msgdata);
                 }
                 this.AddParam<OSCAPI.Camera._setDelay>(msgdata, 0);
                 base.ProcessRsp(msgdata);
             }
         }
+    }
+    protected override void SendMessage()
+    {
+        Message.Send<RSP_TIME_TAKE_VIDEO_CMD>(this);
     }
 }
 //REQ

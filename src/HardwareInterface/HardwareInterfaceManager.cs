@@ -386,7 +386,7 @@ namespace HardwareInterface
             {
                 foreach (string url in ret.results.fileUrls)
                 {
-                    RawFile file = MonoSingleton<HardwareInterfaceManager>.Instance.GetLocalDeviceService().GetFile(url);
+                    RawFile file = MonoSingleton<HardwareInterfaceManager>.Instance.GetLocalDeviceService().GetFile(System.IO.Path.GetFileName(url));
                     if (file.ExistInLocation(RawFile.LocationFlags.Local))
                     {
                         MonoSingleton<HardwareInterfaceManager>.Instance.DeleteLocalFile(file);

@@ -91,7 +91,7 @@ namespace HardwareInterface
         {
             return OSCAPI.OSCApiUtility._HttpHeader
                 + PI8895Network.mInstance._SelectedDevice.ip
-                + ":8080"
+                + ":" + OSCAPI.OSCApiUtility._Port
                 + thumbUrl;
         }
 
@@ -149,7 +149,7 @@ namespace HardwareInterface
         {
             return OSCAPI.OSCApiUtility._HttpHeader
                 + PI8895Network.mInstance._SelectedDevice.ip
-                + ":8080"
+                + ":" + OSCAPI.OSCApiUtility._Port
                 + url;
         }
 

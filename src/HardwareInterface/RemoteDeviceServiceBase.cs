@@ -141,6 +141,8 @@ namespace HardwareInterface
         public override void Init()
         {
             base.Init();
+            InitMapCmd2Raw();
+            RegisterAllCmdClass();
             InitConfig();
             InitDecoder();
 
@@ -264,7 +266,7 @@ namespace HardwareInterface
         }
         protected void ProcessPackage(RawCmdType rawMsg, object data)
         {
-            if (Raw2CmdDic.ContainsKey(rawMsg))
+            if (Raw2CmdDic.ContainsKey(rawMsg) && Def2CmdDic.ContainsKey(Raw2CmdDic[rawMsg]))
             {
                 ENUM_COMMAND_DEF cmd = Raw2CmdDic[rawMsg];
                 Def2CmdDic[cmd].ProcessRsp(data);

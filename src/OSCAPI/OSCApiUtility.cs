@@ -21,6 +21,7 @@ namespace OSCAPI
         public static string _CurrentSessionID;
         public string _URL; 
         public static string _HttpHeader = "http://";
+        public static int _Port = 8080;
 
         [HideInInspector]
         public static OSCApiUtility mInstance;
@@ -44,7 +45,7 @@ namespace OSCAPI
         /// <param name="url">not with http</param>
         public void SetUrl(string url)
         {
-            _URL = _HttpHeader + url + ":8080"; 
+            _URL = _HttpHeader + url + ":" + _Port; 
         } 
 
         #region serialize & Deserialize

@@ -16,20 +16,24 @@ namespace PiPlayer.Tests
         public string DataDir { get; }
         // The stand-in update server, when asked for; the program is pointed at it, else at a closed local port.
         public UpdateServer.UpdateServer Server { get; }
+        // The stand-in camera, when asked for; the program reaches it at 127.0.0.1 on its port.
+        public global::PiPlayer.Camera.CameraServer Camera { get; }
         readonly string mOldUpdateUrl = Environment.GetEnvironmentVariable("PIPLAYER_UPDATE_URL");
 
-        public TestHost(bool updateServer = false)
+        public TestHost(bool updateServer = false, bool camera = false)
         {
             DataDir = Path.Combine(Path.GetTempPath(), "piplayer-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("PIPLAYER_DATA", DataDir);
             int port = 1;
+            if (camera)
+            {
+                Camera = new global::PiPlayer.Camera.CameraServer(FreePort(), Path.Combine(DataDir, "camera"));
+                OSCAPI.OSCApiUtility._Port = Camera.Port;
+            }
             if (updateServer)
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
+                port = FreePort();
                 Server = new UpdateServer.UpdateServer(port, Directory.CreateDirectory(Path.Combine(DataDir, "server")).FullName);
             }
             Environment.SetEnvironmentVariable("PIPLAYER_UPDATE_URL", UpdateServer.UpdateServer.UpdateUrl(port));
@@ -37,9 +41,22 @@ namespace PiPlayer.Tests
             ResetStatics();
         }
 
-        // The program's own statics that outlive a world: message listeners and plain singletons.
+        static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        // The program's own statics that outlive a world: message listeners, plain singletons, the camera session and the device store.
         static void ResetStatics()
         {
+            OSCAPI.OSCApiUtility._CurrentSessionID = null;
+            typeof(OSCAPI.OSCApiUtility).GetField("_IsSend", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+            ((System.Collections.IDictionary)typeof(HardwareInterface.RawDevice).GetField("_DataStoreDictionary", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            PI8895Network.mInstance._SelectedDevice = null;
             var listeners = typeof(CoreFramework.Message).GetField("mListeners", BindingFlags.NonPublic | BindingFlags.Static);
             ((System.Collections.IDictionary)listeners.GetValue(null)).Clear();
             foreach (Type t in new[] { typeof(Singleton<LocalizationConfig>), typeof(Singleton<AppInfoConfig>) })
@@ -77,6 +94,7 @@ namespace PiPlayer.Tests
         {
             Engine.Reset();
             Server?.Dispose();
+            Camera?.Dispose();
             Environment.SetEnvironmentVariable("PIPLAYER_UPDATE_URL", mOldUpdateUrl);
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
         }
