@@ -68,6 +68,36 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
+        public void CompassShowsTheFileHeadingAndAClickTurnsTheView()
+        {
+            using (var host = new TestHost())
+            {
+                string photo = TestMedia.Jpeg(host.DataDir, "north.jpg", 64, 32, heading: "30");
+                string screen = host.Run("drop " + photo + "\nwait 1\nscreen\nmouse 660 360 down\nwait 0.1\nmouse 660 360 up\nwait 0.1\nquit");
+                Assert.Contains(Player + "mCompassObj[0]/mPointerObj", screen);
+                GyroSphere sphere = MonoSingleton<PIPanoView>.Instance.GetComponentInChildren<GyroSphere>(true);
+                Assert.Equal(-60f, sphere.mManualTotalYaw, 3);
+            }
+        }
+
+        [Fact]
+        public void ComparePutsASecondPhotoBesideTheFirstAndABadOneShowsItsDialog()
+        {
+            using (var host = new TestHost())
+            {
+                string left = TestMedia.Jpeg(host.DataDir, "left.jpg", 64, 32);
+                string right = TestMedia.Jpeg(host.DataDir, "right.jpg", 64, 32);
+                string bad = Path.Combine(host.DataDir, "bad.jpg");
+                File.WriteAllText(bad, "x");
+                string screen = host.Run("drop " + left + "\nwait 0.8\nclick " + Player + "mCompareBtn\nwait 0.2\ndrop " + right + " 1000 300\nwait 1\nscreen\ndrop " + bad + " 1000 300\nwait 1\nscreen\nquit");
+                string[] parts = screen.Split("\nAppMain\n");
+                Assert.Contains(Player + "mCompareFileName  [text \"right.jpg\"]", parts[1]);
+                Assert.Contains("PIPanoView/CompareSphere", parts[1]);
+                Assert.Contains("UI/PIChoiceMessageView/_Message[0]", parts[2]);
+            }
+        }
+
+        [Fact]
         public void NextAndPreviousButtonsShowWhereANeighbourExists()
         {
             using (var host = new TestHost())
