@@ -149,8 +149,9 @@ public class AppMain : MonoSingleton<AppMain>
         // The info panels scroll their content back to the top.
         foreach (GameObject scroll in player.mPhotoInfoViewObj.Select(v => v.mScrollViewObj).Concat(player.mVideoInfoViewObj.Select(v => v.mScrollViewObj)))
             scroll.AddComponent<ScrollRect>().content = (RectTransform)Child("Content", scroll).transform;
-        // One compass a screen type, shown by the player for the current one.
+        // One compass a screen type, shown by the player for the current one; the retry signs likewise.
         player.mCompassObj.ForEach(compass => compass.SetActive(false));
+        player.mRetryObj.ForEach(retry => retry.SetActive(false));
         for (int i = 0; i < 3; i++)
         {
             CompassInfo compass = player.mCompassObj[i].AddComponent<CompassInfo>();

@@ -92,6 +92,32 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
+        public void LiveViewSwitchesToFlatAndFlipsTheStreamMesh()
+        {
+            using (var server = new StreamServer())
+            using (var host = new TestHost())
+            {
+                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1\nclick " + Player + "mViewModeBtn\nwait 0.4\nclick " + Player + "mFlipHorizontalBtn\nwait 0.2\nscreen\nquit");
+                Assert.Contains("pano PiPanoView_8k mode EPM_RAWPLANE", screen);
+                Assert.True(MeshController.Instance._FlipX);
+                Assert.True(MonoSingleton<AppMain>.Instance.mHorizontalFlip);
+            }
+        }
+
+        [Fact]
+        public void StreamThatEndsIsReplayedWithTheRetrySignShown()
+        {
+            using (var server = new StreamServer())
+            using (var host = new TestHost())
+            {
+                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1\nscreen\nwait 3.5\nscreen\nquit");
+                string[] parts = screen.Split("\nAppMain\n");
+                Assert.DoesNotContain(Player + "mRetryObj[0]", parts[1]);
+                Assert.Contains(Player + "mRetryObj[0]", parts[2]);
+            }
+        }
+
+        [Fact]
         public void RefusedConnectionShowsTheConnectFailedDialog()
         {
             using (var host = new TestHost())
