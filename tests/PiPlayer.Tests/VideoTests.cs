@@ -69,6 +69,36 @@ namespace PiPlayer.Tests
             }
         }
 
+        [Fact]
+        public void CompareDecoderPlaysAVideoOnTheSamePlayer()
+        {
+            using (var host = new TestHost())
+            {
+                host.Boot();
+                MonoSingleton<PiCompareDecoder>.Instance.Load("file://" + Clip);
+                host.Continue("wait 1\nquit");
+                Texture y = MonoSingleton<PIPanoView>.Instance.GetComponentInChildren<MeshRenderer>(true).sharedMaterial.GetTexture("_MainTex");
+                Assert.Equal(128, y.width);
+                Assert.Equal(64, y.height);
+                Assert.Equal(2000, MonoSingleton<PiCompareDecoder>.Instance.GetDuration());
+            }
+        }
+
+        [Fact]
+        public void NextVideoInTheSameFolderPlays()
+        {
+            using (var host = new TestHost())
+            {
+                string dir = Directory.CreateDirectory(Path.Combine(host.DataDir, "films")).FullName;
+                File.Copy(Clip, Path.Combine(dir, "a.mp4"));
+                File.Copy(Clip, Path.Combine(dir, "b.mp4"));
+                string screen = host.Run("drop " + Path.Combine(dir, "a.mp4") + "\nwait 0.8\nclick " + Player + "mNextBtn[0]\nwait 0.8\nscreen\nquit");
+                Assert.Contains(Player + "mFileName  [text \"b.mp4\"]", screen);
+                Assert.Contains(Player + "mPreBtn[0]", screen);
+                Assert.Contains("pano PIPanoView mode EPM_SPHEREASTEROID texture 128x64", screen);
+            }
+        }
+
         static string Between(string screen, string line)
         {
             int i = screen.IndexOf(line);
