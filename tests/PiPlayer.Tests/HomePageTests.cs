@@ -53,6 +53,19 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
+        public void OpenFileShowsThePlayerWithTheLoadingText()
+        {
+            using (var host = new TestHost())
+            {
+                string clip = System.IO.Path.Combine(System.AppContext.BaseDirectory, "media", "clip.mp4");
+                string screen = host.Run("click " + Home + "mOpenFileBtn\n" + clip + "\nscreen\nquit");
+                Assert.Contains("UI/PIMainNavView/PlayerView\n", screen);
+                Assert.Contains("UI/PIWaitingView/_UIObjectText[0]  [text \"" + Text("open_loading") + "\"]", screen);
+                Assert.DoesNotContain(Home, screen);
+            }
+        }
+
+        [Fact]
         public void StreamUrlPanelShowsTheLastUrlAndRejectsABadOne()
         {
             using (var host = new TestHost())
