@@ -120,7 +120,7 @@ public class AppMain : MonoSingleton<AppMain>
     // bar's background, the compare label, and the canvas groups that the toasts fade.
     private void BuildPlayerPage(GameObject nav)
     {
-        PlayerView player = Inactive("PlayerView", nav).AddComponent<PlayerView>();
+        PlayerView player = AddView<PlayerView>(nav, "PlayerView", false);
         foreach (GameObject line in new[] { player.mGridHorItem, player.mGridVerItem })
         {
             line.AddComponent<Image>();
@@ -132,6 +132,14 @@ public class AppMain : MonoSingleton<AppMain>
         Child("Text", player.mCompareModeBG).AddComponent<Text>();
         foreach (UIFade fade in player.GetComponentsInChildren<UIFade>(true))
             fade.gameObject.AddComponent<CanvasGroup>();
+        // The strip along the top that drags the borderless window.
+        RectTransform drag = (RectTransform)Child("WindowDragArea", player.gameObject).transform;
+        drag.anchorMin = new Vector2(0, 1);
+        drag.anchorMax = Vector2.one;
+        drag.sizeDelta = new Vector2(0, 40);
+        drag.localPosition = new Vector3(0, Screen.height / 2f - 20, 0);
+        drag.gameObject.AddComponent<Image>().color = Color.clear;
+        drag.gameObject.AddComponent<WindowDragObject>();
         // The patrol speed runs from 1 to 10; the window presets are toggles of one group.
         foreach (PlayerSetting setting in player.mSettingViewObj)
         {
@@ -168,7 +176,7 @@ public class AppMain : MonoSingleton<AppMain>
     // history panel, the settings panel, the label of the new-version button and the update check's buttons.
     private void BuildHomePage(GameObject nav)
     {
-        HomePageView home = Inactive("HomePageView", nav).AddComponent<HomePageView>();
+        HomePageView home = AddView<HomePageView>(nav, "HomePageView", false);
         home.mRtmpInputObj.ForEach(panel => panel.SetActive(false));
         home.mRecodeViewObj.ForEach(panel => panel.SetActive(false));
         for (int i = 0; i < 3; i++)

@@ -88,6 +88,16 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
+        public void DraggingTheTopStripMovesTheWindow()
+        {
+            using (var host = new TestHost())
+            {
+                Open(host, "mouse 100 710\nwait 0.1\nmouse 100 710 down\nwait 0.1\nmouse 150 690\nwait 0.1\nmouse 150 690 up\nwait 0.1");
+                Assert.Equal(new Vector2(50, 20), MonoSingleton<WindowsToolMgr>.Instance.mWindowPosition);
+            }
+        }
+
+        [Fact]
         public void FullScreenButtonTogglesTheWindow()
         {
             using (var host = new TestHost())
