@@ -214,6 +214,7 @@ namespace UnityEngine
                     sb.Append("pano " + view.name + " mode " + mode.GetValue(view) + " texture " + (tex != null ? tex.width + "x" + tex.height : "none") + "\n");
                 }
             foreach (Func<string> f in ScreenExtras.ToArray()) sb.Append(f()).Append('\n');
+            sb.Append("window " + Screen.width + "x" + Screen.height + (Screen.fullScreen ? " fullscreen" : "") + "\n");
             return sb.ToString();
         }
     }

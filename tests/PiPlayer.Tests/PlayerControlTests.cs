@@ -98,12 +98,27 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
-        public void FullScreenButtonTogglesTheWindow()
+        public void InfoAndSettingsPanelsAreExclusiveAndAClickOutsideClosesThem()
         {
             using (var host = new TestHost())
             {
-                Open(host, "click " + Player + "mFullScreenBtn\nwait 0.1");
-                Assert.True(Screen.fullScreen);
+                Open(host, "click " + Player + "mInfoBtn\nwait 0.6\nclick " + Player + "mSettingBtn\nwait 0.6");
+                PlayerView view = PlayerView.mInstance;
+                Assert.False(view.mPhotoInfoViewObj[0]._isShow);
+                Assert.True(view.mSettingViewObj[0]._isShow);
+                host.Restart("drop " + System.IO.Path.Combine(host.DataDir, "view.jpg") + "\nwait 0.5\nclick " + Player + "mSettingBtn\nwait 0.6\nmouse 100 300\nwait 0.1\nmouse 100 300 down\nwait 0.1\nmouse 100 300 up\nwait 0.2\nquit");
+                Assert.False(PlayerView.mInstance.mSettingViewObj[0]._isShow);
+            }
+        }
+
+        [Fact]
+        public void FullScreenButtonAndEscToggleTheWindow()
+        {
+            using (var host = new TestHost())
+            {
+                string screen = Open(host, "click " + Player + "mFullScreenBtn\nwait 0.1\nscreen\nkey Escape\nwait 0.1");
+                Assert.Contains(" fullscreen\n", screen);
+                Assert.False(Screen.fullScreen);
             }
         }
     }
