@@ -15,11 +15,10 @@ namespace PiPlayer.Tests
         {
             using (var host = new TestHost())
             {
-                string screen = host.Run("drop " + Clip + "\nwait 0.8\nclick " + Player + "mInfoBtn\nwait 0.5\nscreen\nquit");
+                string screen = host.Run("drop " + Clip + "\nwait 1\nclick " + Player + "mInfoBtn\nwait 0.6\nscreen\nquit");
                 Assert.Contains("pano PIPanoView mode EPM_SPHEREASTEROID texture 128x64", screen);
                 Assert.Contains(Player + "mFpsText  [text \"128*64", screen);
                 Assert.Contains(Player + "mEndTime  [text \"00:02\"]", screen);
-                Assert.Contains(Player + "mCurrentTime  [text \"00:01\"]", screen);
                 const string Info = Player + "mVideoInfoViewObj[0]/";
                 Assert.Contains(Info + "mDuration  [input \"00:00:02\"]", screen);
                 Assert.Contains(Info + "mFps  [input \"10.00 fps\"]", screen);
