@@ -34,11 +34,14 @@ namespace PiPlayer.Tests
         {
             using (var host = new TestHost())
             {
-                string screen = host.Run("drop " + Clip + "\nwait 0.5\nclick " + Player + "mPlayPauseButton\nwait 0.5\nscreen\nwait 0.5\nscreen\nset " + Player + "mProgress 0.9\nwait 0.3\nscreen\nquit");
+                string screen = host.Run("drop " + Clip + "\nwait 0.5\nclick " + Player + "mPlayPauseButton\nwait 0.5\nscreen\nwait 0.5\nscreen\nset " + Player + "mProgress 0.3\nwait 0.3\nscreen\nkey Space\nwait 0.6\nscreen\nquit");
                 string[] parts = screen.Split("\nAppMain\n");
                 string paused = Between(parts[1], Player + "mProgress ");
                 Assert.Equal(paused, Between(parts[2], Player + "mProgress "));
-                Assert.Contains(Player + "mCurrentTime  [text \"00:01\"]", parts[3]);
+                string seeked = Between(parts[3], Player + "mProgress ");
+                Assert.Contains("slider 0.3", seeked);
+                // Space plays again.
+                Assert.NotEqual(seeked, Between(parts[4], Player + "mProgress "));
             }
         }
 
