@@ -45,12 +45,15 @@ namespace PiPlayer.Tests
             using (var host = new TestHost())
             {
                 string photo = TestMedia.Jpeg(host.DataDir, "exif.jpg", 200, 100, "TestMake");
-                string screen = host.Run("drop " + photo + "\nwait 0.5\nclick " + Player + "mInfoBtn\nwait 0.5\nscreen\nquit");
+                string screen = host.Run("drop " + photo + "\nwait 0.5\nclick " + Player + "mInfoBtn\nwait 0.5\nscreen\nclick " + Player + "mPhotoInfoViewObj[0]/mOpenMapBtn\nclick " + Player + "mPhotoInfoViewObj[0]/mCopyBtn\nquit");
                 const string Info = Player + "mPhotoInfoViewObj[0]/";
                 Assert.Contains(Info + "mResolution  [input \"200*100\"]", screen);
                 Assert.Contains(Info + "mMake  [input \"TestMake\"]", screen);
                 Assert.Contains(Info + "mModifyTime  [input \"2024", screen);
                 Assert.Contains(Info + "mPath  [input \"" + photo + "\"]", screen);
+                Assert.Contains(Info + "mLatitude  [input \"48.858333°\"]", screen);
+                Assert.Contains(Info + "mLongitude  [input \"2.294444°\"]", screen);
+                Assert.Contains("OpenURL https://www.google.com/maps/place/48.858333", screen);
             }
         }
 

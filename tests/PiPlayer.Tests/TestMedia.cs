@@ -31,21 +31,30 @@ namespace PiPlayer.Tests
             return new byte[] { 0xFF, marker, (byte)(n >> 8), (byte)n }.Concat(data);
         }
 
-        // A little-endian TIFF block with IFD0 holding Make (0x010F), Model (0x0110) and DateTime (0x0132).
+        // A little-endian TIFF block: IFD0 with Make, Model, DateTime and a GPS IFD at 48°51'30" N, 2°17'40" E.
         static byte[] Exif(string make)
         {
             var tags = new[] { (0x010F, make + "\0"), (0x0110, "TestModel\0"), (0x0132, "2024:01:02 03:04:05\0") };
             var w = new BinaryWriter(new MemoryStream());
             w.Write(Encoding.ASCII.GetBytes("Exif\0\0II"));
-            w.Write((short)42); w.Write(8); w.Write((short)tags.Length);
-            int data = 8 + 2 + tags.Length * 12 + 4;
+            w.Write((short)42); w.Write(8); w.Write((short)(tags.Length + 1));
+            int data = 8 + 2 + (tags.Length + 1) * 12 + 4;
             foreach (var (tag, value) in tags)
             {
                 w.Write((short)tag); w.Write((short)2); w.Write(value.Length); w.Write(data);
                 data += value.Length;
             }
+            w.Write((ushort)0x8825); w.Write((short)4); w.Write(1); w.Write(data);
             w.Write(0);
             foreach (var (_, value) in tags) w.Write(Encoding.ASCII.GetBytes(value));
+            int gps = data, rationals = gps + 2 + 4 * 12 + 4;
+            w.Write((short)4);
+            w.Write((short)1); w.Write((short)2); w.Write(2); w.Write(Encoding.ASCII.GetBytes("N\0\0\0"));
+            w.Write((short)2); w.Write((short)5); w.Write(3); w.Write(rationals);
+            w.Write((short)3); w.Write((short)2); w.Write(2); w.Write(Encoding.ASCII.GetBytes("E\0\0\0"));
+            w.Write((short)4); w.Write((short)5); w.Write(3); w.Write(rationals + 24);
+            w.Write(0);
+            foreach (int v in new[] { 48, 51, 30, 2, 17, 40 }) { w.Write(v); w.Write(1); }
             return ((MemoryStream)w.BaseStream).ToArray();
         }
     }
