@@ -118,6 +118,30 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
+        public void StreamThatStopsSendingShowsTheNoDataDialog()
+        {
+            int port = FreePort();
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            // Sends the stream and then keeps the connection open without sending more.
+            byte[] flv = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "media", "clip.flv"));
+            Task.Run(async () =>
+            {
+                HttpListenerContext c = await listener.GetContextAsync();
+                c.Response.SendChunked = true;
+                await c.Response.OutputStream.WriteAsync(flv, 0, flv.Length);
+                await c.Response.OutputStream.FlushAsync();
+            });
+            using (var host = new TestHost())
+            {
+                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] http://127.0.0.1:" + port + "/stalled.flv\nclick " + Home + "mRtmpStartBtn\nwait 9\nscreen\nquit");
+                Assert.Contains("UI/PIChoiceMessageView/_Message[0]  [text \"" + Singleton<LocalizationConfig>.Instance.GetStringByName("open_failed_server_no_data") + "\"]", screen);
+            }
+            listener.Stop();
+        }
+
+        [Fact]
         public void RefusedConnectionShowsTheConnectFailedDialog()
         {
             using (var host = new TestHost())
