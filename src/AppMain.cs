@@ -34,7 +34,6 @@ public class AppMain : MonoSingleton<AppMain>
     public Action _OnQuitAction;
 
     private readonly Stack<Action> mOnBackStack = new Stack<Action>();
-    private bool mSceneBuilt = false;
     // What the compass reads of the two pano views.
     private CameraFovController mFileCamera, mStreamCamera;
     private PiPanoView_8k mStreamView;
@@ -69,10 +68,7 @@ public class AppMain : MonoSingleton<AppMain>
 
     private void BuildScene()
     {
-        if (mSceneBuilt)
-            return;
-        mSceneBuilt = true;
-        GameObject ui = new GameObject("UI", typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler), typeof(UnityEngine.UI.GraphicRaycaster));
+        GameObject ui = new GameObject("UI", typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster));
         new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
         new GameObject("ServerVersionCheck", typeof(ServerVersionCheck));
         new GameObject("OSCApiUtility", typeof(OSCAPI.OSCApiUtility));
@@ -259,7 +255,7 @@ public class AppMain : MonoSingleton<AppMain>
         GameObject compare = Child("CompareSphere", go);
         compare.tag = "SphereMesh_Compare";
         compare.AddComponent<MeshFilter>();
-        compare.AddComponent<MeshRenderer>().tag = "SphereMesh_Compare";
+        compare.AddComponent<MeshRenderer>();
         asteroid.AddComponent<GyroSphereMode>();
         go.SetActive(true);
     }

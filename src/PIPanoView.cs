@@ -30,10 +30,13 @@ public class PIPanoView : MonoSingleton<PIPanoView>
     public Dictionary<EPANOMESHMODE, PanoModeBase> _ModeDic = new Dictionary<EPANOMESHMODE, PanoModeBase>();
 
     private bool _IsPointUI;
+    // Every mesh of the view but the compare sphere: the picture goes on these.
+    private MeshRenderer[] mRenderers;
 
     public override void Awake()
     {
         base.Awake();
+        mRenderers = GetComponentsInChildren<MeshRenderer>(true).Where(r => !r.CompareTag("SphereMesh_Compare")).ToArray();
         foreach (PanoModeBase mode in GetComponentsInChildren<PanoModeBase>(true))
         {
             mode.gameObject.SetActive(false);
@@ -78,15 +81,9 @@ public class PIPanoView : MonoSingleton<PIPanoView>
         }
     }
 
-    // Every mesh of the view but the compare sphere.
-    private IEnumerable<MeshRenderer> Renderers
-    {
-        get { return GetComponentsInChildren<MeshRenderer>(true).Where(r => !r.CompareTag("SphereMesh_Compare")); }
-    }
-
     public void SetTexture(Texture2D tex, Shader shader)
     {
-        foreach (MeshRenderer r in Renderers)
+        foreach (MeshRenderer r in mRenderers)
         {
             if (shader != null)
                 r.material.shader = shader;
@@ -97,7 +94,7 @@ public class PIPanoView : MonoSingleton<PIPanoView>
     // A video frame comes as three planes, each under its own shader property.
     public void SetTextureYUV(Texture tex, Shader shader, string prop)
     {
-        foreach (MeshRenderer r in Renderers)
+        foreach (MeshRenderer r in mRenderers)
         {
             if (r.material.shader == null || r.material.shader.name != shader.name)
                 r.material.shader = shader;

@@ -43,8 +43,7 @@ namespace CoreFramework
 
         protected T GetFirstComponentInChildren<T>() where T : Component
         {
-            T[] all = GetComponentsInChildren<T>(true);
-            return all.Length > 0 ? all[0] : null;
+            return GetComponentInChildren<T>(true);
         }
     }
 

@@ -17,9 +17,7 @@ namespace UnityEngine
         static TextWriter s_Out = Console.Out;
         // Raised by the `drop` command: the OS file drop that the window hook reports.
         public static event Action<string, int, int> FileDropped;
-        // Lines that a stand-in adds to `screen` (the pano views).
-        public static readonly List<Func<string>> ScreenExtras = new List<Func<string>>();
-        static ConsoleHost() { Engine.OnReset(() => { FileDropped = null; ScreenExtras.Clear(); }); }
+        static ConsoleHost() { Engine.OnReset(() => { FileDropped = null; }); }
 
         public static TextWriter Out { get { return s_Out; } }
 
@@ -213,7 +211,6 @@ namespace UnityEngine
                     Texture tex = view.GetComponentsInChildren<Renderer>(true).Select(m => m.sharedMaterial?.mainTexture).FirstOrDefault(t => t != null);
                     sb.Append("pano " + view.name + " mode " + mode.GetValue(view) + " texture " + (tex != null ? tex.width + "x" + tex.height : "none") + "\n");
                 }
-            foreach (Func<string> f in ScreenExtras.ToArray()) sb.Append(f()).Append('\n');
             sb.Append("window " + Screen.width + "x" + Screen.height + (Screen.fullScreen ? " fullscreen" : "") + "\n");
             return sb.ToString();
         }

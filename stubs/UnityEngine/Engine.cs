@@ -390,7 +390,6 @@ namespace UnityEngine
             RunCoroutines(2);
             foreach (var d in s_DestroyQueue.ToArray())
                 if (d.time <= Time.s_Time) { s_DestroyQueue.Remove(d); DestroyNow(d.obj); }
-            Input.EndFrame();
         }
 
         // Sends OnApplicationQuit to every behaviour, as the player does before it exits.

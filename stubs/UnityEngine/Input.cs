@@ -64,7 +64,6 @@ namespace UnityEngine
             s_Scroll = s_ScrollNext;
             s_ScrollNext = 0f;
         }
-        internal static void EndFrame() { }
 
         public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }

@@ -40,7 +40,7 @@ namespace UnityEngine
         }
         internal Texture2D() : this(2, 2) { }
         public TextureFormat format { get { return m_Format; } }
-        public static Texture2D blackTexture { get { var t = new Texture2D(4, 4) { name = "blackTexture" }; t.SetPixels32(new Color32[16].AsSpan().ToArray()); for (int i = 3; i < t.m_Data.Length; i += 4) t.m_Data[i] = 255; return t; } }
+        public static Texture2D blackTexture { get { var t = new Texture2D(4, 4) { name = "blackTexture" }; for (int i = 3; i < t.m_Data.Length; i += 4) t.m_Data[i] = 255; return t; } }
         public static Texture2D whiteTexture { get { var t = new Texture2D(4, 4) { name = "whiteTexture" }; Array.Fill(t.m_Data, (byte)255); return t; } }
 
         static int Bpp(TextureFormat f)
