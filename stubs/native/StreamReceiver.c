@@ -67,10 +67,10 @@ static int wait_until(int64_t t) {
 }
 
 static int open_error(int r) {
-    if (r == AVERROR(ECONNREFUSED) || r == AVERROR(ETIMEDOUT) || r == AVERROR(EHOSTUNREACH) || r == AVERROR(ENETUNREACH) || r == AVERROR_EXIT) return E_SOCKET_CONNECT;
+    if (r == AVERROR(ECONNREFUSED) || r == AVERROR(ETIMEDOUT) || r == AVERROR(EHOSTUNREACH) || r == AVERROR(ENETUNREACH)) return E_SOCKET_CONNECT;
     if (r == AVERROR_PROTOCOL_NOT_FOUND) return E_NO_PROTOCOL;
     if (r == AVERROR(ENOMEM)) return E_MEM;
-    if (r == AVERROR_INVALIDDATA || r == AVERROR_STREAM_NOT_FOUND || r == AVERROR_EOF || r == AVERROR(ENOENT) ||
+    if (r == AVERROR_INVALIDDATA || r == AVERROR_STREAM_NOT_FOUND || r == AVERROR_EOF || r == AVERROR(ENOENT) || r == AVERROR_EXIT ||
         r == AVERROR_HTTP_BAD_REQUEST ||
         r == AVERROR_HTTP_UNAUTHORIZED || r == AVERROR_HTTP_FORBIDDEN || r == AVERROR_HTTP_NOT_FOUND || r == AVERROR_HTTP_OTHER_4XX || r == AVERROR_HTTP_SERVER_ERROR) return E_OPEN_CONNECT_STREAM;
     return E_CONNECT;
@@ -109,6 +109,17 @@ static void publish(AVFrame *f, struct SwsContext **sws, uint8_t **work, AVStrea
         if (cb.param) cb.param(p, n, 1, w, h);
         if (cb.tex) cb.tex(0, w, h, 1, tex, NULL, NULL);
         logf_(0, "StreamReceiver: playing %dx%d", w, h);
+    }
+}
+
+/* the camera's data rides in user-data SEI before a picture: a 16-byte UUID names it, the rest goes to the C# side as it is */
+static const char DIY_UUID[] = "streamrx-diydata", CMD_UUID[] = "streamrx-command";
+static void camera_data(const AVFrame *f) {
+    for (int i = 0; i < f->nb_side_data; i++) {
+        const AVFrameSideData *sd = f->side_data[i];
+        if (sd->type != AV_FRAME_DATA_SEI_UNREGISTERED || sd->size <= 16) continue;
+        BufCb to = !memcmp(sd->data, DIY_UUID, 16) ? cb.diy : !memcmp(sd->data, CMD_UUID, 16) ? cb.cmd : NULL;
+        if (to) to(sd->data + 16, (int)sd->size - 16);
     }
 }
 
@@ -156,11 +167,10 @@ static void *run(void *arg) {
     }
     if (!(fc = avformat_alloc_context())) { set_error(E_MEM); goto done; }
     fc->interrupt_callback.callback = interrupt_cb;
-    av_dict_set_int(&opt, "rw_timeout", (int64_t)(tmo_ms + 2000) * 1000, 0);
-    if (!strncmp(proto, "http", 4) || !strcmp(proto, "rtsp")) av_dict_set_int(&opt, "timeout", (int64_t)(tmo_ms + 2000) * 1000, 0);
     if (!strncmp(proto, "rtmp", 4)) av_dict_set_int(&opt, "rtmp_buffer", tmo_ms, 0);
     av_dict_set_int(&opt, "analyzeduration", 1000000, 0);   /* live: start after a second of stream, not five */
-    io_limit_us = (int64_t)(tmo_ms + 7000) * 1000; io_start_us = av_gettime_relative();
+    /* the TCP connect keeps libavformat's own limit; a server that accepts and never answers is given up after 20 s, past the player's own 15 s wait */
+    io_limit_us = 20000000; io_start_us = av_gettime_relative();
     r = avformat_open_input(&fc, url, NULL, &opt);
     if (r < 0) { logf_(2, "StreamReceiver: open %s failed: %s", url, av_err2str(r)); set_error(stop_req ? E_NONE : open_error(r)); fc = NULL; goto done; }
     io_limit_us = (int64_t)(tmo_ms + 2000) * 1000; io_start_us = av_gettime_relative();   /* no data for that long: a stall */
@@ -219,6 +229,7 @@ static void *run(void *arg) {
                     if (base_pts == AV_NOPTS_VALUE || t - base_pts + base_wall > wall + 2000000 || t - base_pts + base_wall < wall - 1000000) { base_pts = t; base_wall = wall; }
                     if (wait_until(base_wall + t - base_pts)) break;
                 }
+                camera_data(fr);
                 publish(fr, &sws, &work, vst);
                 av_frame_unref(fr);
             }

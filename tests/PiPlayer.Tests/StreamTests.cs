@@ -23,18 +23,65 @@ namespace PiPlayer.Tests
             return port;
         }
 
+        static byte[] Clip() { return File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "media", "clip.flv")); }
+
+        // The test stream with the camera's data in a user-data SEI (the receiver's 16-byte UUID, then the data) before every picture.
+        static byte[] WithCameraData(string uuid, byte[] data)
+        {
+            var nal = new MemoryStream();
+            nal.WriteByte(6); // SEI
+            int zeros = 0;
+            var payload = new MemoryStream();
+            payload.WriteByte(5); // user data unregistered
+            payload.WriteByte((byte)(16 + data.Length));
+            payload.Write(System.Text.Encoding.ASCII.GetBytes(uuid));
+            payload.Write(data);
+            foreach (byte b in payload.ToArray())
+            {
+                if (zeros >= 2 && b <= 3) { nal.WriteByte(3); zeros = 0; } // emulation prevention
+                nal.WriteByte(b);
+                zeros = b == 0 ? zeros + 1 : 0;
+            }
+            nal.WriteByte(0x80);
+            byte[] sei = nal.ToArray(), flv = Clip();
+            var output = new MemoryStream();
+            int pos = 13;
+            output.Write(flv, 0, pos);
+            while (pos + 11 <= flv.Length)
+            {
+                int size = flv[pos + 1] << 16 | flv[pos + 2] << 8 | flv[pos + 3];
+                var tag = new MemoryStream();
+                tag.Write(flv, pos + 11, size);
+                if ((flv[pos] & 0x1f) == 9 && (flv[pos + 11] & 0x0f) == 7 && flv[pos + 12] == 1) // an AVC picture: 5 header bytes, then 4-byte NAL lengths
+                {
+                    tag = new MemoryStream();
+                    tag.Write(flv, pos + 11, 5);
+                    tag.Write(new byte[] { 0, 0, 0, (byte)sei.Length });
+                    tag.Write(sei);
+                    tag.Write(flv, pos + 16, size - 5);
+                }
+                int length = (int)tag.Length;
+                output.Write(new byte[] { flv[pos], (byte)(length >> 16), (byte)(length >> 8), (byte)length });
+                output.Write(flv, pos + 4, 7);
+                output.Write(tag.ToArray());
+                output.Write(new byte[] { (byte)((length + 11) >> 24), (byte)((length + 11) >> 16), (byte)((length + 11) >> 8), (byte)(length + 11) });
+                pos += 11 + size + 4;
+            }
+            return output.ToArray();
+        }
+
         // Serves the short test stream to every request until disposed.
         sealed class StreamServer : IDisposable
         {
             readonly HttpListener mListener = new HttpListener();
             public readonly string Url;
-            public StreamServer()
+            public StreamServer(byte[] flv = null)
             {
                 int port = FreePort();
                 Url = "http://127.0.0.1:" + port + "/live.flv";
                 mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
                 mListener.Start();
-                byte[] flv = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "media", "clip.flv"));
+                flv = flv ?? Clip();
                 Task.Run(async () =>
                 {
                     while (mListener.IsListening)
@@ -56,16 +103,25 @@ namespace PiPlayer.Tests
         [Fact]
         public void StreamUrlPlaysOnTheLiveViewWithItsInfo()
         {
-            using (var server = new StreamServer())
+            // SN, unshake fixed, initial and current direction, longitude, latitude, altitude
+            byte[] diy = System.Text.Encoding.ASCII.GetBytes("\u0003\u0007P123456\u0004\u0001\u0002\u0005\u000290\u0006\u0003135\u0007\u00088.541694\u0008\u000947.376887\u0009\u0005408.5");
+            using (var server = new StreamServer(WithCameraData("streamrx-diydata", diy)))
             using (var host = new TestHost())
             {
-                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1.5\nclick " + Player + "mInfoBtn\nwait 1.2\nscreen\nclick " + Player + "mStopPlayBtn\nwait 0.5\nquit");
+                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1\nclick " + Player + "mInfoBtn\nwait 0.3\nclick " + Player + "mLiveInfoViewObj[0]/mOpenMapBtn\nwait 0.1\nscreen\nclick " + Player + "mStopPlayBtn\nwait 0.5\nquit");
                 Assert.Contains("pano PiPanoView_8k mode EPM_SPHEREASTEROID texture 128x64", screen);
                 Assert.Contains(Player + "mFpsText  [text \"128*64", screen);
                 const string Info = Player + "mLiveInfoViewObj[0]/";
                 Assert.Contains(Info + "mUrlField  [input \"" + server.Url + "\"]", screen);
                 Assert.Contains(Info + "mResolution  [input \"128*64\"]", screen);
                 Assert.Contains(Info + "mCodeType  [input \"H.264\"]", screen);
+                Assert.Contains(Info + "mSN  [input \"P123456\"]", screen);
+                Assert.Contains(Info + "mMoledCamera  [input \"Pilot Era\"]", screen);
+                Assert.Contains(Info + "mUnShake  [input \"" + Singleton<LocalizationConfig>.Instance.GetStringByName("info_stream_unshake_on_fix") + "\"]", screen);
+                Assert.Contains(Info + "mAlt  [input \"408.5 m\"]", screen);
+                Assert.Contains(Info + "mDirectionAngle  [input \"135°\"]", screen);
+                Assert.Contains(Player + "mCompassObj[0]/mPointerObj", screen); // the initial direction, as unshake is fixed
+                Assert.Contains("OpenURL https://www.google.com/maps/place/47.3768", screen);
                 Assert.DoesNotContain("UI/PIWaitingView/", screen);
                 Assert.Equal(server.Url, PlayerPrefs.GetString("filePath"));
                 Assert.Contains(server.Url, MonoSingleton<PiToolsManager>.Instance.ReadLinkData());
@@ -94,13 +150,15 @@ namespace PiPlayer.Tests
         [Fact]
         public void LiveViewSwitchesToFlatAndFlipsTheStreamMesh()
         {
-            using (var server = new StreamServer())
+            // The camera's flip command (byte 0: flip, byte 2: flipped) comes with every picture.
+            using (var server = new StreamServer(WithCameraData("streamrx-command", new byte[] { 1, 1, 1 })))
             using (var host = new TestHost())
             {
                 string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1\nclick " + Player + "mViewModeBtn\nwait 0.4\nclick " + Player + "mFlipHorizontalBtn\nwait 0.2\nscreen\nquit");
                 Assert.Contains("pano PiPanoView_8k mode EPM_RAWPLANE", screen);
                 Assert.True(MeshController.Instance._FlipX);
                 Assert.True(MonoSingleton<AppMain>.Instance.mHorizontalFlip);
+                Assert.Equal(new Vector3(1f, -1f, 1f), MeshController.Instance.transform.localScale); // camera flip (-1, -1), then x back
             }
         }
 
@@ -142,6 +200,26 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
+        public void SilentServerFromAHistoryItemTimesOutWithTheNoDataDialog()
+        {
+            // The server accepts the connection and never answers.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/silent.flv";
+            using (var host = new TestHost())
+            {
+                host.Boot();
+                MonoSingleton<PiToolsManager>.Instance.SaveLinkData(0, url);
+                string screen = host.Continue("key LeftControl+R\nclick " + Home + "mRecodeViewObj[0]/ContentTrans/RecodeListItem(Clone)/mMainBtn\nwait 14\nscreen\nwait 2\nscreen\nquit");
+                string[] parts = screen.Split("\nAppMain\n");
+                Assert.Contains("UI/PIWaitingView/", parts[1]);
+                Assert.Contains("Hardware Decoder error: 10003", parts[1] + parts[2]);
+                Assert.Contains("UI/PIChoiceMessageView/_Message[0]  [text \"" + Singleton<LocalizationConfig>.Instance.GetStringByName("open_failed_server_no_data") + "\"]", parts[2]);
+            }
+            listener.Stop();
+        }
+
+        [Fact]
         public void RefusedConnectionShowsTheConnectFailedDialog()
         {
             using (var host = new TestHost())
@@ -149,6 +227,18 @@ namespace PiPlayer.Tests
                 string url = "http://127.0.0.1:" + FreePort() + "/none.flv";
                 string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + url + "\nclick " + Home + "mRtmpStartBtn\nwait 3\nscreen\nquit");
                 Assert.Contains("UI/PIChoiceMessageView/_Message[0]  [text \"" + Singleton<LocalizationConfig>.Instance.GetStringByName("open_failed_connect") + "\"]", screen);
+            }
+        }
+
+        [Fact]
+        public void SampleButtonWithNoRouteToItsHostShowsTheConnectFailedDialog()
+        {
+            using (var host = new TestHost())
+            {
+                string screen = host.Run("click " + Home + "m8KSampleBtn\nwait 2\nscreen\nquit");
+                Assert.Contains("RTMP_ERROR_DNS_NOT_REACHABLE", screen);
+                Assert.Contains("UI/PIChoiceMessageView/_Message[0]  [text \"" + Singleton<LocalizationConfig>.Instance.GetStringByName("open_failed_connect") + "\"]", screen);
+                Assert.False(MonoSingleton<AppMain>.Instance.mIsSaveUrl);
             }
         }
     }
