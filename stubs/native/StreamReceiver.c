@@ -36,7 +36,9 @@ static char *url;
 static struct { ParamCb param; TexCb tex; AudioCfgCb audio; BufCb mark; DistCb dist; EndCb end; LogCb log; BufCb cmd, diy; } cb;
 /* latest decoded frame (ARGB, top-down) and the texture buffer handed to the C# side (ARGB32, rows bottom-up) */
 static uint8_t *stage; static int sw, sh; static unsigned seq, shown;
-static uint8_t *tex; static int tw, th;
+static uint8_t *tex[4]; static int tw, th, tl, lenses = 1;   /* one texture per lens, each a column of the frame */
+/* the receiver parameters that the stream's metadata (FLV onMetaData) names; a non-empty param means four fisheye lenses */
+static char meta[1024];
 static void *ext[3];   /* buffers set by SetTextureIdFromUnity (index 0) */
 /* decoded audio: interleaved float ring */
 static float *ring; static int rcap, rlen, rpos, rch;
@@ -96,18 +98,19 @@ static void publish(AVFrame *f, struct SwsContext **sws, uint8_t **work, AVStrea
     int newtex = 0;
     pthread_mutex_lock(&mx);
     uint8_t *t = stage; stage = *work; *work = t; seq++;
-    vframes++; last_vframe_us = av_gettime_relative();
-    if (w != tw || h != th) {   /* old buffers stay allocated: a Texture2D may still read them */
-        tex = calloc((size_t)w * h, 4); tw = w; th = h; newtex = 1;
+    vframes += lenses; last_vframe_us = av_gettime_relative();   /* a fisheye frame is one decode per lens */
+    if (w / lenses != tw || h != th || lenses != tl) {   /* old buffers stay allocated: a Texture2D may still read them */
+        tw = w / lenses; th = h; tl = lenses; newtex = 1;
+        for (int i = 0; i < lenses; i++) tex[i] = calloc((size_t)tw * h, 4);
     }
     int first = state != ST_PLAYING; state = ST_PLAYING;
     pthread_mutex_unlock(&mx);
     if (first || newtex) {
         AVRational fr = st->avg_frame_rate.num ? st->avg_frame_rate : st->r_frame_rate;
-        char p[256];
-        int n = snprintf(p, sizeof p, "param=\nwidth=%d\nheight=%d\nfps=%.2f\ncodec=%s\n", w, h, fr.den ? av_q2d(fr) : 0.0, avcodec_get_name(st->codecpar->codec_id));
-        if (cb.param) cb.param(p, n, 1, w, h);
-        if (cb.tex) cb.tex(0, w, h, 1, tex, NULL, NULL);
+        char p[1400];
+        int n = snprintf(p, sizeof p, "%swidth=%d\nheight=%d\nfps=%.2f\ncodec=%s\n", meta, w, h, fr.den ? av_q2d(fr) : 0.0, avcodec_get_name(st->codecpar->codec_id));
+        if (cb.param) cb.param(p, n, tl, w, h);
+        for (int i = 0; i < tl; i++) if (cb.tex) cb.tex(i, tw, th, 1, tex[i], NULL, NULL);
         logf_(0, "StreamReceiver: playing %dx%d", w, h);
     }
 }
@@ -180,6 +183,12 @@ static void *run(void *arg) {
     if (stop_req) goto done;
     if (r < 0 || vi < 0) { logf_(2, "StreamReceiver: no video stream in %s", url); set_error(r == AVERROR_EXIT ? E_CONN_LOST : E_OPEN_CONNECT_STREAM); goto done; }
     AVStream *vst = fc->streams[vi];
+    static const char *keys[] = { "param", "stitch_distance", "sn", "logo_size", "model", "focus_area" };
+    const AVDictionaryEntry *me = av_dict_get(fc->metadata, "param", NULL, 0);
+    int ml = snprintf(meta, sizeof meta, "param=%s\n", me ? me->value : "");
+    for (int k = 1; k < 6; k++)
+        if ((me = av_dict_get(fc->metadata, keys[k], NULL, 0)) && ml < (int)sizeof meta) ml += snprintf(meta + ml, sizeof meta - ml, "%s=%s\n", keys[k], me->value);
+    pthread_mutex_lock(&mx); lenses = meta[6] != '\n' ? 4 : 1; pthread_mutex_unlock(&mx);
     const AVCodec *dec = avcodec_find_decoder(vst->codecpar->codec_id);
     if (!dec || !(vc = avcodec_alloc_context3(dec)) || avcodec_parameters_to_context(vc, vst->codecpar) < 0 || avcodec_open2(vc, dec, NULL) < 0) {
         logf_(2, "StreamReceiver: no decoder for %s", avcodec_get_name(vst->codecpar->codec_id)); set_error(E_GENERIC); goto done;
@@ -283,14 +292,16 @@ int Init(const char *u, int bufferTimeMs, int tryHWDecode, ParamCb p, TexCb t, A
     return 0;
 }
 
-/* render event: copies the newest frame into the texture buffer (and the caller's buffer, if set) */
+/* render event: copies the newest frame into the lens textures (and the caller's buffer, if set) */
 static void on_render(int eventId) {
     (void)eventId;
     pthread_mutex_lock(&mx);
     if (seq != shown && stage) {
-        uint8_t *dsts[2] = { (tex && tw == sw && th == sh) ? tex : NULL, ext[0] };
-        for (int k = 0; k < 2; k++) if (dsts[k])
-            for (int y = 0; y < sh; y++) memcpy(dsts[k] + (size_t)(sh - 1 - y) * sw * 4, stage + (size_t)y * sw * 4, (size_t)sw * 4);
+        if (tl && tw == sw / tl && th == sh)
+            for (int i = 0; i < tl; i++)
+                for (int y = 0; y < sh; y++) memcpy(tex[i] + (size_t)(sh - 1 - y) * tw * 4, stage + (size_t)y * sw * 4 + (size_t)i * tw * 4, (size_t)tw * 4);
+        if (ext[0])
+            for (int y = 0; y < sh; y++) memcpy((uint8_t *)ext[0] + (size_t)(sh - 1 - y) * sw * 4, stage + (size_t)y * sw * 4, (size_t)sw * 4);
         shown = seq;
     }
     pthread_mutex_unlock(&mx);

@@ -163,6 +163,25 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
+        public void FisheyeStreamGetsALensMeshAndTextureForEachOfItsFourLenses()
+        {
+            // The stream's metadata names a stitch parameter: each frame holds four fisheye lenses side by side.
+            using (var server = new StreamServer(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "media", "fisheye.flv"))))
+            using (var host = new TestHost())
+            {
+                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1.5\nscreen\nquit");
+                Assert.Equal(MultiFisheyePlayer.VideoStitchMode.FISHEYE, MultiFisheyePlayer.GetVideoStitchMode());
+                Assert.Contains(Player + "mFpsText  [text \"7680*3840", screen);
+                for (int i = 0; i < 4; i++)
+                {
+                    Transform lens = MakePano.getSingle().transform.GetChild(i);
+                    Assert.True(lens.GetComponent<MeshFilter>().mesh.vertexCount > 0);
+                    Assert.Equal(32, lens.GetComponent<MeshRenderer>().sharedMaterial.mainTexture.width);
+                }
+            }
+        }
+
+        [Fact]
         public void StreamThatEndsIsReplayedWithTheRetrySignShown()
         {
             using (var server = new StreamServer())
