@@ -185,10 +185,10 @@ static void *run(void *arg) {
     AVStream *vst = fc->streams[vi];
     static const char *keys[] = { "param", "stitch_distance", "sn", "logo_size", "model", "focus_area" };
     const AVDictionaryEntry *me = av_dict_get(fc->metadata, "param", NULL, 0);
-    int ml = snprintf(meta, sizeof meta, "param=%s\n", me ? me->value : "");
+    int fisheye = me && me->value[0], ml = snprintf(meta, sizeof meta, "param=%s\n", me ? me->value : "");
     for (int k = 1; k < 6; k++)
         if ((me = av_dict_get(fc->metadata, keys[k], NULL, 0)) && ml < (int)sizeof meta) ml += snprintf(meta + ml, sizeof meta - ml, "%s=%s\n", keys[k], me->value);
-    pthread_mutex_lock(&mx); lenses = meta[6] != '\n' ? 4 : 1; pthread_mutex_unlock(&mx);
+    pthread_mutex_lock(&mx); lenses = fisheye ? 4 : 1; pthread_mutex_unlock(&mx);
     const AVCodec *dec = avcodec_find_decoder(vst->codecpar->codec_id);
     if (!dec || !(vc = avcodec_alloc_context3(dec)) || avcodec_parameters_to_context(vc, vst->codecpar) < 0 || avcodec_open2(vc, dec, NULL) < 0) {
         logf_(2, "StreamReceiver: no decoder for %s", avcodec_get_name(vst->codecpar->codec_id)); set_error(E_GENERIC); goto done;
