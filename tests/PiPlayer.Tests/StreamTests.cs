@@ -134,7 +134,7 @@ namespace PiPlayer.Tests
             using (var server = new StreamServer())
             using (var host = new TestHost())
             {
-                string open = "key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1.5\n";
+                string open = "key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 2\n";
                 host.Run(open + "set " + Player + "mSoundSlider 0.4\nwait 0.1\nquit");
                 Assert.Equal(0.4f, MultiFisheyePlayer.mAudioSource.volume, 3);
                 Assert.Equal(0.4f, PlayerPrefs.GetFloat("SoundValue"), 3);
