@@ -165,7 +165,8 @@ namespace PiPlayer.Tests
         [Fact]
         public void FisheyeStreamGetsALensMeshAndTextureForEachOfItsFourLenses()
         {
-            // The stream's metadata names a stitch parameter: each frame holds four fisheye lenses side by side.
+            // The stream's metadata names a stitch parameter (media/fisheye.flv is clip.flv with param, model, sn and
+            // stitch_distance in its onMetaData): each frame holds four fisheye lenses side by side.
             using (var server = new StreamServer(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "media", "fisheye.flv"))))
             using (var host = new TestHost())
             {
@@ -202,7 +203,7 @@ namespace PiPlayer.Tests
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
             // Sends the stream and then keeps the connection open without sending more.
-            byte[] flv = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "media", "clip.flv"));
+            byte[] flv = Clip();
             Task.Run(async () =>
             {
                 HttpListenerContext c = await listener.GetContextAsync();
