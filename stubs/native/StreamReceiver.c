@@ -183,10 +183,10 @@ static void *run(void *arg) {
     if (stop_req) goto done;
     if (r < 0 || vi < 0) { logf_(2, "StreamReceiver: no video stream in %s", url); set_error(r == AVERROR_EXIT ? E_CONN_LOST : E_OPEN_CONNECT_STREAM); goto done; }
     AVStream *vst = fc->streams[vi];
-    static const char *keys[] = { "param", "stitch_distance", "sn", "logo_size", "model", "focus_area" };
+    static const char *keys[] = { "stitch_distance", "sn", "logo_size", "model", "focus_area" };
     const AVDictionaryEntry *me = av_dict_get(fc->metadata, "param", NULL, 0);
     int fisheye = me && me->value[0], ml = snprintf(meta, sizeof meta, "param=%s\n", me ? me->value : "");
-    for (int k = 1; k < 6; k++)
+    for (int k = 0; k < 5; k++)
         if ((me = av_dict_get(fc->metadata, keys[k], NULL, 0)) && ml < (int)sizeof meta) ml += snprintf(meta + ml, sizeof meta - ml, "%s=%s\n", keys[k], me->value);
     pthread_mutex_lock(&mx); lenses = fisheye ? 4 : 1; pthread_mutex_unlock(&mx);
     const AVCodec *dec = avcodec_find_decoder(vst->codecpar->codec_id);

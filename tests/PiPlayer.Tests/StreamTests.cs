@@ -23,7 +23,7 @@ namespace PiPlayer.Tests
             return port;
         }
 
-        static byte[] Clip() { return File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "media", "clip.flv")); }
+        static byte[] Media(string name) { return File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "media", name)); }
 
         // The test stream with the camera's data in a user-data SEI (the receiver's 16-byte UUID, then the data) before every picture.
         static byte[] WithCameraData(string uuid, byte[] data)
@@ -43,7 +43,7 @@ namespace PiPlayer.Tests
                 zeros = b == 0 ? zeros + 1 : 0;
             }
             nal.WriteByte(0x80);
-            byte[] sei = nal.ToArray(), flv = Clip();
+            byte[] sei = nal.ToArray(), flv = Media("clip.flv");
             var output = new MemoryStream();
             int pos = 13;
             output.Write(flv, 0, pos);
@@ -51,14 +51,16 @@ namespace PiPlayer.Tests
             {
                 int size = flv[pos + 1] << 16 | flv[pos + 2] << 8 | flv[pos + 3];
                 var tag = new MemoryStream();
-                tag.Write(flv, pos + 11, size);
                 if ((flv[pos] & 0x1f) == 9 && (flv[pos + 11] & 0x0f) == 7 && flv[pos + 12] == 1) // an AVC picture: 5 header bytes, then 4-byte NAL lengths
                 {
-                    tag = new MemoryStream();
                     tag.Write(flv, pos + 11, 5);
                     tag.Write(new byte[] { 0, 0, 0, (byte)sei.Length });
                     tag.Write(sei);
                     tag.Write(flv, pos + 16, size - 5);
+                }
+                else
+                {
+                    tag.Write(flv, pos + 11, size);
                 }
                 int length = (int)tag.Length;
                 output.Write(new byte[] { flv[pos], (byte)(length >> 16), (byte)(length >> 8), (byte)length });
@@ -81,7 +83,7 @@ namespace PiPlayer.Tests
                 Url = "http://127.0.0.1:" + port + "/live.flv";
                 mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
                 mListener.Start();
-                flv = flv ?? Clip();
+                flv = flv ?? Media("clip.flv");
                 Task.Run(async () =>
                 {
                     while (mListener.IsListening)
@@ -167,7 +169,7 @@ namespace PiPlayer.Tests
         {
             // The stream's metadata names a stitch parameter (media/fisheye.flv is clip.flv with param, model, sn and
             // stitch_distance in its onMetaData): each frame holds four fisheye lenses side by side.
-            using (var server = new StreamServer(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "media", "fisheye.flv"))))
+            using (var server = new StreamServer(Media("fisheye.flv")))
             using (var host = new TestHost())
             {
                 string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1.5\nscreen\nquit");
@@ -203,7 +205,7 @@ namespace PiPlayer.Tests
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
             // Sends the stream and then keeps the connection open without sending more.
-            byte[] flv = Clip();
+            byte[] flv = Media("clip.flv");
             Task.Run(async () =>
             {
                 HttpListenerContext c = await listener.GetContextAsync();
