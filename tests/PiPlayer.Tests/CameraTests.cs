@@ -48,7 +48,7 @@ namespace PiPlayer.Tests
             using (var host = new TestHost(camera: true))
             {
                 host.Camera.Channel = "pro";
-                host.Camera.SessionTimeout = 1.5;
+                host.Camera.SessionTimeout = 2.5; // heartbeats come every second
                 var online = new List<bool>();
                 Connect(host);
                 Message.AddListener<N_Broadcast_SetOnline>(m => online.Add(false));
