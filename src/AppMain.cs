@@ -96,8 +96,7 @@ public class AppMain : MonoSingleton<AppMain>
         // Per screen type, the dialog's titles and text in its panel, and the download's progress panel that confirm opens.
         for (int i = 0; i < 3; i++)
         {
-            foreach (Component c in new Component[] { update._NewVersionTitle[i], update._CurrentVersionTitle[i], update._Message[i] })
-                c.transform.SetParent(update._ViewObj[i].transform, false);
+            Under(update._ViewObj[i], update._NewVersionTitle[i], update._CurrentVersionTitle[i], update._Message[i]);
             Child("Progress", update._MacUpdateView[i]).AddComponent<Slider>();
             Child("Text", update._MacUpdateView[i]).AddComponent<Text>();
             update._MacUpdateView[i].SetActive(false);
@@ -136,6 +135,31 @@ public class AppMain : MonoSingleton<AppMain>
         drag.localPosition = new Vector3(0, Screen.height / 2f - 20, 0);
         drag.gameObject.AddComponent<Image>().color = Color.clear;
         drag.gameObject.AddComponent<WindowDragObject>();
+        // The bar along the bottom of the page: its buttons, sound, progress and times under the containers that the
+        // auto-hide hides; the previous/next buttons of each screen type under theirs, the 1K layout's shown.
+        Under(player.mSoundObj, player.mSoundToggle, player.mSoundSlider);
+        Under(player.mProcessObj, player.mProgress, player.mBufferProgress, player.mCurrentTime, player.mEndTime);
+        Under(player.mCommonObj, player.mCompareBtn, player.mFlipHorizontalBtn, player.mFlipVerctialBtn, player.mPatrolBtn, player.mGridBtn,
+            player.mSettingBtn, player.mInfoBtn, player.mRotateBtn, player.mViewModeBtn, player.mFullScreenBtn, player.mStopPlayBtn);
+        Under(player.mUIObj, player.mSoundObj.transform, player.mProcessObj.transform, player.mCommonObj.transform, player.mPlayPauseButton);
+        foreach (Component bar in new Component[] { player.mUIObj.transform, player.mControllerViewBg })
+            bar.transform.localPosition = new Vector3(0, 40 - Screen.height / 2f, 0);
+        for (int i = 0; i < player.mPreOrNextObjList.Count; i++)
+        {
+            Under(player.mPreOrNextObjList[i], player.mPreBtn[i], player.mNextBtn[i]);
+            Under(player.mPreOrNextObj, player.mPreOrNextObjList[i].transform);
+            player.mPreOrNextObjList[i].SetActive(i == 0);
+        }
+        // The info panels of each screen type in theirs, at the right edge that they slide in from; the compare
+        // label and name until compare mode; no mask over a Mac title bar.
+        for (int i = 0; i < player.mInfoViewObj.Count; i++)
+        {
+            Under(player.mInfoViewObj[i], player.mPhotoInfoViewObj[i], player.mVideoInfoViewObj[i], player.mLiveInfoViewObj[i]);
+            player.mInfoViewObj[i].transform.localPosition = new Vector3(Screen.width / 2f, 0, 0);
+        }
+        player.mCompareModeBG.SetActive(false);
+        player.mCompareFileName.gameObject.SetActive(false);
+        player.mMacTitleMask.gameObject.SetActive(false);
         // The patrol speed runs from 1 to 10; the window presets are toggles of one group.
         foreach (PlayerSetting setting in player.mSettingViewObj)
         {
@@ -153,8 +177,10 @@ public class AppMain : MonoSingleton<AppMain>
         // The info panels scroll their content back to the top.
         foreach (GameObject scroll in player.mPhotoInfoViewObj.Select(v => v.mScrollViewObj).Concat(player.mVideoInfoViewObj.Select(v => v.mScrollViewObj)))
             scroll.AddComponent<ScrollRect>().content = (RectTransform)Child("Content", scroll).transform;
-        // One compass a screen type, shown by the player for the current one; the retry signs likewise.
+        // One compass a screen type, in the top left corner, shown by the player for the current one; the retry signs likewise.
         player.mCompassObj.ForEach(compass => compass.SetActive(false));
+        Under(player.mCompassParentObj, player.mCompassObj.Select(compass => compass.transform).ToArray());
+        player.mCompassParentObj.transform.localPosition = new Vector3(70 - Screen.width / 2f, Screen.height / 2f - 110, 0);
         player.mRetryObj.ForEach(retry => retry.SetActive(false));
         for (int i = 0; i < 3; i++)
         {
@@ -187,7 +213,8 @@ public class AppMain : MonoSingleton<AppMain>
                 Group(setting.gameObject, "StreamEncodingGroup", setting.mStreamEncodingToggles[j], setting.mStreamEncodingToggles[j + 1]);
             }
             Child("Label", home.mVersionUpdateBtn[i]).AddComponent<LocalizedText>();
-            // The version tip and the new-version button ask the update server.
+            // The version tip and the new-version button ask the update server; they are in the app info of their screen type.
+            Under(home.mAppInfoObjList[i], home.mVersionTip[i].transform, home.mVersionUpdateBtn[i].transform);
             home.mVersionTip[i].AddComponent<Button>().onClick.AddListener(home.ShowUpdatView);
             home.mVersionUpdateBtn[i].AddComponent<Button>().onClick.AddListener(home.ShowUpdatView);
         }
@@ -235,8 +262,14 @@ public class AppMain : MonoSingleton<AppMain>
     {
         GameObject go = Inactive("PIPanoView", null);
         go.AddComponent<PIPanoView>();
+        // Two taps: the view's double tap.
+        TapRecognizer doubleTap = go.AddComponent<TapRecognizer>();
+        doubleTap.RequiredTaps = 2;
+        doubleTap.EventMessageName = "OnDoubleTap";
         GameObject asteroid = Child("EPM_SPHEREASTEROID", go);
         mFileCamera = NewFovController(asteroid, NewCamera(asteroid, "Untagged"));
+        // The drag's pitch and the wheel's pull-back move the controller, which carries the camera.
+        mFileCamera._ControlCamera.transform.SetParent(mFileCamera.transform, false);
         mFileCamera.gameObject.AddComponent<GyroController>();
         GameObject sphere = Child("Sphere", asteroid);
         mFileCompassMesh = sphere.AddComponent<GyroSphere>();
@@ -271,7 +304,9 @@ public class AppMain : MonoSingleton<AppMain>
     {
         GameObject go = Inactive("CameraFovController", parent);
         CameraFovController fov = go.AddComponent<CameraFovController>();
-        fov._ControlCamera = camera;
+        Share(ref fov._ControlCamera, camera);
+        // The narrowest view that the wheel and the double tap zoom to: a field of view, or the flat view's size.
+        fov._MinFov = camera.orthographic ? 1 : 30;
         go.SetActive(true);
         return fov;
     }
@@ -290,6 +325,12 @@ public class AppMain : MonoSingleton<AppMain>
         ToggleGroup group = Child(name, parent).AddComponent<ToggleGroup>();
         foreach (Toggle toggle in toggles)
             toggle.group = group;
+    }
+
+    private static void Under(GameObject parent, params Component[] children)
+    {
+        foreach (Component child in children)
+            child.transform.SetParent(parent.transform, false);
     }
 
     private static GameObject Child(string name, GameObject parent)

@@ -52,6 +52,7 @@ typedef struct Player {
 static Player *g_players[MAXP];
 static pthread_mutex_t g_mu = PTHREAD_MUTEX_INITIALIZER;
 static uintptr_t g_next_id = 0x5a000;
+static void *g_failed_ctx; /* the decode context whose open failure was last reported */
 static pthread_once_t g_once = PTHREAD_ONCE_INIT;
 
 static void init_once(void) { av_log_set_level(AV_LOG_ERROR); avformat_network_init(); }
@@ -312,10 +313,17 @@ EXPORT int MediaPlayer_Create(void **out, const char *url, int timeout_ms, state
         r = E_FAILED;
     }
     /* Failures the caller's retry cannot cure (a local file, no video, no decoder) are also reported through the
-       state callback so the player's error dialog appears; connection failures are left to the retry loop. */
+       state callback so the player's error dialog appears, once: the retries of the same caller (its decode
+       context) fail silently. Connection failures are left to the retry loop. */
     int is_file = p->is_file;
     destroy(p);
-    if (scb && (is_file || (r != E_CANNOT_CONNECT && r != E_NO_MORE_INPUT))) scb(sctx, jsdk, ST_STOPPED, r);
+    if (scb && (is_file || (r != E_CANNOT_CONNECT && r != E_NO_MORE_INPUT))) {
+        pthread_mutex_lock(&g_mu);
+        int again = dctx == g_failed_ctx;
+        g_failed_ctx = dctx;
+        pthread_mutex_unlock(&g_mu);
+        if (!again) scb(sctx, jsdk, ST_STOPPED, r);
+    }
     return r;
 }
 

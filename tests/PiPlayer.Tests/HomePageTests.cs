@@ -24,8 +24,9 @@ namespace PiPlayer.Tests
                 Assert.Contains(Home + "mOpenFileTip[0]  [text \"Ctrl+O\"]", screen);
                 Assert.Contains(Home + "mOpenRtmpInputViewTip[0]  [text \"Ctrl+L\"]", screen);
                 Assert.Contains(Home + "mOpenRecodeViewTip[0]  [text \"Ctrl+R\"]", screen);
-                Assert.Contains(Home + "mVersionTip[0]", screen);
-                Assert.DoesNotContain(Home + "mVersionUpdateBtn[0]", screen);
+                Assert.Contains(Home + "mAppInfoObjList[0]/mVersionTip[0]", screen);
+                Assert.DoesNotContain(Home + "mAppInfoObjList[0]/mVersionUpdateBtn[0]", screen);
+                Assert.DoesNotContain("mVersionTip[1]", screen);
                 Assert.DoesNotContain("UI/PIMainNavView/PlayerView", screen);
             }
         }

@@ -45,8 +45,8 @@ namespace PiPlayer.Tests
             using (var host = new TestHost())
             {
                 string photo = TestMedia.Jpeg(host.DataDir, "exif.jpg", 200, 100, "TestMake");
-                string screen = host.Run("drop " + photo + "\nwait 0.5\nclick " + Player + "mInfoBtn\nwait 0.5\nscreen\nclick " + Player + "mPhotoInfoViewObj[0]/mOpenMapBtn\nclick " + Player + "mPhotoInfoViewObj[0]/mCopyBtn\nquit");
-                const string Info = Player + "mPhotoInfoViewObj[0]/";
+                string screen = host.Run("drop " + photo + "\nwait 0.5\nclick " + Player + "mUIObj/mCommonObj/mInfoBtn\nwait 0.5\nscreen\nclick " + Player + "mInfoViewObj[0]/mPhotoInfoViewObj[0]/mOpenMapBtn\nclick " + Player + "mInfoViewObj[0]/mPhotoInfoViewObj[0]/mCopyBtn\nquit");
+                const string Info = Player + "mInfoViewObj[0]/mPhotoInfoViewObj[0]/";
                 Assert.Contains(Info + "mResolution  [input \"200*100\"]", screen);
                 Assert.Contains(Info + "mMake  [input \"TestMake\"]", screen);
                 Assert.Contains(Info + "mModifyTime  [input \"2024", screen);
@@ -58,15 +58,25 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
-        public void DragTurnsAndWheelZoomsTheFileView()
+        public void DragWheelAndDoubleTapFromTheCentreMoveTheFileView()
         {
             using (var host = new TestHost())
             {
                 string photo = TestMedia.Jpeg(host.DataDir, "turn.jpg", 64, 32);
-                host.Run("drop " + photo + "\nwait 1\nmouse 100 300 down\nwait 0.1\nmouse 200 300\nwait 0.1\nmouse 300 300\nwait 0.1\nmouse 300 300 up\nwheel 2\nwait 0.3\nquit");
+                const string DoubleTap = "mouse 640 360 down\nmouse 640 360 up\nmouse 640 360 down\nmouse 640 360 up\nwait 0.1\n";
+                host.Run("drop " + photo + "\nwait 1\nmouse 640 360 down\nwait 0.1\nmouse 660 372\nwait 0.1\nmouse 760 432\nwait 0.1\nmouse 760 432 up\nmouse 640 360\nwheel -2\nwait 0.3\nquit");
                 PIPanoView view = MonoSingleton<PIPanoView>.Instance;
+                UnityEngine.Camera camera = view.GetComponentInChildren<CameraFovController>(true)._ControlCamera;
                 Assert.NotEqual(0f, view.GetComponentInChildren<GyroSphere>(true).mManualTotalYaw);
-                Assert.NotEqual(90f, view.GetComponentInChildren<CameraFovController>(true)._ControlCamera.fieldOfView);
+                // The vertical part pitches the camera; the wheel's pull-back moves it back from the centre.
+                Assert.InRange(camera.transform.rotation.eulerAngles.x, 1f, 359f);
+                Assert.True(camera.transform.position.z < 0);
+                host.Continue("wheel 2\nwait 0.3\nquit");
+                Assert.InRange(camera.fieldOfView, 30.1f, 89.9f);
+                host.Continue(DoubleTap + "quit");
+                Assert.Equal(30f, camera.fieldOfView);
+                host.Continue(DoubleTap + "quit");
+                Assert.Equal(90f, camera.fieldOfView);
             }
         }
 
@@ -76,8 +86,8 @@ namespace PiPlayer.Tests
             using (var host = new TestHost())
             {
                 string photo = TestMedia.Jpeg(host.DataDir, "north.jpg", 64, 32, heading: "30");
-                string screen = host.Run("drop " + photo + "\nwait 1\nscreen\nmouse 660 360 down\nwait 0.1\nmouse 660 360 up\nwait 0.1\nquit");
-                Assert.Contains(Player + "mCompassObj[0]/mPointerObj", screen);
+                string screen = host.Run("drop " + photo + "\nwait 1\nscreen\nmouse 90 610 down\nwait 0.1\nmouse 90 610 up\nwait 0.1\nquit");
+                Assert.Contains(Player + "mCompassParentObj/mCompassObj[0]/mPointerObj", screen);
                 GyroSphere sphere = MonoSingleton<PIPanoView>.Instance.GetComponentInChildren<GyroSphere>(true);
                 Assert.Equal(-60f, sphere.mManualTotalYaw, 3);
             }
@@ -92,7 +102,7 @@ namespace PiPlayer.Tests
                 string right = TestMedia.Jpeg(host.DataDir, "right.jpg", 64, 32);
                 string bad = Path.Combine(host.DataDir, "bad.jpg");
                 File.WriteAllText(bad, "x");
-                string screen = host.Run("drop " + left + "\nwait 0.8\nclick " + Player + "mCompareBtn\nwait 0.2\ndrop " + right + " 1000 300\nwait 1\nscreen\ndrop " + bad + " 1000 300\nwait 1\nscreen\nquit");
+                string screen = host.Run("drop " + left + "\nwait 0.8\nclick " + Player + "mUIObj/mCommonObj/mCompareBtn\nwait 0.2\ndrop " + right + " 1000 300\nwait 1\nscreen\ndrop " + bad + " 1000 300\nwait 1\nscreen\nquit");
                 string[] parts = screen.Split("\nAppMain\n");
                 Assert.Contains(Player + "mCompareFileName  [text \"right.jpg\"]", parts[1]);
                 Assert.Contains("PIPanoView/CompareSphere", parts[1]);
@@ -108,13 +118,14 @@ namespace PiPlayer.Tests
                 string dir = Directory.CreateDirectory(Path.Combine(host.DataDir, "album")).FullName;
                 string first = TestMedia.Jpeg(dir, "a.jpg", 64, 32);
                 TestMedia.Jpeg(dir, "b.jpg", 64, 32);
-                string screen = host.Run("drop " + first + "\nwait 0.5\nscreen\nclick " + Player + "mNextBtn[0]\nwait 0.5\nscreen\nquit");
+                string screen = host.Run("drop " + first + "\nwait 0.5\nscreen\nclick " + Player + "mPreOrNextObj/mPreOrNextObjList[0]/mNextBtn[0]\nwait 0.5\nscreen\nquit");
                 string[] parts = screen.Split("\nAppMain\n");
-                Assert.DoesNotContain(Player + "mPreBtn[0]", parts[1]);
-                Assert.Contains(Player + "mNextBtn[0]", parts[1]);
+                Assert.DoesNotContain(Player + "mPreOrNextObj/mPreOrNextObjList[0]/mPreBtn[0]", parts[1]);
+                Assert.DoesNotContain("mNextBtn[1]", parts[1]);
+                Assert.Contains(Player + "mPreOrNextObj/mPreOrNextObjList[0]/mNextBtn[0]", parts[1]);
                 Assert.Contains(Player + "mFileName  [text \"b.jpg\"]", parts[2]);
-                Assert.Contains(Player + "mPreBtn[0]", parts[2]);
-                Assert.DoesNotContain(Player + "mNextBtn[0]", parts[2]);
+                Assert.Contains(Player + "mPreOrNextObj/mPreOrNextObjList[0]/mPreBtn[0]", parts[2]);
+                Assert.DoesNotContain(Player + "mPreOrNextObj/mPreOrNextObjList[0]/mNextBtn[0]", parts[2]);
             }
         }
     }

@@ -110,10 +110,10 @@ namespace PiPlayer.Tests
             using (var server = new StreamServer(WithCameraData("streamrx-diydata", diy)))
             using (var host = new TestHost())
             {
-                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1\nclick " + Player + "mInfoBtn\nwait 0.3\nclick " + Player + "mLiveInfoViewObj[0]/mOpenMapBtn\nwait 0.1\nscreen\nclick " + Player + "mStopPlayBtn\nwait 0.5\nquit");
+                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1\nclick " + Player + "mUIObj/mCommonObj/mInfoBtn\nwait 0.3\nclick " + Player + "mInfoViewObj[0]/mLiveInfoViewObj[0]/mOpenMapBtn\nwait 0.1\nscreen\nclick " + Player + "mUIObj/mCommonObj/mStopPlayBtn\nwait 0.5\nquit");
                 Assert.Contains("pano PiPanoView_8k mode EPM_SPHEREASTEROID texture 128x64", screen);
                 Assert.Contains(Player + "mFpsText  [text \"128*64", screen);
-                const string Info = Player + "mLiveInfoViewObj[0]/";
+                const string Info = Player + "mInfoViewObj[0]/mLiveInfoViewObj[0]/";
                 Assert.Contains(Info + "mUrlField  [input \"" + server.Url + "\"]", screen);
                 Assert.Contains(Info + "mResolution  [input \"128*64\"]", screen);
                 Assert.Contains(Info + "mCodeType  [input \"H.264\"]", screen);
@@ -122,7 +122,7 @@ namespace PiPlayer.Tests
                 Assert.Contains(Info + "mUnShake  [input \"" + Singleton<LocalizationConfig>.Instance.GetStringByName("info_stream_unshake_on_fix") + "\"]", screen);
                 Assert.Contains(Info + "mAlt  [input \"408.5 m\"]", screen);
                 Assert.Contains(Info + "mDirectionAngle  [input \"135°\"]", screen);
-                Assert.Contains(Player + "mCompassObj[0]/mPointerObj", screen); // the initial direction, as unshake is fixed
+                Assert.Contains(Player + "mCompassParentObj/mCompassObj[0]/mPointerObj", screen); // the initial direction, as unshake is fixed
                 Assert.Contains("OpenURL https://www.google.com/maps/place/47.3768", screen);
                 Assert.DoesNotContain("UI/PIWaitingView/", screen);
                 Assert.Equal(server.Url, PlayerPrefs.GetString("filePath"));
@@ -137,15 +137,15 @@ namespace PiPlayer.Tests
             using (var host = new TestHost())
             {
                 string open = "key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 2\n";
-                host.Run(open + "set " + Player + "mSoundSlider 0.4\nwait 0.1\nquit");
+                host.Run(open + "set " + Player + "mUIObj/mSoundObj/mSoundSlider 0.4\nwait 0.1\nquit");
                 Assert.Equal(0.4f, MultiFisheyePlayer.mAudioSource.volume, 3);
                 Assert.Equal(0.4f, PlayerPrefs.GetFloat("SoundValue"), 3);
-                host.Restart(open + "set " + Player + "mSoundToggle true\nwait 0.1\nquit");
+                host.Restart(open + "set " + Player + "mUIObj/mSoundObj/mSoundToggle true\nwait 0.1\nquit");
                 Assert.Equal(0, PlayerPrefs.GetInt("toggleValue"));
                 Assert.Equal(0f, MultiFisheyePlayer.mAudioSource.volume);
                 string screen = host.Restart(open + "screen\nquit");
-                Assert.Contains(Player + "mSoundToggle  [toggle on]", screen);
-                Assert.Contains(Player + "mSoundSlider  [slider 0.4]", screen);
+                Assert.Contains(Player + "mUIObj/mSoundObj/mSoundToggle  [toggle on]", screen);
+                Assert.Contains(Player + "mUIObj/mSoundObj/mSoundSlider  [slider 0.4]", screen);
             }
         }
 
@@ -156,7 +156,7 @@ namespace PiPlayer.Tests
             using (var server = new StreamServer(WithCameraData("streamrx-command", new byte[] { 1, 1, 1 })))
             using (var host = new TestHost())
             {
-                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1\nclick " + Player + "mViewModeBtn\nwait 0.4\nclick " + Player + "mFlipHorizontalBtn\nwait 0.2\nscreen\nquit");
+                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1\nclick " + Player + "mUIObj/mCommonObj/mViewModeBtn\nwait 0.4\nclick " + Player + "mUIObj/mCommonObj/mFlipHorizontalBtn\nwait 0.2\nscreen\nquit");
                 Assert.Contains("pano PiPanoView_8k mode EPM_RAWPLANE", screen);
                 Assert.True(MeshController.Instance._FlipX);
                 Assert.True(MonoSingleton<AppMain>.Instance.mHorizontalFlip);

@@ -13,7 +13,7 @@ namespace PiPlayer.Tests
     {
         const string Home = "UI/PIMainNavView/HomePageView/";
         const string View = "UI/PIUpdateVersionView/";
-        const string Check = "click " + Home + "mVersionTip[0]\nwait 1\nscreen\n";
+        const string Check = "click " + Home + "mAppInfoObjList[0]/mVersionTip[0]\nwait 1\nscreen\n";
 
         static string Text(string key, params object[] args) { return string.Format(Singleton<LocalizationConfig>.Instance.GetStringByName(key), args); }
 
@@ -35,7 +35,7 @@ namespace PiPlayer.Tests
                 Assert.Contains(View + "_ViewObj[0]/_NewVersionTitle[0]  [text \"" + Text("update_tips_new_title", "9.9.9") + "\"]", screen);
                 Assert.Contains(View + "_ViewObj[0]/_CurrentVersionTitle[0]  [text \"" + Text("update_tips_cur_title", Application.version) + "\"]", screen);
                 Assert.Contains(View + "_ViewObj[0]/_Message[0]  [text \"PiPlayer 9.9.9\"]", screen);
-                Assert.Contains(Home + "mVersionUpdateBtn[0]/Label  [text \"" + Text("update_new_version_btn", "9.9.9") + "\"]", screen);
+                Assert.Contains(Home + "mAppInfoObjList[0]/mVersionUpdateBtn[0]/Label  [text \"" + Text("update_new_version_btn", "9.9.9") + "\"]", screen);
             }
         }
 
@@ -52,7 +52,7 @@ namespace PiPlayer.Tests
                     if (body != null) File.WriteAllText(reply, body);
                     string screen = host.Continue(Check);
                     Assert.DoesNotContain(View, screen);
-                    Assert.DoesNotContain(Home + "mVersionUpdateBtn[0]", screen);
+                    Assert.DoesNotContain(Home + "mAppInfoObjList[0]/mVersionUpdateBtn[0]", screen);
                 }
                 Assert.Equal(3, host.Server.Requests.Count(r => r.StartsWith("GET")));
             }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -15,11 +16,11 @@ namespace PiPlayer.Tests
         {
             using (var host = new TestHost())
             {
-                string screen = host.Run("drop " + Clip + "\nwait 1\nclick " + Player + "mInfoBtn\nwait 0.6\nscreen\nquit");
+                string screen = host.Run("drop " + Clip + "\nwait 1\nclick " + Player + "mUIObj/mCommonObj/mInfoBtn\nwait 0.6\nscreen\nquit");
                 Assert.Contains("pano PIPanoView mode EPM_SPHEREASTEROID texture 128x64", screen);
                 Assert.Contains(Player + "mFpsText  [text \"128*64", screen);
-                Assert.Contains(Player + "mEndTime  [text \"00:02\"]", screen);
-                const string Info = Player + "mVideoInfoViewObj[0]/";
+                Assert.Contains(Player + "mUIObj/mProcessObj/mEndTime  [text \"00:02\"]", screen);
+                const string Info = Player + "mInfoViewObj[0]/mVideoInfoViewObj[0]/";
                 Assert.Contains(Info + "mDuration  [input \"00:00:02\"]", screen);
                 Assert.Contains(Info + "mFps  [input \"10.00 fps\"]", screen);
                 Assert.Contains(Info + "mCodeType  [input \"H.264\"]", screen);
@@ -34,14 +35,14 @@ namespace PiPlayer.Tests
         {
             using (var host = new TestHost())
             {
-                string screen = host.Run("drop " + Clip + "\nwait 0.5\nclick " + Player + "mPlayPauseButton\nwait 0.5\nscreen\nwait 0.5\nscreen\nset " + Player + "mProgress 0.3\nwait 0.3\nscreen\nkey Space\nwait 0.6\nscreen\nquit");
+                string screen = host.Run("drop " + Clip + "\nwait 0.5\nclick " + Player + "mUIObj/mPlayPauseButton\nwait 0.5\nscreen\nwait 0.5\nscreen\nset " + Player + "mUIObj/mProcessObj/mProgress 0.3\nwait 0.3\nscreen\nkey Space\nwait 0.6\nscreen\nquit");
                 string[] parts = screen.Split("\nAppMain\n");
-                string paused = Between(parts[1], Player + "mProgress ");
-                Assert.Equal(paused, Between(parts[2], Player + "mProgress "));
-                string seeked = Between(parts[3], Player + "mProgress ");
+                string paused = Between(parts[1], Player + "mUIObj/mProcessObj/mProgress ");
+                Assert.Equal(paused, Between(parts[2], Player + "mUIObj/mProcessObj/mProgress "));
+                string seeked = Between(parts[3], Player + "mUIObj/mProcessObj/mProgress ");
                 Assert.Contains("slider 0.3", seeked);
                 // Space plays again.
-                Assert.NotEqual(seeked, Between(parts[4], Player + "mProgress "));
+                Assert.NotEqual(seeked, Between(parts[4], Player + "mUIObj/mProcessObj/mProgress "));
             }
         }
 
@@ -54,7 +55,7 @@ namespace PiPlayer.Tests
                     PlayerPrefs.SetString("SetVideoLoop", loop ? "true" : "false");
                     string screen = host.Run("drop " + Clip + "\nwait 3\nscreen\nquit");
                     Assert.Contains("OnFinishedPlaying mVideoLoop:" + loop, screen);
-                    Assert.Equal(loop, !screen.Contains(Player + "mCurrentTime  [text \"00:02\"]"));
+                    Assert.Equal(loop, !screen.Contains(Player + "mUIObj/mProcessObj/mCurrentTime  [text \"00:02\"]"));
                 }
         }
 
@@ -63,8 +64,10 @@ namespace PiPlayer.Tests
         {
             using (var host = new TestHost())
             {
-                string screen = host.Run("drop " + Path.Combine(host.DataDir, "gone.mp4") + "\nwait 0.5\nscreen\nclick UI/PIChoiceMessageView/_BlueButton[0]\nwait 0.5\nscreen\nquit");
+                string screen = host.Run("drop " + Path.Combine(host.DataDir, "gone.mp4") + "\nwait 2.5\nscreen\nclick UI/PIChoiceMessageView/_BlueButton[0]\nwait 0.5\nscreen\nquit");
                 string[] parts = screen.Split("\nAppMain\n");
+                // The player's retries of the open, one a second, do not show the dialog again.
+                Assert.Single(parts[0].Split("Hardware Decoder error").Skip(1));
                 Assert.Contains("UI/PIChoiceMessageView/_Title", parts[1]);
                 Assert.Contains("UI/PIMainNavView/HomePageView\n", parts[2]);
                 Assert.DoesNotContain("UI/PIChoiceMessageView", parts[2]);
@@ -94,9 +97,9 @@ namespace PiPlayer.Tests
                 string dir = Directory.CreateDirectory(Path.Combine(host.DataDir, "films")).FullName;
                 File.Copy(Clip, Path.Combine(dir, "a.mp4"));
                 File.Copy(Clip, Path.Combine(dir, "b.mp4"));
-                string screen = host.Run("drop " + Path.Combine(dir, "a.mp4") + "\nwait 0.8\nclick " + Player + "mNextBtn[0]\nwait 0.8\nscreen\nquit");
+                string screen = host.Run("drop " + Path.Combine(dir, "a.mp4") + "\nwait 0.8\nclick " + Player + "mPreOrNextObj/mPreOrNextObjList[0]/mNextBtn[0]\nwait 0.8\nscreen\nquit");
                 Assert.Contains(Player + "mFileName  [text \"b.mp4\"]", screen);
-                Assert.Contains(Player + "mPreBtn[0]", screen);
+                Assert.Contains(Player + "mPreOrNextObj/mPreOrNextObjList[0]/mPreBtn[0]", screen);
                 Assert.Contains("pano PIPanoView mode EPM_SPHEREASTEROID texture 128x64", screen);
             }
         }
