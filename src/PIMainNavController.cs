@@ -14,7 +14,7 @@ using HardwareInterface;
 /// </summary>
 public class PIMainNavController : Controller
 {
-    private Results _Rsp;
+    private Results _Rsp = new Results();
     private string devIP;
 
     protected override void Start()
@@ -31,6 +31,9 @@ public class PIMainNavController : Controller
         Message.AddListener<C2C_Show_PlayerView>(OnShowPlayerView);
         //显示主页面
         Message.AddListener<C2C_Show_HomePageView>(OnShowHomePageView);
+        //扫码连接相机
+        Message.AddListener<C2C_QRCodeConnectCam>(OnConnectCammer);
+        Message.AddListener<C2C_OpenConnectionView>(OnOpenConnectionView);
     }
     protected override void OnDisable()
     {
@@ -41,6 +44,9 @@ public class PIMainNavController : Controller
         Message.RemoveListener<C2C_Show_PlayerView>(OnShowPlayerView);
         //显示主页面
         Message.RemoveListener<C2C_Show_HomePageView>(OnShowHomePageView);
+        //扫码连接相机
+        Message.RemoveListener<C2C_QRCodeConnectCam>(OnConnectCammer);
+        Message.RemoveListener<C2C_OpenConnectionView>(OnOpenConnectionView);
     }
 
     private void OnPlayFile(C2C_Show_Player msg)
@@ -87,6 +93,13 @@ public class PIMainNavController : Controller
         Simple_Msg.Send<C2C_OpenConnectionView>();
         Bool_Base_Msg.Send<V2V_ShowHideSwitchBar>(true);
         MonoSingleton<HardwareInterfaceManager>.Instance._IsRQCodeConnectCammer = true;
+    }
+
+    // The connection view is missing; its step: address the selected camera and ask it for a session.
+    private void OnOpenConnectionView(C2C_OpenConnectionView msg)
+    {
+        OSCAPI.OSCApiUtility.mInstance.SetUrl(PI8895Network.mInstance._SelectedDevice.ip);
+        MonoSingleton<HardwareInterfaceManager>.Instance.Req_Command(ENUM_COMMAND_DEF.REQ_CONNECT_DEVICE);
     }
 
     public bool IsCorrectIP(string ip)

@@ -230,6 +230,12 @@ namespace OSCAPI
                     ATrace.Log("AsyncSendHttp WWW error:" + w.error);
 
                     _IsSend = true;
+                    // A heartbeat that fails while online: the camera is gone.
+                    if (formdata != null && formdata.ContainsValue("camera._getHeart") && MonoSingleton<HardwareInterfaceManager>.Instance.IsOnline())
+                    {
+                        UNDLTool.getInstance().CancelDownload();
+                        MonoSingleton<HardwareInterfaceManager>.Instance.SetOnline(false, true);
+                    }
                 }
             }
             else

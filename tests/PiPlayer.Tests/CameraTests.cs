@@ -20,14 +20,10 @@ namespace PiPlayer.Tests
         static string Text(string key) { return Singleton<LocalizationConfig>.Instance.GetStringByName(key); }
         static HardwareInterfaceManager Manager { get { return MonoSingleton<HardwareInterfaceManager>.Instance; } }
 
-        // Boots the program, selects the camera at 127.0.0.1 and asks for a session.
+        // Boots the program, whose start asks the camera named by PIPLAYER_CAMERA for a session.
         static void Connect(TestHost host)
         {
             host.Boot();
-            host.Continue("wait 0.1\n");
-            PI8895Network.mInstance._SelectedDevice = new OSCAPI.Camera.searchDevice.Results { ip = "127.0.0.1", deviceName = "Pi Camera" };
-            OSCApiUtility.mInstance.SetUrl("127.0.0.1");
-            Manager.Req_Command(ENUM_COMMAND_DEF.REQ_CONNECT_DEVICE);
             WaitFor(host, () => Manager.IsOnline() || host.Camera.Commands.Count > 0);
             host.Continue("wait 0.2\n");
         }
@@ -43,7 +39,7 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
-        public void StartSessionSetsTheSessionFirmwareAndChannelAndTheHeartbeatKeepsIt()
+        public void StartSessionSetsTheSessionFirmwareAndChannelAndTheHeartbeatKeepsItUntilTheCameraStops()
         {
             using (var host = new TestHost(camera: true))
             {
@@ -64,6 +60,12 @@ namespace PiPlayer.Tests
                 Assert.Equal("SID_0001", host.Camera.SessionId);
                 Assert.True(Manager.IsOnline());
                 Assert.Empty(online);
+                // The camera goes away: the next heartbeat fails and takes the program offline once.
+                host.Camera.Dispose();
+                WaitFor(host, () => !Manager.IsOnline());
+                host.Continue("wait 1.5\n");
+                Assert.False(Manager.IsOnline());
+                Assert.Single(online);
             }
         }
 

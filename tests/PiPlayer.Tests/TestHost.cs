@@ -16,9 +16,10 @@ namespace PiPlayer.Tests
         public string DataDir { get; }
         // The stand-in update server, when asked for; the program is pointed at it, else at a closed local port.
         public UpdateServer.UpdateServer Server { get; }
-        // The stand-in camera, when asked for; the program reaches it at 127.0.0.1 on its port.
+        // The stand-in camera, when asked for; the program's start connects to it at 127.0.0.1 on its port (PIPLAYER_CAMERA).
         public global::PiPlayer.Camera.CameraServer Camera { get; }
         readonly string mOldUpdateUrl = Environment.GetEnvironmentVariable("PIPLAYER_UPDATE_URL");
+        readonly string mOldCamera = Environment.GetEnvironmentVariable("PIPLAYER_CAMERA");
 
         public TestHost(bool updateServer = false, bool camera = false)
         {
@@ -31,6 +32,7 @@ namespace PiPlayer.Tests
                 Camera = new global::PiPlayer.Camera.CameraServer(FreePort(), Path.Combine(DataDir, "camera"));
                 OSCAPI.OSCApiUtility._Port = Camera.Port;
             }
+            Environment.SetEnvironmentVariable("PIPLAYER_CAMERA", camera ? "pi:127.0.0.1:Pi Camera" : null);
             if (updateServer)
             {
                 port = FreePort();
@@ -98,6 +100,7 @@ namespace PiPlayer.Tests
             Server?.Dispose();
             Camera?.Dispose();
             Environment.SetEnvironmentVariable("PIPLAYER_UPDATE_URL", mOldUpdateUrl);
+            Environment.SetEnvironmentVariable("PIPLAYER_CAMERA", mOldCamera);
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
         }
     }
