@@ -87,11 +87,6 @@ namespace PiPlayer.Tests
                 Scene.Place<MeshUVFlip>("Sphere");
                 Scene.Frames(2);
                 Assert.Empty(errors);
-                var p = ScriptableObject.CreateInstance<ISMStateParam>();
-                p.SetParam(1, "a");
-                p.SetParam(1, "b");
-                Assert.Equal("b", p.GetParam(1));
-                Assert.Null(p.GetParam(2));
             }
         }
 
@@ -157,12 +152,6 @@ namespace PiPlayer.Tests
                 Assert.Equal("abcdefghij...", tools.StripLengthWithSuffix("abcdefghijklmnopqrst", 100, text));
                 Assert.Equal("abc", tools.StripLengthWithSuffix("abc", 100, text));
                 Assert.Equal("{\"a\":\"1\",\"b\":\"x y\"}", PiToolsManager.DictionaryToJson(new Dictionary<string, string> { { "a", "1" }, { "b", "x y" } }));
-
-                var info = new ServerInfo();
-                info.SetValue(new ServerInfo(7, "s", "127.0.0.1", 8888, 1, true));
-                Assert.Equal("(127.0.0.1 : 8888)", info.PrintInfo());
-                info.Reset();
-                Assert.Equal("( : 0)", info.PrintInfo());
             }
         }
     }

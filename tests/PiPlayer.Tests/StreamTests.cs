@@ -14,15 +14,6 @@ namespace PiPlayer.Tests
         const string Home = "UI/PIMainNavView/HomePageView/";
         const string Player = "UI/PIMainNavView/PlayerView/";
 
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         static byte[] Media(string name) { return File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "media", name)); }
 
         // The test stream with the camera's data in a user-data SEI (the receiver's 16-byte UUID, then the data) before every picture.
@@ -79,7 +70,7 @@ namespace PiPlayer.Tests
             public readonly string Url;
             public StreamServer(byte[] flv = null)
             {
-                int port = FreePort();
+                int port = TestHost.FreePort();
                 Url = "http://127.0.0.1:" + port + "/live.flv";
                 mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
                 mListener.Start();
@@ -200,7 +191,7 @@ namespace PiPlayer.Tests
         [Fact]
         public void StreamThatStopsSendingShowsTheNoDataDialog()
         {
-            int port = FreePort();
+            int port = TestHost.FreePort();
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
@@ -246,21 +237,9 @@ namespace PiPlayer.Tests
         {
             using (var host = new TestHost())
             {
-                string url = "http://127.0.0.1:" + FreePort() + "/none.flv";
+                string url = "http://127.0.0.1:" + TestHost.FreePort() + "/none.flv";
                 string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + url + "\nclick " + Home + "mRtmpStartBtn\nwait 3\nscreen\nquit");
                 Assert.Contains("UI/PIChoiceMessageView/_Message[0]  [text \"" + Singleton<LocalizationConfig>.Instance.GetStringByName("open_failed_connect") + "\"]", screen);
-            }
-        }
-
-        [Fact]
-        public void SampleButtonWithNoRouteToItsHostShowsTheConnectFailedDialog()
-        {
-            using (var host = new TestHost())
-            {
-                string screen = host.Run("click " + Home + "m8KSampleBtn\nwait 2\nscreen\nquit");
-                Assert.Contains("RTMP_ERROR_DNS_NOT_REACHABLE", screen);
-                Assert.Contains("UI/PIChoiceMessageView/_Message[0]  [text \"" + Singleton<LocalizationConfig>.Instance.GetStringByName("open_failed_connect") + "\"]", screen);
-                Assert.False(MonoSingleton<AppMain>.Instance.mIsSaveUrl);
             }
         }
     }

@@ -41,7 +41,7 @@ namespace PiPlayer.Tests
             ResetStatics();
         }
 
-        static int FreePort()
+        internal static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
