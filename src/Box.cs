@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Text;
 
@@ -31,7 +30,7 @@ public class Box
 	/// </summary>
 	public void ReadHeader(BinaryReader br)
 	{
-		mOffset = br.BaseStream.CanSeek ? br.BaseStream.Position : 0;
+		mOffset = br.BaseStream.Position;
 		Size = ReadUInt32BE(br);
 		Type = Encoding.ASCII.GetString(ReadExactly(br, 4));
 		headerLength = 8;
@@ -40,7 +39,7 @@ public class Box
 			Size = ReadUInt64BE(br);
 			headerLength += 8;
 		}
-		else if (Size == 0 && br.BaseStream.CanSeek)
+		else if (Size == 0)
 		{
 			Size = (ulong)(br.BaseStream.Length - mOffset);
 		}
@@ -58,23 +57,10 @@ public class Box
 		if (Size <= header)
 			return;
 		Stream s = br.BaseStream;
-		if (s.CanSeek)
-		{
-			long end = s.Length;
-			if (Size - header < (ulong)(end - s.Position))
-				end = s.Position + (long)(Size - header);
-			s.Position = end;
-		}
-		else
-		{
-			for (ulong left = Size - header; left > 0;)
-			{
-				int n = br.ReadBytes((int)Math.Min(left, 81920UL)).Length;
-				if (n == 0)
-					break;
-				left -= (ulong)n;
-			}
-		}
+		long end = s.Length;
+		if (Size - header < (ulong)(end - s.Position))
+			end = s.Position + (long)(Size - header);
+		s.Position = end;
 	}
 
 	public void Copy(Box box)

@@ -54,11 +54,6 @@ public static class ObjectExtension
 
 public static class ActionExtension
 {
-    public static void Excute(this Action a)
-    {
-        if (a != null) a();
-    }
-
     public static void Excute<T>(this Action<T> a, T arg)
     {
         if (a != null) a(arg);

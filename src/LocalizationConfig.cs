@@ -19,7 +19,6 @@ public class LocalizationConfig : Singleton<LocalizationConfig>
     public const string PREFS_KEY = "languageToggleIndex";
     public const int LANGUAGE_SYSTEM = 999;
     public const int LANGUAGE_CHINESE = 0;
-    public const int LANGUAGE_ENGLISH = 1;
 
     private Dictionary<string, string[]> mStrings;      // key -> { zh, en }
 

@@ -1,25 +1,18 @@
-using System.Collections.Generic;
 using System.IO;
 
 /// <summary>
-/// Opens an MP4 file, lists its top-level boxes and reads moov/udta (maker, model, firmware/SN).
+/// Opens an MP4 file, walks its top-level boxes and reads moov/udta (maker, model, firmware/SN).
 /// </summary>
 public class Mp4File
 {
-	public string FilePath;
-	public long FileSize;
-	public List<Box> Boxs = new List<Box>();
 	public UdtaBox Udta;// moov/udta, null when absent
 
 	public void Open(string path)
 	{
-		FilePath = path;
-		Boxs.Clear();
 		Udta = null;
 		using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 		using (BinaryReader br = new BinaryReader(fs))
 		{
-			FileSize = fs.Length;
 			try
 			{
 				while (fs.Length - fs.Position >= 8)
@@ -34,7 +27,6 @@ public class Mp4File
 						ReadMoov(br, box);
 					else
 						box.ReadContent(br);
-					Boxs.Add(box);
 					fs.Position = NextPosition(fs, start, box.Size);
 				}
 			}

@@ -9,29 +9,15 @@ using UnityEngine;
 /// </summary>
 public static class ZipUtility
 {
-    /// <summary>Optional hooks around each entry and at the end of Zip.</summary>
+    /// <summary>The type of the callback field PIPlayerService passes; it is never set.</summary>
     public abstract class ZipCallback
     {
-        /// <summary>Return false to leave the entry out.</summary>
-        public virtual bool OnPreZip(string entryName)
-        {
-            return true;
-        }
-
-        public virtual void OnPostZip(string entryName)
-        {
-        }
-
-        public virtual void OnFinished(bool result)
-        {
-        }
     }
 
     /// <summary>
     /// Writes outputPathName (replacing an existing file) holding every given file and folder.
     /// Returns false, and logs the reason, when the list is empty, a path does not exist or writing
-    /// fails. System.IO.Compression cannot encrypt, so a non-empty password also fails; the
-    /// program's callers pass null.
+    /// fails. password and cb are not used: the program's one caller passes neither.
     /// </summary>
     public static bool Zip(string[] fileOrDirectoryArray, string outputPathName, string password, ZipCallback cb)
     {
@@ -39,10 +25,6 @@ public static class ZipUtility
         if (fileOrDirectoryArray == null || fileOrDirectoryArray.Length == 0 || string.IsNullOrEmpty(outputPathName))
         {
             Debug.LogError("ZipUtility.Zip: nothing to zip or no output path");
-        }
-        else if (!string.IsNullOrEmpty(password))
-        {
-            Debug.LogError("ZipUtility.Zip: password-protected archives are not supported");
         }
         else
         {
@@ -61,11 +43,11 @@ public static class ZipUtility
                     {
                         if (Directory.Exists(path))
                         {
-                            AddDirectory(archive, path, "", output, cb);
+                            AddDirectory(archive, path, "", output);
                         }
                         else if (File.Exists(path))
                         {
-                            AddFile(archive, path, "", output, cb);
+                            AddFile(archive, path, "", output);
                         }
                         else
                         {
@@ -84,51 +66,30 @@ public static class ZipUtility
                 }
             }
         }
-        if (cb != null)
-        {
-            cb.OnFinished(result);
-        }
         return result;
     }
 
-    private static void AddFile(ZipArchive archive, string file, string parentPath, string output, ZipCallback cb)
+    private static void AddFile(ZipArchive archive, string file, string parentPath, string output)
     {
         // The archive being written may sit inside a zipped folder: leave it out.
         if (string.Equals(Path.GetFullPath(file), output, StringComparison.Ordinal))
         {
             return;
         }
-        string entryName = parentPath + Path.GetFileName(file);
-        if (cb != null && !cb.OnPreZip(entryName))
-        {
-            return;
-        }
-        archive.CreateEntryFromFile(file, entryName);
-        if (cb != null)
-        {
-            cb.OnPostZip(entryName);
-        }
+        archive.CreateEntryFromFile(file, parentPath + Path.GetFileName(file));
     }
 
-    private static void AddDirectory(ZipArchive archive, string folder, string parentPath, string output, ZipCallback cb)
+    private static void AddDirectory(ZipArchive archive, string folder, string parentPath, string output)
     {
         string entryName = parentPath + Path.GetFileName(Path.TrimEndingDirectorySeparator(folder)) + "/";
-        if (cb != null && !cb.OnPreZip(entryName))
-        {
-            return;
-        }
         archive.CreateEntry(entryName);
-        if (cb != null)
-        {
-            cb.OnPostZip(entryName);
-        }
         foreach (string file in Directory.GetFiles(folder))
         {
-            AddFile(archive, file, entryName, output, cb);
+            AddFile(archive, file, entryName, output);
         }
         foreach (string sub in Directory.GetDirectories(folder))
         {
-            AddDirectory(archive, sub, entryName, output, cb);
+            AddDirectory(archive, sub, entryName, output);
         }
     }
 }

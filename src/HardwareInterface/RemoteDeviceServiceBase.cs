@@ -266,7 +266,7 @@ namespace HardwareInterface
         }
         protected void ProcessPackage(RawCmdType rawMsg, object data)
         {
-            if (Raw2CmdDic.ContainsKey(rawMsg) && Def2CmdDic.ContainsKey(Raw2CmdDic[rawMsg]))
+            if (Raw2CmdDic.ContainsKey(rawMsg))
             {
                 ENUM_COMMAND_DEF cmd = Raw2CmdDic[rawMsg];
                 Def2CmdDic[cmd].ProcessRsp(data);
