@@ -53,8 +53,8 @@ public class TipSlider : Slider
 
     public override void OnDrag(PointerEventData eventData)
     {
-        OnTimeCompute();
         base.OnDrag(eventData);
+        OnTimeCompute();
     }
 
 

@@ -190,6 +190,8 @@ namespace PiPlayer.Tests
                 Assert.True(tip.GetFocusStatus());
                 Assert.Equal("01:00", tip._TipValue.text);
                 Assert.Equal("01:00", tip._ValueFrom.text);
+                Scene.Mouse(665, 360);
+                Assert.Equal("01:30", tip._TipValue.text);
                 Scene.Mouse(640, 600);
                 Assert.True(tip._Tip.activeSelf);
                 Scene.Mouse(640, 600, false);
