@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -54,34 +55,28 @@ namespace UnityEngine
         public static string UnEscapeURL(string s) => s == null ? null : Uri.UnescapeDataString(s.Replace('+', ' '));
     }
 
+    // Fields alone make a urlencoded body; with binary data, a multipart one.
     public class WWWForm
     {
-        readonly List<(string name, byte[] value, string fileName, string mime)> parts = new List<(string, byte[], string, string)>();
-        bool multipart;
-        readonly string boundary = "----UnityStandIn" + Guid.NewGuid().ToString("N");
-        public void AddField(string fieldName, string value) => AddField(fieldName, value, Encoding.UTF8);
-        public void AddField(string fieldName, string value, Encoding e) => parts.Add((fieldName, (e ?? Encoding.UTF8).GetBytes(value ?? ""), null, null));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
+        readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+        readonly MultipartFormDataContent multipart = new MultipartFormDataContent("----UnityStandIn" + Guid.NewGuid().ToString("N"));
+        bool hasBinary;
+        public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); multipart.Add(new StringContent(value ?? ""), fieldName); }
         public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
-        { multipart = true; parts.Add((fieldName, contents ?? Array.Empty<byte>(), fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream")); }
-        public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = multipart ? "multipart/form-data; boundary=\"" + boundary + "\"" : "application/x-www-form-urlencoded" };
+        {
+            hasBinary = true;
+            var part = new ByteArrayContent(contents ?? Array.Empty<byte>());
+            part.Headers.ContentType = new MediaTypeHeaderValue(mimeType ?? "application/octet-stream");
+            multipart.Add(part, fieldName, fileName ?? fieldName + ".dat");
+        }
+        HttpContent Content => hasBinary ? multipart : new FormUrlEncodedContent(fields);
+        public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = Content.Headers.ContentType.ToString() };
         public byte[] data
         {
             get
             {
                 var ms = new MemoryStream();
-                void W(string s) { var b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); }
-                for (int i = 0; i < parts.Count; i++)
-                {
-                    var p = parts[i];
-                    if (!multipart) { W((i > 0 ? "&" : "") + Uri.EscapeDataString(p.name) + "=" + Uri.EscapeDataString(Encoding.UTF8.GetString(p.value))); continue; }
-                    W("--" + boundary + "\r\n");
-                    if (p.fileName == null) W("Content-Type: text/plain; charset=\"utf-8\"\r\nContent-Disposition: form-data; name=\"" + p.name + "\"\r\n\r\n");
-                    else W("Content-Disposition: form-data; name=\"" + p.name + "\"; filename=\"" + p.fileName + "\"\r\nContent-Type: " + p.mime + "\r\n\r\n");
-                    ms.Write(p.value, 0, p.value.Length);
-                    W("\r\n");
-                }
-                if (multipart) W("--" + boundary + "--\r\n");
+                Content.CopyTo(ms, null, default);
                 return ms.ToArray();
             }
         }

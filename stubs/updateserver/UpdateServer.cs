@@ -7,6 +7,8 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Microsoft.AspNetCore.WebUtilities;
+using Microsoft.Net.Http.Headers;
 
 namespace PiPlayer.UpdateServer
 {
@@ -84,9 +86,11 @@ namespace PiPlayer.UpdateServer
             }
             else if (req.HttpMethod == "POST" && path.EndsWith("/uploadlog"))
             {
+                // Read here, so that the reader's awaits complete at once instead of waiting for a pool thread.
                 var body = new MemoryStream();
                 req.InputStream.CopyTo(body);
-                (string file, byte[] data) = FilePart(body.ToArray(), req.ContentType);
+                body.Position = 0;
+                (string file, byte[] data) = FilePart(body, req.ContentType);
                 if (file == null) { Send(ctx, Encoding.UTF8.GetBytes("{\"status\":1,\"message\":\"no file\"}"), "application/json"); return; }
                 Directory.CreateDirectory(UploadDir);
                 string name = DateTime.Now.ToString("yyyyMMdd-HHmmss-fff") + "-" + Path.GetFileName(file);
@@ -121,43 +125,18 @@ namespace PiPlayer.UpdateServer
         }
 
         // The first part of a multipart/form-data body that carries a filename.
-        static (string, byte[]) FilePart(byte[] body, string contentType)
+        static (string, byte[]) FilePart(Stream body, string contentType)
         {
-            Match m = Regex.Match(contentType ?? "", "boundary=\"?([^\";]+)\"?");
-            if (!m.Success) return (null, null);
-            byte[] delim = Encoding.ASCII.GetBytes("--" + m.Groups[1].Value);
-            int at = IndexOf(body, delim, 0);
-            while (at >= 0)
+            var reader = new MultipartReader(HeaderUtilities.RemoveQuotes(MediaTypeHeaderValue.Parse(contentType).Boundary).Value, body);
+            for (MultipartSection section; (section = reader.ReadNextSectionAsync().Result) != null;)
             {
-                int start = at + delim.Length + 2;
-                int next = IndexOf(body, delim, start);
-                if (next < 0) break;
-                int headEnd = IndexOf(body, Encoding.ASCII.GetBytes("\r\n\r\n"), start);
-                if (headEnd > 0 && headEnd < next)
-                {
-                    Match fn = Regex.Match(Encoding.UTF8.GetString(body, start, headEnd - start), "filename=\"([^\"]*)\"");
-                    if (fn.Success)
-                    {
-                        int dataStart = headEnd + 4;
-                        byte[] data = new byte[next - 2 - dataStart];
-                        Array.Copy(body, dataStart, data, 0, data.Length);
-                        return (fn.Groups[1].Value, data);
-                    }
-                }
-                at = next;
+                FileMultipartSection file = section.AsFileSection();
+                if (file == null) continue;
+                var data = new MemoryStream();
+                file.FileStream.CopyTo(data);
+                return (file.FileName, data.ToArray());
             }
             return (null, null);
-        }
-
-        static int IndexOf(byte[] hay, byte[] needle, int from)
-        {
-            for (int i = from; i <= hay.Length - needle.Length; i++)
-            {
-                int j = 0;
-                while (j < needle.Length && hay[i + j] == needle[j]) j++;
-                if (j == needle.Length) return i;
-            }
-            return -1;
         }
 
         public void Dispose()
