@@ -13,7 +13,7 @@ using Microsoft.Net.Http.Headers;
 namespace PiPlayer.UpdateServer
 {
     // Serves from a folder holding one installer whose name carries its version (PiPlayer_1.2.0.exe):
-    //   GET  .../update?version=V&...  the reply computed from the installer (update when V differs);
+    //   GET  .../update?version=V&...  the reply computed from the installer (update when its version is newer than V);
     //        a file reply.json in the folder is sent as is instead (empty: an empty body);
     //   GET  /download/NAME[?slow]     the installer (slow: 16 KB every 50 ms);
     //   POST .../uploadlog             multipart upload; the file part is kept in FOLDER/uploads.
@@ -64,9 +64,10 @@ namespace PiPlayer.UpdateServer
                 string reply = "{\"status\":0,\"message\":\"ok\",\"data\":{\"update\":false}}";
                 if (installer != null)
                 {
-                    string version = Regex.Match(Path.GetFileName(installer), @"_(\d+(\.\d+)*)\.[^.]+$").Groups[1].Value;
+                    string version = Regex.Match(Path.GetFileName(installer), @"_(\d+(\.\d+)+)\.[^.]+$").Groups[1].Value;
                     string name = Path.GetFileName(installer);
-                    reply = "{\"status\":0,\"message\":\"ok\",\"data\":{\"update\":" + (version != req.QueryString["version"] ? "true" : "false")
+                    Version.TryParse(req.QueryString["version"], out Version asked);
+                    reply = "{\"status\":0,\"message\":\"ok\",\"data\":{\"update\":" + (new Version(version) > asked ? "true" : "false")
                         + ",\"version\":\"" + version + "\",\"desc\":\"PiPlayer " + version + "\",\"size\":" + new FileInfo(installer).Length
                         + ",\"md5\":\"" + Md5(installer) + "\",\"url\":\"http://" + req.Url.Authority + "/download/" + Uri.EscapeDataString(name) + "\"}}";
                 }
@@ -107,7 +108,7 @@ namespace PiPlayer.UpdateServer
         string Installer()
         {
             foreach (string f in Directory.GetFiles(Folder))
-                if (Regex.IsMatch(Path.GetFileName(f), @"_\d+(\.\d+)*\.[^.]+$")) return f;
+                if (Regex.IsMatch(Path.GetFileName(f), @"_\d+(\.\d+)+\.[^.]+$")) return f;
             return null;
         }
 

@@ -40,21 +40,23 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
-        public void SameVersionErrorStatusOrEmptyReplyShowNothing()
+        public void OlderOrSameVersionErrorStatusOrEmptyReplyShowNothing()
         {
             using (var host = new TestHost(true))
             {
-                Installer(host, Application.version);
+                string older = Installer(host, "0.9.9");
                 host.Boot();
                 string reply = Path.Combine(host.Server.Folder, "reply.json");
-                foreach (string body in new[] { null, "{\"status\":1,\"message\":\"bad request\",\"data\":{}}", "" })
+                // An older installer, one of the running version, an error status, an empty reply.
+                foreach (string body in new[] { null, null, "{\"status\":1,\"message\":\"bad request\",\"data\":{}}", "" })
                 {
                     if (body != null) File.WriteAllText(reply, body);
                     string screen = host.Continue(Check);
                     Assert.DoesNotContain(View, screen);
                     Assert.DoesNotContain(Home + "mVersionUpdateBtn[0]", screen);
+                    if (File.Exists(older)) { File.Delete(older); Installer(host, Application.version); }
                 }
-                Assert.Equal(3, host.Server.Requests.Count(r => r.StartsWith("GET")));
+                Assert.Equal(4, host.Server.Requests.Count(r => r.StartsWith("GET")));
             }
         }
 
