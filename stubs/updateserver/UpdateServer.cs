@@ -64,7 +64,7 @@ namespace PiPlayer.UpdateServer
                 string reply = "{\"status\":0,\"message\":\"ok\",\"data\":{\"update\":false}}";
                 if (installer != null)
                 {
-                    string version = Regex.Match(Path.GetFileName(installer), @"_(\d+(\.\d+)+)\.[^.]+$").Groups[1].Value;
+                    string version = InstallerName.Match(Path.GetFileName(installer)).Groups[1].Value;
                     string name = Path.GetFileName(installer);
                     Version.TryParse(req.QueryString["version"], out Version asked);
                     reply = "{\"status\":0,\"message\":\"ok\",\"data\":{\"update\":" + (new Version(version) > asked ? "true" : "false")
@@ -104,11 +104,14 @@ namespace PiPlayer.UpdateServer
             }
         }
 
+        // An installer's name carries its version (at least major.minor) before the extension.
+        static readonly Regex InstallerName = new Regex(@"_(\d+(\.\d+)+)\.[^.]+$");
+
         // The one file of the folder named NAME_VERSION.EXT.
         string Installer()
         {
             foreach (string f in Directory.GetFiles(Folder))
-                if (Regex.IsMatch(Path.GetFileName(f), @"_\d+(\.\d+)+\.[^.]+$")) return f;
+                if (InstallerName.IsMatch(Path.GetFileName(f))) return f;
             return null;
         }
 
