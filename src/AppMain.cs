@@ -157,6 +157,12 @@ public class AppMain : MonoSingleton<AppMain>
             Under(player.mInfoViewObj[i], player.mPhotoInfoViewObj[i], player.mVideoInfoViewObj[i], player.mLiveInfoViewObj[i]);
             player.mInfoViewObj[i].transform.localPosition = new Vector3(Screen.width / 2f, 0, 0);
         }
+        // The file name along the top, below the drag strip, from the left edge that the compass pushes it off; the
+        // frame rate beside it, under its left end.
+        player.mFileName.rectTransform.sizeDelta = new Vector2(900, 30);
+        player.mFileName.transform.localPosition = new Vector3(470 - Screen.width / 2f, Screen.height / 2f - 60, 0);
+        player.mFpsText.rectTransform.sizeDelta = new Vector2(300, 30);
+        player.mFpsText.transform.localPosition = new Vector3(170 - Screen.width / 2f, Screen.height / 2f - 90, 0);
         player.mCompareModeBG.SetActive(false);
         player.mCompareFileName.gameObject.SetActive(false);
         player.mMacTitleMask.gameObject.SetActive(false);

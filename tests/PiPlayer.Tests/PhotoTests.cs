@@ -64,7 +64,7 @@ namespace PiPlayer.Tests
             {
                 string photo = TestMedia.Jpeg(host.DataDir, "turn.jpg", 64, 32);
                 const string DoubleTap = "mouse 640 360 down\nmouse 640 360 up\nmouse 640 360 down\nmouse 640 360 up\nwait 0.1\n";
-                host.Run("drop " + photo + "\nwait 1\nmouse 640 360 down\nwait 0.1\nmouse 660 372\nwait 0.1\nmouse 760 432\nwait 0.1\nmouse 760 432 up\nmouse 640 360\nwheel -2\nwait 0.3\nquit");
+                host.Run("drop " + photo + "\nwait 1\nmouse 640 360 down\nwait 0.1\nmouse 740 372\nwait 0.1\nmouse 840 432\nwait 0.1\nmouse 840 432 up\nmouse 640 360\nwheel -2\nwait 0.3\nquit");
                 PIPanoView view = MonoSingleton<PIPanoView>.Instance;
                 UnityEngine.Camera camera = view.GetComponentInChildren<CameraFovController>(true)._ControlCamera;
                 Assert.NotEqual(0f, view.GetComponentInChildren<GyroSphere>(true).mManualTotalYaw);

@@ -123,8 +123,8 @@ namespace PiPlayer.Tests
                 Directory.CreateDirectory(crashes);
                 File.WriteAllText(Path.Combine(crashes, "crash.dmp"), "dump");
                 host.Boot();
-                // Frames without the console, which quits at the end of its input.
-                for (int i = 0; i < 50 && Directory.Exists(crashes); i++) { Engine.RunFrame(); Thread.Sleep(10); }
+                // Frames without the console, which quits at the end of its input, until the folder goes or 5 s pass.
+                for (DateTime end = DateTime.Now.AddSeconds(5); DateTime.Now < end && Directory.Exists(crashes); ) { Engine.RunFrame(); Thread.Sleep(10); }
                 Assert.False(Directory.Exists(crashes));
                 Debug.LogException(new InvalidOperationException("boom"));
                 host.Continue("quit\n");
