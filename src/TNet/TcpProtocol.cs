@@ -45,6 +45,8 @@ namespace TNet
 		#region 收包缓存
 		private TBuffer mReceiveBuffer;
 		private byte[] mTemp = new byte[bufferSize];
+		// The socket whose receive loop runs: OnReceive starts each next receive into mTemp itself.
+		private Socket mReceivingSocket;
 		private int mExpected = 0;
 		private int mOffset = 0;
 		private bool mNoDelay = false;
@@ -365,7 +367,7 @@ namespace TNet
 				{
 					mOut.Enqueue(buffer);
 
-					if (mOut.Count < 1)
+					if (mOut.Count > 1)
 					{
 						Debug.LogWarning("The out Quene Count is larger than 1 : " + mOut.Count + " !");
 						return;
@@ -455,8 +457,9 @@ namespace TNet
 				Disconnect();
 				this.mSocket = socket;
 			}
-			if (mSocket != null && mSocket.Connected)
+			if (mSocket != null && mSocket.Connected && mReceivingSocket != mSocket)
 			{
+				mReceivingSocket = mSocket;
 				stage = Stage.Connected;
 				lastReceivedTime = DateTime.Now.Ticks / 10000;
 

@@ -67,7 +67,12 @@ namespace PiPlayer.Tests
                 Assert.True(Until(() => tcp.isConnected));
                 Assert.Equal(new[] { "connect CONNECT_SUCCESS" }, events);
 
+                // A packet larger than the socket buffers stays in flight while the next three are sent.
+                string big = new string('x', 16 << 20);
+                tcp.BeginSend().Write(big);
+                tcp.EndSend();
                 for (int i = 0; i < 3; i++) { tcp.BeginSend().Write("p" + i); tcp.EndSend(); }
+                Assert.Equal(big, ReadPacket(peer));
                 for (int i = 0; i < 3; i++) Assert.Equal("p" + i, ReadPacket(peer));
                 Thread.Sleep(200);
                 Assert.Equal(0, peer.Available);
