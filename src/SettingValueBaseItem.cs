@@ -8,7 +8,7 @@ public class SettingValueBaseItem : MonoBehaviour
     public LocalizedText _Title;
     public Button _MainBtn;
     protected string _RepresentativeValue;
-    public static SettingItemBase.SettingItemData _ParentData;
+    protected SettingItemBase.SettingItemData _ParentData;
     protected virtual void Start()
     {
         Refresh();

@@ -28,8 +28,7 @@ public class SettingValueSwitchItem : SettingValueBaseItem
 			_Title.SetLocalizationName((string)objs[0]);
 		}
 		base._RepresentativeValue = (string)objs[1];
-		// Static field, so all items share it and the last SetData call wins.
-		SettingValueBaseItem._ParentData = (SettingItemBase.SettingItemData)objs[2];
+		base._ParentData = (SettingItemBase.SettingItemData)objs[2];
 	}
 
 	public bool GetToggleOnOff()
@@ -53,7 +52,12 @@ public class SettingValueSwitchItem : SettingValueBaseItem
 		{
 			_Check.SetSwitchState(0);
 		}
+		// The base handler stores and sends the value of the new state, the first value for off and
+		// the second for on; this item's own value is put back for SetValue.
+		string value = base._RepresentativeValue;
+		base._RepresentativeValue = base._ParentData._ValueList[GetToggleOnOff() ? 1 : 0];
 		base.OnMainClick();
+		base._RepresentativeValue = value;
 	}
 
 	protected override void OnCmdValueChange(CmdValueChangeMsg msg)

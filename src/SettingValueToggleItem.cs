@@ -49,7 +49,7 @@ public class SettingValueToggleItem : SettingValueBaseItem
 			_Title.SetLocalizationName((string)objs[0]);
 		}
 		base._RepresentativeValue = (string)objs[1];
-		SettingValueBaseItem._ParentData = (SettingItemBase.SettingItemData)objs[2];
+		base._ParentData = (SettingItemBase.SettingItemData)objs[2];
 	}
 
 	public bool GetToggleOnOff()

@@ -66,7 +66,10 @@ namespace HardwareInterface
             {
                 return;
             }
-            Deinit();
+            if (_RemoteDeviceService)
+            {
+                Deinit();
+            }
             foreach (RemoteServiceInterface item in _RomoteDeviceServiceArr)
             {
                 if (item.gameObject.name == name)
@@ -282,7 +285,7 @@ namespace HardwareInterface
             }
             try
             {
-                System.IO.File.Move(from, to);
+                System.IO.File.Copy(from, to);
             }
             catch (Exception ex)
             {

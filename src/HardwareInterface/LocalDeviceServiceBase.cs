@@ -72,7 +72,7 @@ namespace HardwareInterface
             }
             else
             {
-                return SELECT_MEDIAPATH;
+                return Path.Combine(SELECT_MEDIAPATH, file);
             }
 
         }
@@ -200,7 +200,7 @@ namespace HardwareInterface
                             file.setSelected(false);
                             file.setLocation(fileList[i].FullName);
                             file.setVisibleOnMobile(true);
-                            if (fileList[i].FullName.Contains(".jpg") || fileList[i].FullName.Contains(".png") || fileList[i].FullName.Contains(".jpeg"))
+                            if (fileList[i].FullName.ToLower().Contains(".jpg") || fileList[i].FullName.ToLower().Contains(".png") || fileList[i].FullName.ToLower().Contains(".jpeg"))
                             {
                                 int height;
                                 int width;
@@ -388,7 +388,7 @@ namespace HardwareInterface
                             offset = fs.Position + offset + fs.ReadByte() - 2;
                         }
                     }
-                    if ((offset + 1) >= fs.Length)//prevent file error
+                    if (fs.Position >= fs.Length || (offset + 1) >= fs.Length)//prevent file error: a read past the end of a cut-off file
                     {
                         fs.Close();
                         return _nOK;

@@ -1095,8 +1095,11 @@ namespace HardwareInterface
                     return;
                 }
 
-                // The trace Unity passed in is replaced by the stack captured here.
-                stackTrace = StackTraceUtility.ExtractStackTrace();
+                // The trace Unity passed in is kept; the stack captured here stands in only when it is empty.
+                if (string.IsNullOrEmpty(stackTrace))
+                {
+                    stackTrace = StackTraceUtility.ExtractStackTrace();
+                }
 
                 mLogTime = DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss");
                 switch (type)

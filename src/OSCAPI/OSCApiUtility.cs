@@ -244,12 +244,12 @@ namespace OSCAPI
                 {
                     RspCommand w_response = Deserialize<RspCommand>(w.text);
 
-                    if(w_response.id != "camera._getHeart")
+                    if(w_response != null && w_response.id != "camera._getHeart")
                     {
                         Debug.LogFormat("收到消息，ID：{0} 状态：{1}", w_response.id, w_response.state);
                     } 
 
-                    if (w_response.state == "done" ||
+                    if (w_response == null || w_response.state == "done" ||
                            w_response.state == "error" )
                     {
                         _IsSend = true;

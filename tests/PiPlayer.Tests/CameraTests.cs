@@ -113,6 +113,9 @@ namespace PiPlayer.Tests
                 Manager.Req_Command(ENUM_COMMAND_DEF.REQ_STOP_VIDEO_STREAM);
                 WaitFor(host, () => !host.Camera.Previewing);
                 Assert.False(host.Camera.Previewing);
+                // The reply to the switch into RTSP streaming leaves only the RTSP mode on.
+                new RSP_SET_RTSP_MODE_CMD().ProcessRsp(null);
+                Assert.Equal((0, 0, 1), (device.GetValueByCmd<int>(ENUM_COMMAND_DEF.REQ_SET_PHOTO_MODE), device.GetValueByCmd<int>(ENUM_COMMAND_DEF.REQ_SET_VIDEO_MODE), device.GetValueByCmd<int>(ENUM_COMMAND_DEF.REQ_SET_RTSP_MODE)));
             }
         }
 
@@ -202,6 +205,28 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
+        public void EachSwitchRowSendsItsOwnSettingOnThenOff()
+        {
+            using (var host = new TestHost())
+            {
+                host.Boot();
+                host.Continue("wait 0.1\n");
+                var sent = new List<string>();
+                Message.AddListener<CmdValueChangeMsg>(m => sent.Add(m._DeviceCmd + "=" + m._Value));
+                // Two switch rows of one page, each given its own setting as its row does.
+                foreach (var (name, cmd) in new[] { ("KeyTone", ENUM_COMMAND_DEF.REQ_SET_KEYTONE), ("Mute", ENUM_COMMAND_DEF.REQ_SET_MUTE) })
+                {
+                    var data = new SettingItemBase.SettingItemData { _DeviceOperationCmd = cmd, _ValueList = new List<string> { "off", "on" }, _ValueLocalizationTextList = new List<string> { "off", "on" } };
+                    var row = new GameObject(name);
+                    row.transform.SetParent(GameObject.Find("UI").transform, false);
+                    row.AddComponent<SettingValueSwitchItem>().SetData("off", "off", data);
+                }
+                host.Continue("wait 0.1\nclick UI/KeyTone/_MainBtn\nclick UI/KeyTone/_MainBtn\n");
+                Assert.Equal(new[] { "REQ_SET_KEYTONE=on", "REQ_SET_KEYTONE=off" }, sent);
+            }
+        }
+
+        [Fact]
         public void CameraFilesAreListedDownloadedWithThumbnailsAndDeletedWithTheLocalCopy()
         {
             using (var host = new TestHost(camera: true))
@@ -265,6 +290,9 @@ namespace PiPlayer.Tests
                 Assert.Equal(new[] { "200102_030405.jpg", "200101_000000.mp4" }, local.GetFiles().Select(f => f.getName()));
                 File.Delete(Path.Combine(media, "200101_000000.mp4"));
                 Assert.Single(local.CheckLocalFiles());
+                // A picture cut off inside its headers is listed without a size.
+                File.WriteAllBytes(Path.Combine(media, "200104_000000.jpg"), File.ReadAllBytes(Path.Combine(media, "200102_030405.jpg")).Take(5).ToArray());
+                Assert.Equal((0, 0), local.CheckLocalFiles().Where(f => f.getName() == "200104_000000.jpg").Select(f => (f.getWidth(), f.getHeight())).Single());
             }
         }
     }

@@ -112,6 +112,8 @@ namespace PiPlayer.Tests
             }
         }
 
+        static void Boom() { throw new InvalidOperationException("boom"); }
+
         [Fact]
         public void CrashFolderIsUploadedAtStartAndTheLogAtQuit()
         {
@@ -126,7 +128,7 @@ namespace PiPlayer.Tests
                 // Frames without the console, which quits at the end of its input, until the folder goes or 5 s pass.
                 for (DateTime end = DateTime.Now.AddSeconds(5); DateTime.Now < end && Directory.Exists(crashes); ) { Engine.RunFrame(); Thread.Sleep(10); }
                 Assert.False(Directory.Exists(crashes));
-                Debug.LogException(new InvalidOperationException("boom"));
+                try { Boom(); } catch (InvalidOperationException e) { Debug.LogException(e); }
                 host.Continue("quit\n");
 
                 string[] zips = Directory.GetFiles(host.Server.UploadDir).OrderBy(f => f).ToArray();
@@ -139,7 +141,8 @@ namespace PiPlayer.Tests
                     ZipArchiveEntry log = quit.Entries.Single(e => e.FullName.EndsWith(".txt"));
                     string text = new StreamReader(log.Open()).ReadToEnd();
                     Assert.Contains("Exception: InvalidOperationException: boom", text);
-                    Assert.Contains("stack trace: ", text);
+                    // The trace is the exception's own, where it was thrown.
+                    Assert.Contains(nameof(Boom), text.Substring(text.IndexOf("stack trace: ")));
                 }
             }
         }

@@ -72,7 +72,7 @@ namespace OSCAPI.Camera
         public class errorStruct
         {
             public string code;
-            public float message;
+            public string message;
         }
         public errorStruct error;
 

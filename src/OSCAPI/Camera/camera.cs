@@ -125,7 +125,7 @@ namespace OSCAPI.Camera {
         [System.Serializable]
         public class Results
         {
-            public string[] fielUrls;
+            public string[] fileUrls;
         }
 
         //=========error===============
