@@ -126,11 +126,11 @@ public class DecoderManager : MonoSingleton<DecoderManager>
     }
 
     /// <summary>
-    /// This does not stop the current decoder; it only replaces _CurrentDecoder and calls the new
-    /// decoder's Init.
+    /// Stops first so the old decoder's Deinit runs before the file decoder's Init.
     /// </summary>
     public void StartVideoFileDecoder()
     {
+        StopDecoder();
         StartDecoder(ENUMDECODERSTATE.EDS_STREAM_FROM_FILE, _CurrentVideoFileHardware);
     }
 
@@ -193,6 +193,7 @@ public class DecoderManager : MonoSingleton<DecoderManager>
 
     public void StartPhotoFileDecoder()
     {
+        StopDecoder();
         StartDecoder(ENUMDECODERSTATE.EDS_PHOTO_FILE, true);
     }
 

@@ -104,6 +104,7 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
         }
 
         UNJniDecoder.MediaPlayer_Stop(outPlayer);
+        if (mHandle.IsAllocated) mHandle.Free();
         _FirstFrameReady = false;
         mLastHeight = 0;
         mLastWidth = 0;
@@ -145,7 +146,8 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
     public void Load(string url, bool autoPlay = true)
     {
         _FirstFrameReady = false;
-        // Only one connect attempt runs at a time; a Load while one is pending is ignored.
+        // Only one connect attempt runs at a time; a Load while one is pending, or while the player
+        // it made runs, is ignored. Deinit, or an attempt that gives up, lets the next Load start.
         if (_TryingCoroutine == null)
         {
             _TryingCoroutine = MonoSingleton<TimerManager>.Instance.StartCoroutine(TryStartStream(url));
@@ -164,7 +166,9 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
             double timeOut = 5000;
 
             // Passes this object as the callback context; CB_Decode recovers it from pContext.
-            GCHandle handle = GCHandle.Alloc(this);
+            // One handle serves every attempt until Deinit frees it.
+            if (!mHandle.IsAllocated) mHandle = GCHandle.Alloc(this);
+            GCHandle handle = mHandle;
             ret = UNJniDecoder.MediaPlayer_Create(out outPlayer,url, (int)timeOut, _state, IntPtr.Zero, _decode, GCHandle.ToIntPtr(handle));
             Debug.LogError("TryStartStream RET:" + ret + "____url:" + url);
             // Up to 8 retries, one second apart. The player is recreated only when the native
@@ -188,6 +192,8 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
                 else if (retrytime == 0)
                 {
                     mErrorCode = (int)PIRecErrorCode.PI_REC_ERR_FAILED;
+                    // Nothing is pending any more, so a later Load may try again.
+                    _TryingCoroutine = null;
                     break;
                 }
             }
@@ -258,6 +264,8 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
                 DecodeYUV_YV();
             else if (mFrameType == 3)
                 DecodeYUV_NV();
+            // One entry is dropped per uploaded frame, so the queue holds only the frames pending.
+            mListFrame.Dequeue();
         }
     }
 
@@ -283,14 +291,14 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
         BinaryReader _bin = new BinaryReader(new MemoryStream(mFrameData));
         byte[] dataY = _bin.ReadBytes(mWidth * mHeight);
         byte[] dataUV = _bin.ReadBytes((mFrameData.Length - mWidth * mHeight));
-        // Allocated once and reused for every frame. Deinit clears them, so a new stream gets
-        // fresh buffers.
-        if (this.dataU == null)
+        // Allocated once and reused for every frame of one size. Deinit clears them, so a new
+        // stream gets fresh buffers, and a new frame size gets buffers to match.
+        if (this.dataU == null || this.dataU.Length != (mWidth * mHeight) / 4)
         {
             this.dataU = new byte[(mWidth * mHeight) / 4];
         }
 
-        if (this.dataV == null)
+        if (this.dataV == null || this.dataV.Length != (mWidth * mHeight) / 4)
         {
             this.dataV = new byte[(mWidth * mHeight) / 4];
         }
@@ -518,6 +526,8 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
     /// </summary>
     static int mErrorCode;
     Coroutine _TryingCoroutine;
+    // The callback context handed to the native player; Deinit frees it once the player is stopped.
+    GCHandle mHandle;
     private byte[] mFrameData;
     bool isFirstFrame;
     Queue<byte[]> mListFrame = new Queue<byte[]>();
@@ -548,8 +558,13 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
         {
             piplayer.mFrameCount++;
 
-            // Size is taken from the first frame only, until Deinit resets it.
-            if (piplayer.mWidth == 0 || piplayer.mHeight == 0)
+            // The size follows the frames. A stream that changes resolution gets a buffer of the
+            // new size before the new size is set, so the frame is never copied past its end.
+            if (piplayer.mFrameData != null && piplayer.mFrameData.Length != width * height * 3 / 2)
+            {
+                piplayer.mFrameData = new byte[width * height * 3 / 2];
+            }
+            if (piplayer.mWidth != width || piplayer.mHeight != height)
             {
                 piplayer.mWidth = width;
                 piplayer.mHeight = height;

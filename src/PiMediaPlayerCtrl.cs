@@ -104,6 +104,8 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 
 	int state = (int)PIRecState.PI_REC_STATE_NOT_READY;
 	System.IntPtr outPlayer = System.IntPtr.Zero;
+	// The callback context handed to the native player; Deinit frees it once the player is stopped.
+	GCHandle mHandle;
 	CrudeElapsedTimer _ClickTimer = null;
 
 	public override DecoderManager.ENUMDECODERSTATE _DecoderState    {
@@ -125,6 +127,7 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 	{
 		base.Deinit();
 		UNJniDecoder.MediaPlayer_Stop(outPlayer);
+		if(mHandle.IsAllocated) mHandle.Free();
 		ATrace.Log("PiMediaPlayerCtrl Deinit");
 
 
@@ -215,6 +218,7 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 			// CB_Decode turns its context back into this instance with GCHandle.FromIntPtr, so
 			// this handle must refer to this object.
 			GCHandle handle = GCHandle.Alloc(this);
+			mHandle = handle;
 			Debug.Log("TryStartStream mUseHardDecode:" + MonoSingleton<AppMain>.Instance.mUseHardDecode.ToString());
 
 			ret = UNJniDecoder.MediaPlayer_Create(out outPlayer, url, timeOut, _state, pContext, _decode, _audioDecode, _streamLastPts, _getSeiData, System.IntPtr.Zero, (System.IntPtr)handle, false, 0, false, false); 
@@ -357,8 +361,13 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 				Debug.Log("MediaPlayer_Seek mIsSeeking end");
 			}
 
-			// The size is taken from the first frame only; later frames reuse it.
-			if(mViedWall.mWidth == 0 || mViedWall.mHeight == 0)
+			// The size follows the frames. A stream that changes resolution gets a buffer of the new
+			// size before the new size is set, so the frame is never copied past the buffer's end.
+			if(mViedWall.mFrameData != null && mViedWall.mFrameData.Length != width * height * 3 / 2)
+			{
+				mViedWall.mFrameData = new byte[width * height * 3 / 2];
+			}
+			if(mViedWall.mWidth != width || mViedWall.mHeight != height)
 			{
 				mViedWall.mWidth = width;
 				mViedWall.mHeight = height;
@@ -421,11 +430,11 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 		// The remainder is U,V byte pairs: width*height/2 bytes give width*height/4 samples per
 		// plane.
 		byte[] uvPack = reader.ReadBytes(mFrameData.Length - mWidth * mHeight);
-		if(dataU == null)
+		if(dataU == null || dataU.Length != mWidth * mHeight / 4)
 		{
 			dataU = new byte[mWidth * mHeight / 4];
 		}
-		if(dataV == null)
+		if(dataV == null || dataV.Length != mWidth * mHeight / 4)
 		{
 			dataV = new byte[mWidth * mHeight / 4];
 		}

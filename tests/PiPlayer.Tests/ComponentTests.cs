@@ -110,6 +110,22 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
+        public void TestPanelPlaysASecondPathInPlaceOfTheFirst()
+        {
+            using (var host = new TestHost())
+            {
+                string clip = Path.Combine(System.AppContext.BaseDirectory, "media", "clip.mp4");
+                string second = Path.Combine(host.DataDir, "second.mp4");
+                File.Copy(clip, second);
+                host.Boot();
+                Scene.Place<TestPlayVideo>("TestPlayVideo");
+                const string P = "TestPlayVideo/";
+                host.Continue("set " + P + "mVideoPathInput " + clip + "\nclick " + P + "mStartPlaye\nwait 1\nset " + P + "mVideoPathInput " + second + "\nclick " + P + "mStartPlaye\nwait 1\nclick " + P + "mStopPlay\nquit");
+                Assert.Contains("file://" + second, MonoSingleton<PiToolsManager>.Instance.ReadLinkData());
+            }
+        }
+
+        [Fact]
         public void HelpersConvertTrimAndHandleFiles()
         {
             using (var host = new TestHost())

@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using UnityEngine;
 using Xunit;
 
@@ -75,18 +77,45 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
+        public void PausedVideoTakesAFrameOfANewSize()
+        {
+            using (var host = new TestHost())
+            {
+                host.Run("drop " + Clip + "\nwait 1\nclick " + Player + "mUIObj/mPlayPauseButton\nwait 0.5\nquit");
+                // The player hands over a frame twice the size, as a stream that changes resolution does.
+                Decode(PiMediaPlayerCtrl.CB_Decode, DecoderManager.Instance.GetCurrentPlayerDecoder(), 256, 128);
+                string screen = host.Continue("wait 0.3\nscreen\nquit");
+                Assert.Contains("pano PIPanoView mode EPM_SPHEREASTEROID texture 256x128", screen);
+            }
+        }
+
+        [Fact]
         public void CompareDecoderPlaysAVideoOnTheSamePlayer()
         {
             using (var host = new TestHost())
             {
                 host.Boot();
+                // A load whose file is missing gives up after its retries; the next load plays.
+                MonoSingleton<PiCompareDecoder>.Instance.Load("file://" + Path.Combine(host.DataDir, "gone.mp4"));
+                host.Continue("wait 9.5\nquit");
                 MonoSingleton<PiCompareDecoder>.Instance.Load("file://" + Clip);
                 host.Continue("wait 1\nquit");
                 Texture y = MonoSingleton<PIPanoView>.Instance.GetComponentInChildren<MeshRenderer>(true).sharedMaterial.GetTexture("_MainTex");
                 Assert.Equal(128, y.width);
                 Assert.Equal(64, y.height);
                 Assert.Equal(2000, MonoSingleton<PiCompareDecoder>.Instance.GetDuration());
+                Decode(PiCompareDecoder.CB_Decode, MonoSingleton<PiCompareDecoder>.Instance, 256, 128);
+                Assert.Equal(256, MonoSingleton<PiCompareDecoder>.Instance.GetWidth());
             }
+        }
+
+        // Calls a decoder's frame callback as the native player does, with an I420 frame of the given size.
+        static void Decode(UNJniDecoder.decodeCallBack callback, object decoder, int width, int height)
+        {
+            GCHandle context = GCHandle.Alloc(decoder);
+            IntPtr frame = Marshal.AllocHGlobal(width * height * 3 / 2);
+            try { callback(GCHandle.ToIntPtr(context), 0, frame, 0, width, height, 0, 0); }
+            finally { Marshal.FreeHGlobal(frame); context.Free(); }
         }
 
         [Fact]
