@@ -60,6 +60,13 @@ public class CameraFovController : CameraControllerBase
                 
                 _ControlCamera.fieldOfView -= gesture.Delta * _Sensitive;
                 _ControlCamera.fieldOfView = Mathf.Clamp(_ControlCamera.fieldOfView, _MinFov, _MaxFov);
+                // ReturnViewAngle reads mCurrentScale and the camera's z, so both follow the zoom
+                // as the wheel leaves them: a narrower view than 90 puts the camera at the centre.
+                mCurrentScale = _ControlCamera.fieldOfView;
+                if (mCurrentScale < 90)
+                {
+                    this.transform.position = new Vector3(0, 0f, 0f);
+                }
             }
         }
     }
@@ -96,6 +103,12 @@ public class CameraFovController : CameraControllerBase
                 {
                     mIsScale = true;
                     _ControlCamera.fieldOfView = _MinFov;                   
+                }
+                // As for the pinch: the scale and the camera's place follow the new view.
+                mCurrentScale = _ControlCamera.fieldOfView;
+                if (mCurrentScale < 90)
+                {
+                    this.transform.position = new Vector3(0, 0f, 0f);
                 }
             }
         }

@@ -115,6 +115,10 @@ public class MakePano : MonoBehaviour {
                 obj.transform.SetParent(transform, false);
                 obj.layer = LayerMask.NameToLayer("MakePano");
             }
+            // A logo made before the lens meshes goes after them, so children 0 to 3 stay the lenses.
+            if (mLogoObj != null) {
+                mLogoObj.transform.SetAsLastSibling();
+            }
 		}
 
 		transform.GetChild (1).gameObject.SetActive (!mIsStitched);
@@ -321,6 +325,8 @@ public class MakePano : MonoBehaviour {
 			if (!mf.mesh) {
 				mf.mesh = new Mesh ();
 			}
+			// The old triangles may name vertices the new logo lacks, so the old mesh is cleared first.
+			mf.mesh.Clear ();
 			mf.mesh.vertices = vertices;
 			mf.mesh.uv = uv;
 			mf.mesh.triangles = triangles;

@@ -4,6 +4,7 @@ using AOT;
 using System.Collections.Generic;
 using System;
 using System.Text;
+using System.Globalization;
 using _Script;
 
 [RequireComponent(typeof(AudioSource))]
@@ -123,11 +124,23 @@ public class MultiFisheyePlayer : MonoBehaviour
         }
     }
 
+    // Native code keeps calling these, so statics hold the delegates for the program's life and the
+    // collector never frees them.
+    static readonly OnReveiverParamDelegate sOnReveiverParam = OnReveiverParam;
+    static readonly OnCreateTextureDelegate sOnCreateTexture = OnCreateTexture;
+    static readonly OnAudioConfigDelegate sOnAudioConfig = OnAudioConfig;
+    static readonly OnWatermarkDelegate sOnWatermark = OnWatermark;
+    static readonly OnStitchDistanceCallback sOnStitchDistance = OnStitchDistance;
+    static readonly OnStreamEndCallback sOnStreamEnd = OnStreamEnd;
+    static readonly OnLogDelegate sOnLog = OnLog;
+    static readonly OnCommandCallback sOnCommand = OnCommand;
+    static readonly OnGetDiyDataCallback sOnGetDiyData = OnGetDiyData;
+
     static void InitPlay()
     {
-        Init(mUrl, mBufferTime, mTryHWDecode, OnReveiverParam, OnCreateTexture, OnAudioConfig, OnWatermark, OnStitchDistance, OnStreamEnd, OnLog);
-        SetOnCommandCallback(OnCommand);
-        SetDiyDataCallback(OnGetDiyData);
+        Init(mUrl, mBufferTime, mTryHWDecode, sOnReveiverParam, sOnCreateTexture, sOnAudioConfig, sOnWatermark, sOnStitchDistance, sOnStreamEnd, sOnLog);
+        SetOnCommandCallback(sOnCommand);
+        SetDiyDataCallback(sOnGetDiyData);
     }
 
     public static string GetCurrentVideoCodeType()
@@ -260,6 +273,7 @@ public class MultiFisheyePlayer : MonoBehaviour
     }
     void OnDestroy()
     {
+        AudioSettings.OnAudioConfigurationChanged -= OnAudioConfigurationChanged;
         StopReceiverStream();
     }
 
@@ -542,7 +556,7 @@ public class MultiFisheyePlayer : MonoBehaviour
                 }
                 else if (item.StartsWith("stitch_distance="))
                 {
-                    Single.TryParse(item.Substring(item.IndexOf("=") + 1), out stitchDistance);
+                    Single.TryParse(item.Substring(item.IndexOf("=") + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out stitchDistance);
                 }
                 else if (item.StartsWith("sn="))
                 {
@@ -550,7 +564,7 @@ public class MultiFisheyePlayer : MonoBehaviour
                 }
                 else if (item.StartsWith("logo_size="))
                 {
-                    Single.TryParse(item.Substring(item.IndexOf("=") + 1), out logoSize);
+                    Single.TryParse(item.Substring(item.IndexOf("=") + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out logoSize);
                 }
                 else if (item.StartsWith("model="))
                 {

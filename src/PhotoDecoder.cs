@@ -86,6 +86,8 @@ public class PhotoDecoder : DecoderBase
             byte[] bytes = new byte[fileStream.Length];
             // 读取文件
             fileStream.Read(bytes, 0, (int)fileStream.Length);
+            // The bytes are read, so the file is let go rather than held open while it is shown.
+            fileStream.Dispose();
             // 4x4 is only an initial size; LoadImage resizes the texture to the decoded image.
             Texture2D texture = new Texture2D(4, 4, TextureFormat.RGBA32, false);
             texture.LoadImage(bytes);
@@ -136,6 +138,7 @@ public class PhotoDecoder : DecoderBase
         catch (System.Exception e)
         {
             _SuccessLoad = false;
+            if (!fileStream.IsNull()) fileStream.Dispose();
             ATrace.LogError("onLoadFailed:" + e);
             C2C_OnHardwareError onHardwareError = new C2C_OnHardwareError();
             if (PiPlayerService.mInstance.mIsCompareMode)

@@ -1942,6 +1942,7 @@ public class PlayerView : UIView
             if (_CurrentTexture.width < 10 || _CurrentTexture.width > SystemInfo.maxTextureSize)
             {
                 Message.Send<C2C_OnHardwareError>(new C2C_OnHardwareError() { errorCode = 10001});
+                return;
             }
             mCompareModeBG.SetActive(false);
             mCompareFileName.gameObject.SetActive(mFileName.IsActive());

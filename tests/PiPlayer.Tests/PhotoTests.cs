@@ -21,6 +21,8 @@ namespace PiPlayer.Tests
                 Assert.Equal(256, PlayerPrefs.GetInt("FileWidth"));
                 Assert.Equal(128, PlayerPrefs.GetInt("FileHeight"));
                 Assert.Contains(photo, MonoSingleton<PiToolsManager>.Instance.ReadLinkData());
+                // Once read, the photo is not held open while it is shown.
+                using (File.Open(photo, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
             }
         }
 
@@ -73,10 +75,21 @@ namespace PiPlayer.Tests
                 Assert.True(camera.transform.position.z < 0);
                 host.Continue("wheel 2\nwait 0.3\nquit");
                 Assert.InRange(camera.fieldOfView, 30.1f, 89.9f);
+                // The compass arc spans the view angle: the field of view, with the camera at the centre.
+                // A pinch (touch only, so handed to the view as its recognizer does) keeps it so.
+                UnityEngine.UI.Image arc = CompassInfo.mInstace.mProgress;
+                view.OnPinch(new PinchGesture { Delta = 10f });
+                host.Continue("wait 0.1\nquit");
+                Assert.Equal(camera.fieldOfView / 360f, arc.fillAmount, 3);
                 host.Continue(DoubleTap + "quit");
                 Assert.Equal(30f, camera.fieldOfView);
+                Assert.Equal(30f / 360f, arc.fillAmount, 3);
                 host.Continue(DoubleTap + "quit");
                 Assert.Equal(90f, camera.fieldOfView);
+                // Pulled back at 90, a double tap zooms in to 30 at the centre.
+                host.Continue("wheel -2\nwait 0.3\n" + DoubleTap + "quit");
+                Assert.Equal(30f, camera.fieldOfView);
+                Assert.Equal(30f / 360f, arc.fillAmount, 3);
             }
         }
 
@@ -107,6 +120,9 @@ namespace PiPlayer.Tests
                 Assert.Contains(Player + "mCompareFileName  [text \"right.jpg\"]", parts[1]);
                 Assert.Contains("PIPanoView/CompareSphere", parts[1]);
                 Assert.Contains("UI/PIChoiceMessageView/_Message[0]", parts[2]);
+                // The bad one is neither shown as the compare file nor remembered.
+                Assert.Contains(Player + "mCompareFileName  [text \"right.jpg\"]", parts[2]);
+                Assert.DoesNotContain(bad, MonoSingleton<PiToolsManager>.Instance.ReadLinkData());
             }
         }
 

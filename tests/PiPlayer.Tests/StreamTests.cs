@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -172,6 +174,60 @@ namespace PiPlayer.Tests
                     Assert.True(lens.GetComponent<MeshFilter>().mesh.vertexCount > 0);
                     Assert.Equal(32, lens.GetComponent<MeshRenderer>().sharedMaterial.mainTexture.width);
                 }
+            }
+        }
+
+        [Fact]
+        public void FisheyeStreamReadsItsStitchDistanceWhateverTheLocale()
+        {
+            // fisheye.flv with a stitch distance of 1.5 (a string in onMetaData, one byte longer than its -1).
+            byte[] flv = Media("fisheye.flv");
+            byte[] from = System.Text.Encoding.ASCII.GetBytes("stitch_distance\u0002\u0000\u0002-1"), to = System.Text.Encoding.ASCII.GetBytes("stitch_distance\u0002\u0000\u00031.5");
+            int at = flv.AsSpan().IndexOf(from), size = flv[14] << 16 | flv[15] << 8 | flv[16];
+            byte[] edited = flv.Take(at).Concat(to).Concat(flv.Skip(at + from.Length)).ToArray();
+            edited[16]++; // the script tag's data size (0x101) and the tag size after it (0x10c), each one more
+            edited[13 + 11 + size + 1 + 3]++;
+            // A locale that writes 1,5 and groups thousands with a dot.
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo old = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = comma;
+            try
+            {
+                using (var server = new StreamServer(edited))
+                using (var host = new TestHost())
+                {
+                    string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1.5\nquit");
+                    Assert.Contains("GenerateMesh isStitched[False] fov[1,5]", screen);
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = old;
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
+        }
+
+        [Fact]
+        public void LogoMadeBeforeTheLensMeshesKeepsItsMeshAndMaterial()
+        {
+            using (var host = new TestHost())
+            {
+                host.Boot();
+                // The camera's logo can come before the stream's parameters.
+                MakePano pano = MakePano.getSingle();
+                pano.SetLogoBuffer(File.ReadAllBytes(TestMedia.Jpeg(host.DataDir, "logo.jpg", 32, 32)));
+                Transform logo = pano.transform.GetChild(0);
+                Mesh logoMesh = logo.GetComponent<MeshFilter>().mesh;
+                pano.SetIsStitched(false);
+                pano.SetParem("param");
+                pano.GenerateMesh();
+                Assert.Same(logoMesh, logo.GetComponent<MeshFilter>().mesh);
+                Assert.True(logo.GetComponent<MeshRenderer>().enabled);
+                Assert.NotNull(logo.GetComponent<MeshRenderer>().sharedMaterial.mainTexture);
+                for (int i = 0; i < 4; i++)
+                    Assert.True(pano.transform.GetChild(i).GetComponent<MeshFilter>().mesh.vertexCount > 0);
             }
         }
 
