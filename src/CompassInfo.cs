@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using HardwareInterface;
@@ -64,7 +65,7 @@ public class CompassInfo : MonoBehaviour
                 if (!tHeading.IsNullOrEmpty())
                 {
                     mPointerObj.SetActive(true);
-                    mDirectionAngle = Convert.ToSingle(Marshal.PtrToStringAnsi(PiFileInfo.getHeading(tPlayerFileUrl)));
+                    mDirectionAngle = Convert.ToSingle(Marshal.PtrToStringAnsi(PiFileInfo.getHeading(tPlayerFileUrl)), CultureInfo.InvariantCulture);
                 }
                 else {
                     mPointerObj.SetActive(false);

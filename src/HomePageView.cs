@@ -45,6 +45,7 @@ public class HomePageView : UIView
     private string mUrlStr;
     private static string mFilePathStr_mac;
     private static bool isGetFilePath_mac;
+    private bool mIsCheckingVersion;
 
     /// <summary>
     /// 图片格式
@@ -283,6 +284,7 @@ public class HomePageView : UIView
     public void ShowUpdatView()
     {
         MonoSingleton<AppMain>.Instance.mIsIgnoreHotkey = true;
+        mIsCheckingVersion = true;
         ServerVersionCheck.mInstance.RequestServerVersion(true);
     }
 
@@ -305,7 +307,11 @@ public class HomePageView : UIView
                 mVersionUpdateBtn[2].GetComponentInChildren<LocalizedText>().SetLocalizationName("update_new_version_btn", ServerVersionCheck.mInstance.mVersion);
             }
         } else {
-            MonoSingleton<AppMain>.Instance.mIsIgnoreHotkey = false;
+            // Only the hold that ShowUpdatView set is released; the open panels keep theirs.
+            if (mIsCheckingVersion) {
+                mIsCheckingVersion = false;
+                MonoSingleton<AppMain>.Instance.mIsIgnoreHotkey = false;
+            }
             if (mCurrentScreenType == AppMain.SCREENTYPE._1K) {
                 mVersionTip[0].SetActive(true);
                 mVersionUpdateBtn[0].SetActive(false);

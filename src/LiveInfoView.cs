@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Collections;
 using UnityEngine.UI;
 using HardwareInterface;
@@ -224,11 +225,11 @@ public class LiveInfoView : MonoBehaviour
         string url = "";
         if (IsInsideChina(new GeoCoordinate(MultiFisheyePlayer.mLon, MultiFisheyePlayer.mLat)))
         {
-            url = "https://uri.amap.com/marker?position="+MultiFisheyePlayer.mLon+","+ MultiFisheyePlayer.mLat;
+            url = "https://uri.amap.com/marker?position="+MultiFisheyePlayer.mLon.ToString(CultureInfo.InvariantCulture)+","+ MultiFisheyePlayer.mLat.ToString(CultureInfo.InvariantCulture);
         }
         else
         {
-            url = "https://www.google.com/maps/place/" + MultiFisheyePlayer.mLat + "," + MultiFisheyePlayer.mLon;
+            url = "https://www.google.com/maps/place/" + MultiFisheyePlayer.mLat.ToString(CultureInfo.InvariantCulture) + "," + MultiFisheyePlayer.mLon.ToString(CultureInfo.InvariantCulture);
         }
         Application.OpenURL(url);
     }

@@ -161,6 +161,7 @@ public class MultiStateButton : MonoBehaviour
             _Image.sprite = _StateImages.GetLoop(_CurrentState).sprite;            
         }
         _CurrentState++;
+        _StateCount = Mathf.Max(_StateImages.Count, _StateObject.Count);
         if(_CurrentState >= _StateCount)
             _CurrentState = 0;
     }

@@ -29,8 +29,7 @@ public class MultiStateToggleImage : MonoBehaviour {
   }
 
   void OnDisable() {
-    // This clears every runtime listener on the toggle, not only this one.
-    _Toggle.onValueChanged.RemoveAllListeners();
+    _Toggle.onValueChanged.RemoveListener(OnToggle);
   }
 
   public void OnToggle(bool ison) {

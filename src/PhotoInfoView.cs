@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -235,15 +236,14 @@ public class PhotoInfoView : MonoBehaviour
 		} else {
 			mDirection.text = "";
 		}
-		// This is integer division, so 6000/3000 and 7000/3000 both give 2, while 5999/3000 gives
-		// 1.
+		// Only an exact 2:1 picture counts; a zero height gives no ratio of 2.
 		if (jpi.Width > 0) {
-			mIsPano.text = jpi.Width / jpi.Height == 2 ? 
+			mIsPano.text = (float)jpi.Width / jpi.Height == 2 ? 
 						Singleton<LocalizationConfig>.Instance.GetStringByName ("info_pano_true") : 
 						Singleton<LocalizationConfig>.Instance.GetStringByName ("info_pano_false");
 		}
 		if (jpi.Width > 0) {
-			if (jpi.Width / jpi.Height == 2) {
+			if ((float)jpi.Width / jpi.Height == 2) {
 				mProjectionType.text = "equirectangular";
 			} else {
 				mProjectionType.text = "";
@@ -254,9 +254,9 @@ public class PhotoInfoView : MonoBehaviour
 		mAutoLevel.text = PiFileInfo.GetAutoLevel (mFilePath);
 		string focus = PiFileInfo.GetStitchFocus (mFilePath);
 		if (!StringExtension.IsNullOrEmpty (focus)) {
-			// A value of -1 is shown as the localized auto text. Convert.ToSingle uses the current
-			// culture and throws FormatException on non-numeric text.
-			if (Convert.ToSingle (focus) == -1) {
+			// A value of -1 is shown as the localized auto text. The value has dot decimals, read
+			// in the invariant culture; Convert.ToSingle throws FormatException on non-numeric text.
+			if (Convert.ToSingle (focus, CultureInfo.InvariantCulture) == -1) {
 				mStitchFocus.text = Singleton<LocalizationConfig>.Instance.GetStringByName ("info_value_auto");
 			} else {
 				mStitchFocus.text = focus;
@@ -396,10 +396,10 @@ public class PhotoInfoView : MonoBehaviour
 		// Google Maps link with latitude first.
 		if (IsInsideChina(new GeoCoordinate(mLongitudeValue,mLatitudeValue))) {
 			Debug.Log("InsideChina");
-			url = "https://uri.amap.com/marker?position=" + mLongitudeValue + ","+mLatitudeValue;	
+			url = "https://uri.amap.com/marker?position=" + mLongitudeValue.ToString(CultureInfo.InvariantCulture) + ","+mLatitudeValue.ToString(CultureInfo.InvariantCulture);	
 		} else {
 			Debug.Log("Not InsideChina");
-			url = "https://www.google.com/maps/place/"+"" + mLatitudeValue + ","+ mLongitudeValue;
+			url = "https://www.google.com/maps/place/"+"" + mLatitudeValue.ToString(CultureInfo.InvariantCulture) + ","+ mLongitudeValue.ToString(CultureInfo.InvariantCulture);
 		}
 		Application.OpenURL (url);
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using System.Text;
 using System.Runtime.InteropServices;
@@ -36,7 +37,7 @@ public class PiFileInfo: MonoBehaviour{
     }
 
     /// <summary>
-    /// Reformats comma-separated numbers to four decimals, so "0.1,2" becomes "0.1000,2.0000". It
+    /// Reformats comma-separated numbers to four dot decimals, so "0.1,2" becomes "0.1000,2.0000". It
     /// returns null when the native string is empty, and Convert.ToSingle throws on a non-numeric
     /// part.
     /// </summary>
@@ -49,7 +50,7 @@ public class PiFileInfo: MonoBehaviour{
             string[] strs = displayStr.Split(',');
             for (int i = 0; i < strs.Length; i++)
             {
-                strs[i] = Convert.ToSingle(strs[i]).ToString("f4");
+                strs[i] = Convert.ToSingle(strs[i], CultureInfo.InvariantCulture).ToString("f4", CultureInfo.InvariantCulture);
                 if (i > 0)
                 {
                     builder.Append("," + strs[i]);

@@ -16,12 +16,13 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
     const int max_width = 1380;
     /// <summary>
     /// Widths are font advance units at text.fontSize. Over-long input is cut to maxWidth minus
-    /// suffixWidth and then gets "..."; with maxWidth 100 the cut targets 97.
+    /// suffixWidth, the measured width of "...", and then gets the suffix.
     /// </summary>
     public string StripLengthWithSuffix(string input, int maxWidth, Text text)
     {
         if(CalculateLengthOfText(input,text) > maxWidth)
         {
+            suffixWidth = CalculateLengthOfText(suffix, text);
             var str = StripLength(input, maxWidth - suffixWidth, text) + suffix;
             return str;
         }else{

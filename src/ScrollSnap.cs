@@ -65,13 +65,14 @@ public class ScrollSnap : MonoBehaviour, IEndDragHandler, IDragHandler
     IEnumerator Init()
     {   
         yield return new WaitForEndOfFrame();
-        _childrenPos.Clear();
         var layout = _container.GetComponent<HorizontalLayoutGroup>();
 
         // The layout reports a preferred width of zero until it has been computed, so waiting here
         // keeps every snap position from collapsing to zero.
         while(layout.preferredWidth == 0)
             yield return 0;
+        // Cleared after the wait, so the runs from Start and OnEnable each rebuild the list once.
+        _childrenPos.Clear();
 
         var scrollViewRect = _scrollView.GetComponent<RectTransform>().rect;
 
@@ -90,7 +91,7 @@ public class ScrollSnap : MonoBehaviour, IEndDragHandler, IDragHandler
             width -= ((layout.preferredWidth) / _container.childCount + (layout as HorizontalOrVerticalLayoutGroup).spacing);
             _childrenPos.Add(width);
             _MinPos = Mathf.Min(width,_MinPos);
-            _MaxPos = Mathf.Max(width,_MinPos);
+            _MaxPos = Mathf.Max(width,_MaxPos);
         }
 
         _centering = true;
@@ -119,7 +120,7 @@ public class ScrollSnap : MonoBehaviour, IEndDragHandler, IDragHandler
 
             // Within minDistance it jumps exactly onto the target and zeroes the velocity, so
             // leftover inertia cannot drift it off again.
-            if (Mathf.Abs(_container.localPosition.x - _targetPos) < minDistance)
+            if (Mathf.Abs(_container.anchoredPosition.x - _targetPos) < minDistance)
             {
                 var tempPos = _container.anchoredPosition;
                 tempPos.x = _targetPos;

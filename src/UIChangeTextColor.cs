@@ -20,7 +20,7 @@ public class UIChangeTextColor : MonoBehaviour {
         _Toggle.onValueChanged.AddListener(OnToggle);
     }
 
-    void DisOnEnable()
+    void OnDisable()
     {
         _Toggle.onValueChanged.RemoveListener(OnToggle);
     }

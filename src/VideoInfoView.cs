@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -294,7 +295,10 @@ public class VideoInfoView : MonoBehaviour
 
 		OutObj =new IntPtr();
 		
-		if (PiMp4Analyzer_Create(out OutObj, Marshal.StringToHGlobalAnsi(mFilePath)) == 0) {
+		IntPtr pathPtr = Marshal.StringToHGlobalAnsi(mFilePath);
+		int createRet = PiMp4Analyzer_Create(out OutObj, pathPtr);
+		Marshal.FreeHGlobal(pathPtr);
+		if (createRet == 0) {
 			uint createtimetemp;
 
 			IntPtr createtimeptr = new IntPtr((void*)&createtimetemp);
@@ -405,7 +409,7 @@ public class VideoInfoView : MonoBehaviour
 
 
 			if (width > 0) {
-				if (width / height == 2) {
+				if ((float)width / height == 2) {
 					mIsPano.text = Singleton<LocalizationConfig>.Instance.GetStringByName ("info_pano_true");
 					mProjectionType.text = "equirectangular";
 				} else {
@@ -421,7 +425,7 @@ public class VideoInfoView : MonoBehaviour
 			tempStitchFocus = PiFileInfo.GetStitchFocus (mFilePath);
 
 			if (!tempStitchFocus.IsNullOrEmpty ()) {
-				if (Convert.ToSingle (tempStitchFocus) == -1) {
+				if (Convert.ToSingle (tempStitchFocus, CultureInfo.InvariantCulture) == -1) {
 					mStitchFocus.text = Singleton<LocalizationConfig>.Instance.GetStringByName ("info_value_auto");
 				} else {
 					mStitchFocus.text = tempStitchFocus;
@@ -469,7 +473,7 @@ public class VideoInfoView : MonoBehaviour
 
 
 		} else {
-		    Debug.Log ("PiMp4Analyzer_Create:" + mFilePath + "###ret=" + PiMp4Analyzer_Create(out OutObj, Marshal.StringToHGlobalAnsi(mFilePath)));
+		    Debug.Log ("PiMp4Analyzer_Create:" + mFilePath + "###ret=" + createRet);
             PIChoiceMessageView.mInstance.ShowConfirm("file_tip_title", "open_failed_unknow", null, "app_ok_btn", null);
         }
 	}

@@ -149,7 +149,7 @@ namespace PiPlayer.Tests
                 var text = new GameObject("Caption", typeof(Text)).GetComponent<Text>();
                 text.fontSize = 20;
                 PiToolsManager tools = MonoSingleton<PiToolsManager>.Instance;
-                Assert.Equal("abcdefghij...", tools.StripLengthWithSuffix("abcdefghijklmnopqrst", 100, text));
+                Assert.Equal("abcdefg...", tools.StripLengthWithSuffix("abcdefghijklmnopqrst", 100, text));
                 Assert.Equal("abc", tools.StripLengthWithSuffix("abc", 100, text));
                 Assert.Equal("{\"a\":\"1\",\"b\":\"x y\"}", PiToolsManager.DictionaryToJson(new Dictionary<string, string> { { "a", "1" }, { "b", "x y" } }));
             }

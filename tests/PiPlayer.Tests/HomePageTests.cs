@@ -106,12 +106,14 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
-        public void HistoryPanelWithNoLinksShowsTheEmptyText()
+        public void HistoryPanelWithNoLinksShowsTheEmptyTextAndHoldsTheHotkeys()
         {
             using (var host = new TestHost())
             {
-                string screen = host.Run("key LeftControl+R\nscreen\nquit");
+                string screen = host.Run("key LeftControl+R\nscreen\nkey LeftControl+O\n\nquit");
                 Assert.Contains(Home + "mRecodeViewObj[0]/mEmptyText", screen);
+                // With no update offered, the open panel still holds the hotkeys.
+                Assert.DoesNotContain("file dialog", screen);
             }
         }
 

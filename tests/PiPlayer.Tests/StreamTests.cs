@@ -101,7 +101,10 @@ namespace PiPlayer.Tests
             using (var server = new StreamServer(WithCameraData("streamrx-diydata", diy)))
             using (var host = new TestHost())
             {
-                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1\nclick " + Player + "mUIObj/mCommonObj/mInfoBtn\nwait 0.3\nclick " + Player + "mInfoViewObj[0]/mLiveInfoViewObj[0]/mOpenMapBtn\nwait 0.1\nscreen\nclick " + Player + "mUIObj/mCommonObj/mStopPlayBtn\nwait 0.5\nquit");
+                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1\nclick " + Player + "mUIObj/mCommonObj/mInfoBtn\nwait 0.4\nscreen\nquit");
+                // The map link keeps dot decimals under a comma-decimal culture.
+                using (new CommaDecimalCulture())
+                    screen += host.Continue("click " + Player + "mInfoViewObj[0]/mLiveInfoViewObj[0]/mOpenMapBtn\nwait 0.1\nclick " + Player + "mUIObj/mCommonObj/mStopPlayBtn\nwait 0.5\nquit");
                 Assert.Contains("pano PiPanoView_8k mode EPM_SPHEREASTEROID texture 128x64", screen);
                 Assert.Contains(Player + "mFpsText  [text \"128*64", screen);
                 const string Info = Player + "mInfoViewObj[0]/mLiveInfoViewObj[0]/";
@@ -115,6 +118,7 @@ namespace PiPlayer.Tests
                 Assert.Contains(Info + "mDirectionAngle  [input \"135°\"]", screen);
                 Assert.Contains(Player + "mCompassParentObj/mCompassObj[0]/mPointerObj", screen); // the initial direction, as unshake is fixed
                 Assert.Contains("OpenURL https://www.google.com/maps/place/47.3768", screen);
+                Assert.Contains(",8.5416", screen);
                 Assert.DoesNotContain("UI/PIWaitingView/", screen);
                 Assert.Equal(server.Url, PlayerPrefs.GetString("filePath"));
                 Assert.Contains(server.Url, MonoSingleton<PiToolsManager>.Instance.ReadLinkData());

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -103,5 +104,13 @@ namespace PiPlayer.Tests
             Environment.SetEnvironmentVariable("PIPLAYER_CAMERA", mOldCamera);
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
         }
+    }
+
+    // The test's thread, which runs the program's frames, under a comma-decimal culture until disposed.
+    public sealed class CommaDecimalCulture : IDisposable
+    {
+        readonly CultureInfo mOld = CultureInfo.CurrentCulture;
+        public CommaDecimalCulture() { CultureInfo.CurrentCulture = new CultureInfo("de-DE"); }
+        public void Dispose() { CultureInfo.CurrentCulture = mOld; }
     }
 }

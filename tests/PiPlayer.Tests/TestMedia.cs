@@ -6,10 +6,10 @@ using StbImageWriteSharp;
 
 namespace PiPlayer.Tests
 {
-    // Small test pictures: a gradient JPEG with an EXIF block (make, model, date) and an XMP packet (heading).
+    // Small test pictures: a gradient JPEG with an EXIF block (make, model, date) and an XMP packet (heading, other values).
     public static class TestMedia
     {
-        public static string Jpeg(string dir, string name, int width, int height, string make = null, string heading = null)
+        public static string Jpeg(string dir, string name, int width, int height, string make = null, string heading = null, string xmp = null)
         {
             var rgb = new byte[width * height * 3];
             for (int i = 0; i < width * height; i++) { rgb[i * 3] = (byte)(i % width * 255 / width); rgb[i * 3 + 1] = 80; rgb[i * 3 + 2] = 160; }
@@ -18,11 +18,17 @@ namespace PiPlayer.Tests
             byte[] body = jpeg.ToArray();
             var segments = new List<byte>();
             if (make != null) segments.AddRange(Segment(0xE1, Exif(make)));
-            if (heading != null)
-                segments.AddRange(Segment(0xE1, Encoding.ASCII.GetBytes("http://ns.adobe.com/xap/1.0/\0<x:xmpmeta xmlns:x=\"adobe:ns:meta/\"><rdf:RDF xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\"><rdf:Description xmlns:GPano=\"http://ns.google.com/photos/1.0/panorama/\" GPano:ProjectionType=\"equirectangular\" GPano:PoseHeadingDegrees=\"" + heading + "\"/></rdf:RDF></x:xmpmeta>")));
+            if (heading != null || xmp != null)
+                segments.AddRange(Segment(0xE1, Encoding.ASCII.GetBytes("http://ns.adobe.com/xap/1.0/\0" + Xmp((heading != null ? "GPano:PoseHeadingDegrees=\"" + heading + "\" " : "") + xmp))));
             string path = Path.Combine(dir, name);
             File.WriteAllBytes(path, body.Take(2).Concat(segments).Concat(body.Skip(2)).ToArray());
             return path;
+        }
+
+        // An XMP packet whose description carries the given attributes (GPano and Pi prefixes).
+        public static string Xmp(string attributes)
+        {
+            return "<x:xmpmeta xmlns:x=\"adobe:ns:meta/\"><rdf:RDF xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\"><rdf:Description xmlns:GPano=\"http://ns.google.com/photos/1.0/panorama/\" xmlns:Pi=\"http://ns.example.com/pi/\" GPano:ProjectionType=\"equirectangular\" " + attributes + "/></rdf:RDF></x:xmpmeta>";
         }
 
         static IEnumerable<byte> Segment(byte marker, byte[] data)

@@ -56,6 +56,11 @@ namespace PiPlayer.Tests
                 Thread.Sleep(320);
                 ConsoleHost.Execute("click Loop");
                 Assert.Equal(0, clicks.Last());
+                // Before any click, each setSprite shows the next state's sprite.
+                var cycle = Scene.Place<MultiStateButton>("Cycle", m => { for (int i = 0; i < 4; i++) m._StateImages[i].sprite = new Sprite { name = "s" + i }; });
+                cycle.setSprite();
+                cycle.setSprite();
+                Assert.Equal("s1", cycle.GetComponent<Image>().sprite.name);
 
                 var ti = Scene.Place<MultiStateToggleImage>("Gyro");
                 ti.GetComponent<Toggle>().isOn = true;
