@@ -23,6 +23,9 @@ public class ThumbDownloader : MonoBehaviour
 
 	static List<Downloader> mDownloader = new List<Downloader>();
 
+	//缓存的加入顺序，超过50个时先淘汰最早加入的
+	static Queue<string> mCacheOrder = new Queue<string>();
+
 	// 解析图片的线程，似乎可以直接用yield协程实现
 	static Thread mDownloadThread = new Thread(() =>
 	{
@@ -125,7 +128,6 @@ public class ThumbDownloader : MonoBehaviour
 			if (mDownloadList.Count > 0)
 			{
 				string url = mDownloadList[0];
-				mDownloadList.RemoveAt(0);
 				using (WWW www = new WWW(url))
 				{
 					yield return www;
@@ -137,10 +139,19 @@ public class ThumbDownloader : MonoBehaviour
 
 						if (bytes.Length > 54 && bytes[0] == 'B' && bytes[1] == 'M')
 						{
-							byte[] rawData = new byte[bytes.Length - 54];
-							Array.Copy(bytes, 54, rawData, 0, rawData.Length);
 							UInt32 width = BitConverter.ToUInt32(bytes, 0x12);
 							UInt32 height = BitConverter.ToUInt32(bytes, 0x16);
+							// BMP每行补齐到4字节，像素按BGR存放：逐行拷贝去掉补齐，再换成RGB
+							int rowSize = (int)width * 3, stride = (rowSize + 3) & ~3;
+							byte[] rawData = new byte[rowSize * height];
+							for (int y = 0; y < height; y++)
+							{
+								Array.Copy(bytes, 54 + y * stride, rawData, y * rowSize, rowSize);
+							}
+							for (int i = 0; i < rawData.Length; i += 3)
+							{
+								byte b = rawData[i]; rawData[i] = rawData[i + 2]; rawData[i + 2] = b;
+							}
 							tex2d = new Texture2D((int)width, (int)height, TextureFormat.RGB24, false);
 							tex2d.LoadRawTextureData(rawData);
 							Color32[] pixels = tex2d.GetPixels32();
@@ -163,14 +174,13 @@ public class ThumbDownloader : MonoBehaviour
 								tex2d = tex2dMipmaps;
 							}
 							mNameToTexture.Add(url, tex2d);
+							mCacheOrder.Enqueue(url);
 
 							if (mNameToTexture.Count > 50)
 							{
-								var enumerator = mNameToTexture.GetEnumerator();
-								enumerator.MoveNext();
-								var tex = enumerator.Current;
-								UnityEngine.Object.Destroy(tex.Value);
-								mNameToTexture.Remove(tex.Key);
+								string oldest = mCacheOrder.Dequeue();
+								UnityEngine.Object.Destroy(mNameToTexture[oldest]);
+								mNameToTexture.Remove(oldest);
 							}
 						}
 					}
@@ -179,6 +189,8 @@ public class ThumbDownloader : MonoBehaviour
 						Debug.LogError("Download error : " + www.error);
 					}
 				}
+				//下载结束才移出队列，下载中再次请求同一URL不会重复入队
+				mDownloadList.RemoveAt(0);
 			}
 
 			if (mDownloadList.Count == 0)

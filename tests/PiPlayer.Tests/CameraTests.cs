@@ -241,6 +241,38 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
+        public void ThumbnailsAskedForWhileLoadingKeepTheirColoursAndTheCacheKeepsTheNewest()
+        {
+            using (var host = new TestHost())
+            {
+                host.Boot();
+                ThumbDownloader thumbs = ThumbDownloader.getInstance();
+                // 5x2 24-bit BMPs: rows padded to 16 bytes, pixels stored blue, green, red.
+                var urls = new List<string>();
+                for (int n = 0; n < 52; n++)
+                {
+                    var w = new BinaryWriter(new MemoryStream());
+                    w.Write((byte)'B'); w.Write((byte)'M'); w.Write(54 + 32); w.Write(0); w.Write(54);
+                    w.Write(40); w.Write(5); w.Write(2); w.Write((short)1); w.Write((short)24); w.Write(0); w.Write(32); w.Write(2835); w.Write(2835); w.Write(0); w.Write(0);
+                    for (int y = 0; y < 2; y++) { for (int x = 0; x < 5; x++) w.Write(new byte[] { 50, 100, 200 }); w.Write((byte)0); }
+                    urls.Add("file://" + Path.Combine(host.DataDir, "thumb" + n + ".bmp"));
+                    File.WriteAllBytes(urls[n].Substring(7), ((MemoryStream)w.BaseStream).ToArray());
+                }
+                // Asked for every frame until it arrives.
+                Texture2D first = null;
+                for (int i = 0; i < 100 && (first = thumbs.GetTextureFormName(urls[0])) == null; i++) host.Continue("\n");
+                Assert.Equal((5, 2), (first.width, first.height));
+                Assert.All(first.GetPixels32(), p => Assert.Equal(new Color32(200, 100, 50, 255), p));
+                // Past 50 thumbnails the oldest go and the newest stay.
+                urls.ForEach(u => thumbs.GetTextureFormName(u));
+                for (int i = 0; i < 100 && thumbs.GetTextureFormName(urls[51]) == null; i++) host.Continue("wait 0.1\n");
+                Assert.NotNull(thumbs.GetTextureFormName(urls[51]));
+                Assert.NotNull(thumbs.GetTextureFormName(urls[2]));
+                Assert.Null(thumbs.GetTextureFormName(urls[1]));
+            }
+        }
+
+        [Fact]
         public void LocalCatalogueScansTheMediaFolderWithJpegSizesAndDates()
         {
             using (var host = new TestHost())
