@@ -82,7 +82,7 @@ public class HttpsUtility : MonoBehaviour {
             ATrace.Log("BeginGetResponse End");
         }catch(System.Exception e) {
             ATrace.LogError(e.ToString());
-            Destroy(gameObject);
+            _LoadFinish = true;
         }
     }
     void RespCallback(System.IAsyncResult result)
@@ -101,6 +101,8 @@ public class HttpsUtility : MonoBehaviour {
         }
         catch (System.Exception e){
             ATrace.LogError(e.ToString());
+            WebException we = e as WebException;
+            if (we != null && we.Response != null) we.Response.Close();
             _LoadFinish = true;
         }
 
@@ -129,12 +131,17 @@ public class HttpsUtility : MonoBehaviour {
             }
             else
             {
+                state.m_response.Close();
                 _LoadFinish = true;
             }
         }
         catch (System.Exception e)
         {
             ATrace.LogError(e.ToString());
+            // 读取中途失败：关闭连接，回调空数据（与请求失败时相同），不把残缺数据当成完整结果
+            ((RequestState)result.AsyncState).m_response.Close();
+            memStream.SetLength(0);
+            _LoadFinish = true;
         }
     }
 

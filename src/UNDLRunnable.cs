@@ -48,6 +48,8 @@ public class UNDLRunnable
 
     private UNDLFile dlFile; //需要下载的文件
     private float dlProgress; //下载进度
+    private long dlTotalBytes = -1; //服务器给出的文件长度，-1为未给出
+    private bool dlStarted; //本任务已开始下载，mClient才是本任务的
     private UNDLRunnableListener runnableListener; //运行时状态监听器（内部使用）
     public UNDLToolCallbackListener callbackListener; //对外部的回调接口
 
@@ -113,7 +115,7 @@ public class UNDLRunnable
         Debug.Log("cancelDownload() name = " + dlFile.getName());
         dlFile.cancelDownload();
 
-        if (mClient != null)
+        if (mClient != null && dlStarted)
         {
             mClient.CancelAsync();
         }
@@ -200,6 +202,7 @@ public class UNDLRunnable
         }
 
         mClient = new WebClient();
+        dlStarted = true;
         mClient.Proxy = null;
         mClient.DownloadFileCompleted += DownloadFileCompletedCallback;
         mClient.DownloadProgressChanged += DownloadProgressChangedCallback;
@@ -345,7 +348,7 @@ public class UNDLRunnable
             Debug.LogError("********** TAG_DOWNLOAD_CANCEL");
             mMessage = 101;
         }
-        else if (dlProgress >= 1)
+        else if (dlProgress >= 1 || dlTotalBytes < 0) //未给出长度时百分比一直为0，无错无取消即为下载完成
         {
             mMessage = 100;
         }
@@ -362,6 +365,7 @@ public class UNDLRunnable
 
     private void DownloadProgressChangedCallback(object sender, DownloadProgressChangedEventArgs e)
     {
+        dlTotalBytes = e.TotalBytesToReceive;
         dlProgress = (float) e.ProgressPercentage / 100;
         dlFile.setProgress(dlProgress);
         if (mMessage == 0)

@@ -74,6 +74,27 @@ namespace PiPlayer.Tests
         }
 
         [Fact]
+        public void CancellingAQueuedFileLeavesTheRunningOne()
+        {
+            using (var host = new TestHost(true))
+            {
+                string url = Installer(host, 400000) + "?slow", dir = Path.Combine(host.DataDir, "dl");
+                var listener = new Listener();
+                var queued = new RawFile("b.exe");
+                host.Boot();
+                host.Continue("wait 0.1\n");
+                UNDLTool tool = UNDLTool.getInstance();
+                tool.downloadFile(new UNDLFile("a.exe", url, dir), listener);
+                tool.downloadFile(new UNDLFile("b.exe", url, dir, 0, queued), listener);
+                for (int i = 0; i < 30 && !listener.Events.Contains("progress a.exe"); i++) host.Continue("wait 0.1\n");
+                tool.CancelFileDownload(new List<RawFile> { queued });
+                for (int i = 0; i < 50 && listener.Events.Count < 3; i++) host.Continue("wait 0.1\n");
+                Assert.Equal(new[] { "start a.exe", "progress a.exe", "all a.exe", "success a.exe" }, listener.Events);
+                Assert.Equal(400000, new FileInfo(Path.Combine(dir, "a.exe")).Length);
+            }
+        }
+
+        [Fact]
         public void HttpsUtilityFetchesIntoMemoryAndCallsBackOnTheMainThread()
         {
             using (var host = new TestHost(true))
@@ -88,6 +109,15 @@ namespace PiPlayer.Tests
                 Assert.Equal(5000, got.Length);
                 Assert.Equal("p", param);
                 Assert.Equal(Thread.CurrentThread.ManagedThreadId, thread);
+                // The server goes away partway through: the callback still comes, with no data.
+                got = null;
+                Installer(host, 500000);
+                HttpsUtility.StartAsyn(url + "?slow", (data, p) => got = data, null);
+                for (int i = 0; i < 30 && host.Server.Requests.Count < 2; i++) host.Continue("wait 0.1\n");
+                host.Continue("wait 0.3\n");
+                host.Server.Dispose();
+                host.Continue("wait 1\n");
+                Assert.Empty(got);
             }
         }
     }
