@@ -22,6 +22,7 @@ public class FileUtilityHelper
                 }
 
 			}
+			Directory.Delete(file);
 		}
 		else File.Delete(file);
 	}
@@ -59,8 +60,6 @@ public class FileUtilityHelper
     static public void GetFileSize_Long(string file, ref long defaultSize)
     {
         // 递
-        new DirectoryInfo(file).Attributes = 0;
-        File.SetAttributes(file, FileAttributes.Normal);
         if (Directory.Exists(file))
         {
             foreach (string child in Directory.GetFileSystemEntries(file))
@@ -76,6 +75,7 @@ public class FileUtilityHelper
                 }
             }
         }
+        else defaultSize += new FileInfo(file).Length;
         return;
     }
 }

@@ -135,14 +135,19 @@ namespace PiPlayer.Tests
                 Assert.False(File.Exists(Path.Combine(dir, "f.txt")));
                 Assert.False(MiscHelper.copyFile(Path.Combine(dir, "f.txt"), Path.Combine(dir, "h.txt")));
                 File.WriteAllText(Path.Combine(dir, "i.txt"), "123");
+                new FileInfo(Path.Combine(dir, "i.txt")).IsReadOnly = true;
                 long total = 0;
                 FileUtilityHelper.GetFileSize_Long(Path.Combine(host.DataDir, "d"), ref total);
                 Assert.Equal(8, total);
+                // A single file counts too, and the query leaves the file read-only.
+                FileUtilityHelper.GetFileSize_Long(Path.Combine(dir, "i.txt"), ref total);
+                Assert.Equal(11, total);
+                Assert.True(new FileInfo(Path.Combine(dir, "i.txt")).IsReadOnly);
                 FileUtilityHelper.DeleteFile(Path.Combine(dir, "i.txt"));
                 Assert.False(File.Exists(Path.Combine(dir, "i.txt")));
                 File.WriteAllText(Path.Combine(dir, "i.txt"), "123");
                 FileUtilityHelper.DeleteFile(dir);
-                Assert.Empty(Directory.GetFiles(Path.Combine(host.DataDir, "d"), "*", SearchOption.AllDirectories));
+                Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(host.DataDir, "d")));
                 FileUtilityHelper.DeleteFolder(Path.Combine(host.DataDir, "d"));
                 Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(host.DataDir, "d")));
 
