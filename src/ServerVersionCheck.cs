@@ -80,7 +80,7 @@ public class ServerVersionCheck : MonoBehaviour
         var dt = MiniJSON.jsonDecode(rsp) as Hashtable;
         var status = Convert.ToString(dt["status"]);
         var message = Convert.ToString(dt["message"]);
-        Hashtable data = (Hashtable)dt["data"];
+        Hashtable data = (Hashtable)dt["data"] ?? new Hashtable(); // 出错的回复可能不带data
         mIsUpdate = Convert.ToBoolean(data["update"]);
         mVersion = Convert.ToString(data["version"]);
         desc = Convert.ToString(data["desc"]);  
@@ -122,6 +122,7 @@ public class ServerVersionCheck : MonoBehaviour
                     if (mIsShowView)
                     {
                         ShowUpdateView();
+                        return;
                     }
                     // GetSubDays truncates, so 1.9 days counts as 1 and a full 48 hours must pass.
                     if (GetSubDays(Convert.ToDateTime(timerString[1]), DateTime.Now) >= 2)
