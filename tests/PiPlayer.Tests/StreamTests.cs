@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -191,25 +190,12 @@ namespace PiPlayer.Tests
             byte[] edited = flv.Take(at).Concat(to).Concat(flv.Skip(at + from.Length)).ToArray();
             edited[16]++; // the script tag's data size (0x101) and the tag size after it (0x10c), each one more
             edited[13 + 11 + size + 1 + 3]++;
-            // A locale that writes 1,5 and groups thousands with a dot.
-            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
-            comma.NumberFormat.NumberDecimalSeparator = ",";
-            comma.NumberFormat.NumberGroupSeparator = ".";
-            CultureInfo old = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = comma;
-            try
+            using (new CommaDecimalCulture())
+            using (var server = new StreamServer(edited))
+            using (var host = new TestHost())
             {
-                using (var server = new StreamServer(edited))
-                using (var host = new TestHost())
-                {
-                    string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1.5\nquit");
-                    Assert.Contains("GenerateMesh isStitched[False] fov[1,5]", screen);
-                }
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = old;
-                CultureInfo.DefaultThreadCurrentCulture = null;
+                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1.5\nquit");
+                Assert.Contains("GenerateMesh isStitched[False] fov[1,5]", screen);
             }
         }
 

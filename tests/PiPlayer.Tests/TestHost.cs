@@ -106,11 +106,12 @@ namespace PiPlayer.Tests
         }
     }
 
-    // The test's thread, which runs the program's frames, under a comma-decimal culture until disposed.
+    // The test's thread, which runs the program's frames, and new threads (the native players' callbacks)
+    // under a comma-decimal culture until disposed.
     public sealed class CommaDecimalCulture : IDisposable
     {
         readonly CultureInfo mOld = CultureInfo.CurrentCulture;
-        public CommaDecimalCulture() { CultureInfo.CurrentCulture = new CultureInfo("de-DE"); }
-        public void Dispose() { CultureInfo.CurrentCulture = mOld; }
+        public CommaDecimalCulture() { CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE"); }
+        public void Dispose() { CultureInfo.CurrentCulture = mOld; CultureInfo.DefaultThreadCurrentCulture = null; }
     }
 }
