@@ -102,7 +102,7 @@ namespace PiPlayer.Tests
             using (var server = new StreamServer(WithCameraData("streamrx-diydata", diy)))
             using (var host = new TestHost())
             {
-                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1\nclick " + Player + "mUIObj/mCommonObj/mInfoBtn\nwait 0.4\nscreen\nquit");
+                string screen = host.Run("key LeftControl+L\nset " + Home + "mRtmpUrlField[0] " + server.Url + "\nclick " + Home + "mRtmpStartBtn\nwait 1\nclick " + Player + "mUIObj/mCommonObj/mInfoBtn\nwait 0.1\nscreen\nquit");
                 // The map link keeps dot decimals under a comma-decimal culture.
                 using (new CommaDecimalCulture())
                     screen += host.Continue("click " + Player + "mInfoViewObj[0]/mLiveInfoViewObj[0]/mOpenMapBtn\nwait 0.1\nclick " + Player + "mUIObj/mCommonObj/mStopPlayBtn\nwait 0.5\nquit");
