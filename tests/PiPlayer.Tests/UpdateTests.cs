@@ -13,7 +13,7 @@ namespace PiPlayer.Tests
     {
         const string Home = "UI/PIMainNavView/HomePageView/";
         const string View = "UI/PIUpdateVersionView/";
-        const string Check = "click " + Home + "mAppInfoObjList[0]/mVersionTip[0]\nwait 1\nscreen\n";
+        const string Check = "click " + Home + "mAppInfoObjList[0]/mVersionTip[0]\nwait 2\nscreen\n";
 
         static string Text(string key, params object[] args) { return string.Format(Singleton<LocalizationConfig>.Instance.GetStringByName(key), args); }
 
