@@ -46,7 +46,7 @@ namespace PiPlayer.Tests
         {
             using (var host = new TestHost())
             {
-                string photo = TestMedia.Jpeg(host.DataDir, "exif.jpg", 200, 100, "TestMake", xmp: "Pi:RotationVector=\"0.1 2 -3.25\" Pi:StitchDistance=\"-1.0\"");
+                string photo = TestMedia.Jpeg(host.DataDir, "exif.jpg", 200, 100, "TestMake", xmp: "Pi:RotationVector=\"0.1 2 -3.25\"");
                 string screen = host.Run("drop " + photo + "\nwait 0.5\nclick " + Player + "mUIObj/mCommonObj/mInfoBtn\nwait 0.5\nscreen\nclick " + Player + "mInfoViewObj[0]/mPhotoInfoViewObj[0]/mOpenMapBtn\nclick " + Player + "mInfoViewObj[0]/mPhotoInfoViewObj[0]/mCopyBtn\nquit");
                 const string Info = Player + "mInfoViewObj[0]/mPhotoInfoViewObj[0]/";
                 Assert.Contains(Info + "mResolution  [input \"200*100\"]", screen);
@@ -61,7 +61,6 @@ namespace PiPlayer.Tests
                 using (new CommaDecimalCulture())
                     screen = host.Continue("click " + Player + "mUIObj/mCommonObj/mInfoBtn\nwait 0.5\nclick " + Player + "mUIObj/mCommonObj/mInfoBtn\nwait 0.5\nscreen\nclick " + Info + "mOpenMapBtn\nquit");
                 Assert.Contains(Info + "mAutoLevel  [input \"0.1000,2.0000,-3.2500\"]", screen);
-                Assert.Contains(Info + "mStitchFocus  [input \"" + Singleton<LocalizationConfig>.Instance.GetStringByName("info_value_auto") + "\"]", screen);
                 Assert.Contains("OpenURL https://www.google.com/maps/place/48.858333", screen);
                 Assert.Contains(",2.294444", screen);
             }

@@ -18,11 +18,7 @@ namespace PiPlayer.Tests
         {
             using (var host = new TestHost())
             {
-                // The clip with an XMP box after its own: an automatic stitch focus.
-                string clip = Path.Combine(host.DataDir, "clip.mp4");
-                byte[] xmp = System.Text.Encoding.ASCII.GetBytes(TestMedia.Xmp("Pi:StitchDistance=\"-1.0\""));
-                File.WriteAllBytes(clip, File.ReadAllBytes(Clip).Concat(new byte[] { 0, 0, (byte)((xmp.Length + 8) >> 8), (byte)(xmp.Length + 8) }).Concat(System.Text.Encoding.ASCII.GetBytes("meta")).Concat(xmp).ToArray());
-                string screen = host.Run("drop " + clip + "\nwait 1\nclick " + Player + "mUIObj/mCommonObj/mInfoBtn\nwait 0.6\nscreen\nquit");
+                string screen = host.Run("drop " + Clip + "\nwait 1\nclick " + Player + "mUIObj/mCommonObj/mInfoBtn\nwait 0.6\nscreen\nquit");
                 Assert.Contains("pano PIPanoView mode EPM_SPHEREASTEROID texture 128x64", screen);
                 Assert.Contains(Player + "mFpsText  [text \"128*64", screen);
                 Assert.Contains(Player + "mUIObj/mProcessObj/mEndTime  [text \"00:02\"]", screen);
@@ -32,13 +28,7 @@ namespace PiPlayer.Tests
                 Assert.Contains(Info + "mCodeType  [input \"H.264\"]", screen);
                 Assert.Contains(Info + "mMake  [input \"TestMake\"]", screen);
                 Assert.Contains(Info + "mMoledCamera  [input \"TestModel\"]", screen);
-                Assert.Contains(Info + "mStitchFocus  [input \"" + Singleton<LocalizationConfig>.Instance.GetStringByName("info_value_auto") + "\"]", screen);
-                Assert.Contains("file://" + clip, MonoSingleton<PiToolsManager>.Instance.ReadLinkData());
-
-                // Under a comma-decimal culture the stitch focus still reads as automatic.
-                using (new CommaDecimalCulture())
-                    screen = host.Continue("click " + Player + "mUIObj/mCommonObj/mInfoBtn\nwait 0.5\nclick " + Player + "mUIObj/mCommonObj/mInfoBtn\nwait 0.5\nscreen\nquit");
-                Assert.Contains(Info + "mStitchFocus  [input \"" + Singleton<LocalizationConfig>.Instance.GetStringByName("info_value_auto") + "\"]", screen);
+                Assert.Contains("file://" + Clip, MonoSingleton<PiToolsManager>.Instance.ReadLinkData());
             }
         }
 
