@@ -19,16 +19,10 @@ namespace PiPlayer.Tests
             var segments = new List<byte>();
             if (make != null) segments.AddRange(Segment(0xE1, Exif(make)));
             if (heading != null || xmp != null)
-                segments.AddRange(Segment(0xE1, Encoding.ASCII.GetBytes("http://ns.adobe.com/xap/1.0/\0" + Xmp((heading != null ? "GPano:PoseHeadingDegrees=\"" + heading + "\" " : "") + xmp))));
+                segments.AddRange(Segment(0xE1, Encoding.ASCII.GetBytes("http://ns.adobe.com/xap/1.0/\0<x:xmpmeta xmlns:x=\"adobe:ns:meta/\"><rdf:RDF xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\"><rdf:Description xmlns:GPano=\"http://ns.google.com/photos/1.0/panorama/\" xmlns:Pi=\"http://ns.example.com/pi/\" GPano:ProjectionType=\"equirectangular\" " + (heading != null ? "GPano:PoseHeadingDegrees=\"" + heading + "\" " : "") + xmp + "/></rdf:RDF></x:xmpmeta>")));
             string path = Path.Combine(dir, name);
             File.WriteAllBytes(path, body.Take(2).Concat(segments).Concat(body.Skip(2)).ToArray());
             return path;
-        }
-
-        // An XMP packet whose description carries the given attributes (GPano and Pi prefixes).
-        public static string Xmp(string attributes)
-        {
-            return "<x:xmpmeta xmlns:x=\"adobe:ns:meta/\"><rdf:RDF xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\"><rdf:Description xmlns:GPano=\"http://ns.google.com/photos/1.0/panorama/\" xmlns:Pi=\"http://ns.example.com/pi/\" GPano:ProjectionType=\"equirectangular\" " + attributes + "/></rdf:RDF></x:xmpmeta>";
         }
 
         static IEnumerable<byte> Segment(byte marker, byte[] data)
