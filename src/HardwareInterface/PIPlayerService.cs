@@ -180,12 +180,12 @@ namespace HardwareInterface
             /// </summary>
             void CheckCrasheFile()
             {
-                string[] num = Application.persistentDataPath.Split('/');
+                string[] pathSegments = Application.persistentDataPath.Split('/');
                 // Keeps the first four path segments of persistentDataPath and appends a fixed
                 // Temp folder. For example, "C:/Users/user/AppData/LocalLow/..." gives
                 // "C:/Users/user/AppData/Local/Temp/Pellaria/PiPlayer/Crashes". A path with fewer
                 // than four segments throws IndexOutOfRangeException.
-                mCrashePath = num[0] + "/" + num[1] + "/" + num[2] + "/" + num[3] + "/" + "Local/Temp/Pellaria/PiPlayer/Crashes";
+                mCrashePath = pathSegments[0] + "/" + pathSegments[1] + "/" + pathSegments[2] + "/" + pathSegments[3] + "/" + "Local/Temp/Pellaria/PiPlayer/Crashes";
 
                 if (Directory.Exists(mCrashePath))
                 {
