@@ -42,8 +42,7 @@ namespace HardwareInterface
                 get
                 {
                     // The as-cast gives null when the current decoder is not a PhotoDecoder.
-                    PhotoDecoder _decoder = MonoSingleton<DecoderManager>.Instance.GetCurrentDecoder() as PhotoDecoder;
-                    return _decoder;
+                    return MonoSingleton<DecoderManager>.Instance.GetCurrentDecoder() as PhotoDecoder;
                 }
             }
 
