@@ -33,9 +33,9 @@ namespace HardwareInterface
         }
         public void Init()
         {
-            for (int tringIndex = 0; tringIndex < transform.childCount; tringIndex++)
+            for (int childIndex = 0; childIndex < transform.childCount; childIndex++)
             {
-                transform.GetChild(tringIndex).gameObject.SetActive(false);
+                transform.GetChild(childIndex).gameObject.SetActive(false);
             }
             transform.Find(DeviceServiceSelector.CurrentDeviceServiceName + "Service").gameObject.SetActive(true);
 
