@@ -252,7 +252,7 @@ namespace HardwareInterface
         }
         public static string getFileSizeInByte2G(long size)
         {
-            return (float)(Mathf.Round(((float)size / 1024 / 1024 / 1024) * 100) / 100) + "G";
+            return (Mathf.Round(((float)size / 1024 / 1024 / 1024) * 100) / 100) + "G";
         }
         public static string FormatFileSize(long size)
         {
