@@ -232,9 +232,8 @@ namespace HardwareInterface
         {
             if (allpath != null && allpath.Length > 0)
             {
-                string[] tempStr = allpath.Split('\\', '/');
-                int tempIndex = tempStr.Length - 1;
-                return tempStr[tempIndex];
+                string[] pathParts = allpath.Split('\\', '/');
+                return pathParts[pathParts.Length - 1];
 
 
             }
