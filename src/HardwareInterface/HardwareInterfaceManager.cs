@@ -181,10 +181,10 @@ namespace HardwareInterface
         {
             if (!string.IsNullOrEmpty(filename) && filename.Length > 0)
             {
-                int p = filename.LastIndexOf('.');
-                if (p > -1 && p < (filename.Length - 1))
+                int dotIndex = filename.LastIndexOf('.');
+                if (dotIndex > -1 && dotIndex < (filename.Length - 1))
                 {
-                    return filename.Substring(p + 1);
+                    return filename.Substring(dotIndex + 1);
                 }
             }
             else
@@ -203,10 +203,10 @@ namespace HardwareInterface
             {
                 filename = filename.Replace("\\", "/");
                 int lastDirStr = filename.LastIndexOf('/');
-                int p = filename.LastIndexOf('.');
-                if (p > -1 && p < (filename.Length))
+                int dotIndex = filename.LastIndexOf('.');
+                if (dotIndex > -1 && dotIndex < (filename.Length))
                 {
-                    return filename.Substring(lastDirStr + 1, p - lastDirStr - 1);
+                    return filename.Substring(lastDirStr + 1, dotIndex - lastDirStr - 1);
                 }
             }
             return filename;
@@ -219,10 +219,10 @@ namespace HardwareInterface
         {
             if (filename != null && filename.Length > 0)
             {
-                int p = filename.LastIndexOf('.');
-                if (p > -1 && p < (filename.Length))
+                int dotIndex = filename.LastIndexOf('.');
+                if (dotIndex > -1 && dotIndex < (filename.Length))
                 {
-                    return filename.Substring(0, p);
+                    return filename.Substring(0, dotIndex);
                 }
             }
             return filename;
