@@ -202,11 +202,11 @@ namespace HardwareInterface
             if (filename != null && filename.Length > 0)
             {
                 filename = filename.Replace("\\", "/");
-                int lastDirStr = filename.LastIndexOf('/');
+                int lastSlashIndex = filename.LastIndexOf('/');
                 int dotIndex = filename.LastIndexOf('.');
                 if (dotIndex > -1 && dotIndex < (filename.Length))
                 {
-                    return filename.Substring(lastDirStr + 1, dotIndex - lastDirStr - 1);
+                    return filename.Substring(lastSlashIndex + 1, dotIndex - lastSlashIndex - 1);
                 }
             }
             return filename;
