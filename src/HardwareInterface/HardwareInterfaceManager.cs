@@ -115,17 +115,17 @@ namespace HardwareInterface
             }
             return true;
         }
-        public void SetOnline(bool b, bool showconnectview = true)
+        public void SetOnline(bool isOnline, bool showconnectview = true)
         {
             if (_LocalDeviceService)
             {
 
-                _LocalDeviceService._IsOnline = b;
-                Debug.LogFormat("SetOnline:{0}", b);
-                if (b==false&& showconnectview)
+                _LocalDeviceService._IsOnline = isOnline;
+                Debug.LogFormat("SetOnline:{0}", isOnline);
+                if (isOnline==false&& showconnectview)
                 {
                   
-                    Bool_Base_Msg.Send<N_Broadcast_SetOnline>(b);
+                    Bool_Base_Msg.Send<N_Broadcast_SetOnline>(isOnline);
                 }
             }
         }
