@@ -542,19 +542,19 @@ namespace HardwareInterface
 
         }
 
-        public static  void Send(ENUM_APPSETTINGCMD cmd,object v)
+        public static  void Send(ENUM_APPSETTINGCMD cmd,object value)
         {
             CmdValueChangeMsg msg = new CmdValueChangeMsg();
             msg._AppCmd = cmd;
-            msg._Value = v;
+            msg._Value = value;
            
             Message.Send<CmdValueChangeMsg>(msg);
         }
-        public static void Send(ENUM_COMMAND_DEF cmd, object v)
+        public static void Send(ENUM_COMMAND_DEF cmd, object value)
         {
             CmdValueChangeMsg msg = new CmdValueChangeMsg();
             msg._DeviceCmd = cmd;
-            msg._Value = v;
+            msg._Value = value;
 
             Message.Send<CmdValueChangeMsg>(msg);
         }
