@@ -310,27 +310,27 @@ namespace HardwareInterface
 
         public void DeleteLocalFile(RawFile file)
         {
-            System.IO.FileInfo f = new System.IO.FileInfo(file.getLocation());
-            if (f.Exists)
+            System.IO.FileInfo localFileInfo = new System.IO.FileInfo(file.getLocation());
+            if (localFileInfo.Exists)
             {
-                f.Delete();
+                localFileInfo.Delete();
             }
             else
             {
-                ATrace.LogError(f.FullName + " file not exist!");
+                ATrace.LogError(localFileInfo.FullName + " file not exist!");
             }
             string fileChcheName = MonoSingleton<HardwareInterfaceManager>.Instance.GetLocalDeviceService().GetCachePath(System.IO.Path.GetFileName(file.getLocation()));
-            System.IO.FileInfo f2 = null;
+            System.IO.FileInfo cacheFileInfo = null;
             if (System.IO.File.Exists(fileChcheName))
             {
-                f2 = new System.IO.FileInfo(fileChcheName);
-                if (f2.Exists)
+                cacheFileInfo = new System.IO.FileInfo(fileChcheName);
+                if (cacheFileInfo.Exists)
                 {
-                    f2.Delete();
+                    cacheFileInfo.Delete();
                 }
                 else
                 {
-                    ATrace.Log(f2.FullName + "file in cache not exist!");
+                    ATrace.Log(cacheFileInfo.FullName + "file in cache not exist!");
                 }
             }
             else
@@ -341,14 +341,14 @@ namespace HardwareInterface
             GetLocalDeviceService().RemoveFileLocation(RawFile.LocationFlags.Local, file);
             if (!file.ExistInLocation(RawFile.LocationFlags.Remote) || !file.ExistInLocation(RawFile.LocationFlags.Local))
             {
-                System.IO.FileInfo f3 = new System.IO.FileInfo(file.getThumbLocal());
-                if (f3.Exists)
+                System.IO.FileInfo thumbFileInfo = new System.IO.FileInfo(file.getThumbLocal());
+                if (thumbFileInfo.Exists)
                 {
-                    f3.Delete();
+                    thumbFileInfo.Delete();
                 }
                 else
                 {
-                    ATrace.LogError(f3.FullName + " file not exist!");
+                    ATrace.LogError(thumbFileInfo.FullName + " file not exist!");
                 }
             }
         }
