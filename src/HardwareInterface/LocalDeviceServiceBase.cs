@@ -126,8 +126,7 @@ namespace HardwareInterface
 
         public string GetDonwloadPath(string file = "")
         {
-            string path = Application.persistentDataPath + MAIN_DIR + DOWNLOAD_DIR + "/" + file;
-            return path;
+            return Application.persistentDataPath + MAIN_DIR + DOWNLOAD_DIR + "/" + file;
         }
 
         public string GetTempTag()
