@@ -200,7 +200,7 @@ namespace HardwareInterface
             ENUM_COMMAND_DEF name = HardwareCommandBase.GetEnumCmdTypeName(typeof(T).ToString());
             if (Def2CmdDic.ContainsKey(name))
             {
-                return (T)(object)Def2CmdDic[name];
+                return (T)Def2CmdDic[name];
             }
             else
             {
