@@ -10,8 +10,7 @@ namespace HardwareInterface
         public static ENUM_COMMAND_DEF GetEnumCmdTypeName(string typename)
         {
             string name = GetName(typename);
-            ENUM_COMMAND_DEF cmdType = (ENUM_COMMAND_DEF)Enum.Parse(typeof(ENUM_COMMAND_DEF), name, true);
-            return cmdType;
+            return (ENUM_COMMAND_DEF)Enum.Parse(typeof(ENUM_COMMAND_DEF), name, true);
         }
         public static string GetName(string s)
         {
@@ -291,9 +290,9 @@ public class RSP_SET_PHOTO_MODE_CMD : HardwareInterface.HardwareCommandBase
     public override void ProcessRsp(System.Object data)
     {
 
-        HardwareInterfaceManager.Instance.GetConnectDevice().SetValueByCmd(ENUM_COMMAND_DEF.REQ_SET_PHOTO_MODE, (int)1);
-        HardwareInterfaceManager.Instance.GetConnectDevice().SetValueByCmd(ENUM_COMMAND_DEF.REQ_SET_VIDEO_MODE, (int)0);
-        HardwareInterfaceManager.Instance.GetConnectDevice().SetValueByCmd(ENUM_COMMAND_DEF.REQ_SET_RTSP_MODE, (int)0);
+        HardwareInterfaceManager.Instance.GetConnectDevice().SetValueByCmd(ENUM_COMMAND_DEF.REQ_SET_PHOTO_MODE, 1);
+        HardwareInterfaceManager.Instance.GetConnectDevice().SetValueByCmd(ENUM_COMMAND_DEF.REQ_SET_VIDEO_MODE, 0);
+        HardwareInterfaceManager.Instance.GetConnectDevice().SetValueByCmd(ENUM_COMMAND_DEF.REQ_SET_RTSP_MODE, 0);
         SendMessage();
     }
     protected sealed override void SendMessage()
