@@ -317,28 +317,28 @@ namespace HardwareInterface
 
         public static List<RawFile> GetRemoteFilesInList(List<RawFile> files)
         {
-            List<RawFile> localFiles = new List<RawFile>();
+            List<RawFile> remoteFiles = new List<RawFile>();
             foreach (RawFile f in files)
             {
                 if ((f.LocationFlag & LocationFlags.Remote) != 0)
                 {
-                    localFiles.Add(f);
+                    remoteFiles.Add(f);
                 }
             }
-            return localFiles;
+            return remoteFiles;
         }
 
         public static List<RawFile> GetRemoteFilesNoLocalInList(List<RawFile> files)
         {
-            List<RawFile> localFiles = new List<RawFile>();
+            List<RawFile> remoteFiles = new List<RawFile>();
             foreach (RawFile f in files)
             {
                 if ((f.LocationFlag & LocationFlags.Remote) != 0 && (f.LocationFlag & LocationFlags.Local) == 0)
                 {
-                    localFiles.Add(f);
+                    remoteFiles.Add(f);
                 }
             }
-            return localFiles;
+            return remoteFiles;
         }
 
         public static RawFile AddsFile2RawFile(OSCAPI.Camera.takePicture.Results file)
