@@ -163,9 +163,9 @@ namespace HardwareInterface
             return this.isVisibleOnMobile;
         }
 
-        public void setVisibleOnMobile(bool b)
+        public void setVisibleOnMobile(bool isVisibleOnMobile)
         {
-            this.isVisibleOnMobile = b;
+            this.isVisibleOnMobile = isVisibleOnMobile;
         }
 
         public bool getStitch()
@@ -173,9 +173,9 @@ namespace HardwareInterface
             return this.isStitch;
         }
 
-        public void setStitch(bool b)
+        public void setStitch(bool isStitch)
         {
-            this.isStitch = b;
+            this.isStitch = isStitch;
         }
 
         public string getTimeLen()
@@ -692,18 +692,18 @@ namespace HardwareInterface
             return (LocationFlag & LocationFlags.Remote) > 0;
         }
 
-        public bool ExistInLocation(LocationFlags f)
+        public bool ExistInLocation(LocationFlags loc)
         {
-            return (LocationFlag & f) > 0;
+            return (LocationFlag & loc) > 0;
         }
 
-        public int CompareTo(RawFile obj)
+        public int CompareTo(RawFile other)
         {
-            if (this.getCreateTime().CompareTo(obj.getCreateTime()) < 0)
+            if (this.getCreateTime().CompareTo(other.getCreateTime()) < 0)
             {
                 return 1;
             }
-            else if (this.getCreateTime().CompareTo(obj.getCreateTime()) > 0)
+            else if (this.getCreateTime().CompareTo(other.getCreateTime()) > 0)
             {
                 return -1;
             }
