@@ -12,9 +12,9 @@ namespace HardwareInterface
             string name = GetName(typename);
             return (ENUM_COMMAND_DEF)Enum.Parse(typeof(ENUM_COMMAND_DEF), name, true);
         }
-        public static string GetName(string s)
+        public static string GetName(string typename)
         {
-            string name = s;
+            string name = typename;
             int lastIndex = name.LastIndexOf('.') + 1;
             name = name.Substring(name.LastIndexOf('.') + 1, name.Length - lastIndex);
             name = name.Replace("_CMD", "");

@@ -284,21 +284,21 @@ namespace HardwareInterface
             return dt.ToString("yyyy-MM-dd HH:mm:ss");
         }
 
-        public static DateTime getCreateTimeByMonthString(string s)
+        public static DateTime getCreateTimeByMonthString(string monthString)
         {
-            string[] time = s.Split('-');
+            string[] time = monthString.Split('-');
             return new DateTime(Convert.ToInt32(time[0]), Convert.ToInt32(time[1]), 1);
         }
 
-        public static DateTime getCreateTimeByDayString(string s)
+        public static DateTime getCreateTimeByDayString(string dayString)
         {
-            string[] time = s.Split('-');
+            string[] time = dayString.Split('-');
             return new DateTime(Convert.ToInt32(time[0]), Convert.ToInt32(time[1]), Convert.ToInt32(time[2]));
         }
 
-        public static DateTime getCreateTimeByDayTimeString(string s)
+        public static DateTime getCreateTimeByDayTimeString(string dayTimeString)
         {
-            string[] time = s.Split('-');
+            string[] time = dayTimeString.Split('-');
             return new DateTime(Convert.ToInt32(time[0]), Convert.ToInt32(time[1]), Convert.ToInt32(time[2]), Convert.ToInt32(time[3]), Convert.ToInt32(time[4]), Convert.ToInt32(time[5]));
         }
 
