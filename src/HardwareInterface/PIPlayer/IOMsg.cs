@@ -11,9 +11,9 @@ namespace HardwareInterface.PIPlayer
 
         public static IOMsg CreateRspMsg(object oIoType, params object[] paras)
         {
-            IOMsg om = new IOMsg();
-            om.mDataBody = (byte[])paras[0];
-            return om;
+            IOMsg msg = new IOMsg();
+            msg.mDataBody = (byte[])paras[0];
+            return msg;
         }
 
     }

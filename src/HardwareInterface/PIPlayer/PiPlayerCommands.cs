@@ -22,8 +22,8 @@ namespace HardwareInterface.PiPlayer
         // The value the caller gives (the settings menu passes the chosen value), else the stored one.
         public static string Value(ENUM_COMMAND_DEF cmd, object[] inputparams)
         {
-            string v = inputparams != null && inputparams.Length > 0 ? inputparams[0] as string : null;
-            return v ?? Manager.GetConnectDevice().GetValueByCmd<string>(cmd);
+            string given = inputparams != null && inputparams.Length > 0 ? inputparams[0] as string : null;
+            return given ?? Manager.GetConnectDevice().GetValueByCmd<string>(cmd);
         }
 
         public static void Send<T>(T msg)
