@@ -163,9 +163,9 @@ namespace HardwareInterface
             return this.isVisibleOnMobile;
         }
 
-        public void setVisibleOnMobile(bool b)
+        public void setVisibleOnMobile(bool isVisibleOnMobile)
         {
-            this.isVisibleOnMobile = b;
+            this.isVisibleOnMobile = isVisibleOnMobile;
         }
 
         public bool getStitch()
@@ -173,9 +173,9 @@ namespace HardwareInterface
             return this.isStitch;
         }
 
-        public void setStitch(bool b)
+        public void setStitch(bool isStitch)
         {
-            this.isStitch = b;
+            this.isStitch = isStitch;
         }
 
         public string getTimeLen()
@@ -284,21 +284,21 @@ namespace HardwareInterface
             return dt.ToString("yyyy-MM-dd HH:mm:ss");
         }
 
-        public static DateTime getCreateTimeByMonthString(string s)
+        public static DateTime getCreateTimeByMonthString(string monthString)
         {
-            string[] time = s.Split('-');
+            string[] time = monthString.Split('-');
             return new DateTime(Convert.ToInt32(time[0]), Convert.ToInt32(time[1]), 1);
         }
 
-        public static DateTime getCreateTimeByDayString(string s)
+        public static DateTime getCreateTimeByDayString(string dayString)
         {
-            string[] time = s.Split('-');
+            string[] time = dayString.Split('-');
             return new DateTime(Convert.ToInt32(time[0]), Convert.ToInt32(time[1]), Convert.ToInt32(time[2]));
         }
 
-        public static DateTime getCreateTimeByDayTimeString(string s)
+        public static DateTime getCreateTimeByDayTimeString(string dayTimeString)
         {
-            string[] time = s.Split('-');
+            string[] time = dayTimeString.Split('-');
             return new DateTime(Convert.ToInt32(time[0]), Convert.ToInt32(time[1]), Convert.ToInt32(time[2]), Convert.ToInt32(time[3]), Convert.ToInt32(time[4]), Convert.ToInt32(time[5]));
         }
 
@@ -317,28 +317,28 @@ namespace HardwareInterface
 
         public static List<RawFile> GetRemoteFilesInList(List<RawFile> files)
         {
-            List<RawFile> localFiles = new List<RawFile>();
+            List<RawFile> remoteFiles = new List<RawFile>();
             foreach (RawFile f in files)
             {
                 if ((f.LocationFlag & LocationFlags.Remote) != 0)
                 {
-                    localFiles.Add(f);
+                    remoteFiles.Add(f);
                 }
             }
-            return localFiles;
+            return remoteFiles;
         }
 
         public static List<RawFile> GetRemoteFilesNoLocalInList(List<RawFile> files)
         {
-            List<RawFile> localFiles = new List<RawFile>();
+            List<RawFile> remoteFiles = new List<RawFile>();
             foreach (RawFile f in files)
             {
                 if ((f.LocationFlag & LocationFlags.Remote) != 0 && (f.LocationFlag & LocationFlags.Local) == 0)
                 {
-                    localFiles.Add(f);
+                    remoteFiles.Add(f);
                 }
             }
-            return localFiles;
+            return remoteFiles;
         }
 
         public static RawFile AddsFile2RawFile(OSCAPI.Camera.takePicture.Results file)
@@ -692,18 +692,18 @@ namespace HardwareInterface
             return (LocationFlag & LocationFlags.Remote) > 0;
         }
 
-        public bool ExistInLocation(LocationFlags f)
+        public bool ExistInLocation(LocationFlags loc)
         {
-            return (LocationFlag & f) > 0;
+            return (LocationFlag & loc) > 0;
         }
 
-        public int CompareTo(RawFile obj)
+        public int CompareTo(RawFile other)
         {
-            if (this.getCreateTime().CompareTo(obj.getCreateTime()) < 0)
+            if (this.getCreateTime().CompareTo(other.getCreateTime()) < 0)
             {
                 return 1;
             }
-            else if (this.getCreateTime().CompareTo(obj.getCreateTime()) > 0)
+            else if (this.getCreateTime().CompareTo(other.getCreateTime()) > 0)
             {
                 return -1;
             }
