@@ -51,8 +51,7 @@ namespace OSCAPI
         #region serialize & Deserialize
         public byte[] Serialize<T>(T obj)
         {
-            var res = SerializeString(obj);
-            return Encoding.ASCII.GetBytes(res);
+            return Encoding.ASCII.GetBytes(SerializeString(obj));
         }
         public string SerializeString<T>(T obj)
         {
@@ -63,8 +62,7 @@ namespace OSCAPI
         {
             try
             {
-                string str = System.Text.Encoding.UTF8.GetString(bytes);
-                return Deserialize<T>(str);
+                return Deserialize<T>(System.Text.Encoding.UTF8.GetString(bytes));
             }
             catch (Exception)
             {
