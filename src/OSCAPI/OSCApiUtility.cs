@@ -102,7 +102,7 @@ namespace OSCAPI
         public void SendCommandExecute<T>(T obj)
         { 
             var strType = obj.GetType().ToString();
-            var str = SerializeString(obj);
+            var parameters = SerializeString(obj);
 
             if (!strType.Contains("startSession") && string.IsNullOrEmpty(_CurrentSessionID))
             {
@@ -117,7 +117,7 @@ namespace OSCAPI
 
             Dictionary<string, string> formdata = new Dictionary<string, string>();
             formdata.Add("name", strType);
-            formdata.Add("parameters", str);
+            formdata.Add("parameters", parameters);
 
             Dictionary<string, string> header = new Dictionary<string, string>();
 
