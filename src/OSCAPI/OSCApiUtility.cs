@@ -203,7 +203,7 @@ namespace OSCAPI
         #region Send Status and command
         IEnumerator AsyncSendHttp(string url, Dictionary<string, string> formdata = null, Dictionary<string, string> header = null)
         {
-            WWW w;
+            WWW www;
             if (formdata != null)
             {
                 WWWForm form = new WWWForm();
@@ -212,20 +212,20 @@ namespace OSCAPI
                     form.AddField(post_arg.Key, post_arg.Value);
                 }
                 byte[] entity = form.data;
-                w = new WWW(url, entity, header);  
+                www = new WWW(url, entity, header);  
 
             }
             else
             {
-                w = new WWW(url);
+                www = new WWW(url);
             }
 
-            yield return w;
-            if (w.error != null)
+            yield return www;
+            if (www.error != null)
             { 
                 if (!string.IsNullOrEmpty(_CurrentSessionID))
                 {
-                    ATrace.Log("AsyncSendHttp WWW error:" + w.error);
+                    ATrace.Log("AsyncSendHttp WWW error:" + www.error);
 
                     _IsSend = true;
                     // A heartbeat that fails while online: the camera is gone.
@@ -238,22 +238,22 @@ namespace OSCAPI
             }
             else
             {
-                if (w.isDone)
+                if (www.isDone)
                 {
-                    RspCommand w_response = Deserialize<RspCommand>(w.text);
+                    RspCommand response = Deserialize<RspCommand>(www.text);
 
-                    if(w_response != null && w_response.id != "camera._getHeart")
+                    if(response != null && response.id != "camera._getHeart")
                     {
-                        Debug.LogFormat("收到消息，ID：{0} 状态：{1}", w_response.id, w_response.state);
+                        Debug.LogFormat("收到消息，ID：{0} 状态：{1}", response.id, response.state);
                     } 
 
-                    if (w_response == null || w_response.state == "done" ||
-                           w_response.state == "error" )
+                    if (response == null || response.state == "done" ||
+                           response.state == "error" )
                     {
                         _IsSend = true;
                     }
 
-                    _HttpQueue.Enqueue(w.text);
+                    _HttpQueue.Enqueue(www.text);
                 }
             } 
 
