@@ -349,8 +349,8 @@ namespace OSCAPI
             }
             try
             {
-                var res = OSCApiUtility.mInstance.Deserialize<searchDevice>(revdata);
-                var result = res.results;
+                var response = OSCApiUtility.mInstance.Deserialize<searchDevice>(revdata);
+                var result = response.results;
 
                 UDPData data = new UDPData();
                 data.data = result;
