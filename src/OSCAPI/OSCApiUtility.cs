@@ -379,14 +379,12 @@ namespace OSCAPI
             {
                 _IsSend = false;
 
-                IEnumerator method = _SendQueue.Dequeue();
-                StartCoroutine(method);
+                StartCoroutine(_SendQueue.Dequeue());
             }
 
             if (_StatusQueue.Count > 0)
             {
-                IEnumerator method = _StatusQueue.Dequeue();
-                StartCoroutine(method);
+                StartCoroutine(_StatusQueue.Dequeue());
             }
 
             if (_UDPQueue.Count > 0)
