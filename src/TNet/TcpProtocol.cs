@@ -152,8 +152,7 @@ namespace TNet
 			_onReceiveData += OnReceiveData;
 			_NetMode = netMode;
 
-			IPEndPoint serverEP = new IPEndPoint(IPAddress.Parse(mServerIP), mPort);
-			tcpEndPoint = serverEP;
+			tcpEndPoint = new IPEndPoint(IPAddress.Parse(mServerIP), mPort);
 			Debug.LogFormat("TCP Init IP : {0} port: {1}", serverIP, msgPort);
 
 		}
