@@ -300,9 +300,9 @@ namespace TNet
 		/// <summary>
 		/// 当超时时断开socket
 		/// </summary>
-		private void CancelConnect(object obj)
+		private void CancelConnect(object connectResult)
 		{			
-			IAsyncResult result = (IAsyncResult)obj;
+			IAsyncResult result = (IAsyncResult)connectResult;
 			Package package = (Package)result.AsyncState;
 			Socket socket = package.socket;
 
