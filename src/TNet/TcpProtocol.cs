@@ -20,7 +20,7 @@ namespace TNet
 		public Action<string> _onError;
 		public Action<string> _onConnect;
 		public Action<string> _onDisconnect;
-		public Action<Socket, TBuffer> _onReceiveData;
+		public Action<Socket, Buffer> _onReceiveData;
 		//////////////////////////////////////////
 		public Stage stage = Stage.NotConnected;
 		public IPEndPoint tcpEndPoint;
@@ -34,16 +34,16 @@ namespace TNet
 		#endregion
 
 		#region 报文缓存
-		private Queue<TBuffer> mIn = new Queue<TBuffer>();
-		private Queue<TBuffer> mOut = new Queue<TBuffer>();
+		private Queue<Buffer> mIn = new Queue<Buffer>();
+		private Queue<Buffer> mOut = new Queue<Buffer>();
 		#endregion
 
 		#region 发送缓存
-		private static TBuffer mBuffer = null;
+		private static Buffer mBuffer = null;
 		#endregion
 
 		#region 收包缓存
-		private TBuffer mReceiveBuffer;
+		private Buffer mReceiveBuffer;
 		private byte[] mTemp = new byte[bufferSize];
 		// The socket whose receive loop runs: OnReceive starts each next receive into mTemp itself.
 		private Socket mReceivingSocket;
@@ -106,7 +106,7 @@ namespace TNet
 		{
 			if (tcpEndPoint!=null && isConnected)
 			{
-				TBuffer buffer;
+				Buffer buffer;
 
 				if (ReceivePacket(out buffer))
 				{
@@ -135,7 +135,7 @@ namespace TNet
 		///	Doesn't need to be called in UDP
 		/// 用户初始化TCP通讯管理器
 		/// </summary>
-		public void Init(string serverIP, int msgPort, Action<string> OnConnect = null, Action<string> OnDisconnect = null, Action<string> OnError = null, Action<Socket, TBuffer> OnReceiveData = null, NetMode netMode = NetMode.SendAndReceive)
+		public void Init(string serverIP, int msgPort, Action<string> OnConnect = null, Action<string> OnDisconnect = null, Action<string> OnError = null, Action<Socket, Buffer> OnReceiveData = null, NetMode netMode = NetMode.SendAndReceive)
 		{
 			_onConnect = null;
 			_onDisconnect = null;
@@ -354,7 +354,7 @@ namespace TNet
 		/// Experimental 'raw connection' sending function. Sends a buffer without any size prefix or the call ID.
 		/// </summary>
 
-		public void SendTcpPacket(TBuffer buffer)
+		public void SendTcpPacket(Buffer buffer)
 		{
 			buffer.MarkAsUsed();
 
@@ -422,7 +422,7 @@ namespace TNet
 				if (bytesSent > 0)
 				{
 					// Send the next buffer in the list
-					TBuffer buff = (mOut.Count == 0 ? null : mOut.Peek());
+					Buffer buff = (mOut.Count == 0 ? null : mOut.Peek());
 
 					if (buff != null)
 					{
@@ -486,7 +486,7 @@ namespace TNet
 		/// 获取收包队列的头部数据
 		/// </summary>
 
-		public bool ReceivePacket(out TBuffer buffer)
+		public bool ReceivePacket(out Buffer buffer)
 		{
             if (mIn.Count > 0)
             {
@@ -578,7 +578,7 @@ namespace TNet
 		{
 			if (mReceiveBuffer == null)
 			{
-				mReceiveBuffer = TBuffer.Create();
+				mReceiveBuffer = Buffer.Create();
 				mReceiveBuffer.BeginWriting(false).Write(mTemp, 0, bytes);
 			}
 			else
@@ -599,7 +599,7 @@ namespace TNet
 				if (available == mExpected)
 				{
 					int size = mExpected;
-					TBuffer buffer = TBuffer.Create();
+					Buffer buffer = Buffer.Create();
 					buffer.BeginWriting(false).Write(mReceiveBuffer.buffer, mOffset, size);
 					lock (mIn) mIn.Enqueue(buffer);
 					mReceiveBuffer = null;
@@ -610,7 +610,7 @@ namespace TNet
 				else if (available > mExpected)
 				{
 					int size = mExpected;
-					TBuffer buffer = TBuffer.Create();
+					Buffer buffer = Buffer.Create();
 					buffer.BeginWriting(false).Write(mReceiveBuffer.buffer, mOffset, size);
 					lock (mIn) mIn.Enqueue(buffer);
 					available -= mExpected;
@@ -675,14 +675,14 @@ namespace TNet
 				catch (Exception) { }
 				mSocket = null;
 			}
-			TBuffer.Recycle(mIn);
-			TBuffer.Recycle(mOut);
+			Buffer.Recycle(mIn);
+			Buffer.Recycle(mOut);
 		}
 
 		#region <static编码， 发包工具>
 		public BinaryWriter BeginSend()
 		{
-			mBuffer = TBuffer.Create(false);
+			mBuffer = Buffer.Create(false);
 			return mBuffer.BeginWriting(false);
 		}
 
@@ -723,14 +723,14 @@ namespace TNet
 		/// <param name="error"></param>
 		void Error(string error)
 		{
-			Error(TBuffer.Create(), error);
+			Error(Buffer.Create(), error);
 		}
 		/// <summary>
 		/// 错误处理
 		/// </summary>
 		/// <param name="buffer"></param>
 		/// <param name="error"></param>
-		void Error(TBuffer buffer, string error)
+		void Error(Buffer buffer, string error)
 		{
 			error = "[" + Tag + "] " + error;
 			_onError.Excute(error);

@@ -1,4 +1,4 @@
-// Stand-in for TNet (Tasharen Network): its pooled packet Buffer (here TBuffer) and the Tools address helpers.
+// Stand-in for TNet (Tasharen Network): its pooled packet Buffer and the Tools address helpers.
 using System;
 using System.Buffers.Binary;
 using System.Collections.Generic;
@@ -12,33 +12,33 @@ namespace TNet
 {
     // A growable byte buffer over a MemoryStream, taken from and returned to a pool.
     // Packets are framed by a 4-byte little-endian length at their start that counts the whole packet, itself included.
-    public class TBuffer
+    public class Buffer
     {
-        static readonly Stack<TBuffer> s_Pool = new Stack<TBuffer>();
+        static readonly Stack<Buffer> s_Pool = new Stack<Buffer>();
         readonly MemoryStream m_Stream = new MemoryStream();
         readonly BinaryWriter m_Writer;
         readonly BinaryReader m_Reader;
         int m_Size, m_Counter;
         bool m_Writing, m_InPool;
 
-        TBuffer() { m_Writer = new BinaryWriter(m_Stream); m_Reader = new BinaryReader(m_Stream); }
+        Buffer() { m_Writer = new BinaryWriter(m_Stream); m_Reader = new BinaryReader(m_Stream); }
 
         public static int poolCount { get { lock (s_Pool) return s_Pool.Count; } }
 
         // A cleared buffer; markAsUsed counts one user, whose Recycle returns it to the pool.
-        public static TBuffer Create() { return Create(true); }
-        public static TBuffer Create(bool markAsUsed)
+        public static Buffer Create() { return Create(true); }
+        public static Buffer Create(bool markAsUsed)
         {
-            TBuffer b = null;
+            Buffer b = null;
             lock (s_Pool) if (s_Pool.Count > 0) b = s_Pool.Pop();
-            if (b == null) b = new TBuffer();
+            if (b == null) b = new Buffer();
             b.m_InPool = false;
             b.m_Counter = markAsUsed ? 1 : 0;
             return b;
         }
 
         // Recycles every buffer in the queue and empties it.
-        public static void Recycle(Queue<TBuffer> list)
+        public static void Recycle(Queue<Buffer> list)
         {
             lock (list)
             {
