@@ -34,11 +34,11 @@ public class DeviceInfoChangeNotifier : MonoBehaviour
 		StartCoroutine(CheckForChange());
 	}
 
-	void SendDeviceOrientationMsg(DeviceOrientation screenOrientation)
+	void SendDeviceOrientationMsg(DeviceOrientation deviceOrientation)
 	{
 		CoreFramework.Message.Send(new N_Broadcast_ChangeDeviceOrientation()
 		{
-			_Orientation = screenOrientation
+			_Orientation = deviceOrientation
 		});
 	}
 
