@@ -15,7 +15,7 @@ public class ServerInfo
 
     public ServerInfo() { }
 
-    public ServerInfo(int _id, string _name, string _ip, int _port, int _state = 0, bool _gift = false, bool _new = false, int _role = 0)
+    public ServerInfo(int _id, string _name, string _ip, int _port, int _state = 0, bool _gift = false, bool _new = false, int _rolenamePort = 0)
     {
         this.ID = _id;
         serverName = _name;
@@ -24,7 +24,7 @@ public class ServerInfo
         state = _state;
         isGift = _gift;
         isNew = _new;
-        rolenamePort = _role;
+        rolenamePort = _rolenamePort;
     }
 
     /// <summary>
