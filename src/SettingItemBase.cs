@@ -112,11 +112,11 @@ public class SettingItemBase : MonoBehaviour
         public List<GameObject> _ValuePrefabList;
         public Sprite _IconSprite;
 
-        public string GetValueLocalizationTextByValue(string v)
+        public string GetValueLocalizationTextByValue(string value)
         {
             for (int i = 0; i < _ValueList.Count; i++)
             {
-                if (_ValueList[i] == v)
+                if (_ValueList[i] == value)
                 {
 
                     return _ValueLocalizationTextList[i];
