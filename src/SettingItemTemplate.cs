@@ -14,9 +14,9 @@ public class SettingItemTemplate : SettingItemBase
 
     protected override void OnMainClick()
     {
-        GameObject obj = Instantiate(_OptionMenuPrefab);
-        obj.SetActive(true);
-        _CurrentItemMenu = obj.GetComponent<SettingItemTemplateMenu>();
+        GameObject menuObj = Instantiate(_OptionMenuPrefab);
+        menuObj.SetActive(true);
+        _CurrentItemMenu = menuObj.GetComponent<SettingItemTemplateMenu>();
         _CurrentMainMenu = gameObject.GetComponentInParent<SettingMainMenu>();
         _ParentRoot = _CurrentMainMenu.transform.parent;
         if (_CurrentItemMenu)
@@ -33,14 +33,14 @@ public class SettingItemTemplate : SettingItemBase
 
         for (int i = 0; i < _Data._ValueList.Count; i++)
         {
-            string v = _Data._ValueList[i];
-            string vn = _Data._ValueLocalizationTextList[i];
+            string value = _Data._ValueList[i];
+            string valueLocalizationText = _Data._ValueLocalizationTextList[i];
 
-            GameObject obj1 = Instantiate(_Data._ValuePrefabList[i]);
-            obj1.SetActive(true);
-            obj1.transform.SetParent(_CurrentItemMenu._MainContentTrans);
-            obj1.transform.localScale = Vector3.one;
-            obj1.GetComponent<SettingValueBaseItem>().SetData(vn, v, _Data);
+            GameObject valueObj = Instantiate(_Data._ValuePrefabList[i]);
+            valueObj.SetActive(true);
+            valueObj.transform.SetParent(_CurrentItemMenu._MainContentTrans);
+            valueObj.transform.localScale = Vector3.one;
+            valueObj.GetComponent<SettingValueBaseItem>().SetData(valueLocalizationText, value, _Data);
         }
 
 
