@@ -12,9 +12,9 @@ public class SettingItemToggle : SettingItemBase
 
     protected override void OnMainClick()
     {
-        GameObject obj = Instantiate(_OptionMenuPrefab);
-        obj.SetActive(true);
-        _CurrentItemMenu = obj.GetComponent<SettingItemToggleMenu>();
+        GameObject menuObj = Instantiate(_OptionMenuPrefab);
+        menuObj.SetActive(true);
+        _CurrentItemMenu = menuObj.GetComponent<SettingItemToggleMenu>();
         _CurrentMainMenu = gameObject.GetComponentInParent<SettingMainMenu>();
         _ParentRoot = _CurrentMainMenu.transform.parent;
         if (_CurrentItemMenu)
@@ -30,37 +30,37 @@ public class SettingItemToggle : SettingItemBase
 
             for (int i = 0; i < _Data._ValueList.Count; i++)
             {
-                string v = _Data._ValueList[i];
-                string vn = _Data._ValueLocalizationTextList[i];
-                SettingValueBaseItem bi = null;
+                string value = _Data._ValueList[i];
+                string valueLocalizationText = _Data._ValueLocalizationTextList[i];
+                SettingValueBaseItem valueItem = null;
                 if (i == 0)
                 {
-                    GameObject obj1 = Instantiate(_Data._ValuePrefabList[i]);
-                    obj1.SetActive(true);
-                    bi = obj1.GetComponent<SettingValueBaseItem>();
-                    obj1.transform.SetParent(_CurrentItemMenu._MainContentTrans);
-                    SettingValueToggleItem item = (bi as SettingValueToggleItem);
+                    GameObject valueObj = Instantiate(_Data._ValuePrefabList[i]);
+                    valueObj.SetActive(true);
+                    valueItem = valueObj.GetComponent<SettingValueBaseItem>();
+                    valueObj.transform.SetParent(_CurrentItemMenu._MainContentTrans);
+                    SettingValueToggleItem item = (valueItem as SettingValueToggleItem);
                     _CurrentItemMenu._ValueToggleItem = item;
-                    obj1.transform.localScale = Vector3.one;
-                    _CurrentItemMenu._ValueToggleItem.SetData(vn, v, _Data);
+                    valueObj.transform.localScale = Vector3.one;
+                    _CurrentItemMenu._ValueToggleItem.SetData(valueLocalizationText, value, _Data);
                 }
                 else if (i == 1)
                 {
-                    _CurrentItemMenu._ValueToggleItem.SetDataOn(vn);
+                    _CurrentItemMenu._ValueToggleItem.SetDataOn(valueLocalizationText);
                 }
                 else
                 {
-                    GameObject obj2 = Instantiate(_Data._ValuePrefabList[i]);
-                    obj2.SetActive(true);
-                    bi = obj2.GetComponent<SettingValueBaseItem>();
+                    GameObject valueObj = Instantiate(_Data._ValuePrefabList[i]);
+                    valueObj.SetActive(true);
+                    valueItem = valueObj.GetComponent<SettingValueBaseItem>();
                     if (i == 2)
                     {
-                        _CurrentItemMenu._ValueToggleItem._ValueItemWhenOn = bi;
+                        _CurrentItemMenu._ValueToggleItem._ValueItemWhenOn = valueItem;
                     }
 
-                    obj2.transform.SetParent(_CurrentItemMenu._SubContentTrans);
-                    obj2.transform.localScale = Vector3.one;
-                    bi.SetData(vn, v, _Data);
+                    valueObj.transform.SetParent(_CurrentItemMenu._SubContentTrans);
+                    valueObj.transform.localScale = Vector3.one;
+                    valueItem.SetData(valueLocalizationText, value, _Data);
 
                     if (i < _Data._ValueList.Count - 1)
                     {
