@@ -39,8 +39,7 @@ public class SettingItemToggle : SettingItemBase
                     valueObj.SetActive(true);
                     valueItem = valueObj.GetComponent<SettingValueBaseItem>();
                     valueObj.transform.SetParent(_CurrentItemMenu._MainContentTrans);
-                    SettingValueToggleItem item = (valueItem as SettingValueToggleItem);
-                    _CurrentItemMenu._ValueToggleItem = item;
+                    _CurrentItemMenu._ValueToggleItem = valueItem as SettingValueToggleItem;
                     valueObj.transform.localScale = Vector3.one;
                     _CurrentItemMenu._ValueToggleItem.SetData(valueLocalizationText, value, _Data);
                 }
