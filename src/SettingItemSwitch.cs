@@ -27,14 +27,14 @@ public class SettingItemSwitch : SettingItemBase
 
         for (int i = 0; i < _Data._ValueList.Count; i++)
         {
-            string v = _Data._ValueList[i];
-            string vn = _Data._ValueLocalizationTextList[i];
-            SettingValueBaseItem bi = null;
-            bi = gameObject.GetComponent<SettingValueBaseItem>();
+            string value = _Data._ValueList[i];
+            string valueLocalizationText = _Data._ValueLocalizationTextList[i];
+            SettingValueBaseItem valueItem = null;
+            valueItem = gameObject.GetComponent<SettingValueBaseItem>();
 
             if (i == 0)
             {
-                ((bi as SettingValueSwitchItem) as SettingValueSwitchItem).SetData(vn, v, _Data);
+                ((valueItem as SettingValueSwitchItem) as SettingValueSwitchItem).SetData(valueLocalizationText, value, _Data);
             }
         }
     }
@@ -45,15 +45,15 @@ public class SettingItemSwitch : SettingItemBase
 
         if (switchItem.GetToggleOnOff())
         {
-            string vn = _Data._ValueLocalizationTextList[0];
-            string v = _Data._ValueList[0];
-            switchItem.SetData(vn, v, _Data);
+            string valueLocalizationText = _Data._ValueLocalizationTextList[0];
+            string value = _Data._ValueList[0];
+            switchItem.SetData(valueLocalizationText, value, _Data);
         }
         else
         {
-            string vn = _Data._ValueLocalizationTextList[1];
-            string v = _Data._ValueList[1];
-            switchItem.SetData(vn, v, _Data);
+            string valueLocalizationText = _Data._ValueLocalizationTextList[1];
+            string value = _Data._ValueList[1];
+            switchItem.SetData(valueLocalizationText, value, _Data);
         }
     }
 
@@ -61,7 +61,7 @@ public class SettingItemSwitch : SettingItemBase
     {
         if (msg._DeviceCmd == _Data._DeviceOperationCmd)
         {
-            SettingValueSwitchItem bi = (gameObject.GetComponent<SettingValueBaseItem>() as SettingValueSwitchItem);
+            SettingValueSwitchItem switchItem = (gameObject.GetComponent<SettingValueBaseItem>() as SettingValueSwitchItem);
             int position = 0;
             if (msg._Value.ToString() == "on")
             {
@@ -71,7 +71,7 @@ public class SettingItemSwitch : SettingItemBase
             {
                 position = 0;
             }
-            bi._Check.SetState(position);
+            switchItem._Check.SetState(position);
         }
         base.OnCmdValueChange(msg);
     }
