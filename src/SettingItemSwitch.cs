@@ -34,7 +34,7 @@ public class SettingItemSwitch : SettingItemBase
 
             if (i == 0)
             {
-                ((valueItem as SettingValueSwitchItem) as SettingValueSwitchItem).SetData(valueLocalizationText, value, _Data);
+                (valueItem as SettingValueSwitchItem).SetData(valueLocalizationText, value, _Data);
             }
         }
     }
