@@ -97,11 +97,11 @@ public class SettingMainMenu : SettingBaseMenu
         for (int i = 0; i < _Settings.Count; i++)
         {
             var item = _Settings[i];
-            GameObject obj = GameObject.Instantiate(item._Prefab);
-            obj.transform.SetParent(_MainContentTrans);
-            obj.transform.localScale = Vector3.one;
+            GameObject itemObj = GameObject.Instantiate(item._Prefab);
+            itemObj.transform.SetParent(_MainContentTrans);
+            itemObj.transform.localScale = Vector3.one;
 
-            SettingItemBase comp = obj.GetComponent<SettingItemBase>();
+            SettingItemBase comp = itemObj.GetComponent<SettingItemBase>();
             comp.SetData(item);
             comp._BaseMenu = this;
 
@@ -118,11 +118,11 @@ public class SettingMainMenu : SettingBaseMenu
         for (int i = 0; i < _OtherSettings.Count; i++)
         {
             var item = _OtherSettings[i];
-            GameObject obj = GameObject.Instantiate(item._Prefab);
-            obj.transform.SetParent(_OtherContentTrans);
-            obj.transform.localScale = Vector3.one;
+            GameObject itemObj = GameObject.Instantiate(item._Prefab);
+            itemObj.transform.SetParent(_OtherContentTrans);
+            itemObj.transform.localScale = Vector3.one;
 
-            SettingItemBase comp = obj.GetComponent<SettingItemBase>();
+            SettingItemBase comp = itemObj.GetComponent<SettingItemBase>();
             comp.SetData(item);
             comp._BaseMenu = this;
 
