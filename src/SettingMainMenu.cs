@@ -203,11 +203,11 @@ public class SettingMainMenu : SettingBaseMenu
 
 public static class PISettingCmdParser
 {
-    public static bool DoAppCmd(SettingItemBase.SettingItemData settingitemdata, string v)
+    public static bool DoAppCmd(SettingItemBase.SettingItemData settingitemdata, string value)
     {
         try
         {
-            ENUM_APPSETTINGCMD dfv = settingitemdata._AppSettingCmd;
+            ENUM_APPSETTINGCMD appCmd = settingitemdata._AppSettingCmd;
             if (settingitemdata == null)
             {
                 return false;
@@ -220,11 +220,11 @@ public static class PISettingCmdParser
         return false;
     }
 
-    public static void DoAppCmdInit(SettingItemBase.SettingItemData settingitemdata, string v)
+    public static void DoAppCmdInit(SettingItemBase.SettingItemData settingitemdata, string value)
     {
         try
         {
-            ENUM_APPSETTINGCMD dfv = settingitemdata._AppSettingCmd;
+            ENUM_APPSETTINGCMD appCmd = settingitemdata._AppSettingCmd;
         }
         catch (Exception e)
         {
@@ -234,7 +234,7 @@ public static class PISettingCmdParser
 
     public static string GetAppCmdValue(SettingItemBase.SettingItemData settingitemdata)
     {
-        ENUM_APPSETTINGCMD v = settingitemdata._AppSettingCmd;
+        ENUM_APPSETTINGCMD appCmd = settingitemdata._AppSettingCmd;
         return "";
     }
 
