@@ -95,20 +95,20 @@ public class SettingValueBaseItem : MonoBehaviour
 
     public virtual void SetRepresentativeValue(string value = null)
     {
-        string v = _RepresentativeValue;
+        string valueToSet = _RepresentativeValue;
         if (!string.IsNullOrEmpty(value))
         {
-            v = value;
+            valueToSet = value;
         }
 
         if (_ParentData._AppSettingCmd != 0)
         {
-            MonoSingleton<HardwareInterfaceManager>.Instance.GetConnectDevice().SetValueByCmd(_ParentData._AppSettingCmd, v);
+            MonoSingleton<HardwareInterfaceManager>.Instance.GetConnectDevice().SetValueByCmd(_ParentData._AppSettingCmd, valueToSet);
         }
 
         if (_ParentData._DeviceOperationCmd != 0)
         {
-            MonoSingleton<HardwareInterfaceManager>.Instance.GetConnectDevice().SetValueByCmd(_ParentData._DeviceOperationCmd, v);
+            MonoSingleton<HardwareInterfaceManager>.Instance.GetConnectDevice().SetValueByCmd(_ParentData._DeviceOperationCmd, valueToSet);
         }   
     }
 
