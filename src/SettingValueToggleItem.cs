@@ -34,9 +34,9 @@ public class SettingValueToggleItem : SettingValueBaseItem
 		}
 	}
 
-	public void SetDataOn(string t)
+	public void SetDataOn(string onLocalizeText)
 	{
-		_OnLocalizeText = t;
+		_OnLocalizeText = onLocalizeText;
 	}
 
 	public override void SetData(params object[] objs)
