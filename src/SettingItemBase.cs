@@ -82,11 +82,11 @@ public class SettingItemBase : MonoBehaviour
     public string GetDataValue()
     {
         string value = "";
-        if (_Data._DeviceOperationCmd != 0)
+        if (_Data._DeviceOperationCmd != ENUM_COMMAND_DEF.NONE)
         {
             value = MonoSingleton<HardwareInterfaceManager>.Instance.GetConnectDevice().GetValueByCmd<string>(_Data._DeviceOperationCmd);
         }
-        else if (_Data._AppSettingCmd != 0)
+        else if (_Data._AppSettingCmd != ENUM_APPSETTINGCMD.NONE)
         {
             value = PISettingCmdParser.GetAppCmdValue(_Data);
         }
