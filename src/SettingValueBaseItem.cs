@@ -30,7 +30,7 @@ public class SettingValueBaseItem : MonoBehaviour
         if (_ParentData == null)
             return;
 
-        if (_ParentData._AppSettingCmd != 0)
+        if (_ParentData._AppSettingCmd != ENUM_APPSETTINGCMD.NONE)
         {
             string value = PISettingCmdParser.GetAppCmdValue(_ParentData);
             if (value == null)
@@ -44,7 +44,7 @@ public class SettingValueBaseItem : MonoBehaviour
             SetValue(value);
         }
 
-        if (_ParentData._DeviceOperationCmd != 0)
+        if (_ParentData._DeviceOperationCmd != ENUM_COMMAND_DEF.NONE)
         {
             String value = MonoSingleton<HardwareInterfaceManager>.Instance.GetConnectDevice().GetValueByCmd<String>(_ParentData._DeviceOperationCmd);
             if (value == null)
@@ -81,13 +81,13 @@ public class SettingValueBaseItem : MonoBehaviour
     public virtual void OnMainClick()
     {
         SetRepresentativeValue();
-        if (_ParentData._AppSettingCmd != 0)
+        if (_ParentData._AppSettingCmd != ENUM_APPSETTINGCMD.NONE)
         {
             PISettingCmdParser.DoAppCmd(_ParentData, _RepresentativeValue);
             return;
         }
 
-        if (_ParentData._DeviceOperationCmd != 0)
+        if (_ParentData._DeviceOperationCmd != ENUM_COMMAND_DEF.NONE)
         {
             MonoSingleton<HardwareInterfaceManager>.Instance.Req_Command(_ParentData._DeviceOperationCmd, _RepresentativeValue);
         }
@@ -101,12 +101,12 @@ public class SettingValueBaseItem : MonoBehaviour
             valueToSet = value;
         }
 
-        if (_ParentData._AppSettingCmd != 0)
+        if (_ParentData._AppSettingCmd != ENUM_APPSETTINGCMD.NONE)
         {
             MonoSingleton<HardwareInterfaceManager>.Instance.GetConnectDevice().SetValueByCmd(_ParentData._AppSettingCmd, valueToSet);
         }
 
-        if (_ParentData._DeviceOperationCmd != 0)
+        if (_ParentData._DeviceOperationCmd != ENUM_COMMAND_DEF.NONE)
         {
             MonoSingleton<HardwareInterfaceManager>.Instance.GetConnectDevice().SetValueByCmd(_ParentData._DeviceOperationCmd, valueToSet);
         }   
