@@ -49,8 +49,8 @@ namespace PiPlayer.Tests
                 Assert.NotNull(Loom.Instance);
                 var events = new ConcurrentQueue<string>();
                 var received = new List<string>();
-                TcpProtocol tcp = Scene.Place<TcpProtocol>("Tcp");
-                // With no server a connect fails and says so.
+                // With no server a connect fails and says so (on a client of its own, as it closes after saying so).
+                TcpProtocol tcp = Scene.Place<TcpProtocol>("TcpNone");
                 var none = new TcpListener(IPAddress.Loopback, 0);
                 none.Start();
                 tcp.Init("127.0.0.1", ((IPEndPoint)none.LocalEndpoint).Port);
@@ -59,6 +59,8 @@ namespace PiPlayer.Tests
                 tcp.ReConnect(null, e => failed = e);
                 Assert.True(Until(() => failed != null));
                 Assert.False(tcp.isConnected);
+
+                tcp = Scene.Place<TcpProtocol>("Tcp");
 
                 tcp.Init("127.0.0.1", port, s => events.Enqueue("connect " + s), s => events.Enqueue("disconnect " + s), e => events.Enqueue("error"),
                     (sock, buf) => { BinaryReader r = buf.BeginReading(); r.ReadInt32(); received.Add(r.ReadString()); }, TcpProtocol.NetMode.LoopReceive);
