@@ -82,11 +82,11 @@ public class SettingItemBase : MonoBehaviour
     public string GetDataValue()
     {
         string value = "";
-        if (_Data._DeviceOperationCmd != 0)
+        if (_Data._DeviceOperationCmd != ENUM_COMMAND_DEF.NONE)
         {
             value = MonoSingleton<HardwareInterfaceManager>.Instance.GetConnectDevice().GetValueByCmd<string>(_Data._DeviceOperationCmd);
         }
-        else if (_Data._AppSettingCmd != 0)
+        else if (_Data._AppSettingCmd != ENUM_APPSETTINGCMD.NONE)
         {
             value = PISettingCmdParser.GetAppCmdValue(_Data);
         }
@@ -112,11 +112,11 @@ public class SettingItemBase : MonoBehaviour
         public List<GameObject> _ValuePrefabList;
         public Sprite _IconSprite;
 
-        public string GetValueLocalizationTextByValue(string v)
+        public string GetValueLocalizationTextByValue(string value)
         {
             for (int i = 0; i < _ValueList.Count; i++)
             {
-                if (_ValueList[i] == v)
+                if (_ValueList[i] == value)
                 {
 
                     return _ValueLocalizationTextList[i];

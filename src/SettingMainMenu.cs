@@ -97,11 +97,11 @@ public class SettingMainMenu : SettingBaseMenu
         for (int i = 0; i < _Settings.Count; i++)
         {
             var item = _Settings[i];
-            GameObject obj = GameObject.Instantiate(item._Prefab);
-            obj.transform.SetParent(_MainContentTrans);
-            obj.transform.localScale = Vector3.one;
+            GameObject itemObj = GameObject.Instantiate(item._Prefab);
+            itemObj.transform.SetParent(_MainContentTrans);
+            itemObj.transform.localScale = Vector3.one;
 
-            SettingItemBase comp = obj.GetComponent<SettingItemBase>();
+            SettingItemBase comp = itemObj.GetComponent<SettingItemBase>();
             comp.SetData(item);
             comp._BaseMenu = this;
 
@@ -118,11 +118,11 @@ public class SettingMainMenu : SettingBaseMenu
         for (int i = 0; i < _OtherSettings.Count; i++)
         {
             var item = _OtherSettings[i];
-            GameObject obj = GameObject.Instantiate(item._Prefab);
-            obj.transform.SetParent(_OtherContentTrans);
-            obj.transform.localScale = Vector3.one;
+            GameObject itemObj = GameObject.Instantiate(item._Prefab);
+            itemObj.transform.SetParent(_OtherContentTrans);
+            itemObj.transform.localScale = Vector3.one;
 
-            SettingItemBase comp = obj.GetComponent<SettingItemBase>();
+            SettingItemBase comp = itemObj.GetComponent<SettingItemBase>();
             comp.SetData(item);
             comp._BaseMenu = this;
 
@@ -203,11 +203,11 @@ public class SettingMainMenu : SettingBaseMenu
 
 public static class PISettingCmdParser
 {
-    public static bool DoAppCmd(SettingItemBase.SettingItemData settingitemdata, string v)
+    public static bool DoAppCmd(SettingItemBase.SettingItemData settingitemdata, string value)
     {
         try
         {
-            ENUM_APPSETTINGCMD dfv = settingitemdata._AppSettingCmd;
+            ENUM_APPSETTINGCMD appCmd = settingitemdata._AppSettingCmd;
             if (settingitemdata == null)
             {
                 return false;
@@ -220,11 +220,11 @@ public static class PISettingCmdParser
         return false;
     }
 
-    public static void DoAppCmdInit(SettingItemBase.SettingItemData settingitemdata, string v)
+    public static void DoAppCmdInit(SettingItemBase.SettingItemData settingitemdata, string value)
     {
         try
         {
-            ENUM_APPSETTINGCMD dfv = settingitemdata._AppSettingCmd;
+            ENUM_APPSETTINGCMD appCmd = settingitemdata._AppSettingCmd;
         }
         catch (Exception e)
         {
@@ -234,7 +234,7 @@ public static class PISettingCmdParser
 
     public static string GetAppCmdValue(SettingItemBase.SettingItemData settingitemdata)
     {
-        ENUM_APPSETTINGCMD v = settingitemdata._AppSettingCmd;
+        ENUM_APPSETTINGCMD appCmd = settingitemdata._AppSettingCmd;
         return "";
     }
 

@@ -33,9 +33,9 @@ namespace HardwareInterface
         }
         public void Init()
         {
-            for (int tringIndex = 0; tringIndex < transform.childCount; tringIndex++)
+            for (int childIndex = 0; childIndex < transform.childCount; childIndex++)
             {
-                transform.GetChild(tringIndex).gameObject.SetActive(false);
+                transform.GetChild(childIndex).gameObject.SetActive(false);
             }
             transform.Find(DeviceServiceSelector.CurrentDeviceServiceName + "Service").gameObject.SetActive(true);
 
@@ -115,17 +115,17 @@ namespace HardwareInterface
             }
             return true;
         }
-        public void SetOnline(bool b, bool showconnectview = true)
+        public void SetOnline(bool isOnline, bool showconnectview = true)
         {
             if (_LocalDeviceService)
             {
 
-                _LocalDeviceService._IsOnline = b;
-                Debug.LogFormat("SetOnline:{0}", b);
-                if (b==false&& showconnectview)
+                _LocalDeviceService._IsOnline = isOnline;
+                Debug.LogFormat("SetOnline:{0}", isOnline);
+                if (isOnline==false&& showconnectview)
                 {
                   
-                    Bool_Base_Msg.Send<N_Broadcast_SetOnline>(b);
+                    Bool_Base_Msg.Send<N_Broadcast_SetOnline>(isOnline);
                 }
             }
         }
@@ -181,10 +181,10 @@ namespace HardwareInterface
         {
             if (!string.IsNullOrEmpty(filename) && filename.Length > 0)
             {
-                int p = filename.LastIndexOf('.');
-                if (p > -1 && p < (filename.Length - 1))
+                int dotIndex = filename.LastIndexOf('.');
+                if (dotIndex > -1 && dotIndex < (filename.Length - 1))
                 {
-                    return filename.Substring(p + 1);
+                    return filename.Substring(dotIndex + 1);
                 }
             }
             else
@@ -202,11 +202,11 @@ namespace HardwareInterface
             if (filename != null && filename.Length > 0)
             {
                 filename = filename.Replace("\\", "/");
-                int lastDirStr = filename.LastIndexOf('/');
-                int p = filename.LastIndexOf('.');
-                if (p > -1 && p < (filename.Length))
+                int lastSlashIndex = filename.LastIndexOf('/');
+                int dotIndex = filename.LastIndexOf('.');
+                if (dotIndex > -1 && dotIndex < (filename.Length))
                 {
-                    return filename.Substring(lastDirStr + 1, p - lastDirStr - 1);
+                    return filename.Substring(lastSlashIndex + 1, dotIndex - lastSlashIndex - 1);
                 }
             }
             return filename;
@@ -219,10 +219,10 @@ namespace HardwareInterface
         {
             if (filename != null && filename.Length > 0)
             {
-                int p = filename.LastIndexOf('.');
-                if (p > -1 && p < (filename.Length))
+                int dotIndex = filename.LastIndexOf('.');
+                if (dotIndex > -1 && dotIndex < (filename.Length))
                 {
-                    return filename.Substring(0, p);
+                    return filename.Substring(0, dotIndex);
                 }
             }
             return filename;
@@ -232,9 +232,8 @@ namespace HardwareInterface
         {
             if (allpath != null && allpath.Length > 0)
             {
-                string[] tempStr = allpath.Split('\\', '/');
-                int tempIndex = tempStr.Length - 1;
-                return tempStr[tempIndex];
+                string[] pathParts = allpath.Split('\\', '/');
+                return pathParts[pathParts.Length - 1];
 
 
             }
@@ -252,7 +251,7 @@ namespace HardwareInterface
         }
         public static string getFileSizeInByte2G(long size)
         {
-            return (float)(Mathf.Round(((float)size / 1024 / 1024 / 1024) * 100) / 100) + "G";
+            return (Mathf.Round(((float)size / 1024 / 1024 / 1024) * 100) / 100) + "G";
         }
         public static string FormatFileSize(long size)
         {
@@ -311,27 +310,27 @@ namespace HardwareInterface
 
         public void DeleteLocalFile(RawFile file)
         {
-            System.IO.FileInfo f = new System.IO.FileInfo(file.getLocation());
-            if (f.Exists)
+            System.IO.FileInfo localFileInfo = new System.IO.FileInfo(file.getLocation());
+            if (localFileInfo.Exists)
             {
-                f.Delete();
+                localFileInfo.Delete();
             }
             else
             {
-                ATrace.LogError(f.FullName + " file not exist!");
+                ATrace.LogError(localFileInfo.FullName + " file not exist!");
             }
             string fileChcheName = MonoSingleton<HardwareInterfaceManager>.Instance.GetLocalDeviceService().GetCachePath(System.IO.Path.GetFileName(file.getLocation()));
-            System.IO.FileInfo f2 = null;
+            System.IO.FileInfo cacheFileInfo = null;
             if (System.IO.File.Exists(fileChcheName))
             {
-                f2 = new System.IO.FileInfo(fileChcheName);
-                if (f2.Exists)
+                cacheFileInfo = new System.IO.FileInfo(fileChcheName);
+                if (cacheFileInfo.Exists)
                 {
-                    f2.Delete();
+                    cacheFileInfo.Delete();
                 }
                 else
                 {
-                    ATrace.Log(f2.FullName + "file in cache not exist!");
+                    ATrace.Log(cacheFileInfo.FullName + "file in cache not exist!");
                 }
             }
             else
@@ -342,14 +341,14 @@ namespace HardwareInterface
             GetLocalDeviceService().RemoveFileLocation(RawFile.LocationFlags.Local, file);
             if (!file.ExistInLocation(RawFile.LocationFlags.Remote) || !file.ExistInLocation(RawFile.LocationFlags.Local))
             {
-                System.IO.FileInfo f3 = new System.IO.FileInfo(file.getThumbLocal());
-                if (f3.Exists)
+                System.IO.FileInfo thumbFileInfo = new System.IO.FileInfo(file.getThumbLocal());
+                if (thumbFileInfo.Exists)
                 {
-                    f3.Delete();
+                    thumbFileInfo.Delete();
                 }
                 else
                 {
-                    ATrace.LogError(f3.FullName + " file not exist!");
+                    ATrace.LogError(thumbFileInfo.FullName + " file not exist!");
                 }
             }
         }
@@ -543,19 +542,19 @@ namespace HardwareInterface
 
         }
 
-        public static  void Send(ENUM_APPSETTINGCMD cmd,object v)
+        public static  void Send(ENUM_APPSETTINGCMD cmd,object value)
         {
             CmdValueChangeMsg msg = new CmdValueChangeMsg();
             msg._AppCmd = cmd;
-            msg._Value = v;
+            msg._Value = value;
            
             Message.Send<CmdValueChangeMsg>(msg);
         }
-        public static void Send(ENUM_COMMAND_DEF cmd, object v)
+        public static void Send(ENUM_COMMAND_DEF cmd, object value)
         {
             CmdValueChangeMsg msg = new CmdValueChangeMsg();
             msg._DeviceCmd = cmd;
-            msg._Value = v;
+            msg._Value = value;
 
             Message.Send<CmdValueChangeMsg>(msg);
         }

@@ -42,8 +42,7 @@ namespace HardwareInterface
                 get
                 {
                     // The as-cast gives null when the current decoder is not a PhotoDecoder.
-                    PhotoDecoder _decoder = MonoSingleton<DecoderManager>.Instance.GetCurrentDecoder() as PhotoDecoder;
-                    return _decoder;
+                    return MonoSingleton<DecoderManager>.Instance.GetCurrentDecoder() as PhotoDecoder;
                 }
             }
 
@@ -180,12 +179,12 @@ namespace HardwareInterface
             /// </summary>
             void CheckCrasheFile()
             {
-                string[] num = Application.persistentDataPath.Split('/');
+                string[] pathSegments = Application.persistentDataPath.Split('/');
                 // Keeps the first four path segments of persistentDataPath and appends a fixed
                 // Temp folder. For example, "C:/Users/user/AppData/LocalLow/..." gives
                 // "C:/Users/user/AppData/Local/Temp/Pellaria/PiPlayer/Crashes". A path with fewer
                 // than four segments throws IndexOutOfRangeException.
-                mCrashePath = num[0] + "/" + num[1] + "/" + num[2] + "/" + num[3] + "/" + "Local/Temp/Pellaria/PiPlayer/Crashes";
+                mCrashePath = pathSegments[0] + "/" + pathSegments[1] + "/" + pathSegments[2] + "/" + pathSegments[3] + "/" + "Local/Temp/Pellaria/PiPlayer/Crashes";
 
                 if (Directory.Exists(mCrashePath))
                 {

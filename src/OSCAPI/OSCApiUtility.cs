@@ -51,8 +51,7 @@ namespace OSCAPI
         #region serialize & Deserialize
         public byte[] Serialize<T>(T obj)
         {
-            var res = SerializeString(obj);
-            return Encoding.ASCII.GetBytes(res);
+            return Encoding.ASCII.GetBytes(SerializeString(obj));
         }
         public string SerializeString<T>(T obj)
         {
@@ -63,8 +62,7 @@ namespace OSCAPI
         {
             try
             {
-                string str = System.Text.Encoding.UTF8.GetString(bytes);
-                return Deserialize<T>(str);
+                return Deserialize<T>(System.Text.Encoding.UTF8.GetString(bytes));
             }
             catch (Exception)
             {
@@ -104,7 +102,7 @@ namespace OSCAPI
         public void SendCommandExecute<T>(T obj)
         { 
             var strType = obj.GetType().ToString();
-            var str = SerializeString(obj);
+            var parameters = SerializeString(obj);
 
             if (!strType.Contains("startSession") && string.IsNullOrEmpty(_CurrentSessionID))
             {
@@ -119,7 +117,7 @@ namespace OSCAPI
 
             Dictionary<string, string> formdata = new Dictionary<string, string>();
             formdata.Add("name", strType);
-            formdata.Add("parameters", str);
+            formdata.Add("parameters", parameters);
 
             Dictionary<string, string> header = new Dictionary<string, string>();
 
@@ -205,7 +203,7 @@ namespace OSCAPI
         #region Send Status and command
         IEnumerator AsyncSendHttp(string url, Dictionary<string, string> formdata = null, Dictionary<string, string> header = null)
         {
-            WWW w;
+            WWW www;
             if (formdata != null)
             {
                 WWWForm form = new WWWForm();
@@ -214,20 +212,20 @@ namespace OSCAPI
                     form.AddField(post_arg.Key, post_arg.Value);
                 }
                 byte[] entity = form.data;
-                w = new WWW(url, entity, header);  
+                www = new WWW(url, entity, header);  
 
             }
             else
             {
-                w = new WWW(url);
+                www = new WWW(url);
             }
 
-            yield return w;
-            if (w.error != null)
+            yield return www;
+            if (www.error != null)
             { 
                 if (!string.IsNullOrEmpty(_CurrentSessionID))
                 {
-                    ATrace.Log("AsyncSendHttp WWW error:" + w.error);
+                    ATrace.Log("AsyncSendHttp WWW error:" + www.error);
 
                     _IsSend = true;
                     // A heartbeat that fails while online: the camera is gone.
@@ -240,22 +238,22 @@ namespace OSCAPI
             }
             else
             {
-                if (w.isDone)
+                if (www.isDone)
                 {
-                    RspCommand w_response = Deserialize<RspCommand>(w.text);
+                    RspCommand response = Deserialize<RspCommand>(www.text);
 
-                    if(w_response != null && w_response.id != "camera._getHeart")
+                    if(response != null && response.id != "camera._getHeart")
                     {
-                        Debug.LogFormat("收到消息，ID：{0} 状态：{1}", w_response.id, w_response.state);
+                        Debug.LogFormat("收到消息，ID：{0} 状态：{1}", response.id, response.state);
                     } 
 
-                    if (w_response == null || w_response.state == "done" ||
-                           w_response.state == "error" )
+                    if (response == null || response.state == "done" ||
+                           response.state == "error" )
                     {
                         _IsSend = true;
                     }
 
-                    _HttpQueue.Enqueue(w.text);
+                    _HttpQueue.Enqueue(www.text);
                 }
             } 
 
@@ -351,8 +349,8 @@ namespace OSCAPI
             }
             try
             {
-                var res = OSCApiUtility.mInstance.Deserialize<searchDevice>(revdata);
-                var result = res.results;
+                var response = OSCApiUtility.mInstance.Deserialize<searchDevice>(revdata);
+                var result = response.results;
 
                 UDPData data = new UDPData();
                 data.data = result;
@@ -381,14 +379,12 @@ namespace OSCAPI
             {
                 _IsSend = false;
 
-                IEnumerator method = _SendQueue.Dequeue();
-                StartCoroutine(method);
+                StartCoroutine(_SendQueue.Dequeue());
             }
 
             if (_StatusQueue.Count > 0)
             {
-                IEnumerator method = _StatusQueue.Dequeue();
-                StartCoroutine(method);
+                StartCoroutine(_StatusQueue.Dequeue());
             }
 
             if (_UDPQueue.Count > 0)
