@@ -316,14 +316,14 @@ public class DecoderManager : MonoSingleton<DecoderManager>
         }
     }
 
-    public void SetCurrentVideoFileHardware(bool b)
+    public void SetCurrentVideoFileHardware(bool hardware)
     {
-        _CurrentVideoFileHardware = b;
+        _CurrentVideoFileHardware = hardware;
     }
 
-    public void SetCurrentDeviceHardware(bool b)
+    public void SetCurrentDeviceHardware(bool hardware)
     {
-        _CurrentDeviceHareware = b;
+        _CurrentDeviceHareware = hardware;
     }
 
     public bool GetCurrentVideoFileHardware()
