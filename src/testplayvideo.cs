@@ -46,10 +46,9 @@ public class TestPlayVideo : MonoSingleton<TestPlayVideo>
         hook.InstallHook();
         hook.OnDroppedFiles += OnOpenFiles;
         mVideoPathInput.text = PlayerPrefs.GetString("videoPath", mVideoPath);
-        var str = mVideoPathInput.text;
         // Start becomes clickable only for a non-empty saved path. Otherwise it keeps its scene
         // state.
-        if (!str.IsNullOrEmpty())
+        if (!mVideoPathInput.text.IsNullOrEmpty())
         {
             mStartPlaye.interactable = true;
         }
@@ -88,9 +87,9 @@ public class TestPlayVideo : MonoSingleton<TestPlayVideo>
     {
         // The trimmed path is saved on every edit, even when empty, and Start follows its
         // emptiness.
-        var recode = url.Trim();
-        PlayerPrefs.SetString("videoPath", recode);
-        if (recode.IsNullOrEmpty())
+        var path = url.Trim();
+        PlayerPrefs.SetString("videoPath", path);
+        if (path.IsNullOrEmpty())
         {
             mStartPlaye.interactable = false;
         }else{
