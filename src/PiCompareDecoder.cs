@@ -85,7 +85,7 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
     /// Stays -2 until MediaPlayer_Create returns 0. Update only schedules frame uploads once it is
     /// 0.
     /// </summary>
-    int ret = -2;
+    int ret = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT;
     int mFrameType = -1;
 
     /// <summary>
@@ -111,7 +111,7 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
         mWidth = 0;
         mHeight = 0;
         mErrorCode = 0;
-        ret = -2;
+        ret = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT;
         mFrameData = null;
         isFirstFrame = false;
         mFrameType = -1;
@@ -180,12 +180,12 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
                 retrytime--;
                 state = GetCurrentState();
                 ATrace.Log("TryStartStream RET2:" + ret + "____retrytime:" + retrytime + "+++++stste:" + state);
-                if (state == -1 || state == 2 || state == 0)
+                if (state == -1 || state == (int)PIRecState.PI_REC_STATE_STOPPED || state == (int)PIRecState.PI_REC_STATE_NOT_READY)
                 {
                     ret = UNJniDecoder.MediaPlayer_Create(out outPlayer,url, (int)timeOut, _state, IntPtr.Zero, _decode, GCHandle.ToIntPtr(handle));
                 }
 
-                if (ret == 0)
+                if (ret == (int)PIRecErrorCode.PI_REC_OK)
                 {
                     break;
                 }
@@ -202,7 +202,7 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
 
     public void Update()
     {
-        if (ret == 0)
+        if (ret == (int)PIRecErrorCode.PI_REC_OK)
         {
              // Schedules one upload per Update while ret is 0. Each upload waits for the end of
              // the frame.
@@ -406,7 +406,7 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
 
     public bool IsPlaying()
     {
-        return GetCurrentState() == 1;
+        return GetCurrentState() == (int)PIRecState.PI_REC_STATE_RUNNING;
     }
 
     public unsafe int GetCurrentState()
