@@ -244,7 +244,7 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 
 				if(retrytime == 0)
 				{
-					mErrorCode = -1;
+					mErrorCode = (int)PIRecErrorCode.PI_REC_ERR_FAILED;
 					break;
 				}
 			}
