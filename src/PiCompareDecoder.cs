@@ -154,14 +154,13 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
         }
     }
 
-    IEnumerator TryStartStream(string paramarr)
+    IEnumerator TryStartStream(string url)
     {
-        if (paramarr != null)
+        if (url != null)
         {
             // Two-second window that Update uses to measure the decode rate.
             _ClickTimer = new CrudeElapsedTimer(2f);
             outPlayer = new IntPtr(2);
-            var url = paramarr;
             int retrytime = 8;
             double timeOut = 5000;
 

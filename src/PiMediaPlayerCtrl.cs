@@ -198,16 +198,15 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 
 
 	//尝试播放
-	IEnumerator TryStartStream(string paramarr)
+	IEnumerator TryStartStream(string url)
 	{
 		mListFrame.Clear();
 		mFrameCount = 0;
 		yield return new WaitForSeconds(0.1f);
-		if(paramarr != null)
+		if(url != null)
 		{
 			_ClickTimer = new CrudeElapsedTimer(1.0f); 
 			outPlayer = new System.IntPtr(0);            
-			string url = (string)paramarr;
 			mUrl = url;
 			// After the first attempt, the loop checks up to 8 more times, one second apart.
 			// Running out sets mErrorCode to -1, which Process reports through OnPlayerError.
