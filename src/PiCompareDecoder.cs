@@ -69,7 +69,7 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
     private IntPtr outPlayer;
 
     public int mDecodeFramerate = 25;
-    private CrudeElapsedTimer _ClickTimer;
+    private CrudeElapsedTimer _FramerateTimer;
 
     /// <summary>
     /// The delegates are kept in fields so they stay referenced while native code holds their
@@ -159,7 +159,7 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
         if (url != null)
         {
             // Two-second window that Update uses to measure the decode rate.
-            _ClickTimer = new CrudeElapsedTimer(2f);
+            _FramerateTimer = new CrudeElapsedTimer(2f);
             outPlayer = new IntPtr(2);
             int retrytime = 8;
             double timeOut = 5000;
@@ -209,15 +209,15 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
         }
 
 
-        if (_ClickTimer == null)
+        if (_FramerateTimer == null)
             return;
-        _ClickTimer.Advance(Time.deltaTime);
+        _FramerateTimer.Advance(Time.deltaTime);
 
         // Frames counted over the 2-second window, halved: 50 frames gives 25.
-        if (_ClickTimer.TimeOutCount > 0)
+        if (_FramerateTimer.TimeOutCount > 0)
         {
             mDecodeFramerate = mFrameCount / 2;
-            _ClickTimer.Reset();
+            _FramerateTimer.Reset();
             mFrameCount = 0;
         }
 

@@ -106,7 +106,7 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 	System.IntPtr outPlayer = System.IntPtr.Zero;
 	// The callback context handed to the native player; Deinit frees it once the player is stopped.
 	GCHandle mHandle;
-	CrudeElapsedTimer _ClickTimer = null;
+	CrudeElapsedTimer _FramerateTimer = null;
 
 	public override DecoderManager.ENUMDECODERSTATE _DecoderState    {
 		get { return DecoderManager.ENUMDECODERSTATE.EDS_STREAM_FROM_FILE; }
@@ -205,7 +205,7 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 		yield return new WaitForSeconds(0.1f);
 		if(url != null)
 		{
-			_ClickTimer = new CrudeElapsedTimer(1.0f); 
+			_FramerateTimer = new CrudeElapsedTimer(1.0f); 
 			outPlayer = new System.IntPtr(0);            
 			mUrl = url;
 			// After the first attempt, the loop checks up to 8 more times, one second apart.
@@ -254,17 +254,17 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 	//每帧更新
 	public override void Process() 
 	{
-		if(_ClickTimer == null)
+		if(_FramerateTimer == null)
 		{
 			return;
 		}
 
 		// On each one-second tick, the frames uploaded during that second become mDecodeFramerate.
-		_ClickTimer.Advance(Time.deltaTime);
-		if(_ClickTimer.TimeOutCount > 0)
+		_FramerateTimer.Advance(Time.deltaTime);
+		if(_FramerateTimer.TimeOutCount > 0)
 		{
 			mDecodeFramerate = mFrameCount;
-			_ClickTimer.Reset();
+			_FramerateTimer.Reset();
             mFrameCount = 0;
 			mRunFrameCount = 0;
 		}
