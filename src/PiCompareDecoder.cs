@@ -85,7 +85,7 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
     /// Stays -2 until MediaPlayer_Create returns 0. Update only schedules frame uploads once it is
     /// 0.
     /// </summary>
-    int ret = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT;
+    int mCreateResult = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT;
     int mFrameType = -1;
 
     /// <summary>
@@ -111,7 +111,7 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
         mWidth = 0;
         mHeight = 0;
         mErrorCode = 0;
-        ret = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT;
+        mCreateResult = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT;
         mFrameData = null;
         isFirstFrame = false;
         mFrameType = -1;
@@ -168,23 +168,23 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
             // One handle serves every attempt until Deinit frees it.
             if (!mHandle.IsAllocated) mHandle = GCHandle.Alloc(this);
             GCHandle handle = mHandle;
-            ret = UNJniDecoder.MediaPlayer_Create(out outPlayer,url, (int)timeOut, _state, IntPtr.Zero, _decode, GCHandle.ToIntPtr(handle));
-            Debug.LogError("TryStartStream RET:" + ret + "____url:" + url);
+            mCreateResult = UNJniDecoder.MediaPlayer_Create(out outPlayer,url, (int)timeOut, _state, IntPtr.Zero, _decode, GCHandle.ToIntPtr(handle));
+            Debug.LogError("TryStartStream RET:" + mCreateResult + "____url:" + url);
             // Up to 8 retries, one second apart. The player is recreated only when the native
             // state is -1, 0 or 2. After the last failed retry, PI_REC_ERR_FAILED is left for
             // Update to report.
-            while (ret < 0 && retrytime > 0)
+            while (mCreateResult < 0 && retrytime > 0)
             {
                 yield return new WaitForSeconds(1);
                 retrytime--;
                 state = GetCurrentState();
-                ATrace.Log("TryStartStream RET2:" + ret + "____retrytime:" + retrytime + "+++++stste:" + state);
+                ATrace.Log("TryStartStream RET2:" + mCreateResult + "____retrytime:" + retrytime + "+++++stste:" + state);
                 if (state == -1 || state == (int)PIRecState.PI_REC_STATE_STOPPED || state == (int)PIRecState.PI_REC_STATE_NOT_READY)
                 {
-                    ret = UNJniDecoder.MediaPlayer_Create(out outPlayer,url, (int)timeOut, _state, IntPtr.Zero, _decode, GCHandle.ToIntPtr(handle));
+                    mCreateResult = UNJniDecoder.MediaPlayer_Create(out outPlayer,url, (int)timeOut, _state, IntPtr.Zero, _decode, GCHandle.ToIntPtr(handle));
                 }
 
-                if (ret == (int)PIRecErrorCode.PI_REC_OK)
+                if (mCreateResult == (int)PIRecErrorCode.PI_REC_OK)
                 {
                     break;
                 }
@@ -201,9 +201,9 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
 
     public void Update()
     {
-        if (ret == (int)PIRecErrorCode.PI_REC_OK)
+        if (mCreateResult == (int)PIRecErrorCode.PI_REC_OK)
         {
-             // Schedules one upload per Update while ret is 0. Each upload waits for the end of
+             // Schedules one upload per Update while mCreateResult is 0. Each upload waits for the end of
              // the frame.
              MonoSingleton<DecoderManager>.Instance.StartCoroutine(CallPluginAtEndOfFrames());
         }

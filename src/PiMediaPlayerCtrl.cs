@@ -56,7 +56,7 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 	/// Starts as an error so Process does not begin rendering until MediaPlayer_Create returns
 	/// PI_REC_OK.
 	/// </summary>
-	private int ret = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT; 
+	private int mCreateResult = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT; 
 
 	/// <summary>
 	/// Native code keeps calling these delegates, so fields hold them for the player's life to keep
@@ -154,7 +154,7 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 		mWidth  = 0;
 		mHeight  = 0;
 		mErrorCode = 0;
-		ret = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT;
+		mCreateResult = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT;
 		mFrameData = null;
 		mFrameType = -1;
 
@@ -220,23 +220,23 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 			mHandle = handle;
 			Debug.Log("TryStartStream mUseHardDecode:" + MonoSingleton<AppMain>.Instance.mUseHardDecode.ToString());
 
-			ret = UNJniDecoder.MediaPlayer_Create(out outPlayer, url, timeOut, _state, pContext, _decode, _audioDecode, _streamLastPts, _getSeiData, System.IntPtr.Zero, (System.IntPtr)handle, false, 0, false, false); 
-			ATrace.Log("TryStartStream RET:" + ret + "____url:" + url);
-			while (ret < 0 && retrytime>0) 
+			mCreateResult = UNJniDecoder.MediaPlayer_Create(out outPlayer, url, timeOut, _state, pContext, _decode, _audioDecode, _streamLastPts, _getSeiData, System.IntPtr.Zero, (System.IntPtr)handle, false, 0, false, false); 
+			ATrace.Log("TryStartStream RET:" + mCreateResult + "____url:" + url);
+			while (mCreateResult < 0 && retrytime>0) 
 			{
 				yield return new WaitForSeconds(1.0f); 
 				retrytime--;
 				state = GetCurrentState();
-				ATrace.Log("TryStartStream RET2:" + ret + "____retrytime:" + retrytime + "+++++stste:" + state);
+				ATrace.Log("TryStartStream RET2:" + mCreateResult + "____retrytime:" + retrytime + "+++++stste:" + state);
 				// A new player is created only when the state is not ready, stopped or -1. In the
 				// other states the loop only waits.
 				if ( state == (int)PIRecState.PI_REC_STATE_NOT_READY 
 	                || state == (int)PIRecState.PI_REC_STATE_STOPPED 
 	                || state == -1 ) 
 				{
-					ret = UNJniDecoder.MediaPlayer_Create(out outPlayer, url, timeOut, _state, pContext, _decode, _audioDecode, _streamLastPts, _getSeiData, System.IntPtr.Zero, (System.IntPtr)handle, false, 0, false, false); 
+					mCreateResult = UNJniDecoder.MediaPlayer_Create(out outPlayer, url, timeOut, _state, pContext, _decode, _audioDecode, _streamLastPts, _getSeiData, System.IntPtr.Zero, (System.IntPtr)handle, false, 0, false, false); 
 				}
-				if(ret == (int)PIRecErrorCode.PI_REC_OK)
+				if(mCreateResult == (int)PIRecErrorCode.PI_REC_OK)
 				{
 					break;
 				}
@@ -270,9 +270,9 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 		}
 		
 		//开启每帧渲染
-		if(ret == (int)PIRecErrorCode.PI_REC_OK)
+		if(mCreateResult == (int)PIRecErrorCode.PI_REC_OK)
 		{
-			// One end-of-frame upload coroutine starts for every Process call while ret is
+			// One end-of-frame upload coroutine starts for every Process call while mCreateResult is
 			// PI_REC_OK.
 			MonoSingleton<DecoderManager>.Instance.StartCoroutine(CallPluginAtEndOfFrames());
 		}
