@@ -488,15 +488,15 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 		
 	private unsafe void GetVideoInfo()
 	{
-		int a, b;
-		double c;
+		int width, height;
+		double frameRate;
 		
-		System.IntPtr ptra = new System.IntPtr(&a);
-		System.IntPtr ptrb = new System.IntPtr(&b);
-		System.IntPtr ptrc = new System.IntPtr(&c);
-		UNJniDecoder.MediaPlayer_GetVideoInfo(outPlayer, ptra, ptrb, ptrc);
+		System.IntPtr pWidth = new System.IntPtr(&width);
+		System.IntPtr pHeight = new System.IntPtr(&height);
+		System.IntPtr pFramerate = new System.IntPtr(&frameRate);
+		UNJniDecoder.MediaPlayer_GetVideoInfo(outPlayer, pWidth, pHeight, pFramerate);
 		
-		mFramerate = c;
+		mFramerate = frameRate;
 	}
 	
     private void CreatYUVTexture(int width, int height)
@@ -562,33 +562,33 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
     //获取播放器状态
     public unsafe int GetCurrentState()
     {
-		int a;
-		System.IntPtr ptr = new System.IntPtr(&a);
-		UNJniDecoder.MediaPlayer_GetCurrentState(outPlayer, ptr);
+		int state;
+		System.IntPtr pState = new System.IntPtr(&state);
+		UNJniDecoder.MediaPlayer_GetCurrentState(outPlayer, pState);
 		
-		return a;
+		return state;
     }
     
     //播放进度
     public override unsafe int GetSeekPosition()
     { 
-		int a = 0;
-		System.IntPtr ptr = new System.IntPtr(&a);
+		int position = 0;
+		System.IntPtr pPosition = new System.IntPtr(&position);
 		// Uses the same unit as GetDuration, so GetSeekBarValue can divide one by the other.
-		UNJniDecoder.MediaPlayer_GetCurrentPosition(outPlayer, ptr);
-        return a;
+		UNJniDecoder.MediaPlayer_GetCurrentPosition(outPlayer, pPosition);
+        return position;
     }
     
 	//获得文件总时长（毫秒）
     public override unsafe int GetDuration()
     {
-		int a = 0;
-		System.IntPtr ptr = new System.IntPtr(&a);
-		UNJniDecoder.MediaPlayer_GetFileDuration(outPlayer, ptr);
+		int duration = 0;
+		System.IntPtr pDuration = new System.IntPtr(&duration);
+		UNJniDecoder.MediaPlayer_GetFileDuration(outPlayer, pDuration);
 		
-        Debug.Log("GetDuration:" + a);
+        Debug.Log("GetDuration:" + duration);
         // 0 means not yet known and makes the ratio getters return 0.
-        VideoDuration = a;
+        VideoDuration = duration;
         return VideoDuration;
     }
     
@@ -626,14 +626,13 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 
 	public override unsafe float GetBufferingProgress()
 	{
-		int a = 0;
-		System.IntPtr ptr = new System.IntPtr(&a);
-		UNJniDecoder.MediaPlayer_GetCurrentDownloadPosition(outPlayer, ptr);
+		int bufferInMs = 0;
+		System.IntPtr pBufferInMs = new System.IntPtr(&bufferInMs);
+		UNJniDecoder.MediaPlayer_GetCurrentDownloadPosition(outPlayer, pBufferInMs);
 		if (VideoDuration <= 0)
 			return 0;
 		// For example, 60000 downloaded of 120000 gives 0.5.
-		float b = (float)a / (float)VideoDuration;
-	    return b;
+	    return (float)bufferInMs / (float)VideoDuration;
 	}
 	
 	public override int GetCurrentSeekPercent() 
