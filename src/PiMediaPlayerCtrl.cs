@@ -351,7 +351,7 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 	public static void CB_Decode(System.IntPtr pContext, long jSdkObject, System.IntPtr pFrameData, int frameType, int width, int height, long pts, long variablepts)
 	{
 		// pContext must be the GCHandle allocated in TryStartStream.
-		PiMediaPlayerCtrl mViedWall = (PiMediaPlayerCtrl)GCHandle.FromIntPtr(pContext).Target;
+		PiMediaPlayerCtrl player = (PiMediaPlayerCtrl)GCHandle.FromIntPtr(pContext).Target;
 		if(pFrameData != System.IntPtr.Zero)
 		{
 			if(mIsSeeking)
@@ -362,38 +362,38 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 
 			// The size follows the frames. A stream that changes resolution gets a buffer of the new
 			// size before the new size is set, so the frame is never copied past the buffer's end.
-			if(mViedWall.mFrameData != null && mViedWall.mFrameData.Length != width * height * 3 / 2)
+			if(player.mFrameData != null && player.mFrameData.Length != width * height * 3 / 2)
 			{
-				mViedWall.mFrameData = new byte[width * height * 3 / 2];
+				player.mFrameData = new byte[width * height * 3 / 2];
 			}
-			if(mViedWall.mWidth != width || mViedWall.mHeight != height)
+			if(player.mWidth != width || player.mHeight != height)
 			{
-				mViedWall.mWidth = width;
-				mViedWall.mHeight = height;
+				player.mWidth = width;
+				player.mHeight = height;
 			}
 
 			// Holds 4:2:0 data of width*height*3/2 bytes; 1920x1080 gives 3,110,400. The frame
 			// type is fixed here too.
-			if(mViedWall.mFrameData == null)
+			if(player.mFrameData == null)
 			{
-				mViedWall.mFrameData = new byte[width * height * 3 / 2];
-				mViedWall.isFirstFrame = true;
-				mViedWall.mFrameType = frameType;
+				player.mFrameData = new byte[width * height * 3 / 2];
+				player.isFirstFrame = true;
+				player.mFrameType = frameType;
 				
-				mViedWall.mFrameCount = 0;
+				player.mFrameCount = 0;
 				ATrace.Log("PiMediaPlayerCtrl frameType：" + frameType);
 			}
-			mViedWall.mFD.mTimestamp = mViedWall.GetSeekPosition();
+			player.mFD.mTimestamp = player.GetSeekPosition();
 			// The native frame must hold at least width*height*3/2 bytes, matching the size this
 			// buffer was allocated for.
-			System.Runtime.InteropServices.Marshal.Copy(pFrameData, mViedWall.mFrameData, 0,width * height * 3 / 2);
+			System.Runtime.InteropServices.Marshal.Copy(pFrameData, player.mFrameData, 0,width * height * 3 / 2);
 
-			mViedWall.mFD.mdata = mViedWall.mFrameData;
-			mViedWall.mListFrame.Enqueue(mViedWall.mFD);
+			player.mFD.mdata = player.mFrameData;
+			player.mListFrame.Enqueue(player.mFD);
 
-			if(mViedWall.isFirstFrame)
+			if(player.isFirstFrame)
 			{
-				mViedWall.isFirstFrame = false;
+				player.isFirstFrame = false;
 				mErrorCode = (int)PIRecErrorCode.PI_REC_FIRST_VIDEO_FRAME_COMPLETED;
 			}
 		}
@@ -650,8 +650,8 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 		}
 		mListFrame.Clear();
 		// seekTo is a 0..1 fraction of a freshly read duration; 0.5 of 120000 gives 60000.
-		long mStart = (long)(GetDuration() * seekTo);
-		UNJniDecoder.MediaPlayer_Seek(outPlayer, mStart); 
+		long seekPosition = (long)(GetDuration() * seekTo);
+		UNJniDecoder.MediaPlayer_Seek(outPlayer, seekPosition); 
 		mIsSeeking = true;
 		Debug.Log("MediaPlayer_Seek mIsSeeking start");
     }
