@@ -336,11 +336,11 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
 
         // Native code writes through pointers to these stack locals, which are valid only during
         // this call.
-        IntPtr w = new IntPtr(&width);
-        IntPtr h = new IntPtr(&height);
-        IntPtr fr = new IntPtr(&frameRate);
+        IntPtr pWidth = new IntPtr(&width);
+        IntPtr pHeight = new IntPtr(&height);
+        IntPtr pFramerate = new IntPtr(&frameRate);
 
-        UNJniDecoder.MediaPlayer_GetVideoInfo(outPlayer,w, h, fr);
+        UNJniDecoder.MediaPlayer_GetVideoInfo(outPlayer,pWidth, pHeight, pFramerate);
         mWidth = width;
         mHeight = height;
         mFramerate = frameRate;
@@ -477,9 +477,9 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
     public void SetSeekBarValue(float seekTo)
     {
         // seekTo is a fraction of the duration. Example: 0.5 of 120000 seeks to 60000.
-        int dur =(int) (GetDuration() * seekTo);
-        UNJniDecoder.MediaPlayer_Seek(outPlayer, dur);
-        ATrace.Log("SetSeekBarValue:" + seekTo + "----" + dur);
+        int seekPosition =(int) (GetDuration() * seekTo);
+        UNJniDecoder.MediaPlayer_Seek(outPlayer, seekPosition);
+        ATrace.Log("SetSeekBarValue:" + seekTo + "----" + seekPosition);
         // Seeking exactly to 1 raises the end-of-stream event, which Update turns into
         // OnFinishedPlaying.
         if (seekTo == 1f)
