@@ -37,7 +37,7 @@ public class MultiFisheyePlayer : MonoBehaviour
     [HideInInspector] static public double mLon = -3.4028234663852886E+38;
     [HideInInspector] static public double mLat = -3.4028234663852886E+38;
     [HideInInspector] static public float mAlt = -3.4028235E+38f;
-    private static int temp = -1;
+    private static int mLastFlipValue = -1;
     static private string mDecodeType;
 
     [DllImport(dllName)]
@@ -165,7 +165,7 @@ public class MultiFisheyePlayer : MonoBehaviour
         mDecodeType = "";
         mIsRender = false;
         mIsFlipY = false;
-        temp = -1;
+        mLastFlipValue = -1;
         mReplay = true;
         mSN = "";
         mUnShake = -1;
@@ -412,9 +412,9 @@ public class MultiFisheyePlayer : MonoBehaviour
         Marshal.Copy(bufferPtr, buffer, 0, bufferSize);
         if (buffer.Length > 2)
         {
-            if (buffer[0] == 1 &&temp != buffer[2] )
+            if (buffer[0] == 1 &&mLastFlipValue != buffer[2] )
             {
-                temp = buffer[2];
+                mLastFlipValue = buffer[2];
                 mIsFlipY = true;
                 mIsFlipYValue = buffer[2] == 1 ?true :false ;
             }
