@@ -34,9 +34,9 @@ public class MultiFisheyePlayer : MonoBehaviour
     [HideInInspector] static public int mInitDirectionAngle = -1;
     [HideInInspector] static public int mCurrentDirectionAngle = -1;
     [HideInInspector] static public int mDirectionAngleValue = -1;
-    [HideInInspector] static public double mLon = -3.4028234663852886E+38;
-    [HideInInspector] static public double mLat = -3.4028234663852886E+38;
-    [HideInInspector] static public float mAlt = -3.4028235E+38f;
+    [HideInInspector] static public double mLon = float.MinValue;
+    [HideInInspector] static public double mLat = float.MinValue;
+    [HideInInspector] static public float mAlt = float.MinValue;
     private static int mLastFlipValue = -1;
     static private string mDecodeType;
 
@@ -172,8 +172,8 @@ public class MultiFisheyePlayer : MonoBehaviour
         mInitDirectionAngle = -1;
         mCurrentDirectionAngle = -1;
         mDirectionAngleValue = -1;
-        mLat = -3.4028234663852886E+38;
-        mLon = -3.4028234663852886E+38;
+        mLat = float.MinValue;
+        mLon = float.MinValue;
         mAlt = float.MinValue;
         Release();
     }
@@ -265,8 +265,8 @@ public class MultiFisheyePlayer : MonoBehaviour
         mInitDirectionAngle = -1;
         mCurrentDirectionAngle = -1;
         mDirectionAngleValue = -1;
-        mLat = -3.4028234663852886E+38;
-        mLon = -3.4028234663852886E+38;
+        mLat = float.MinValue;
+        mLon = float.MinValue;
         mAlt = float.MinValue;
         Release();
         mIsTryReplay = true;
@@ -425,8 +425,8 @@ public class MultiFisheyePlayer : MonoBehaviour
     private static void OnGetDiyData(IntPtr bufferPtr, int bufferSize)
     {
         mCurrentDirectionAngle = -1;
-        mLat = -3.4028234663852886E+38;
-        mLon = -3.4028234663852886E+38;
+        mLat = float.MinValue;
+        mLon = float.MinValue;
         mAlt = float.MinValue;
         if (bufferPtr == IntPtr.Zero || bufferSize <= 0)
         {
