@@ -526,9 +526,9 @@ public class MultiFisheyePlayer : MonoBehaviour
         }
     }
 
-    static int getIntegerSomeBit(int _Resource, int _Mask)
+    static int getIntegerSomeBit(int value, int bit)
     {
-        return _Resource >> _Mask & 1;
+        return value >> bit & 1;
     }
 
     [MonoPInvokeCallback(typeof(OnReveiverParamDelegate))]
