@@ -144,8 +144,8 @@ public class MakePano : MonoBehaviour {
 
 			int nVertices = (cellHor + 1) * (cellVer + 1);
 
-			float _dLat = 360f / cellHor;
-			float _dLon = 180f / cellVer;
+			float lonStep = 360f / cellHor;
+			float latStep = 180f / cellVer;
 
 
 			Vector3[] vertices = new Vector3[nVertices];
@@ -154,8 +154,8 @@ public class MakePano : MonoBehaviour {
 			for (int i = 0; i < cellVer + 1; i++) {
 				for (int j = 0; j < cellHor + 1; j++) {
 					int index = i * (cellHor + 1) + j;
-					vertices [index].x = j * _dLat;
-					vertices [index].y = i * _dLon;
+					vertices [index].x = j * lonStep;
+					vertices [index].y = i * latStep;
 					if (mIsFocusArea) {
 						if (j <= cellHor / 3) {
 							uvs [index].y = 0.05f * j / cellArea;
