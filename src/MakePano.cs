@@ -173,9 +173,9 @@ public class MakePano : MonoBehaviour {
 						float lonn = vertices [index].x * Mathf.Deg2Rad + Mathf.PI;
 						float latt = vertices [index].y * Mathf.Deg2Rad - Mathf.PI / 2f;
 						vertices [index].y = Mathf.Sin (latt) * 100;
-						float t = Mathf.Cos (latt) * 100;
-						vertices [index].x = Mathf.Sin (lonn) * t;
-						vertices [index].z = Mathf.Cos (lonn) * t;
+						float ringRadius = Mathf.Cos (latt) * 100;
+						vertices [index].x = Mathf.Sin (lonn) * ringRadius;
+						vertices [index].z = Mathf.Cos (lonn) * ringRadius;
 					}
 				}
 			}
