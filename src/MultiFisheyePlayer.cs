@@ -34,10 +34,10 @@ public class MultiFisheyePlayer : MonoBehaviour
     [HideInInspector] static public int mInitDirectionAngle = -1;
     [HideInInspector] static public int mCurrentDirectionAngle = -1;
     [HideInInspector] static public int mDirectionAngleValue = -1;
-    [HideInInspector] static public double mLon = -3.4028234663852886E+38;
-    [HideInInspector] static public double mLat = -3.4028234663852886E+38;
-    [HideInInspector] static public float mAlt = -3.4028235E+38f;
-    private static int temp = -1;
+    [HideInInspector] static public double mLon = float.MinValue;
+    [HideInInspector] static public double mLat = float.MinValue;
+    [HideInInspector] static public float mAlt = float.MinValue;
+    private static int mLastFlipValue = -1;
     static private string mDecodeType;
 
     [DllImport(dllName)]
@@ -165,15 +165,15 @@ public class MultiFisheyePlayer : MonoBehaviour
         mDecodeType = "";
         mIsRender = false;
         mIsFlipY = false;
-        temp = -1;
+        mLastFlipValue = -1;
         mReplay = true;
         mSN = "";
         mUnShake = -1;
         mInitDirectionAngle = -1;
         mCurrentDirectionAngle = -1;
         mDirectionAngleValue = -1;
-        mLat = -3.4028234663852886E+38;
-        mLon = -3.4028234663852886E+38;
+        mLat = float.MinValue;
+        mLon = float.MinValue;
         mAlt = float.MinValue;
         Release();
     }
@@ -265,8 +265,8 @@ public class MultiFisheyePlayer : MonoBehaviour
         mInitDirectionAngle = -1;
         mCurrentDirectionAngle = -1;
         mDirectionAngleValue = -1;
-        mLat = -3.4028234663852886E+38;
-        mLon = -3.4028234663852886E+38;
+        mLat = float.MinValue;
+        mLon = float.MinValue;
         mAlt = float.MinValue;
         Release();
         mIsTryReplay = true;
@@ -412,9 +412,9 @@ public class MultiFisheyePlayer : MonoBehaviour
         Marshal.Copy(bufferPtr, buffer, 0, bufferSize);
         if (buffer.Length > 2)
         {
-            if (buffer[0] == 1 &&temp != buffer[2] )
+            if (buffer[0] == 1 &&mLastFlipValue != buffer[2] )
             {
-                temp = buffer[2];
+                mLastFlipValue = buffer[2];
                 mIsFlipY = true;
                 mIsFlipYValue = buffer[2] == 1 ?true :false ;
             }
@@ -425,8 +425,8 @@ public class MultiFisheyePlayer : MonoBehaviour
     private static void OnGetDiyData(IntPtr bufferPtr, int bufferSize)
     {
         mCurrentDirectionAngle = -1;
-        mLat = -3.4028234663852886E+38;
-        mLon = -3.4028234663852886E+38;
+        mLat = float.MinValue;
+        mLon = float.MinValue;
         mAlt = float.MinValue;
         if (bufferPtr == IntPtr.Zero || bufferSize <= 0)
         {
@@ -526,9 +526,9 @@ public class MultiFisheyePlayer : MonoBehaviour
         }
     }
 
-    static int getIntegerSomeBit(int _Resource, int _Mask)
+    static int getIntegerSomeBit(int value, int bit)
     {
-        return _Resource >> _Mask & 1;
+        return value >> bit & 1;
     }
 
     [MonoPInvokeCallback(typeof(OnReveiverParamDelegate))]
