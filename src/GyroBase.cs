@@ -44,7 +44,7 @@ public class GyroBase : MonoBehaviour
 		if (gyroEnabled)
 		{
 			Quaternion attitude = Input.gyro.attitude;
-			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, cameraBase * (ConvertRotation(referanceRotation * attitude) * GetRotFix()), 0.25f);
+			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, cameraBase * (ConvertRotation(referanceRotation * attitude) * GetRotFix()), lowPassFilterFactor);
 		}
 	}
 

@@ -56,13 +56,13 @@ public class GyroSphere : GyroBase
 			mGyroTotalYaw += Input.gyro.rotationRateUnbiased.y * (60f / (1f / deltaTime));
 			TotoalYaw = mGyroTotalYaw + mManualTotalYaw;
 			Quaternion quaternion = Quaternion.Euler(new Vector3(0f, TotoalYaw, 0f));
-			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, quaternion * GetRotFix(), 0.25f);
+			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, quaternion * GetRotFix(), lowPassFilterFactor);
 		}
 		else
 		{
 			TotoalYaw = mGyroTotalYaw + mManualTotalYaw;
 			Quaternion quaternion2 = Quaternion.Euler(new Vector3(0f, TotoalYaw, 0f));
-			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, quaternion2 * GetRotFix(), 0.25f);
+			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, quaternion2 * GetRotFix(), lowPassFilterFactor);
 		}
 	}
 
