@@ -32,14 +32,14 @@ public class GyroController : GyroBase
 	{
 		if (mEnablePatrol)
 		{
-			Quaternion quaternion = Quaternion.Euler(new Vector3(mManualYPitch, 0f, 0f));
-			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, quaternion * GetRotFix(), lowPassFilterFactor);
+			Quaternion patrolRotation = Quaternion.Euler(new Vector3(mManualYPitch, 0f, 0f));
+			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, patrolRotation * GetRotFix(), lowPassFilterFactor);
 			return;
 		}
 		// Outside patrol the summed pitch is negated; the patrol branch uses mManualYPitch without
 		// negation.
-		Quaternion quaternion2 = Quaternion.Euler(new Vector3(0f - (mGyroTotalPitch + mManualTotalPitch), 0f, 0f));
-		base.transform.rotation = Quaternion.Slerp(base.transform.rotation, quaternion2 * GetRotFix(), lowPassFilterFactor);
+		Quaternion pitchRotation = Quaternion.Euler(new Vector3(0f - (mGyroTotalPitch + mManualTotalPitch), 0f, 0f));
+		base.transform.rotation = Quaternion.Slerp(base.transform.rotation, pitchRotation * GetRotFix(), lowPassFilterFactor);
 	}
 
 	public void AddManualPitch(float deltapitch)

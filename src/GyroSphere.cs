@@ -55,14 +55,14 @@ public class GyroSphere : GyroBase
 			// The factor is 60 × smoothed frame time: about 1 at 60 fps and 2 at 30 fps.
 			mGyroTotalYaw += Input.gyro.rotationRateUnbiased.y * (60f / (1f / deltaTime));
 			TotoalYaw = mGyroTotalYaw + mManualTotalYaw;
-			Quaternion quaternion = Quaternion.Euler(new Vector3(0f, TotoalYaw, 0f));
-			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, quaternion * GetRotFix(), lowPassFilterFactor);
+			Quaternion yawRotation = Quaternion.Euler(new Vector3(0f, TotoalYaw, 0f));
+			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, yawRotation * GetRotFix(), lowPassFilterFactor);
 		}
 		else
 		{
 			TotoalYaw = mGyroTotalYaw + mManualTotalYaw;
-			Quaternion quaternion2 = Quaternion.Euler(new Vector3(0f, TotoalYaw, 0f));
-			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, quaternion2 * GetRotFix(), lowPassFilterFactor);
+			Quaternion yawRotation = Quaternion.Euler(new Vector3(0f, TotoalYaw, 0f));
+			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, yawRotation * GetRotFix(), lowPassFilterFactor);
 		}
 	}
 
