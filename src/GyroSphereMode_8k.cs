@@ -57,7 +57,7 @@ public class GyroSphereMode_8k : PanoModeBase
         base.FlipY(b);
         if (b)
         {
-            if ((bool)_GyroSphereController)
+            if (_GyroSphereController)
             {
                 if (_FlipX)
                 {
@@ -69,7 +69,7 @@ public class GyroSphereMode_8k : PanoModeBase
                 }
             }
         }
-        else if ((bool)_GyroSphereController)
+        else if (_GyroSphereController)
         {
             if (_FlipX)
             {
@@ -87,7 +87,7 @@ public class GyroSphereMode_8k : PanoModeBase
         base.FlipX(b);
         if (b)
         {
-            if ((bool)_GyroSphereController)
+            if (_GyroSphereController)
             {
                 if (_FlipY)
                 {
@@ -99,7 +99,7 @@ public class GyroSphereMode_8k : PanoModeBase
                 }
             }
         }
-        else if ((bool)_GyroSphereController)
+        else if (_GyroSphereController)
         {
             if (_FlipY)
             {
@@ -116,7 +116,7 @@ public class GyroSphereMode_8k : PanoModeBase
     {
         base.EnablePatrol(b);
         mEnablePatrol = b;
-        if ((bool)base.gameObject.activeInHierarchy)
+        if (base.gameObject.activeInHierarchy)
         {
             _GyroCameraController.mEnablePatrol = mEnablePatrol;
             _GyroSphereController.mEnablePatrol = mEnablePatrol;
@@ -133,7 +133,7 @@ public class GyroSphereMode_8k : PanoModeBase
         // is ignored.
         if (mEnablePatrol)
         {
-            if (gesture.Phase == ContinuousGesturePhase.Updated && (bool)_GyroCameraController)
+            if (gesture.Phase == ContinuousGesturePhase.Updated && _GyroCameraController)
             {
                 // Drag speed is the current scale divided by 600, so the same finger travel turns
                 // less at a smaller scale. For example, a scale of 60 gives 0.1 per pixel.
@@ -148,14 +148,14 @@ public class GyroSphereMode_8k : PanoModeBase
                 case ContinuousGesturePhase.Started:
                     break;
                 case ContinuousGesturePhase.Updated:
-                    if ((bool)_GyroCameraController)
+                    if (_GyroCameraController)
                     {
                         DragSpeed = _CameraFovController.mCurrentScale / 600f;
                         // Manual pitch takes the negated vertical delta, unlike the patrol branch
                         // above.
                         _GyroCameraController.AddManualPitch((0f - gesture.LastDelta.y) * DragSpeed);
                     }
-                    if ((bool)_GyroSphereController)
+                    if (_GyroSphereController)
                     {
                         DragSpeed = _CameraFovController.mCurrentScale / 600f;
                         _GyroSphereController.AddManualYaw(gesture.LastDelta.x * DragSpeed);
@@ -169,7 +169,7 @@ public class GyroSphereMode_8k : PanoModeBase
 
     public override void OnPinch(PinchGesture gesture)
     {
-        if ((bool)_CameraFovController)
+        if (_CameraFovController)
         {
             _CameraFovController.OnPinch(gesture);
         }
@@ -177,7 +177,7 @@ public class GyroSphereMode_8k : PanoModeBase
 
     public override void OnDoubleTap(TapGesture gesture)
     {
-        if ((bool)_CameraFovController)
+        if (_CameraFovController)
         {
             _CameraFovController.OnDoubleTap(gesture);
         }

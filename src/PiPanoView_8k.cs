@@ -264,7 +264,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
-            if ((bool)item.Value && item.Value.gameObject.activeInHierarchy)
+            if (item.Value && item.Value.gameObject.activeInHierarchy)
             {
                 item.Value.FlipY(b);
             }
@@ -275,7 +275,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
-            if ((bool)item.Value && item.Value.gameObject.activeInHierarchy)
+            if (item.Value && item.Value.gameObject.activeInHierarchy)
             {
                 item.Value.FlipX(b);
             }
@@ -286,7 +286,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
-            if ((bool)item.Value)
+            if (item.Value)
             {
                 item.Value.SetXRotate(rot);
             }
@@ -297,7 +297,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
-            if ((bool)item.Value)
+            if (item.Value)
             {
                 item.Value.SetZRotate(rot);
             }
@@ -308,7 +308,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
-            if ((bool)item.Value)
+            if (item.Value)
             {
                 item.Value.UpdatePositionRaw();
             }
@@ -319,7 +319,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
-            if ((bool)item.Value)
+            if (item.Value)
             {
                 item.Value.ResetFlipXY();
             }
@@ -330,7 +330,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
-            if ((bool)item.Value)
+            if (item.Value)
             {
                 item.Value.EnablePatrol(b);
             }

@@ -99,7 +99,7 @@ public class RawPlaneMode_8k : PanoModeBase
         base.FlipY(b);
         if (b)
         {
-            if ((bool)_Controller)
+            if (_Controller)
             {
                 if (_FlipX)
                 {
@@ -111,7 +111,7 @@ public class RawPlaneMode_8k : PanoModeBase
                 }
             }
         }
-        else if ((bool)_Controller)
+        else if (_Controller)
         {
             if (_FlipX)
             {
@@ -129,7 +129,7 @@ public class RawPlaneMode_8k : PanoModeBase
         base.FlipX(b);
         if (b)
         {
-            if ((bool)_Controller)
+            if (_Controller)
             {
                 if (_FlipY)
                 {
@@ -141,7 +141,7 @@ public class RawPlaneMode_8k : PanoModeBase
                 }
             }
         }
-        else if ((bool)_Controller)
+        else if (_Controller)
         {
             if (_FlipY)
             {
@@ -195,7 +195,7 @@ public class RawPlaneMode_8k : PanoModeBase
 
     public override void OnDrag(DragGesture gesture)
     {
-        if ((bool)_Controller)
+        if (_Controller)
         {
             _Controller.OnDrag(gesture);
         }
@@ -203,7 +203,7 @@ public class RawPlaneMode_8k : PanoModeBase
 
     public override void OnPinch(PinchGesture gesture)
     {
-        if ((bool)_CameraFovController)
+        if (_CameraFovController)
         {
             _CameraFovController.OnPinch(gesture);
         }
@@ -211,7 +211,7 @@ public class RawPlaneMode_8k : PanoModeBase
 
     public override void OnSimpleFingerDown(object v)
     {
-        if ((bool)_Controller)
+        if (_Controller)
         {
             _Controller.OnSimpleFingerDown(v);
         }
@@ -219,7 +219,7 @@ public class RawPlaneMode_8k : PanoModeBase
 
     public override void OnSimpleFingerUp(object v)
     {
-        if ((bool)_Controller)
+        if (_Controller)
         {
             _Controller.OnSimpleFingerUp(v);
         }

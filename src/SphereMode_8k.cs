@@ -36,7 +36,7 @@ public class SphereMode_8k : PanoModeBase
     {
         base.EnablePatrol(b);
         mEnablePatrol = b;
-        if ((bool)base.gameObject.activeInHierarchy)
+        if (base.gameObject.activeInHierarchy)
         {
             _SphereController.mEnablePatrol = mEnablePatrol;
         }
@@ -47,7 +47,7 @@ public class SphereMode_8k : PanoModeBase
         _FlipY = b;
         if (b)
         {
-            if ((bool)_SphereController)
+            if (_SphereController)
             {
                 if (_FlipX)
                 {
@@ -59,7 +59,7 @@ public class SphereMode_8k : PanoModeBase
                 }
             }
         }
-        else if ((bool)_SphereController)
+        else if (_SphereController)
         {
             if (_FlipX)
             {
@@ -77,7 +77,7 @@ public class SphereMode_8k : PanoModeBase
         base.FlipX(b);
         if (b)
         {
-            if ((bool)_SphereController)
+            if (_SphereController)
             {
                 if (_FlipY)
                 {
@@ -89,7 +89,7 @@ public class SphereMode_8k : PanoModeBase
                 }
             }
         }
-        else if ((bool)_SphereController)
+        else if (_SphereController)
         {
             if (_FlipY)
             {
@@ -105,7 +105,7 @@ public class SphereMode_8k : PanoModeBase
     public override void OnDrag(DragGesture gesture)
     {
         // Drags are dropped while a pinch is in progress.
-        if (!_FovController._IsPinching && (bool)_SphereController)
+        if (!_FovController._IsPinching && _SphereController)
         {
             // The divisor is 700 up to scale 90, then lerps from 650 to 260 over scales 90 to 130
             // and stays at 260 beyond that. For example, scale 60 gives 60/700, about 0.086, and
@@ -118,7 +118,7 @@ public class SphereMode_8k : PanoModeBase
 
     public override void OnPinch(PinchGesture gesture)
     {
-        if ((bool)_FovController)
+        if (_FovController)
         {
             _FovController.OnPinch(gesture);
         }
@@ -126,7 +126,7 @@ public class SphereMode_8k : PanoModeBase
 
     public override void OnDoubleTap(TapGesture gesture)
     {
-        if ((bool)_FovController)
+        if (_FovController)
         {
             _FovController.OnDoubleTap(gesture);
         }
@@ -134,7 +134,7 @@ public class SphereMode_8k : PanoModeBase
 
     public override void OnSimpleFingerDown(object v)
     {
-        if ((bool)_SphereController)
+        if (_SphereController)
         {
             _SphereController.OnSimpleFingerDown(v);
         }
