@@ -9,8 +9,8 @@ public class PISimpleFingerRecognizer : MonoBehaviour
     private void Update()
     {
         if (Input.GetMouseButtonDown(0))
-            SendMessage("OnSimpleFingerDown", (object)(Vector2)Input.mousePosition, SendMessageOptions.DontRequireReceiver);
+            SendMessage("OnSimpleFingerDown", (Vector2)Input.mousePosition, SendMessageOptions.DontRequireReceiver);
         if (Input.GetMouseButtonUp(0))
-            SendMessage("OnSimpleFingerUp", (object)(Vector2)Input.mousePosition, SendMessageOptions.DontRequireReceiver);
+            SendMessage("OnSimpleFingerUp", (Vector2)Input.mousePosition, SendMessageOptions.DontRequireReceiver);
     }
 }
