@@ -46,8 +46,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
         // Every mode starts inactive, and only EnablePanoMode turns one on. Enum.Parse throws on a
         // child name that matches no value, and Add throws if two children carry the same mode
         // name.
-        PanoModeBase[] componentsInChildren = base.GetComponentsInChildren<PanoModeBase>(includeInactive: true);
-        foreach (PanoModeBase panoModeBase in componentsInChildren)
+        foreach (PanoModeBase panoModeBase in base.GetComponentsInChildren<PanoModeBase>(includeInactive: true))
         {
             panoModeBase.gameObject.SetActive(value: false);
             EPANOMESHMODE key = (EPANOMESHMODE)System.Enum.Parse(typeof(EPANOMESHMODE), panoModeBase.gameObject.name, ignoreCase: true);
