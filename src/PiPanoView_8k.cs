@@ -79,14 +79,14 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
                 item.Value.gameObject.SetActive(value: false);
             }
         }
-        foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item2 in _ModeDic)
+        foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
             // If emode has no entry, _CurrentMode keeps its previous value and every mode is left
             // inactive.
-            if (item2.Key == emode)
+            if (item.Key == emode)
             {
                 _CurrentMode = emode;
-                item2.Value.gameObject.SetActive(value: true);
+                item.Value.gameObject.SetActive(value: true);
             }
         }
         // EPM_VR and EPM_NONE have no case, so the controllers keep whatever enabled state the
