@@ -229,9 +229,9 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
             {
                 PointerEventData pointerEventData = new PointerEventData(EventSystem.current);
                 pointerEventData.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
-                List<RaycastResult> list = new List<RaycastResult>();
-                EventSystem.current.RaycastAll(pointerEventData, list);
-                return _IsPointUI = list.Count > 0;
+                List<RaycastResult> results = new List<RaycastResult>();
+                EventSystem.current.RaycastAll(pointerEventData, results);
+                return _IsPointUI = results.Count > 0;
             }
         }
         return _IsPointUI;
@@ -241,9 +241,9 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         PointerEventData pointerEventData = new PointerEventData(EventSystem.current);
         pointerEventData.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
-        List<RaycastResult> list = new List<RaycastResult>();
-        EventSystem.current.RaycastAll(pointerEventData, list);
-        return list.Count > 0;
+        List<RaycastResult> results = new List<RaycastResult>();
+        EventSystem.current.RaycastAll(pointerEventData, results);
+        return results.Count > 0;
     }
 
     private bool IsMultiPointTouched()
