@@ -174,10 +174,10 @@ public class RawPlaneMode_8k : PanoModeBase
         // the size grows to fit: ratio 2.1 on a 16:9 viewport gives 127*2.1/1.78, about 150.
         if (mRot == 90f || mRot == 270f)
         {
-            float num = _Controller._PlaneCamera.pixelRect.width / _Controller._PlaneCamera.pixelRect.height;
-            if (mAspectRatio > num)
+            float viewportAspect = _Controller._PlaneCamera.pixelRect.width / _Controller._PlaneCamera.pixelRect.height;
+            if (mAspectRatio > viewportAspect)
             {
-                Camera.main.orthographicSize = 127f * mAspectRatio / num;
+                Camera.main.orthographicSize = 127f * mAspectRatio / viewportAspect;
                 if (_IsCompareMode)
                 {
                     Camera.main.orthographicSize = Camera.main.orthographicSize / 2f;
@@ -259,12 +259,12 @@ public class RawPlaneMode_8k : PanoModeBase
             {
                 _CameraFovController._MaxFov = 130f;
             }
-            float num = _Controller._PlaneCamera.pixelRect.width / _Controller._PlaneCamera.pixelRect.height;
+            float viewportAspect = _Controller._PlaneCamera.pixelRect.width / _Controller._PlaneCamera.pixelRect.height;
             // A viewport narrower than mAspectRatio raises the size proportionally. For example,
             // 2.1 on 1.78 gives 86.5*1.18 - 0.8, about 101.4. Wider viewports keep 86.5.
-            if (mAspectRatio > num)
+            if (mAspectRatio > viewportAspect)
             {
-                Camera.main.orthographicSize = 86.5f * mAspectRatio / num - 0.8f;
+                Camera.main.orthographicSize = 86.5f * mAspectRatio / viewportAspect - 0.8f;
             }
             else
             {
