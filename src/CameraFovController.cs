@@ -283,10 +283,10 @@ public class CameraFovController : CameraControllerBase
         float radius = -mDistanceMin;
         // A drag across the full window width gives 2·atan(tan(fov/2)) = fov, so the drag is
         // scaled as a share of the view angle before the sphere correction.
-        float temptX = Mathf.Atan(cameraFOVRad_x * dragDelta.x / windowSize.x) * 2;
-        float angle_1_x = CaculateViewAngle(temptX, cameraFromCenterDistance, radius) * Mathf.Rad2Deg;
-        float temptY = Mathf.Atan(cameraFOVRad_y * dragDelta.y / windowSize.y) * 2;
-        float angle_1_y = CaculateViewAngle(temptY, cameraFromCenterDistance, radius);
+        float dragAngleX = Mathf.Atan(cameraFOVRad_x * dragDelta.x / windowSize.x) * 2;
+        float angle_1_x = CaculateViewAngle(dragAngleX, cameraFromCenterDistance, radius) * Mathf.Rad2Deg;
+        float dragAngleY = Mathf.Atan(cameraFOVRad_y * dragDelta.y / windowSize.y) * 2;
+        float angle_1_y = CaculateViewAngle(dragAngleY, cameraFromCenterDistance, radius);
         angle_1_y *= Mathf.Rad2Deg;
         return new Vector2(angle_1_x, angle_1_y);
     }
