@@ -316,12 +316,12 @@ public class CameraFovController : CameraControllerBase
                                float cameraFromCenterDistance, float radius)
     {
         float half = windowSize / 2;
-        float tempAngle_0 = (startPos - half);
-        float tempAngle_1 = (startPos + dragDelta - half);
+        float startOffset = (startPos - half);
+        float endOffset = (startPos + dragDelta - half);
         // This maps a screen offset from the window centre to a ray angle. For example, with fov
         // 90° and a half-window of 500, an offset of 500 gives atan(1) = 45°.
-        float angle_0 = Mathf.Atan(Mathf.Tan(cameraFOVRad / 2) * (tempAngle_0) / (half));
-        float angle_1 = Mathf.Atan(Mathf.Tan(cameraFOVRad / 2) * (tempAngle_1) / (half));
+        float angle_0 = Mathf.Atan(Mathf.Tan(cameraFOVRad / 2) * (startOffset) / (half));
+        float angle_1 = Mathf.Atan(Mathf.Tan(cameraFOVRad / 2) * (endOffset) / (half));
         // This applies the same sphere correction as CaculateViewAngle to each ray angle. The
         // difference between the two corrected angles is the rotation seen from the sphere's
         // centre.
