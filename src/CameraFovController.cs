@@ -327,7 +327,6 @@ public class CameraFovController : CameraControllerBase
         // centre.
         float finalAngle_0 = angle_0 + Mathf.Asin(Mathf.Sin(angle_0) * cameraFromCenterDistance / radius);
         float finalAngle_1 = angle_1 + Mathf.Asin(Mathf.Sin(angle_1) * cameraFromCenterDistance / radius);
-        float finalAngle = finalAngle_1 - finalAngle_0;
-        return finalAngle;
+        return finalAngle_1 - finalAngle_0;
     }
 }
