@@ -21,11 +21,11 @@ public class ScrollPlaneMeshController : MonoBehaviour
     {
         if (gesture == null || gesture.Phase != ContinuousGesturePhase.Updated)
             return;
-        Vector3 p = transform.localPosition;
-        p.x += gesture.DeltaMove.x * mSpeed;
+        Vector3 position = transform.localPosition;
+        position.x += gesture.DeltaMove.x * mSpeed;
         if (mWrapWidth > 0f)
-            p.x = Mathf.Repeat(p.x + mWrapWidth / 2f, mWrapWidth) - mWrapWidth / 2f;
-        transform.localPosition = p;
+            position.x = Mathf.Repeat(position.x + mWrapWidth / 2f, mWrapWidth) - mWrapWidth / 2f;
+        transform.localPosition = position;
     }
 
     public void OnSimpleFingerDown(object v)
