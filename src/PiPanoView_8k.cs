@@ -46,8 +46,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
         // Every mode starts inactive, and only EnablePanoMode turns one on. Enum.Parse throws on a
         // child name that matches no value, and Add throws if two children carry the same mode
         // name.
-        PanoModeBase[] componentsInChildren = base.GetComponentsInChildren<PanoModeBase>(includeInactive: true);
-        foreach (PanoModeBase panoModeBase in componentsInChildren)
+        foreach (PanoModeBase panoModeBase in base.GetComponentsInChildren<PanoModeBase>(includeInactive: true))
         {
             panoModeBase.gameObject.SetActive(value: false);
             EPANOMESHMODE key = (EPANOMESHMODE)System.Enum.Parse(typeof(EPANOMESHMODE), panoModeBase.gameObject.name, ignoreCase: true);
@@ -80,14 +79,14 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
                 item.Value.gameObject.SetActive(value: false);
             }
         }
-        foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item2 in _ModeDic)
+        foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
             // If emode has no entry, _CurrentMode keeps its previous value and every mode is left
             // inactive.
-            if (item2.Key == emode)
+            if (item.Key == emode)
             {
                 _CurrentMode = emode;
-                item2.Value.gameObject.SetActive(value: true);
+                item.Value.gameObject.SetActive(value: true);
             }
         }
         // EPM_VR and EPM_NONE have no case, so the controllers keep whatever enabled state the
@@ -230,9 +229,9 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
             {
                 PointerEventData pointerEventData = new PointerEventData(EventSystem.current);
                 pointerEventData.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
-                List<RaycastResult> list = new List<RaycastResult>();
-                EventSystem.current.RaycastAll(pointerEventData, list);
-                return _IsPointUI = list.Count > 0;
+                List<RaycastResult> results = new List<RaycastResult>();
+                EventSystem.current.RaycastAll(pointerEventData, results);
+                return _IsPointUI = results.Count > 0;
             }
         }
         return _IsPointUI;
@@ -242,9 +241,9 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         PointerEventData pointerEventData = new PointerEventData(EventSystem.current);
         pointerEventData.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
-        List<RaycastResult> list = new List<RaycastResult>();
-        EventSystem.current.RaycastAll(pointerEventData, list);
-        return list.Count > 0;
+        List<RaycastResult> results = new List<RaycastResult>();
+        EventSystem.current.RaycastAll(pointerEventData, results);
+        return results.Count > 0;
     }
 
     private bool IsMultiPointTouched()
@@ -264,7 +263,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
-            if ((bool)item.Value && item.Value.gameObject.activeInHierarchy)
+            if (item.Value && item.Value.gameObject.activeInHierarchy)
             {
                 item.Value.FlipY(b);
             }
@@ -275,7 +274,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
-            if ((bool)item.Value && item.Value.gameObject.activeInHierarchy)
+            if (item.Value && item.Value.gameObject.activeInHierarchy)
             {
                 item.Value.FlipX(b);
             }
@@ -286,7 +285,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
-            if ((bool)item.Value)
+            if (item.Value)
             {
                 item.Value.SetXRotate(rot);
             }
@@ -297,7 +296,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
-            if ((bool)item.Value)
+            if (item.Value)
             {
                 item.Value.SetZRotate(rot);
             }
@@ -308,7 +307,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
-            if ((bool)item.Value)
+            if (item.Value)
             {
                 item.Value.UpdatePositionRaw();
             }
@@ -319,7 +318,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
-            if ((bool)item.Value)
+            if (item.Value)
             {
                 item.Value.ResetFlipXY();
             }
@@ -330,7 +329,7 @@ public class PiPanoView_8k : MonoSingleton<PiPanoView_8k>
     {
         foreach (KeyValuePair<EPANOMESHMODE, PanoModeBase> item in _ModeDic)
         {
-            if ((bool)item.Value)
+            if (item.Value)
             {
                 item.Value.EnablePatrol(b);
             }
