@@ -283,10 +283,10 @@ public class CameraFovController : CameraControllerBase
         float radius = -mDistanceMin;
         // A drag across the full window width gives 2·atan(tan(fov/2)) = fov, so the drag is
         // scaled as a share of the view angle before the sphere correction.
-        float temptX = Mathf.Atan(cameraFOVRad_x * dragDelta.x / windowSize.x) * 2;
-        float angle_1_x = CaculateViewAngle(temptX, cameraFromCenterDistance, radius) * Mathf.Rad2Deg;
-        float temptY = Mathf.Atan(cameraFOVRad_y * dragDelta.y / windowSize.y) * 2;
-        float angle_1_y = CaculateViewAngle(temptY, cameraFromCenterDistance, radius);
+        float dragAngleX = Mathf.Atan(cameraFOVRad_x * dragDelta.x / windowSize.x) * 2;
+        float angle_1_x = CaculateViewAngle(dragAngleX, cameraFromCenterDistance, radius) * Mathf.Rad2Deg;
+        float dragAngleY = Mathf.Atan(cameraFOVRad_y * dragDelta.y / windowSize.y) * 2;
+        float angle_1_y = CaculateViewAngle(dragAngleY, cameraFromCenterDistance, radius);
         angle_1_y *= Mathf.Rad2Deg;
         return new Vector2(angle_1_x, angle_1_y);
     }
@@ -316,18 +316,17 @@ public class CameraFovController : CameraControllerBase
                                float cameraFromCenterDistance, float radius)
     {
         float half = windowSize / 2;
-        float tempAngle_0 = (startPos - half);
-        float tempAngle_1 = (startPos + dragDelta - half);
+        float startOffset = (startPos - half);
+        float endOffset = (startPos + dragDelta - half);
         // This maps a screen offset from the window centre to a ray angle. For example, with fov
         // 90° and a half-window of 500, an offset of 500 gives atan(1) = 45°.
-        float angle_0 = Mathf.Atan(Mathf.Tan(cameraFOVRad / 2) * (tempAngle_0) / (half));
-        float angle_1 = Mathf.Atan(Mathf.Tan(cameraFOVRad / 2) * (tempAngle_1) / (half));
+        float angle_0 = Mathf.Atan(Mathf.Tan(cameraFOVRad / 2) * (startOffset) / (half));
+        float angle_1 = Mathf.Atan(Mathf.Tan(cameraFOVRad / 2) * (endOffset) / (half));
         // This applies the same sphere correction as CaculateViewAngle to each ray angle. The
         // difference between the two corrected angles is the rotation seen from the sphere's
         // centre.
         float finalAngle_0 = angle_0 + Mathf.Asin(Mathf.Sin(angle_0) * cameraFromCenterDistance / radius);
         float finalAngle_1 = angle_1 + Mathf.Asin(Mathf.Sin(angle_1) * cameraFromCenterDistance / radius);
-        float finalAngle = finalAngle_1 - finalAngle_0;
-        return finalAngle;
+        return finalAngle_1 - finalAngle_0;
     }
 }

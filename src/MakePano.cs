@@ -144,8 +144,8 @@ public class MakePano : MonoBehaviour {
 
 			int nVertices = (cellHor + 1) * (cellVer + 1);
 
-			float _dLat = 360f / cellHor;
-			float _dLon = 180f / cellVer;
+			float lonStep = 360f / cellHor;
+			float latStep = 180f / cellVer;
 
 
 			Vector3[] vertices = new Vector3[nVertices];
@@ -154,8 +154,8 @@ public class MakePano : MonoBehaviour {
 			for (int i = 0; i < cellVer + 1; i++) {
 				for (int j = 0; j < cellHor + 1; j++) {
 					int index = i * (cellHor + 1) + j;
-					vertices [index].x = j * _dLat;
-					vertices [index].y = i * _dLon;
+					vertices [index].x = j * lonStep;
+					vertices [index].y = i * latStep;
 					if (mIsFocusArea) {
 						if (j <= cellHor / 3) {
 							uvs [index].y = 0.05f * j / cellArea;
@@ -173,9 +173,9 @@ public class MakePano : MonoBehaviour {
 						float lonn = vertices [index].x * Mathf.Deg2Rad + Mathf.PI;
 						float latt = vertices [index].y * Mathf.Deg2Rad - Mathf.PI / 2f;
 						vertices [index].y = Mathf.Sin (latt) * 100;
-						float t = Mathf.Cos (latt) * 100;
-						vertices [index].x = Mathf.Sin (lonn) * t;
-						vertices [index].z = Mathf.Cos (lonn) * t;
+						float ringRadius = Mathf.Cos (latt) * 100;
+						vertices [index].x = Mathf.Sin (lonn) * ringRadius;
+						vertices [index].z = Mathf.Cos (lonn) * ringRadius;
 					}
 				}
 			}

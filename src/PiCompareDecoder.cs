@@ -69,7 +69,7 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
     private IntPtr outPlayer;
 
     public int mDecodeFramerate = 25;
-    private CrudeElapsedTimer _ClickTimer;
+    private CrudeElapsedTimer _FramerateTimer;
 
     /// <summary>
     /// The delegates are kept in fields so they stay referenced while native code holds their
@@ -85,7 +85,7 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
     /// Stays -2 until MediaPlayer_Create returns 0. Update only schedules frame uploads once it is
     /// 0.
     /// </summary>
-    int ret = -2;
+    int mCreateResult = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT;
     int mFrameType = -1;
 
     /// <summary>
@@ -111,7 +111,7 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
         mWidth = 0;
         mHeight = 0;
         mErrorCode = 0;
-        ret = -2;
+        mCreateResult = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT;
         mFrameData = null;
         isFirstFrame = false;
         mFrameType = -1;
@@ -154,14 +154,13 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
         }
     }
 
-    IEnumerator TryStartStream(string paramarr)
+    IEnumerator TryStartStream(string url)
     {
-        if (paramarr != null)
+        if (url != null)
         {
             // Two-second window that Update uses to measure the decode rate.
-            _ClickTimer = new CrudeElapsedTimer(2f);
+            _FramerateTimer = new CrudeElapsedTimer(2f);
             outPlayer = new IntPtr(2);
-            var url = paramarr;
             int retrytime = 8;
             double timeOut = 5000;
 
@@ -169,23 +168,23 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
             // One handle serves every attempt until Deinit frees it.
             if (!mHandle.IsAllocated) mHandle = GCHandle.Alloc(this);
             GCHandle handle = mHandle;
-            ret = UNJniDecoder.MediaPlayer_Create(out outPlayer,url, (int)timeOut, _state, IntPtr.Zero, _decode, GCHandle.ToIntPtr(handle));
-            Debug.LogError("TryStartStream RET:" + ret + "____url:" + url);
+            mCreateResult = UNJniDecoder.MediaPlayer_Create(out outPlayer,url, (int)timeOut, _state, IntPtr.Zero, _decode, GCHandle.ToIntPtr(handle));
+            Debug.LogError("TryStartStream RET:" + mCreateResult + "____url:" + url);
             // Up to 8 retries, one second apart. The player is recreated only when the native
             // state is -1, 0 or 2. After the last failed retry, PI_REC_ERR_FAILED is left for
             // Update to report.
-            while (ret < 0 && retrytime > 0)
+            while (mCreateResult < 0 && retrytime > 0)
             {
                 yield return new WaitForSeconds(1);
                 retrytime--;
                 state = GetCurrentState();
-                ATrace.Log("TryStartStream RET2:" + ret + "____retrytime:" + retrytime + "+++++stste:" + state);
-                if (state == -1 || state == 2 || state == 0)
+                ATrace.Log("TryStartStream RET2:" + mCreateResult + "____retrytime:" + retrytime + "+++++stste:" + state);
+                if (state == -1 || state == (int)PIRecState.PI_REC_STATE_STOPPED || state == (int)PIRecState.PI_REC_STATE_NOT_READY)
                 {
-                    ret = UNJniDecoder.MediaPlayer_Create(out outPlayer,url, (int)timeOut, _state, IntPtr.Zero, _decode, GCHandle.ToIntPtr(handle));
+                    mCreateResult = UNJniDecoder.MediaPlayer_Create(out outPlayer,url, (int)timeOut, _state, IntPtr.Zero, _decode, GCHandle.ToIntPtr(handle));
                 }
 
-                if (ret == 0)
+                if (mCreateResult == (int)PIRecErrorCode.PI_REC_OK)
                 {
                     break;
                 }
@@ -202,23 +201,23 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
 
     public void Update()
     {
-        if (ret == 0)
+        if (mCreateResult == (int)PIRecErrorCode.PI_REC_OK)
         {
-             // Schedules one upload per Update while ret is 0. Each upload waits for the end of
+             // Schedules one upload per Update while mCreateResult is 0. Each upload waits for the end of
              // the frame.
              MonoSingleton<DecoderManager>.Instance.StartCoroutine(CallPluginAtEndOfFrames());
         }
 
 
-        if (_ClickTimer == null)
+        if (_FramerateTimer == null)
             return;
-        _ClickTimer.Advance(Time.deltaTime);
+        _FramerateTimer.Advance(Time.deltaTime);
 
         // Frames counted over the 2-second window, halved: 50 frames gives 25.
-        if (_ClickTimer.TimeOutCount > 0)
+        if (_FramerateTimer.TimeOutCount > 0)
         {
             mDecodeFramerate = mFrameCount / 2;
-            _ClickTimer.Reset();
+            _FramerateTimer.Reset();
             mFrameCount = 0;
         }
 
@@ -337,11 +336,11 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
 
         // Native code writes through pointers to these stack locals, which are valid only during
         // this call.
-        IntPtr w = new IntPtr(&width);
-        IntPtr h = new IntPtr(&height);
-        IntPtr fr = new IntPtr(&frameRate);
+        IntPtr pWidth = new IntPtr(&width);
+        IntPtr pHeight = new IntPtr(&height);
+        IntPtr pFramerate = new IntPtr(&frameRate);
 
-        UNJniDecoder.MediaPlayer_GetVideoInfo(outPlayer,w, h, fr);
+        UNJniDecoder.MediaPlayer_GetVideoInfo(outPlayer,pWidth, pHeight, pFramerate);
         mWidth = width;
         mHeight = height;
         mFramerate = frameRate;
@@ -406,7 +405,7 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
 
     public bool IsPlaying()
     {
-        return GetCurrentState() == 1;
+        return GetCurrentState() == (int)PIRecState.PI_REC_STATE_RUNNING;
     }
 
     public unsafe int GetCurrentState()
@@ -478,9 +477,9 @@ public class PiCompareDecoder : MonoSingleton<PiCompareDecoder>
     public void SetSeekBarValue(float seekTo)
     {
         // seekTo is a fraction of the duration. Example: 0.5 of 120000 seeks to 60000.
-        int dur =(int) (GetDuration() * seekTo);
-        UNJniDecoder.MediaPlayer_Seek(outPlayer, dur);
-        ATrace.Log("SetSeekBarValue:" + seekTo + "----" + dur);
+        int seekPosition =(int) (GetDuration() * seekTo);
+        UNJniDecoder.MediaPlayer_Seek(outPlayer, seekPosition);
+        ATrace.Log("SetSeekBarValue:" + seekTo + "----" + seekPosition);
         // Seeking exactly to 1 raises the end-of-stream event, which Update turns into
         // OnFinishedPlaying.
         if (seekTo == 1f)

@@ -56,7 +56,7 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 	/// Starts as an error so Process does not begin rendering until MediaPlayer_Create returns
 	/// PI_REC_OK.
 	/// </summary>
-	private int ret = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT; 
+	private int mCreateResult = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT; 
 
 	/// <summary>
 	/// Native code keeps calling these delegates, so fields hold them for the player's life to keep
@@ -106,7 +106,7 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 	System.IntPtr outPlayer = System.IntPtr.Zero;
 	// The callback context handed to the native player; Deinit frees it once the player is stopped.
 	GCHandle mHandle;
-	CrudeElapsedTimer _ClickTimer = null;
+	CrudeElapsedTimer _FramerateTimer = null;
 
 	public override DecoderManager.ENUMDECODERSTATE _DecoderState    {
 		get { return DecoderManager.ENUMDECODERSTATE.EDS_STREAM_FROM_FILE; }
@@ -154,7 +154,7 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 		mWidth  = 0;
 		mHeight  = 0;
 		mErrorCode = 0;
-		ret = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT;
+		mCreateResult = (int)PIRecErrorCode.PI_REC_ERR_CANNOT_CONNECT;
 		mFrameData = null;
 		mFrameType = -1;
 
@@ -198,16 +198,15 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 
 
 	//尝试播放
-	IEnumerator TryStartStream(string paramarr)
+	IEnumerator TryStartStream(string url)
 	{
 		mListFrame.Clear();
 		mFrameCount = 0;
 		yield return new WaitForSeconds(0.1f);
-		if(paramarr != null)
+		if(url != null)
 		{
-			_ClickTimer = new CrudeElapsedTimer(1.0f); 
+			_FramerateTimer = new CrudeElapsedTimer(1.0f); 
 			outPlayer = new System.IntPtr(0);            
-			string url = (string)paramarr;
 			mUrl = url;
 			// After the first attempt, the loop checks up to 8 more times, one second apart.
 			// Running out sets mErrorCode to -1, which Process reports through OnPlayerError.
@@ -221,30 +220,30 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 			mHandle = handle;
 			Debug.Log("TryStartStream mUseHardDecode:" + MonoSingleton<AppMain>.Instance.mUseHardDecode.ToString());
 
-			ret = UNJniDecoder.MediaPlayer_Create(out outPlayer, url, timeOut, _state, pContext, _decode, _audioDecode, _streamLastPts, _getSeiData, System.IntPtr.Zero, (System.IntPtr)handle, false, 0, false, false); 
-			ATrace.Log("TryStartStream RET:" + ret + "____url:" + url);
-			while (ret < 0 && retrytime>0) 
+			mCreateResult = UNJniDecoder.MediaPlayer_Create(out outPlayer, url, timeOut, _state, pContext, _decode, _audioDecode, _streamLastPts, _getSeiData, System.IntPtr.Zero, (System.IntPtr)handle, false, 0, false, false); 
+			ATrace.Log("TryStartStream RET:" + mCreateResult + "____url:" + url);
+			while (mCreateResult < 0 && retrytime>0) 
 			{
 				yield return new WaitForSeconds(1.0f); 
 				retrytime--;
 				state = GetCurrentState();
-				ATrace.Log("TryStartStream RET2:" + ret + "____retrytime:" + retrytime + "+++++stste:" + state);
+				ATrace.Log("TryStartStream RET2:" + mCreateResult + "____retrytime:" + retrytime + "+++++stste:" + state);
 				// A new player is created only when the state is not ready, stopped or -1. In the
 				// other states the loop only waits.
 				if ( state == (int)PIRecState.PI_REC_STATE_NOT_READY 
 	                || state == (int)PIRecState.PI_REC_STATE_STOPPED 
 	                || state == -1 ) 
 				{
-					ret = UNJniDecoder.MediaPlayer_Create(out outPlayer, url, timeOut, _state, pContext, _decode, _audioDecode, _streamLastPts, _getSeiData, System.IntPtr.Zero, (System.IntPtr)handle, false, 0, false, false); 
+					mCreateResult = UNJniDecoder.MediaPlayer_Create(out outPlayer, url, timeOut, _state, pContext, _decode, _audioDecode, _streamLastPts, _getSeiData, System.IntPtr.Zero, (System.IntPtr)handle, false, 0, false, false); 
 				}
-				if(ret == (int)PIRecErrorCode.PI_REC_OK)
+				if(mCreateResult == (int)PIRecErrorCode.PI_REC_OK)
 				{
 					break;
 				}
 
 				if(retrytime == 0)
 				{
-					mErrorCode = -1;
+					mErrorCode = (int)PIRecErrorCode.PI_REC_ERR_FAILED;
 					break;
 				}
 			}
@@ -255,25 +254,25 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 	//每帧更新
 	public override void Process() 
 	{
-		if(_ClickTimer == null)
+		if(_FramerateTimer == null)
 		{
 			return;
 		}
 
 		// On each one-second tick, the frames uploaded during that second become mDecodeFramerate.
-		_ClickTimer.Advance(Time.deltaTime);
-		if(_ClickTimer.TimeOutCount > 0)
+		_FramerateTimer.Advance(Time.deltaTime);
+		if(_FramerateTimer.TimeOutCount > 0)
 		{
 			mDecodeFramerate = mFrameCount;
-			_ClickTimer.Reset();
+			_FramerateTimer.Reset();
             mFrameCount = 0;
 			mRunFrameCount = 0;
 		}
 		
 		//开启每帧渲染
-		if(ret == (int)PIRecErrorCode.PI_REC_OK)
+		if(mCreateResult == (int)PIRecErrorCode.PI_REC_OK)
 		{
-			// One end-of-frame upload coroutine starts for every Process call while ret is
+			// One end-of-frame upload coroutine starts for every Process call while mCreateResult is
 			// PI_REC_OK.
 			MonoSingleton<DecoderManager>.Instance.StartCoroutine(CallPluginAtEndOfFrames());
 		}
@@ -352,7 +351,7 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 	public static void CB_Decode(System.IntPtr pContext, long jSdkObject, System.IntPtr pFrameData, int frameType, int width, int height, long pts, long variablepts)
 	{
 		// pContext must be the GCHandle allocated in TryStartStream.
-		PiMediaPlayerCtrl mViedWall = (PiMediaPlayerCtrl)GCHandle.FromIntPtr(pContext).Target;
+		PiMediaPlayerCtrl player = (PiMediaPlayerCtrl)GCHandle.FromIntPtr(pContext).Target;
 		if(pFrameData != System.IntPtr.Zero)
 		{
 			if(mIsSeeking)
@@ -363,38 +362,38 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 
 			// The size follows the frames. A stream that changes resolution gets a buffer of the new
 			// size before the new size is set, so the frame is never copied past the buffer's end.
-			if(mViedWall.mFrameData != null && mViedWall.mFrameData.Length != width * height * 3 / 2)
+			if(player.mFrameData != null && player.mFrameData.Length != width * height * 3 / 2)
 			{
-				mViedWall.mFrameData = new byte[width * height * 3 / 2];
+				player.mFrameData = new byte[width * height * 3 / 2];
 			}
-			if(mViedWall.mWidth != width || mViedWall.mHeight != height)
+			if(player.mWidth != width || player.mHeight != height)
 			{
-				mViedWall.mWidth = width;
-				mViedWall.mHeight = height;
+				player.mWidth = width;
+				player.mHeight = height;
 			}
 
 			// Holds 4:2:0 data of width*height*3/2 bytes; 1920x1080 gives 3,110,400. The frame
 			// type is fixed here too.
-			if(mViedWall.mFrameData == null)
+			if(player.mFrameData == null)
 			{
-				mViedWall.mFrameData = new byte[width * height * 3 / 2];
-				mViedWall.isFirstFrame = true;
-				mViedWall.mFrameType = frameType;
+				player.mFrameData = new byte[width * height * 3 / 2];
+				player.isFirstFrame = true;
+				player.mFrameType = frameType;
 				
-				mViedWall.mFrameCount = 0;
+				player.mFrameCount = 0;
 				ATrace.Log("PiMediaPlayerCtrl frameType：" + frameType);
 			}
-			mViedWall.mFD.mTimestamp = mViedWall.GetSeekPosition();
+			player.mFD.mTimestamp = player.GetSeekPosition();
 			// The native frame must hold at least width*height*3/2 bytes, matching the size this
 			// buffer was allocated for.
-			System.Runtime.InteropServices.Marshal.Copy(pFrameData, mViedWall.mFrameData, 0,width * height * 3 / 2);
+			System.Runtime.InteropServices.Marshal.Copy(pFrameData, player.mFrameData, 0,width * height * 3 / 2);
 
-			mViedWall.mFD.mdata = mViedWall.mFrameData;
-			mViedWall.mListFrame.Enqueue(mViedWall.mFD);
+			player.mFD.mdata = player.mFrameData;
+			player.mListFrame.Enqueue(player.mFD);
 
-			if(mViedWall.isFirstFrame)
+			if(player.isFirstFrame)
 			{
-				mViedWall.isFirstFrame = false;
+				player.isFirstFrame = false;
 				mErrorCode = (int)PIRecErrorCode.PI_REC_FIRST_VIDEO_FRAME_COMPLETED;
 			}
 		}
@@ -489,15 +488,15 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 		
 	private unsafe void GetVideoInfo()
 	{
-		int a, b;
-		double c;
+		int width, height;
+		double frameRate;
 		
-		System.IntPtr ptra = new System.IntPtr(&a);
-		System.IntPtr ptrb = new System.IntPtr(&b);
-		System.IntPtr ptrc = new System.IntPtr(&c);
-		UNJniDecoder.MediaPlayer_GetVideoInfo(outPlayer, ptra, ptrb, ptrc);
+		System.IntPtr pWidth = new System.IntPtr(&width);
+		System.IntPtr pHeight = new System.IntPtr(&height);
+		System.IntPtr pFramerate = new System.IntPtr(&frameRate);
+		UNJniDecoder.MediaPlayer_GetVideoInfo(outPlayer, pWidth, pHeight, pFramerate);
 		
-		mFramerate = c;
+		mFramerate = frameRate;
 	}
 	
     private void CreatYUVTexture(int width, int height)
@@ -563,33 +562,33 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
     //获取播放器状态
     public unsafe int GetCurrentState()
     {
-		int a;
-		System.IntPtr ptr = new System.IntPtr(&a);
-		UNJniDecoder.MediaPlayer_GetCurrentState(outPlayer, ptr);
+		int state;
+		System.IntPtr pState = new System.IntPtr(&state);
+		UNJniDecoder.MediaPlayer_GetCurrentState(outPlayer, pState);
 		
-		return a;
+		return state;
     }
     
     //播放进度
     public override unsafe int GetSeekPosition()
     { 
-		int a = 0;
-		System.IntPtr ptr = new System.IntPtr(&a);
+		int position = 0;
+		System.IntPtr pPosition = new System.IntPtr(&position);
 		// Uses the same unit as GetDuration, so GetSeekBarValue can divide one by the other.
-		UNJniDecoder.MediaPlayer_GetCurrentPosition(outPlayer, ptr);
-        return a;
+		UNJniDecoder.MediaPlayer_GetCurrentPosition(outPlayer, pPosition);
+        return position;
     }
     
 	//获得文件总时长（毫秒）
     public override unsafe int GetDuration()
     {
-		int a = 0;
-		System.IntPtr ptr = new System.IntPtr(&a);
-		UNJniDecoder.MediaPlayer_GetFileDuration(outPlayer, ptr);
+		int duration = 0;
+		System.IntPtr pDuration = new System.IntPtr(&duration);
+		UNJniDecoder.MediaPlayer_GetFileDuration(outPlayer, pDuration);
 		
-        Debug.Log("GetDuration:" + a);
+        Debug.Log("GetDuration:" + duration);
         // 0 means not yet known and makes the ratio getters return 0.
-        VideoDuration = a;
+        VideoDuration = duration;
         return VideoDuration;
     }
     
@@ -627,14 +626,13 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 
 	public override unsafe float GetBufferingProgress()
 	{
-		int a = 0;
-		System.IntPtr ptr = new System.IntPtr(&a);
-		UNJniDecoder.MediaPlayer_GetCurrentDownloadPosition(outPlayer, ptr);
+		int bufferInMs = 0;
+		System.IntPtr pBufferInMs = new System.IntPtr(&bufferInMs);
+		UNJniDecoder.MediaPlayer_GetCurrentDownloadPosition(outPlayer, pBufferInMs);
 		if (VideoDuration <= 0)
 			return 0;
 		// For example, 60000 downloaded of 120000 gives 0.5.
-		float b = (float)a / (float)VideoDuration;
-	    return b;
+	    return (float)bufferInMs / (float)VideoDuration;
 	}
 	
 	public override int GetCurrentSeekPercent() 
@@ -652,8 +650,8 @@ public class PiMediaPlayerCtrl : PlayerDecoderBase
 		}
 		mListFrame.Clear();
 		// seekTo is a 0..1 fraction of a freshly read duration; 0.5 of 120000 gives 60000.
-		long mStart = (long)(GetDuration() * seekTo);
-		UNJniDecoder.MediaPlayer_Seek(outPlayer, mStart); 
+		long seekPosition = (long)(GetDuration() * seekTo);
+		UNJniDecoder.MediaPlayer_Seek(outPlayer, seekPosition); 
 		mIsSeeking = true;
 		Debug.Log("MediaPlayer_Seek mIsSeeking start");
     }
