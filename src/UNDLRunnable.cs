@@ -137,7 +137,7 @@ public class UNDLRunnable
             if (runnableListener != null)
             {
                 Debug.Log("**********dlFile null");
-                runnableListener.downloadRtn(102
+                runnableListener.downloadRtn(UNDLTool.TAG_DOWNLOAD_FAIL
                     , this);
             }
 
@@ -149,7 +149,7 @@ public class UNDLRunnable
             dlError = "dlFile==null!";
             if (runnableListener != null)
             {
-                runnableListener.downloadRtn(102
+                runnableListener.downloadRtn(UNDLTool.TAG_DOWNLOAD_FAIL
                     , this);
             }
 
@@ -161,7 +161,7 @@ public class UNDLRunnable
             dlError = "dlFile url is null!";
             if (runnableListener != null)
             {
-                runnableListener.downloadRtn(102
+                runnableListener.downloadRtn(UNDLTool.TAG_DOWNLOAD_FAIL
                     , this);
             }
 
@@ -173,7 +173,7 @@ public class UNDLRunnable
             dlError = "dlFile name is null!";
             if (runnableListener != null)
             {
-                runnableListener.downloadRtn(102
+                runnableListener.downloadRtn(UNDLTool.TAG_DOWNLOAD_FAIL
                     , this);
             }
 
@@ -191,7 +191,7 @@ public class UNDLRunnable
         if (runnableListener != null)
         {
             yield return new WaitForSeconds(0.1f);
-            runnableListener.downloadRtn(103, this);
+            runnableListener.downloadRtn(UNDLTool.TAG_DOWNLOAD_START, this);
         }
 
         var fileName = dlFile.getPath() + "/" + dlFile.getName();
@@ -218,7 +218,7 @@ public class UNDLRunnable
                 break;
             }
 
-            if (mMessage == 104)
+            if (mMessage == UNDLTool.TAG_DOWNLOAD_PROGRESS)
             {
                 runnableListener.downloadRtn(mMessage, this);
                 mMessage = 0;
@@ -229,7 +229,7 @@ public class UNDLRunnable
 
         if (File.Exists(fileName + HardwareInterfaceManager.Instance.GetLocalDeviceService().GetTempTag()))
         {
-            if (mMessage == 100)
+            if (mMessage == UNDLTool.TAG_DOWNLOAD_SUCCESS)
             {
                 if (File.Exists(fileName))
                 {
@@ -246,7 +246,7 @@ public class UNDLRunnable
         else
         {
             dlError = "dlFownloadFile == null";
-            mMessage = 102;
+            mMessage = UNDLTool.TAG_DOWNLOAD_FAIL;
         }
 
         runnableListener.downloadRtn(mMessage, this);
@@ -267,7 +267,7 @@ public class UNDLRunnable
             mWebReq.mResponse = Request.EndGetResponse(ar) as HttpWebResponse;
             if (mWebReq.mResponse.StatusCode != HttpStatusCode.OK)
             {
-                mMessage = 102;
+                mMessage = UNDLTool.TAG_DOWNLOAD_FAIL;
                 mWebReq.Close();
                 return;
             }
@@ -279,7 +279,7 @@ public class UNDLRunnable
         catch (Exception e)
         {
             Debug.LogError(e.ToString());
-            mMessage = 102;
+            mMessage = UNDLTool.TAG_DOWNLOAD_FAIL;
             mWebReq.Close();
         }
     }
@@ -297,7 +297,7 @@ public class UNDLRunnable
             int bytesSize = responseStream.EndRead(ar);
             if (bytesSize > 0)
             {
-                mMessage = 104;
+                mMessage = UNDLTool.TAG_DOWNLOAD_PROGRESS;
                 dlProgress = mWebReq.mFileStream.Length * 1f /
                              mWebReq.mResponse.ContentLength;
                 dlFile.setProgress(dlProgress);
@@ -322,14 +322,14 @@ public class UNDLRunnable
             }
             else
             {
-                mMessage = 100;
+                mMessage = UNDLTool.TAG_DOWNLOAD_SUCCESS;
                 mWebReq.Close();
             }
         }
         catch (Exception e)
         {
             Debug.LogError(e.ToString());
-            mMessage = 102;
+            mMessage = UNDLTool.TAG_DOWNLOAD_FAIL;
             mWebReq.Close();
         }
     }
@@ -341,20 +341,20 @@ public class UNDLRunnable
         {
             dlError = e.Error.ToString();
             Debug.LogError("********** TAG_DOWNLOAD_FAIL" + dlError);
-            mMessage = 102;
+            mMessage = UNDLTool.TAG_DOWNLOAD_FAIL;
         }
         else if (e.Cancelled)
         {
             Debug.LogError("********** TAG_DOWNLOAD_CANCEL");
-            mMessage = 101;
+            mMessage = UNDLTool.TAG_DOWNLOAD_CANCEL;
         }
         else if (dlProgress >= 1 || dlTotalBytes < 0) //未给出长度时百分比一直为0，无错无取消即为下载完成
         {
-            mMessage = 100;
+            mMessage = UNDLTool.TAG_DOWNLOAD_SUCCESS;
         }
         else
         {
-            mMessage = 102;
+            mMessage = UNDLTool.TAG_DOWNLOAD_FAIL;
         }
 
         mClient.CancelAsync();
@@ -370,7 +370,7 @@ public class UNDLRunnable
         dlFile.setProgress(dlProgress);
         if (mMessage == 0)
         {
-            mMessage = 104;
+            mMessage = UNDLTool.TAG_DOWNLOAD_PROGRESS;
         }
     }
 
@@ -379,18 +379,18 @@ public class UNDLRunnable
         Debug.Log("androidDL complete");
         if (!string.IsNullOrEmpty(error))
         {
-            mMessage = 102;
+            mMessage = UNDLTool.TAG_DOWNLOAD_FAIL;
             Debug.LogFormat("********** TAG_DOWNLOAD_FAIL mAndroidClientNull: {0} mMessage:{1} name:{2}",
                 mAndroidDLClient == null, mMessage, dlFile.getName());
         }
         else if (isCancelled)
         {
-            mMessage = 101;
+            mMessage = UNDLTool.TAG_DOWNLOAD_CANCEL;
             Debug.LogFormat("********** TAG_DOWNLOAD_CANCEL mMessage:{0} name:{1}", mMessage, dlFile.getName());
         }
         else
         {
-            mMessage = 100;
+            mMessage = UNDLTool.TAG_DOWNLOAD_SUCCESS;
             Debug.LogFormat("********** TAG_DOWNLOAD_SUCCESS mAndroidClientNull:{0} mMessage:{1} name:{2}",
                 mAndroidDLClient == null, mMessage, dlFile.getName());
         }
@@ -406,7 +406,7 @@ public class UNDLRunnable
         dlFile.setProgress(progress);
         if (mMessage == 0)
         {
-            mMessage = 104;
+            mMessage = UNDLTool.TAG_DOWNLOAD_PROGRESS;
         }
     }
 }
