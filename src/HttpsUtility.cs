@@ -90,7 +90,7 @@ public class HttpsUtility : MonoBehaviour {
         ATrace.Log("RespCallback 0");
         try {
             RequestState state = (RequestState)result.AsyncState;
-            HttpWebRequest request = (HttpWebRequest)state.m_request;
+            HttpWebRequest request = state.m_request;
 
             ATrace.Log("RespCallback EndGetResponse");
             state.m_response = (HttpWebResponse)request.EndGetResponse(result);
