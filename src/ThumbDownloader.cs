@@ -78,9 +78,9 @@ public class ThumbDownloader : MonoBehaviour
 					{
 						var enumerator = mNameToTexture.GetEnumerator();
 						enumerator.MoveNext();
-						var tex = enumerator.Current;
-						UnityEngine.Object.Destroy(tex.Value);
-						mNameToTexture.Remove(tex.Key);
+						var entry = enumerator.Current;
+						UnityEngine.Object.Destroy(entry.Value);
+						mNameToTexture.Remove(entry.Key);
 					}
 				}
 			}
