@@ -136,8 +136,7 @@ public class ServerVersionCheck : MonoBehaviour
         }
         else
         {
-            string str = "No update";
-            OnFail(str);
+            OnFail("No update");
         }
     }
 
@@ -200,8 +199,7 @@ public class ServerVersionCheck : MonoBehaviour
 
     private string GetPlatformUrl()
     {
-        var url = HttpUpdateHelper.UpdateUrl;
-        return url;
+        return HttpUpdateHelper.UpdateUrl;
     }
 
     private string GetLanguage()
