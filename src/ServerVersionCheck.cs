@@ -44,12 +44,12 @@ public class ServerVersionCheck : MonoBehaviour
 
 
     /// <summary>
-    /// b = true shows the dialog even when the same version was dismissed less than two days ago.
+    /// forceShow = true shows the dialog even when the same version was dismissed less than two days ago.
     /// </summary>
-    public void RequestServerVersion(bool b)
+    public void RequestServerVersion(bool forceShow)
     {
         Debug.Log("RequestServerVersionTime:" + DateTime.Now);
-        mIsShowView = b;
+        mIsShowView = forceShow;
 
         var allReq = "";
         var curVersion = Application.version;
