@@ -56,7 +56,7 @@ public class ServerVersionCheck : MonoBehaviour
         var urlPath = GetPlatformUrl();
         var language = GetLanguage();
         var platformName = GetPlatform();
-        var localVersion =
+        var query =
             "version=" + curVersion
             + "&local=" + language
             + "&type=" + platformName
@@ -64,7 +64,7 @@ public class ServerVersionCheck : MonoBehaviour
             + "&serial_number=" + SystemInfo.deviceUniqueIdentifier
             + "&device_model=" + SystemInfo.deviceModel
             + "&sys_version=" + SystemInfo.operatingSystem;
-        allReq = urlPath + localVersion;
+        allReq = urlPath + query;
 
         UTF8Encoding encode = new UTF8Encoding();
         allReq = encode.GetString(encode.GetBytes(allReq));
