@@ -77,10 +77,10 @@ public class ServerVersionCheck : MonoBehaviour
         if (rsp == "") return;
         Debug.Log(rsp);
         // Expects status, message and a data object with update, version, desc, size, md5 and url.
-        var dt = MiniJSON.jsonDecode(rsp) as Hashtable;
-        var status = Convert.ToString(dt["status"]);
-        var message = Convert.ToString(dt["message"]);
-        Hashtable data = (Hashtable)dt["data"] ?? new Hashtable(); // 出错的回复可能不带data
+        var reply = MiniJSON.jsonDecode(rsp) as Hashtable;
+        var status = Convert.ToString(reply["status"]);
+        var message = Convert.ToString(reply["message"]);
+        Hashtable data = (Hashtable)reply["data"] ?? new Hashtable(); // 出错的回复可能不带data
         mIsUpdate = Convert.ToBoolean(data["update"]);
         mVersion = Convert.ToString(data["version"]);
         desc = Convert.ToString(data["desc"]);  
