@@ -88,12 +88,12 @@ public class ServerVersionCheck : MonoBehaviour
         mMd5Str = Convert.ToString(data["md5"]);
         // The checksum is passed to the update view in lower case.
         mMd5Str = mMd5Str.ToLower();
-        string path = Convert.ToString(data["url"]);
+        string url = Convert.ToString(data["url"]);
         // A dialog follows only from status "0" with update true. Anything else is logged as "No
         // update".
         if (status == "0" && mIsUpdate)
         {
-            _DownloadAddr = path;
+            _DownloadAddr = url;
             // A server version equal to the running one never shows the dialog, even with update
             // true.
             if (Application.version != mVersion)//没落后 服务器发布相同版本
