@@ -108,11 +108,11 @@ public class ServerVersionCheck : MonoBehaviour
                 }
                 // Record format is "version,time", as written by OnCancelUpdateVersion. Index 1 is
                 // parsed back with Convert.ToDateTime.
-                string[] timerString = recordTime.Split(new char[] { ',' });
-                Debug.Log("lastUpdateVersion:" + timerString[0] + "   Time:" + 
-                    GetSubDays(Convert.ToDateTime(timerString[1]), DateTime.Now));
+                string[] recordParts = recordTime.Split(new char[] { ',' });
+                Debug.Log("lastUpdateVersion:" + recordParts[0] + "   Time:" + 
+                    GetSubDays(Convert.ToDateTime(recordParts[1]), DateTime.Now));
                 //上次更新弹窗之后，服务器没有版本更新，但是时间相差2天，重新弹更新，防止用户忘记
-                if (timerString[0] != mVersion)
+                if (recordParts[0] != mVersion)
                 {
                     ShowUpdateView();
                     return;
@@ -125,7 +125,7 @@ public class ServerVersionCheck : MonoBehaviour
                         return;
                     }
                     // GetSubDays truncates, so 1.9 days counts as 1 and a full 48 hours must pass.
-                    if (GetSubDays(Convert.ToDateTime(timerString[1]), DateTime.Now) >= 2)
+                    if (GetSubDays(Convert.ToDateTime(recordParts[1]), DateTime.Now) >= 2)
                     {
                         ShowUpdateView();
                         return;
