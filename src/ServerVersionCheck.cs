@@ -150,33 +150,33 @@ public class ServerVersionCheck : MonoBehaviour
     /// <summary>
     /// 计算startTime到endTime的时间相减值 单位：（秒）
     /// </summary>
-    /// <param name="startTimer"></param>
-    /// <param name="endTimer"></param>
+    /// <param name="startTime"></param>
+    /// <param name="endTime"></param>
     /// <returns></returns>
-    public int GetSubSeconds(DateTime startTimer, DateTime endTimer)
+    public int GetSubSeconds(DateTime startTime, DateTime endTime)
     {
         // The difference is absolute and truncated. 90.7 seconds gives 90, whichever argument is
         // later.
-        TimeSpan start = new TimeSpan(startTimer.Ticks);
-        TimeSpan end = new TimeSpan(endTimer.Ticks);
-        TimeSpan timer = end.Subtract(start).Duration();
+        TimeSpan start = new TimeSpan(startTime.Ticks);
+        TimeSpan end = new TimeSpan(endTime.Ticks);
+        TimeSpan difference = end.Subtract(start).Duration();
 
-        return (int)timer.TotalSeconds;
+        return (int)difference.TotalSeconds;
     }
 
     /// <summary>
     /// 计算startTime到endTime的时间相减值 单位：（天）
     /// </summary>
-    /// <param name="startTimer"></param>
-    /// <param name="endTimer"></param>
+    /// <param name="startTime"></param>
+    /// <param name="endTime"></param>
     /// <returns></returns>
-    public int GetSubDays(DateTime startTimer, DateTime endTimer)
+    public int GetSubDays(DateTime startTime, DateTime endTime)
     {
-        TimeSpan start = new TimeSpan(startTimer.Ticks);
-        TimeSpan end = new TimeSpan(endTimer.Ticks);
-        TimeSpan timer = end.Subtract(start).Duration();
+        TimeSpan start = new TimeSpan(startTime.Ticks);
+        TimeSpan end = new TimeSpan(endTime.Ticks);
+        TimeSpan difference = end.Subtract(start).Duration();
 
-        return (int)timer.TotalDays;
+        return (int)difference.TotalDays;
     }
 
     void OnFail(string e)
