@@ -179,9 +179,9 @@ public class ServerVersionCheck : MonoBehaviour
         return (int)difference.TotalDays;
     }
 
-    void OnFail(string e)
+    void OnFail(string error)
     {
-        Debug.LogWarning(e);
+        Debug.LogWarning(error);
     }
 
     void OnUpdateVersion()
