@@ -67,7 +67,7 @@ public class FileUtilityHelper
                 if (File.Exists(child))
                 {
                     FileInfo fi = new FileInfo(child);
-                    defaultSize += (long)fi.Length;
+                    defaultSize += fi.Length;
                 }
                 else
                 {
