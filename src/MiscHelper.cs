@@ -75,7 +75,7 @@ public class MiscHelper
     }
 
     //  移动文件(注意,涉及到IO,注意线程问题)
-    public static bool copyFile(string from,string to)
+    public static bool moveFile(string from,string to)
     {
         if(File.Exists(from) == false)
         {

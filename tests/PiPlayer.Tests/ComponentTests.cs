@@ -147,9 +147,9 @@ namespace PiPlayer.Tests
                 string dir = Path.Combine(host.DataDir, "d", "e");
                 MiscHelper.checkDir(dir);
                 File.WriteAllText(Path.Combine(dir, "f.txt"), "12345");
-                Assert.True(MiscHelper.copyFile(Path.Combine(dir, "f.txt"), Path.Combine(dir, "sub", "g.txt")));
+                Assert.True(MiscHelper.moveFile(Path.Combine(dir, "f.txt"), Path.Combine(dir, "sub", "g.txt")));
                 Assert.False(File.Exists(Path.Combine(dir, "f.txt")));
-                Assert.False(MiscHelper.copyFile(Path.Combine(dir, "f.txt"), Path.Combine(dir, "h.txt")));
+                Assert.False(MiscHelper.moveFile(Path.Combine(dir, "f.txt"), Path.Combine(dir, "h.txt")));
                 File.WriteAllText(Path.Combine(dir, "i.txt"), "123");
                 new FileInfo(Path.Combine(dir, "i.txt")).IsReadOnly = true;
                 long total = 0;
