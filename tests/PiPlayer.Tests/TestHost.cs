@@ -84,7 +84,8 @@ namespace PiPlayer.Tests
         {
             var output = new StringWriter();
             ConsoleHost.Run(new StringReader(script), output);
-            return output.ToString();
+            // Threads that still log write through ConsoleHost.Out, a synchronized writer that locks itself.
+            lock (ConsoleHost.Out) return output.ToString();
         }
 
         // A second start on the same data folder.
