@@ -44,19 +44,19 @@ public class ServerVersionCheck : MonoBehaviour
 
 
     /// <summary>
-    /// b = true shows the dialog even when the same version was dismissed less than two days ago.
+    /// forceShow = true shows the dialog even when the same version was dismissed less than two days ago.
     /// </summary>
-    public void RequestServerVersion(bool b)
+    public void RequestServerVersion(bool forceShow)
     {
         Debug.Log("RequestServerVersionTime:" + DateTime.Now);
-        mIsShowView = b;
+        mIsShowView = forceShow;
 
         var allReq = "";
         var curVersion = Application.version;
         var urlPath = GetPlatformUrl();
         var language = GetLanguage();
         var platformName = GetPlatform();
-        var localVersion =
+        var query =
             "version=" + curVersion
             + "&local=" + language
             + "&type=" + platformName
@@ -64,7 +64,7 @@ public class ServerVersionCheck : MonoBehaviour
             + "&serial_number=" + SystemInfo.deviceUniqueIdentifier
             + "&device_model=" + SystemInfo.deviceModel
             + "&sys_version=" + SystemInfo.operatingSystem;
-        allReq = urlPath + localVersion;
+        allReq = urlPath + query;
 
         UTF8Encoding encode = new UTF8Encoding();
         allReq = encode.GetString(encode.GetBytes(allReq));
@@ -77,10 +77,10 @@ public class ServerVersionCheck : MonoBehaviour
         if (rsp == "") return;
         Debug.Log(rsp);
         // Expects status, message and a data object with update, version, desc, size, md5 and url.
-        var dt = MiniJSON.jsonDecode(rsp) as Hashtable;
-        var status = Convert.ToString(dt["status"]);
-        var message = Convert.ToString(dt["message"]);
-        Hashtable data = (Hashtable)dt["data"] ?? new Hashtable(); // 出错的回复可能不带data
+        var reply = MiniJSON.jsonDecode(rsp) as Hashtable;
+        var status = Convert.ToString(reply["status"]);
+        var message = Convert.ToString(reply["message"]);
+        Hashtable data = (Hashtable)reply["data"] ?? new Hashtable(); // 出错的回复可能不带data
         mIsUpdate = Convert.ToBoolean(data["update"]);
         mVersion = Convert.ToString(data["version"]);
         desc = Convert.ToString(data["desc"]);  
@@ -88,12 +88,12 @@ public class ServerVersionCheck : MonoBehaviour
         mMd5Str = Convert.ToString(data["md5"]);
         // The checksum is passed to the update view in lower case.
         mMd5Str = mMd5Str.ToLower();
-        string path = Convert.ToString(data["url"]);
+        string url = Convert.ToString(data["url"]);
         // A dialog follows only from status "0" with update true. Anything else is logged as "No
         // update".
         if (status == "0" && mIsUpdate)
         {
-            _DownloadAddr = path;
+            _DownloadAddr = url;
             // A server version equal to the running one never shows the dialog, even with update
             // true.
             if (Application.version != mVersion)//没落后 服务器发布相同版本
@@ -108,11 +108,11 @@ public class ServerVersionCheck : MonoBehaviour
                 }
                 // Record format is "version,time", as written by OnCancelUpdateVersion. Index 1 is
                 // parsed back with Convert.ToDateTime.
-                string[] timerString = recordTime.Split(new char[] { ',' });
-                Debug.Log("lastUpdateVersion:" + timerString[0] + "   Time:" + 
-                    GetSubDays(Convert.ToDateTime(timerString[1]), DateTime.Now));
+                string[] recordParts = recordTime.Split(new char[] { ',' });
+                Debug.Log("lastUpdateVersion:" + recordParts[0] + "   Time:" + 
+                    GetSubDays(Convert.ToDateTime(recordParts[1]), DateTime.Now));
                 //上次更新弹窗之后，服务器没有版本更新，但是时间相差2天，重新弹更新，防止用户忘记
-                if (timerString[0] != mVersion)
+                if (recordParts[0] != mVersion)
                 {
                     ShowUpdateView();
                     return;
@@ -125,7 +125,7 @@ public class ServerVersionCheck : MonoBehaviour
                         return;
                     }
                     // GetSubDays truncates, so 1.9 days counts as 1 and a full 48 hours must pass.
-                    if (GetSubDays(Convert.ToDateTime(timerString[1]), DateTime.Now) >= 2)
+                    if (GetSubDays(Convert.ToDateTime(recordParts[1]), DateTime.Now) >= 2)
                     {
                         ShowUpdateView();
                         return;
@@ -136,8 +136,7 @@ public class ServerVersionCheck : MonoBehaviour
         }
         else
         {
-            string str = "No update";
-            OnFail(str);
+            OnFail("No update");
         }
     }
 
@@ -151,38 +150,38 @@ public class ServerVersionCheck : MonoBehaviour
     /// <summary>
     /// 计算startTime到endTime的时间相减值 单位：（秒）
     /// </summary>
-    /// <param name="startTimer"></param>
-    /// <param name="endTimer"></param>
+    /// <param name="startTime"></param>
+    /// <param name="endTime"></param>
     /// <returns></returns>
-    public int GetSubSeconds(DateTime startTimer, DateTime endTimer)
+    public int GetSubSeconds(DateTime startTime, DateTime endTime)
     {
         // The difference is absolute and truncated. 90.7 seconds gives 90, whichever argument is
         // later.
-        TimeSpan start = new TimeSpan(startTimer.Ticks);
-        TimeSpan end = new TimeSpan(endTimer.Ticks);
-        TimeSpan timer = end.Subtract(start).Duration();
+        TimeSpan start = new TimeSpan(startTime.Ticks);
+        TimeSpan end = new TimeSpan(endTime.Ticks);
+        TimeSpan difference = end.Subtract(start).Duration();
 
-        return (int)timer.TotalSeconds;
+        return (int)difference.TotalSeconds;
     }
 
     /// <summary>
     /// 计算startTime到endTime的时间相减值 单位：（天）
     /// </summary>
-    /// <param name="startTimer"></param>
-    /// <param name="endTimer"></param>
+    /// <param name="startTime"></param>
+    /// <param name="endTime"></param>
     /// <returns></returns>
-    public int GetSubDays(DateTime startTimer, DateTime endTimer)
+    public int GetSubDays(DateTime startTime, DateTime endTime)
     {
-        TimeSpan start = new TimeSpan(startTimer.Ticks);
-        TimeSpan end = new TimeSpan(endTimer.Ticks);
-        TimeSpan timer = end.Subtract(start).Duration();
+        TimeSpan start = new TimeSpan(startTime.Ticks);
+        TimeSpan end = new TimeSpan(endTime.Ticks);
+        TimeSpan difference = end.Subtract(start).Duration();
 
-        return (int)timer.TotalDays;
+        return (int)difference.TotalDays;
     }
 
-    void OnFail(string e)
+    void OnFail(string error)
     {
-        Debug.LogWarning(e);
+        Debug.LogWarning(error);
     }
 
     void OnUpdateVersion()
@@ -200,8 +199,7 @@ public class ServerVersionCheck : MonoBehaviour
 
     private string GetPlatformUrl()
     {
-        var url = HttpUpdateHelper.UpdateUrl;
-        return url;
+        return HttpUpdateHelper.UpdateUrl;
     }
 
     private string GetLanguage()
