@@ -731,8 +731,8 @@ public class PlayerView : UIView
             MultiFisheyePlayer.Error error;
             MultiFisheyePlayer.GetState(out state, out error);
 
-            int width, height, decodeCount;
-            MultiFisheyePlayer.GetDebugInfo(out width, out decodeCount, out height);
+            int rtmpCount, decodedAudioCount, decodeCount;
+            MultiFisheyePlayer.GetDebugInfo(out rtmpCount, out decodeCount, out decodedAudioCount);
 
             if (state == MultiFisheyePlayer.State.PLAYING && !mLivingSuccessed)
             {
