@@ -1659,13 +1659,13 @@ public class PlayerView : UIView
         OnShowOrHideCompass(true);
         CompassInfo.mInstace.mMeshAngle = 0;
 
-        string photofileurl = PiPlayerService.mInstance.mPlayerFileUrl;
+        string videofileurl = PiPlayerService.mInstance.mPlayerFileUrl;
         if (!PiPlayerService.mInstance.mIsPreOrNextFile)
         {
             PIPanoView.Instance.FlipY(false);
             PIPanoView.Instance.UpdatePositionRaw();
-            string filedir = photofileurl.Substring(0, photofileurl.LastIndexOfAny(new char[] { '/', '\\' }));
-            ControllerInstance<MediaPlayerController>().InitPlayVideoList(filedir, photofileurl);
+            string filedir = videofileurl.Substring(0, videofileurl.LastIndexOfAny(new char[] { '/', '\\' }));
+            ControllerInstance<MediaPlayerController>().InitPlayVideoList(filedir, videofileurl);
         }
         else
         {
