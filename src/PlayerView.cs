@@ -841,13 +841,13 @@ public class PlayerView : UIView
         }
     }
 
-    private void ShowOrHideRetryObj(bool b)
+    private void ShowOrHideRetryObj(bool show)
     {
         switch (AppMain.Instance.mCurrentScreenType)
         {
             case AppMain.SCREENTYPE._1K:
                 {
-                    if (b)
+                    if (show)
                     {
                         mRetryObj[0].SetActive(true);
                     }
@@ -861,7 +861,7 @@ public class PlayerView : UIView
                 }
             case AppMain.SCREENTYPE._2K:
                 {
-                    if (b)
+                    if (show)
                     {
                         mRetryObj[1].SetActive(true);
                     }
@@ -874,7 +874,7 @@ public class PlayerView : UIView
                 }
             case AppMain.SCREENTYPE._4K:
                 {
-                    if (b)
+                    if (show)
                     {
                         mRetryObj[2].SetActive(true);
                     }
@@ -1966,10 +1966,10 @@ public class PlayerView : UIView
     /// <summary>
     /// 显示或隐藏指南针，并平移FPS和文件名称
     /// </summary>
-    /// <param name="b"></param>
-    private void OnShowOrHideCompass(bool b)
+    /// <param name="show"></param>
+    private void OnShowOrHideCompass(bool show)
     {
-        if (b)
+        if (show)
         {
             if (mViewModeBtn._CurrentState != 0)
                 return;
