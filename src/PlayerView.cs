@@ -1611,13 +1611,13 @@ public class PlayerView : UIView
         _PlayerDecoder.SetSeekBarValue(progress);
     }
 
-    public void SetProgressValue(float v)
+    public void SetProgressValue(float progress)
     {
         mProgress.onValueChanged.RemoveAllListeners();
-        mProgress.value = v;
+        mProgress.value = progress;
         mProgress.onValueChanged.AddListener(OnProgressChanged);
     }
-    private void OnSliderValueChanged(float f)
+    private void OnSliderValueChanged(float volume)
     {
         if (PiPlayerService.mInstance.GetPlayerType() != PiPlayerService.PlayerFileType.TYPE_RTMP)
             return;
