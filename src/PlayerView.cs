@@ -1861,18 +1861,18 @@ public class PlayerView : UIView
     /// <summary>
     /// 打开对比文件
     /// </summary>
-    /// <param name="mFilePath"></param>
-    private void OpenCompareFile(string mFilePath)
+    /// <param name="filePath"></param>
+    private void OpenCompareFile(string filePath)
     {
-        if (!mFilePath.IsNullOrEmpty())
+        if (!filePath.IsNullOrEmpty())
         {
-            string fileExtension = HardwareInterfaceManager.getExtensionName(mFilePath.ToLower());
+            string fileExtension = HardwareInterfaceManager.getExtensionName(filePath.ToLower());
             if (PHOTO.Contains(fileExtension))
             {
                 if (PiPlayerService.mInstance.playerType == PiPlayerService.PlayerFileType.TYPE_PHOTO)
                 {
                     PIWaitingView.mInstance.StartWaitAddText(10000, Singleton<LocalizationConfig>.Instance.GetStringByName("open_loading"));
-                    LoadByIO(mFilePath);
+                    LoadByIO(filePath);
                 }
                 else
                 {
@@ -1889,7 +1889,7 @@ public class PlayerView : UIView
                 {
                     OnCampare(0);
                     mCompareFileName.text = null;
-                    PiPlayerService.mInstance.PlayerFile(mFilePath);
+                    PiPlayerService.mInstance.PlayerFile(filePath);
                     if (PiPlayerService.mInstance.lastPlayType == PiPlayerService.PlayerFileType.TYPE_PHOTO)
                     {
                         mCommonObj.transform.localPosition = new Vector3(mCommonObj.transform.localPosition.x, mCommonObj.transform.localPosition.y + 10, mCommonObj.transform.localPosition.z);
