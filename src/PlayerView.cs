@@ -1925,11 +1925,11 @@ public class PlayerView : UIView
             FileStream fs = new FileStream(url, FileMode.Open, FileAccess.Read);
             fs.Seek(0, SeekOrigin.Begin);
 
-            byte[] bytes1 = new byte[fs.Length];
-            fs.Read(bytes1, 0, (int)fs.Length);
+            byte[] bytes = new byte[fs.Length];
+            fs.Read(bytes, 0, (int)fs.Length);
             fs.Dispose();
             Texture2D t2d = new Texture2D(4, 4, TextureFormat.ARGB32, false);
-            t2d.LoadImage(bytes1);
+            t2d.LoadImage(bytes);
             if (_CurrentTexture)
             {
                 Destroy(_CurrentTexture);
