@@ -757,8 +757,7 @@ public class PlayerView : UIView
                     //声道设置
                     if (PlayerPrefs.GetInt("toggleValue", 1) == 0)
                     {
-                        var value = PlayerPrefs.GetFloat("SoundValue", 1);
-                        mSoundSlider.value = value;
+                        mSoundSlider.value = PlayerPrefs.GetFloat("SoundValue", 1);
                         mSoundToggle.isOn = true;
                         MultiFisheyePlayer.mAudioSource.volume = 0;
                     }
