@@ -52,7 +52,7 @@ public class PlayerSetting : MonoBehaviour
         CoreFramework.Message.RemoveListener<C2C_OnHideWindowsSettingBG>(OnHideWindowsSettingBG);
     }
 
-    void OnSpeed(float f)
+    void OnSpeed(float speed)
     {
         PiPlayerService.mInstance.mPatrolSpeed = mPatrolSpeedSlider.value;
         PlayerPrefs.SetFloat("PatrolSpeed", mPatrolSpeedSlider.value);
