@@ -101,8 +101,7 @@ public class PlayerSetting : MonoBehaviour
         while (timeDiff < 1.0f)
         {
             timeDiff = (Time.time - time) * moveSpeed;
-            Vector2 v2 = Vector2.Lerp(_showPos, _hidePos, timeDiff);
-            _rectTransfrom.anchoredPosition = v2;
+            _rectTransfrom.anchoredPosition = Vector2.Lerp(_showPos, _hidePos, timeDiff);
 
             yield return new WaitForEndOfFrame();
         }
@@ -119,8 +118,7 @@ public class PlayerSetting : MonoBehaviour
         {
             timeDiff = (Time.time - time) * moveSpeed;
 
-            Vector2 v2 = Vector2.Lerp(_hidePos, _showPos, timeDiff);
-            _rectTransfrom.anchoredPosition = v2;
+            _rectTransfrom.anchoredPosition = Vector2.Lerp(_hidePos, _showPos, timeDiff);
 
             yield return new WaitForEndOfFrame();
         }
