@@ -288,9 +288,9 @@ public class HomePageView : UIView
         ServerVersionCheck.mInstance.RequestServerVersion(true);
     }
 
-    private void HasNewVersion(bool b)
+    private void HasNewVersion(bool hasNewVersion)
     {
-        if (b) {
+        if (hasNewVersion) {
             if (mCurrentScreenType == AppMain.SCREENTYPE._1K) {
                 mVersionTip[0].SetActive(false);
                 mVersionUpdateBtn[0].SetActive(true);
