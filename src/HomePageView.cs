@@ -370,12 +370,12 @@ public class HomePageView : UIView
         }
     }
 
-    void PlayerFile(string mFilePath)
+    void PlayerFile(string filePath)
     {
-        ATrace.Log("PlayerFile:" + mFilePath);
+        ATrace.Log("PlayerFile:" + filePath);
 
-        if (!mFilePath.IsNullOrEmpty()) {
-            string _extensionName = HardwareInterfaceManager.getExtensionName(mFilePath.ToLower());
+        if (!filePath.IsNullOrEmpty()) {
+            string _extensionName = HardwareInterfaceManager.getExtensionName(filePath.ToLower());
          
             if (PHOTO.Contains(_extensionName)) {
                 PiPlayerService.mInstance.playerType = PiPlayerService.PlayerFileType.TYPE_PHOTO;
@@ -383,7 +383,7 @@ public class HomePageView : UIView
                 Message.Send<C2C_Show_PlayerView>(new C2C_Show_PlayerView());
                 PIWaitingView.mInstance.StartWaitAddText(10000, Singleton<LocalizationConfig>.Instance.GetStringByName("open_loading"));
                 MonoSingleton<PIPanoView>.Instance.Show();
-                _PhotoDecoder.Load(mFilePath, true);
+                _PhotoDecoder.Load(filePath, true);
             } else if (VIDEO.Contains(_extensionName)) {
                 PiPlayerService.mInstance.playerType = PiPlayerService.PlayerFileType.TYPE_VIDEO;
                 MonoSingleton<DecoderManager>.Instance.SetCurrentVideoFileHardware(true);
@@ -391,7 +391,7 @@ public class HomePageView : UIView
                 Message.Send<C2C_Show_PlayerView>(new C2C_Show_PlayerView());
                 PIWaitingView.mInstance.StartWaitAddText(10000, Singleton<LocalizationConfig>.Instance.GetStringByName("open_loading"));
                 MonoSingleton<PIPanoView>.Instance.Show();
-                _PlayerDecoder.Load("file://" + mFilePath, true);
+                _PlayerDecoder.Load("file://" + filePath, true);
             } else {
                 PIChoiceMessageView.mInstance.ShowConfirm("file_tip_title", "open_failed_unknow", null, "app_ok_btn", null);
             }
