@@ -68,10 +68,10 @@ public class PIMainNavController : Controller
     {
         if (!OSCAPI.OSCApiUtility.mInstance._URL.IsNullOrEmpty())
         {
-            Match ma = Regex.Match(OSCAPI.OSCApiUtility.mInstance._URL, @"\d{1,3}.\d{1,3}.\d{1,3}.\d{1,3}");
-            if (ma.Success)
+            Match match = Regex.Match(OSCAPI.OSCApiUtility.mInstance._URL, @"\d{1,3}.\d{1,3}.\d{1,3}.\d{1,3}");
+            if (match.Success)
             {
-                devIP = ma.Value;
+                devIP = match.Value;
             }
             else
             {
