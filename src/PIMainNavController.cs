@@ -95,7 +95,7 @@ public class PIMainNavController : Controller
         MonoSingleton<HardwareInterfaceManager>.Instance._IsRQCodeConnectCammer = true;
     }
 
-    // The connection view is missing; its step: address the selected camera and ask it for a session.
+    // Address the selected camera and ask it for a session.
     private void OnOpenConnectionView(C2C_OpenConnectionView msg)
     {
         OSCAPI.OSCApiUtility.mInstance.SetUrl(PI8895Network.mInstance._SelectedDevice.ip);
