@@ -372,7 +372,7 @@ public class AppMain : MonoSingleton<AppMain>
         HardwareInterfaceManager.Instance.Init();
         HardwareInterfaceManager.Instance.GetRemoteDeviceService().OnUILoadComplete();
         Resources.FindObjectsOfTypeAll<PIMainNavView>()[0].ShowOneView<HomePageView>();
-        // The QR scanner's stand-in: PIPLAYER_CAMERA holds the text of a camera's QR code ("pi:IP:name").
+        // PIPLAYER_CAMERA holds the text of a camera's QR code ("pi:IP:name").
         string camera = Environment.GetEnvironmentVariable("PIPLAYER_CAMERA");
         if (!string.IsNullOrEmpty(camera))
             CoreFramework.Message.Send(new C2C_QRCodeConnectCam { devStr = camera });
