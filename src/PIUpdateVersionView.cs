@@ -98,22 +98,22 @@ public class PIUpdateVersionView : UIView
         }
     }
 
-    public void ShowUpdateView(string version, string msglocal, Action okcb, Action cancelcb, params object[] msgparam)
+    public void ShowUpdateView(string version, string message, Action okcb, Action cancelcb, params object[] msgparam)
     {
         if (mCurrentScreenType == AppMain.SCREENTYPE._1K)
         {
             _NewVersionTitle[0].SetLocalizationName("update_tips_new_title", version);
-            _Message[0].text = msglocal;
+            _Message[0].text = message;
         }
         else if (mCurrentScreenType == AppMain.SCREENTYPE._2K)
         {
             _NewVersionTitle[1].SetLocalizationName("update_tips_new_title", version);
-            _Message[1].text = msglocal;
+            _Message[1].text = message;
         }
         else if (mCurrentScreenType == AppMain.SCREENTYPE._4K)
         {
             _NewVersionTitle[2].SetLocalizationName("update_tips_new_title", version);
-            _Message[2].text = msglocal;
+            _Message[2].text = message;
         }
 
         _ConfirmBtn.gameObject.SetActive(true);
