@@ -82,9 +82,9 @@ public class MainSettingView : CoreFramework.UIView
         MonoSingleton<AppMain>.Instance.mIsIgnoreHotkey = false;
         Hide();
     }
-    private void OnLanguageChooseSys(bool b)
+    private void OnLanguageChooseSys(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             Singleton<LocalizationConfig>.Instance.SetLanguage(999);
             PlayerPrefs.SetInt("languageToggleIndex", Singleton<LocalizationConfig>.Instance.GetLanguage());
@@ -92,9 +92,9 @@ public class MainSettingView : CoreFramework.UIView
             InitUIWithLanguage();
         }
     }
-    private void OnLanguageChooseCn(bool b)
+    private void OnLanguageChooseCn(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             Singleton<LocalizationConfig>.Instance.SetLanguage(0);
             PlayerPrefs.SetInt("languageToggleIndex", Singleton<LocalizationConfig>.Instance.GetLanguage());
@@ -102,9 +102,9 @@ public class MainSettingView : CoreFramework.UIView
             InitUIWithLanguage();
         }
     }
-    private void OnLanguageChooseEng(bool b)
+    private void OnLanguageChooseEng(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             Singleton<LocalizationConfig>.Instance.SetLanguage(1);
             PlayerPrefs.SetInt("languageToggleIndex", Singleton<LocalizationConfig>.Instance.GetLanguage());
@@ -112,76 +112,76 @@ public class MainSettingView : CoreFramework.UIView
             InitUIWithLanguage();
         }
     }
-    private void OnSetVideoEncodingCn_Soft(bool b)
+    private void OnSetVideoEncodingCn_Soft(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             MonoSingleton<AppMain>.Instance.mUseHardDecode = false;
             PlayerPrefs.SetString("SetVideoEncoding", "false");
             Debug.Log("OnSetVideoEncodingCn_Soft:" + false);
         }
     }
-    private void OnSetVideoEncodingEn_Soft(bool b)
+    private void OnSetVideoEncodingEn_Soft(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             MonoSingleton<AppMain>.Instance.mUseHardDecode = false;
             PlayerPrefs.SetString("SetVideoEncoding", "false");
             Debug.Log("OnSetVideoEncodingEn_Soft:" + false);
         }
     }
-    private void OnSetVideoEncodingCn_Hard(bool b)
+    private void OnSetVideoEncodingCn_Hard(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             MonoSingleton<AppMain>.Instance.mUseHardDecode = true;
             PlayerPrefs.SetString("SetVideoEncoding", "true");
             Debug.Log("OnSetVideoEncodingCn_Hard:" + true);
         }
     }
-    private void OnSetVideoEncodingEn_Hard(bool b)
+    private void OnSetVideoEncodingEn_Hard(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             MonoSingleton<AppMain>.Instance.mUseHardDecode = true;
             PlayerPrefs.SetString("SetVideoEncoding", "true");
             Debug.Log("OnSetVideoEncodingEn_Hard:" + true);
         }
     }
-    private void OnSetStreamEncodingCn_Soft(bool b)
+    private void OnSetStreamEncodingCn_Soft(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             MonoSingleton<AppMain>.Instance.mStreamUseHardDecode = false;
             PlayerPrefs.SetString("SetStreamEncoding", "false");
             Debug.Log("OnSetStreamEncodingCn_Soft:" + false);
         }
     }
-    private void OnSetStreamEncodingEn_Soft(bool b)
+    private void OnSetStreamEncodingEn_Soft(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             MonoSingleton<AppMain>.Instance.mStreamUseHardDecode = false;
             PlayerPrefs.SetString("SetStreamEncoding", "false");
             Debug.Log("OnSetStreamEncodingEn_Soft:" + false);
         }
     }
-    private void OnSetStreamEncodingCn_Hard(bool b)
+    private void OnSetStreamEncodingCn_Hard(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
-            MonoSingleton<AppMain>.Instance.mStreamUseHardDecode = b;
+            MonoSingleton<AppMain>.Instance.mStreamUseHardDecode = isOn;
             PlayerPrefs.SetString("SetStreamEncoding", "true");
-            Debug.Log("OnSetStreamEncodingCn_Hard:" + b);
+            Debug.Log("OnSetStreamEncodingCn_Hard:" + isOn);
         }
     }
-    private void OnSetStreamEncodingEn_Hard(bool b)
+    private void OnSetStreamEncodingEn_Hard(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
-            MonoSingleton<AppMain>.Instance.mStreamUseHardDecode = b;
+            MonoSingleton<AppMain>.Instance.mStreamUseHardDecode = isOn;
             PlayerPrefs.SetString("SetStreamEncoding", "true");
-            Debug.Log("OnSetStreamEncodingEn_Hard:" + b);
+            Debug.Log("OnSetStreamEncodingEn_Hard:" + isOn);
         }
     }
     //设置视频循环播放
