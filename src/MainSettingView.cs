@@ -86,7 +86,7 @@ public class MainSettingView : CoreFramework.UIView
     {
         if (isOn == true)
         {
-            Singleton<LocalizationConfig>.Instance.SetLanguage(999);
+            Singleton<LocalizationConfig>.Instance.SetLanguage(LocalizationConfig.LANGUAGE_SYSTEM);
             PlayerPrefs.SetInt("languageToggleIndex", Singleton<LocalizationConfig>.Instance.GetLanguage());
             PlayerPrefs.Save();
             InitUIWithLanguage();
@@ -96,7 +96,7 @@ public class MainSettingView : CoreFramework.UIView
     {
         if (isOn == true)
         {
-            Singleton<LocalizationConfig>.Instance.SetLanguage(0);
+            Singleton<LocalizationConfig>.Instance.SetLanguage(LocalizationConfig.LANGUAGE_CHINESE);
             PlayerPrefs.SetInt("languageToggleIndex", Singleton<LocalizationConfig>.Instance.GetLanguage());
             PlayerPrefs.Save();
             InitUIWithLanguage();
@@ -256,7 +256,7 @@ public class MainSettingView : CoreFramework.UIView
                 this.mAutoHideUI[1].SetActive(true);
             }
         }
-        else if (languge == 0)       //中文
+        else if (languge == LocalizationConfig.LANGUAGE_CHINESE)       //中文
         {
             this.mVideoLoopUI[0].SetActive(true);
             this.mVideoLoopUI[1].SetActive(false);
