@@ -221,10 +221,10 @@ public class MainSettingView : CoreFramework.UIView
     /// <summary>
     ///  当框体输入完启动监听
     /// </summary>
-    public void OnEndEdit(string url)
+    public void OnEndEdit(string text)
     {
-        int num = url.ToInt();
-        if (num < 1 || num > 10000)
+        int seconds = text.ToInt();
+        if (seconds < 1 || seconds > 10000)
         {
             PlayerPrefs.SetInt("AutoHideUITime", PlayerPrefs.GetInt("AutoHideUITime", 3));
             this.mAutoHideUITimeFields[0].text = PlayerPrefs.GetInt("AutoHideUITime", 3).ToString();
@@ -232,7 +232,7 @@ public class MainSettingView : CoreFramework.UIView
         }
         else
         {
-            PlayerPrefs.SetInt("AutoHideUITime", num);
+            PlayerPrefs.SetInt("AutoHideUITime", seconds);
         }
     }
     private void InitUIWithLanguage()
