@@ -270,8 +270,8 @@ public class MainSettingView : CoreFramework.UIView
             this.mAutoHideUI[0].SetActive(false);
             this.mAutoHideUI[1].SetActive(true);
         }
-        string mVideoEncoding = PlayerPrefs.GetString("SetVideoEncoding", "false");
-        if (mVideoEncoding == "false")
+        string videoEncoding = PlayerPrefs.GetString("SetVideoEncoding", "false");
+        if (videoEncoding == "false")
         {
             this.mLocalVideoEncodingToggles[0].isOn = true;
             this.mLocalVideoEncodingToggles[2].isOn = true;
@@ -281,8 +281,8 @@ public class MainSettingView : CoreFramework.UIView
             this.mLocalVideoEncodingToggles[1].isOn = true;
             this.mLocalVideoEncodingToggles[3].isOn = true;
         }
-        string mStreamEncoding = PlayerPrefs.GetString("SetStreamEncoding", "false");
-        if (mStreamEncoding == "false")
+        string streamEncoding = PlayerPrefs.GetString("SetStreamEncoding", "false");
+        if (streamEncoding == "false")
         {
             this.mStreamEncodingToggles[0].isOn = true;
             this.mStreamEncodingToggles[2].isOn = true;
@@ -292,7 +292,7 @@ public class MainSettingView : CoreFramework.UIView
             this.mStreamEncodingToggles[1].isOn = true;
             this.mStreamEncodingToggles[3].isOn = true;
         }
-        Debug.Log("InitUIWithLanguage mVideoEncoding:" + mVideoEncoding + "####mStreamEncoding:" + mStreamEncoding);
+        Debug.Log("InitUIWithLanguage mVideoEncoding:" + videoEncoding + "####mStreamEncoding:" + streamEncoding);
         if (MonoSingleton<AppMain>.Instance.mVideoLoop == false)
         {
             OnSetVideoLoopCn(0);
