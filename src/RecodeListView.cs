@@ -36,63 +36,63 @@ public class RecodeListView : MonoBehaviour
             if (j < mBarPrebabObjs.Count)
                 Destroy(mBarPrebabObjs[j]);
         }
-        PiToolsManager.LinkInfos p1 = JsonUtility.FromJson<PiToolsManager.LinkInfos>(itemStr);
-        foreach (PiToolsManager.LinkInfo s in p1.infos)
+        PiToolsManager.LinkInfos linkInfos = JsonUtility.FromJson<PiToolsManager.LinkInfos>(itemStr);
+        foreach (PiToolsManager.LinkInfo link in linkInfos.infos)
         {
-            RecodeItem p = CreatItem();
-            p.RecodeID = s.id;
-            if (s.url.Contains("rtmp://") || s.url.Contains("rtmps://") || s.url.Contains("rtsp://") || s.url.Contains("http://") || s.url.Contains("https://"))
+            RecodeItem item = CreatItem();
+            item.RecodeID = link.id;
+            if (link.url.Contains("rtmp://") || link.url.Contains("rtmps://") || link.url.Contains("rtsp://") || link.url.Contains("http://") || link.url.Contains("https://"))
             {
-                p.RecodeValue = s.url;
+                item.RecodeValue = link.url;
                 if (mCurrentScreenType == AppMain.SCREENTYPE._1080P)
                 {
-                    p.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(s.url, 388, p.mUrl);
+                    item.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(link.url, 388, item.mUrl);
                 }
                 else if (mCurrentScreenType == AppMain.SCREENTYPE._2K)
                 {
-                    p.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(s.url, 590, p.mUrl);
+                    item.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(link.url, 590, item.mUrl);
                 }
                 else if (mCurrentScreenType == AppMain.SCREENTYPE._4K)
                 {
-                    p.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(s.url, 790, p.mUrl);
+                    item.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(link.url, 790, item.mUrl);
                 }
-                p.mIcon.sprite = p.mListIcon[0];
+                item.mIcon.sprite = item.mListIcon[0];
             }
-            else if (PHOTO.Contains(HardwareInterfaceManager.getExtensionName(s.url.ToLower())))
+            else if (PHOTO.Contains(HardwareInterfaceManager.getExtensionName(link.url.ToLower())))
             {
-                p.RecodeValue = s.url;
+                item.RecodeValue = link.url;
                 if (mCurrentScreenType == AppMain.SCREENTYPE._1080P)
                 {
-                    p.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(s.url, 388, p.mUrl);
+                    item.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(link.url, 388, item.mUrl);
                 }
                 else if (mCurrentScreenType == AppMain.SCREENTYPE._2K)
                 {
-                    p.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(s.url, 590, p.mUrl);
+                    item.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(link.url, 590, item.mUrl);
                 }
                 else if (mCurrentScreenType == AppMain.SCREENTYPE._4K)
                 {
-                    p.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(s.url, 790, p.mUrl);
+                    item.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(link.url, 790, item.mUrl);
                 }
-                p.mIcon.sprite = p.mListIcon[1];
+                item.mIcon.sprite = item.mListIcon[1];
             }
-            else if (VIDEO.Contains(HardwareInterfaceManager.getExtensionName(s.url.ToLower())))
+            else if (VIDEO.Contains(HardwareInterfaceManager.getExtensionName(link.url.ToLower())))
             {
-                string tempUrl = s.url.Substring("file://".Length);
-                p.RecodeValue = tempUrl;
-                s.url = tempUrl;
+                string tempUrl = link.url.Substring("file://".Length);
+                item.RecodeValue = tempUrl;
+                link.url = tempUrl;
                 if (mCurrentScreenType == AppMain.SCREENTYPE._1080P)
                 {
-                    p.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(s.url, 388, p.mUrl);
+                    item.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(link.url, 388, item.mUrl);
                 }
                 else if (mCurrentScreenType == AppMain.SCREENTYPE._2K)
                 {
-                    p.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(s.url, 590, p.mUrl);
+                    item.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(link.url, 590, item.mUrl);
                 }
                 else if (mCurrentScreenType == AppMain.SCREENTYPE._4K)
                 {
-                    p.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(s.url, 790, p.mUrl);
+                    item.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(link.url, 790, item.mUrl);
                 }
-                p.mIcon.sprite = p.mListIcon[2];
+                item.mIcon.sprite = item.mListIcon[2];
             }
             this.mEmptyText.SetActive(false);
         }
@@ -105,13 +105,13 @@ public class RecodeListView : MonoBehaviour
     /// <returns></returns>
     public RecodeItem CreatItem()
     {
-        GameObject p = GameObject.Instantiate(RecodeListItem.gameObject) as GameObject;
-        p.SetActive(true);
-        SetTransformZero(p, ContentTrans.gameObject);
+        GameObject itemObj = GameObject.Instantiate(RecodeListItem.gameObject) as GameObject;
+        itemObj.SetActive(true);
+        SetTransformZero(itemObj, ContentTrans.gameObject);
         
-        RecodeItem p2 = p.GetComponent("RecodeItem") as RecodeItem;
-        mLinkListItemObjs.Add(p);
-        return p2;
+        RecodeItem item = itemObj.GetComponent("RecodeItem") as RecodeItem;
+        mLinkListItemObjs.Add(itemObj);
+        return item;
     }
     /// <summary>
     /// 设置1:1
@@ -162,49 +162,49 @@ public class RtmpLinkListView : MonoBehaviour
             if (j < mBarPrebabObjs.Count)
                 Destroy(mBarPrebabObjs[j]);
         }
-        PiToolsManager.LinkInfos p1 = JsonUtility.FromJson<PiToolsManager.LinkInfos>(itemStr);
-        foreach (PiToolsManager.LinkInfo s in p1.infos)
+        PiToolsManager.LinkInfos linkInfos = JsonUtility.FromJson<PiToolsManager.LinkInfos>(itemStr);
+        foreach (PiToolsManager.LinkInfo link in linkInfos.infos)
         {
-            if (s.url.Contains("rtmp://") || s.url.Contains("rtmps://") || s.url.Contains("rtsp://") || s.url.Contains("http://") || s.url.Contains("https://"))//地址列表直播显示
+            if (link.url.Contains("rtmp://") || link.url.Contains("rtmps://") || link.url.Contains("rtsp://") || link.url.Contains("http://") || link.url.Contains("https://"))//地址列表直播显示
             {
                 rtmpCount++;
                 if (rtmpCount == 1 && mFirstIsShow == false)
                 {
-                    string mPath1 = s.url.Trim();
+                    string mPath1 = link.url.Trim();
                     PlayerPrefs.SetString("filePath", mPath1);
                     this.mEmptyText.SetActive(true);
                     continue;
                 }
-                RecodeItem p = CreatItem();
-                p.RecodeValue = s.url;
-                p.RecodeID = s.id;
+                RecodeItem item = CreatItem();
+                item.RecodeValue = link.url;
+                item.RecodeID = link.id;
                 if (mCurrentScreenType == AppMain.SCREENTYPE._1080P)
                 {
-                    p.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(s.url, 390, p.mUrl);
+                    item.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(link.url, 390, item.mUrl);
                 }
                 else if (mCurrentScreenType == AppMain.SCREENTYPE._2K)
                 {
-                    p.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(s.url, 580, p.mUrl);
+                    item.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(link.url, 580, item.mUrl);
                 }
                 else if (mCurrentScreenType == AppMain.SCREENTYPE._4K)
                 {
-                    p.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(s.url, 790, p.mUrl);
+                    item.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(link.url, 790, item.mUrl);
                 }
-                if (s.url.Contains("rtmp://")||s.url.Contains("rtmps://"))
+                if (link.url.Contains("rtmp://")||link.url.Contains("rtmps://"))
                 {
-                    p.mIcon.sprite = p.mListIcon[0];
+                    item.mIcon.sprite = item.mListIcon[0];
                 }
-                else if(s.url.Contains("rtsp://"))
+                else if(link.url.Contains("rtsp://"))
                 {
-                    p.mIcon.sprite = p.mListIcon[1];
+                    item.mIcon.sprite = item.mListIcon[1];
                 }
-                else if (s.url.Contains(".flv"))
+                else if (link.url.Contains(".flv"))
                 {
-                    p.mIcon.sprite = p.mListIcon[3];
+                    item.mIcon.sprite = item.mListIcon[3];
                 }
                 else
                 {
-                    p.mIcon.sprite = p.mListIcon[2];
+                    item.mIcon.sprite = item.mListIcon[2];
                 }
                 this.mEmptyText.SetActive(false);
             }
@@ -218,13 +218,13 @@ public class RtmpLinkListView : MonoBehaviour
     /// <returns></returns>
     public RecodeItem CreatItem()
     {
-        GameObject p = GameObject.Instantiate(RecodeListItem.gameObject) as GameObject;
-        p.SetActive(true);
-        SetTransformZero(p, ContentTrans.gameObject);
+        GameObject itemObj = GameObject.Instantiate(RecodeListItem.gameObject) as GameObject;
+        itemObj.SetActive(true);
+        SetTransformZero(itemObj, ContentTrans.gameObject);
 
-        RecodeItem p2 = p.GetComponent("RecodeItem") as RecodeItem;
-        mLinkListItemObjs.Add(p);
-        return p2;
+        RecodeItem item = itemObj.GetComponent("RecodeItem") as RecodeItem;
+        mLinkListItemObjs.Add(itemObj);
+        return item;
     }
     /// <summary>
     /// 设置1:1
