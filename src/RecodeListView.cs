@@ -150,7 +150,7 @@ public class RtmpLinkListView : MonoBehaviour
     /// 动态填充数据
     /// </summary>
     /// <param name="itemStr"></param>
-    public void FillListView(string itemStr,bool mFirstIsShow)
+    public void FillListView(string itemStr,bool showFirst)
     {
         if (itemStr.IsNullOrEmpty())
             return;
@@ -168,10 +168,10 @@ public class RtmpLinkListView : MonoBehaviour
             if (link.url.Contains("rtmp://") || link.url.Contains("rtmps://") || link.url.Contains("rtsp://") || link.url.Contains("http://") || link.url.Contains("https://"))//地址列表直播显示
             {
                 rtmpCount++;
-                if (rtmpCount == 1 && mFirstIsShow == false)
+                if (rtmpCount == 1 && showFirst == false)
                 {
-                    string mPath1 = link.url.Trim();
-                    PlayerPrefs.SetString("filePath", mPath1);
+                    string firstUrl = link.url.Trim();
+                    PlayerPrefs.SetString("filePath", firstUrl);
                     this.mEmptyText.SetActive(true);
                     continue;
                 }
