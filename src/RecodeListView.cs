@@ -77,9 +77,9 @@ public class RecodeListView : MonoBehaviour
             }
             else if (VIDEO.Contains(HardwareInterfaceManager.getExtensionName(link.url.ToLower())))
             {
-                string tempUrl = link.url.Substring("file://".Length);
-                item.RecodeValue = tempUrl;
-                link.url = tempUrl;
+                string filePath = link.url.Substring("file://".Length);
+                item.RecodeValue = filePath;
+                link.url = filePath;
                 if (mCurrentScreenType == AppMain.SCREENTYPE._1080P)
                 {
                     item.mUrl.text = MonoSingleton<PiToolsManager>.Instance.StripLengthWithSuffix(link.url, 388, item.mUrl);
