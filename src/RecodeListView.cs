@@ -105,7 +105,7 @@ public class RecodeListView : MonoBehaviour
     /// <returns></returns>
     public RecodeItem CreatItem()
     {
-        GameObject itemObj = GameObject.Instantiate(RecodeListItem.gameObject) as GameObject;
+        GameObject itemObj = GameObject.Instantiate(RecodeListItem.gameObject);
         itemObj.SetActive(true);
         SetTransformZero(itemObj, ContentTrans.gameObject);
         
@@ -218,7 +218,7 @@ public class RtmpLinkListView : MonoBehaviour
     /// <returns></returns>
     public RecodeItem CreatItem()
     {
-        GameObject itemObj = GameObject.Instantiate(RecodeListItem.gameObject) as GameObject;
+        GameObject itemObj = GameObject.Instantiate(RecodeListItem.gameObject);
         itemObj.SetActive(true);
         SetTransformZero(itemObj, ContentTrans.gameObject);
 
