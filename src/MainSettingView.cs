@@ -82,29 +82,29 @@ public class MainSettingView : CoreFramework.UIView
         MonoSingleton<AppMain>.Instance.mIsIgnoreHotkey = false;
         Hide();
     }
-    private void OnLanguageChooseSys(bool b)
+    private void OnLanguageChooseSys(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
-            Singleton<LocalizationConfig>.Instance.SetLanguage(999);
+            Singleton<LocalizationConfig>.Instance.SetLanguage(LocalizationConfig.LANGUAGE_SYSTEM);
             PlayerPrefs.SetInt("languageToggleIndex", Singleton<LocalizationConfig>.Instance.GetLanguage());
             PlayerPrefs.Save();
             InitUIWithLanguage();
         }
     }
-    private void OnLanguageChooseCn(bool b)
+    private void OnLanguageChooseCn(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
-            Singleton<LocalizationConfig>.Instance.SetLanguage(0);
+            Singleton<LocalizationConfig>.Instance.SetLanguage(LocalizationConfig.LANGUAGE_CHINESE);
             PlayerPrefs.SetInt("languageToggleIndex", Singleton<LocalizationConfig>.Instance.GetLanguage());
             PlayerPrefs.Save();
             InitUIWithLanguage();
         }
     }
-    private void OnLanguageChooseEng(bool b)
+    private void OnLanguageChooseEng(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             Singleton<LocalizationConfig>.Instance.SetLanguage(1);
             PlayerPrefs.SetInt("languageToggleIndex", Singleton<LocalizationConfig>.Instance.GetLanguage());
@@ -112,76 +112,76 @@ public class MainSettingView : CoreFramework.UIView
             InitUIWithLanguage();
         }
     }
-    private void OnSetVideoEncodingCn_Soft(bool b)
+    private void OnSetVideoEncodingCn_Soft(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             MonoSingleton<AppMain>.Instance.mUseHardDecode = false;
             PlayerPrefs.SetString("SetVideoEncoding", "false");
             Debug.Log("OnSetVideoEncodingCn_Soft:" + false);
         }
     }
-    private void OnSetVideoEncodingEn_Soft(bool b)
+    private void OnSetVideoEncodingEn_Soft(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             MonoSingleton<AppMain>.Instance.mUseHardDecode = false;
             PlayerPrefs.SetString("SetVideoEncoding", "false");
             Debug.Log("OnSetVideoEncodingEn_Soft:" + false);
         }
     }
-    private void OnSetVideoEncodingCn_Hard(bool b)
+    private void OnSetVideoEncodingCn_Hard(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             MonoSingleton<AppMain>.Instance.mUseHardDecode = true;
             PlayerPrefs.SetString("SetVideoEncoding", "true");
             Debug.Log("OnSetVideoEncodingCn_Hard:" + true);
         }
     }
-    private void OnSetVideoEncodingEn_Hard(bool b)
+    private void OnSetVideoEncodingEn_Hard(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             MonoSingleton<AppMain>.Instance.mUseHardDecode = true;
             PlayerPrefs.SetString("SetVideoEncoding", "true");
             Debug.Log("OnSetVideoEncodingEn_Hard:" + true);
         }
     }
-    private void OnSetStreamEncodingCn_Soft(bool b)
+    private void OnSetStreamEncodingCn_Soft(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             MonoSingleton<AppMain>.Instance.mStreamUseHardDecode = false;
             PlayerPrefs.SetString("SetStreamEncoding", "false");
             Debug.Log("OnSetStreamEncodingCn_Soft:" + false);
         }
     }
-    private void OnSetStreamEncodingEn_Soft(bool b)
+    private void OnSetStreamEncodingEn_Soft(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
             MonoSingleton<AppMain>.Instance.mStreamUseHardDecode = false;
             PlayerPrefs.SetString("SetStreamEncoding", "false");
             Debug.Log("OnSetStreamEncodingEn_Soft:" + false);
         }
     }
-    private void OnSetStreamEncodingCn_Hard(bool b)
+    private void OnSetStreamEncodingCn_Hard(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
-            MonoSingleton<AppMain>.Instance.mStreamUseHardDecode = b;
+            MonoSingleton<AppMain>.Instance.mStreamUseHardDecode = isOn;
             PlayerPrefs.SetString("SetStreamEncoding", "true");
-            Debug.Log("OnSetStreamEncodingCn_Hard:" + b);
+            Debug.Log("OnSetStreamEncodingCn_Hard:" + isOn);
         }
     }
-    private void OnSetStreamEncodingEn_Hard(bool b)
+    private void OnSetStreamEncodingEn_Hard(bool isOn)
     {
-        if (b == true)
+        if (isOn == true)
         {
-            MonoSingleton<AppMain>.Instance.mStreamUseHardDecode = b;
+            MonoSingleton<AppMain>.Instance.mStreamUseHardDecode = isOn;
             PlayerPrefs.SetString("SetStreamEncoding", "true");
-            Debug.Log("OnSetStreamEncodingEn_Hard:" + b);
+            Debug.Log("OnSetStreamEncodingEn_Hard:" + isOn);
         }
     }
     //设置视频循环播放
@@ -221,10 +221,10 @@ public class MainSettingView : CoreFramework.UIView
     /// <summary>
     ///  当框体输入完启动监听
     /// </summary>
-    public void OnEndEdit(string url)
+    public void OnEndEdit(string text)
     {
-        int num = url.ToInt();
-        if (num < 1 || num > 10000)
+        int seconds = text.ToInt();
+        if (seconds < 1 || seconds > 10000)
         {
             PlayerPrefs.SetInt("AutoHideUITime", PlayerPrefs.GetInt("AutoHideUITime", 3));
             this.mAutoHideUITimeFields[0].text = PlayerPrefs.GetInt("AutoHideUITime", 3).ToString();
@@ -232,7 +232,7 @@ public class MainSettingView : CoreFramework.UIView
         }
         else
         {
-            PlayerPrefs.SetInt("AutoHideUITime", num);
+            PlayerPrefs.SetInt("AutoHideUITime", seconds);
         }
     }
     private void InitUIWithLanguage()
@@ -256,7 +256,7 @@ public class MainSettingView : CoreFramework.UIView
                 this.mAutoHideUI[1].SetActive(true);
             }
         }
-        else if (languge == 0)       //中文
+        else if (languge == LocalizationConfig.LANGUAGE_CHINESE)       //中文
         {
             this.mVideoLoopUI[0].SetActive(true);
             this.mVideoLoopUI[1].SetActive(false);
@@ -270,8 +270,8 @@ public class MainSettingView : CoreFramework.UIView
             this.mAutoHideUI[0].SetActive(false);
             this.mAutoHideUI[1].SetActive(true);
         }
-        string mVideoEncoding = PlayerPrefs.GetString("SetVideoEncoding", "false");
-        if (mVideoEncoding == "false")
+        string videoEncoding = PlayerPrefs.GetString("SetVideoEncoding", "false");
+        if (videoEncoding == "false")
         {
             this.mLocalVideoEncodingToggles[0].isOn = true;
             this.mLocalVideoEncodingToggles[2].isOn = true;
@@ -281,8 +281,8 @@ public class MainSettingView : CoreFramework.UIView
             this.mLocalVideoEncodingToggles[1].isOn = true;
             this.mLocalVideoEncodingToggles[3].isOn = true;
         }
-        string mStreamEncoding = PlayerPrefs.GetString("SetStreamEncoding", "false");
-        if (mStreamEncoding == "false")
+        string streamEncoding = PlayerPrefs.GetString("SetStreamEncoding", "false");
+        if (streamEncoding == "false")
         {
             this.mStreamEncodingToggles[0].isOn = true;
             this.mStreamEncodingToggles[2].isOn = true;
@@ -292,7 +292,7 @@ public class MainSettingView : CoreFramework.UIView
             this.mStreamEncodingToggles[1].isOn = true;
             this.mStreamEncodingToggles[3].isOn = true;
         }
-        Debug.Log("InitUIWithLanguage mVideoEncoding:" + mVideoEncoding + "####mStreamEncoding:" + mStreamEncoding);
+        Debug.Log("InitUIWithLanguage mVideoEncoding:" + videoEncoding + "####mStreamEncoding:" + streamEncoding);
         if (MonoSingleton<AppMain>.Instance.mVideoLoop == false)
         {
             OnSetVideoLoopCn(0);
