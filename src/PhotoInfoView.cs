@@ -442,9 +442,8 @@ public class PhotoInfoView : MonoBehaviour
 			// With moveSpeed 3 the slide lasts about a third of a second. Lerp clamps t to 0..1,
 			// so the last frame lands exactly on the target.
 			timeDiff = (Time.time-time) * moveSpeed;
-			Vector2 tmpPos = Vector2.Lerp(_showPos, _hidePos, timeDiff);
 			
-			_rectTransfrom.anchoredPosition = tmpPos;
+			_rectTransfrom.anchoredPosition = Vector2.Lerp(_showPos, _hidePos, timeDiff);
 			yield return new WaitForEndOfFrame();
 		}
 	}
@@ -456,9 +455,8 @@ public class PhotoInfoView : MonoBehaviour
 		while (timeDiff < 1)
 		{
 			timeDiff = (Time.time-time) * moveSpeed;
-			Vector2 tmpPos = Vector2.Lerp(_hidePos, _showPos, timeDiff);
 			
-			_rectTransfrom.anchoredPosition = tmpPos;
+			_rectTransfrom.anchoredPosition = Vector2.Lerp(_hidePos, _showPos, timeDiff);
 			yield return new WaitForEndOfFrame();
 		}
 		_isShow = true;
