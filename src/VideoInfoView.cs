@@ -74,7 +74,7 @@ public class VideoInfoView : MonoBehaviour
 
 	private IntPtr OutObj;
 
-	Mp4File f;
+	Mp4File mMp4File;
 
 	bool mIsFinishOpen = false;
 
@@ -171,8 +171,8 @@ public class VideoInfoView : MonoBehaviour
 	
 	void OpenVideoFile()
 	{
-		f = new Mp4File ();
-		f.Open (mFilePath);
+		mMp4File = new Mp4File ();
+		mMp4File.Open (mFilePath);
 		mIsFinishOpen = true;
 
 	}
