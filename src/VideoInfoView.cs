@@ -72,7 +72,7 @@ public class VideoInfoView : MonoBehaviour
 
 	public UIFade mToast;
 
-	private IntPtr OutObj;
+	private IntPtr mAnalyzer;
 
 	Mp4File mMp4File;
 
@@ -293,16 +293,16 @@ public class VideoInfoView : MonoBehaviour
 		UTF8Encoding convert = new UTF8Encoding();
 		mFilePath = convert.GetString(convert.GetBytes(mFilePath));
 
-		OutObj =new IntPtr();
+		mAnalyzer =new IntPtr();
 		
 		IntPtr pathPtr = Marshal.StringToHGlobalAnsi(mFilePath);
-		int createRet = PiMp4Analyzer_Create(out OutObj, pathPtr);
+		int createRet = PiMp4Analyzer_Create(out mAnalyzer, pathPtr);
 		Marshal.FreeHGlobal(pathPtr);
 		if (createRet == 0) {
 			uint createtimetemp;
 
 			IntPtr createtimeptr = new IntPtr((void*)&createtimetemp);
-			PiMp4Analyzer_GetCreateionTime (OutObj, createtimeptr);
+			PiMp4Analyzer_GetCreateionTime (mAnalyzer, createtimeptr);
 
 			DateTime date1904 = new DateTime (1904, 1, 1);
 
@@ -320,7 +320,7 @@ public class VideoInfoView : MonoBehaviour
 
 			uint stempModificationTime;
 			IntPtr stempModificationTimePrt = new IntPtr((void*)&stempModificationTime);
-			PiMp4Analyzer_GetModificationTime(OutObj, stempModificationTimePrt);
+			PiMp4Analyzer_GetModificationTime(mAnalyzer, stempModificationTimePrt);
 
 			date1904 = new DateTime (1904, 1, 1);
 
@@ -339,7 +339,7 @@ public class VideoInfoView : MonoBehaviour
 			uint duration;
 
 			IntPtr outf = new IntPtr((void*)&duration);
-			PiMp4Analyzer_GetDuration(OutObj, outf);
+			PiMp4Analyzer_GetDuration(mAnalyzer, outf);
 
 			mDuration.text = ParseTimeSeconds ((int)duration / 1000);
 		
@@ -347,7 +347,7 @@ public class VideoInfoView : MonoBehaviour
 			long temFileSize;
 		
 			fileSize = new IntPtr((void*)&temFileSize);
-			PiMp4Analyzer_GetFileSize (OutObj, fileSize);
+			PiMp4Analyzer_GetFileSize (mAnalyzer, fileSize);
 			
 			if (temFileSize > 1024 * 1024 * 1024) {
 				mSize.text = HardwareInterface.HardwareInterfaceManager.getFileSizeInByte2G (temFileSize);
@@ -362,13 +362,13 @@ public class VideoInfoView : MonoBehaviour
 			IntPtr widthf = new IntPtr((void*)&width);
 			IntPtr heightf = new IntPtr((void*)&height);
 
-			PiMp4Analyzer_GetResolution (OutObj, widthf, heightf);
+			PiMp4Analyzer_GetResolution (mAnalyzer, widthf, heightf);
 
 			mResolution.text = width+"*"+height;
 
 			double fpsrate;
 			IntPtr pfpsrate = new IntPtr((void*)&fpsrate);
-			PiMp4Analyzer_GetFps (OutObj, pfpsrate);
+			PiMp4Analyzer_GetFps (mAnalyzer, pfpsrate);
 
 
 			mFps.text = fpsrate.ToString ("f2") + " fps";
@@ -379,30 +379,30 @@ public class VideoInfoView : MonoBehaviour
 			mBitrate.text = (fsize2 / ftime2).ToString ("f2") + " Mbps";
 
 						
-			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (OutObj)).IsNullOrEmpty()){
-				if (Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (OutObj)) == "avc1")
+			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (mAnalyzer)).IsNullOrEmpty()){
+				if (Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (mAnalyzer)) == "avc1")
 					mCodeType.text = "H.264";
-				else if (Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (OutObj)) == "hvc1")
+				else if (Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (mAnalyzer)) == "hvc1")
 					mCodeType.text = "H.265";
 				}
 			else{
 				mCodeType.text = "";
 			}
 
-			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMod (OutObj)).IsNullOrEmpty()){
-				mMoledCamera.text = Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMod (OutObj));
+			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMod (mAnalyzer)).IsNullOrEmpty()){
+				mMoledCamera.text = Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMod (mAnalyzer));
 			}else{
 				mMoledCamera.text = "";
 			}
 
 			mSN.text = Marshal.PtrToStringAnsi (PiFileInfo.getDeviceSN (mFilePath));
-			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMak (OutObj)).IsNullOrEmpty()){
-				mMake.text = Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMak (OutObj));
+			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMak (mAnalyzer)).IsNullOrEmpty()){
+				mMake.text = Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMak (mAnalyzer));
 			}else{
 				mMake.text = "";
 			}
-			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetFirm (OutObj)).IsNullOrEmpty()){
-				mSoftware.text = Marshal.PtrToStringAnsi (PiMp4Analyzer_GetFirm (OutObj));
+			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetFirm (mAnalyzer)).IsNullOrEmpty()){
+				mSoftware.text = Marshal.PtrToStringAnsi (PiMp4Analyzer_GetFirm (mAnalyzer));
 			}else{
 				mSoftware.text = "";
 			}
@@ -460,7 +460,7 @@ public class VideoInfoView : MonoBehaviour
 				mCopyBtn.gameObject.SetActive (false);
 			}
 
-			PiMp4Analyzer_Release (OutObj);
+			PiMp4Analyzer_Release (mAnalyzer);
 
 			mLodingObj.SetActive (false);
 			mScrollViewObj.SetActive (true);
