@@ -299,38 +299,38 @@ public class VideoInfoView : MonoBehaviour
 		int createRet = PiMp4Analyzer_Create(out mAnalyzer, pathPtr);
 		Marshal.FreeHGlobal(pathPtr);
 		if (createRet == 0) {
-			uint createtimetemp;
+			uint creationTime;
 
-			IntPtr createtimeptr = new IntPtr((void*)&createtimetemp);
-			PiMp4Analyzer_GetCreateionTime (mAnalyzer, createtimeptr);
+			IntPtr creationTimePtr = new IntPtr((void*)&creationTime);
+			PiMp4Analyzer_GetCreateionTime (mAnalyzer, creationTimePtr);
 
 			DateTime date1904 = new DateTime (1904, 1, 1);
 
-			date1904 = date1904.AddSeconds (createtimetemp);
+			date1904 = date1904.AddSeconds (creationTime);
 
 
 
 			DateTime clientTime = date1904.ToLocalTime ();
 
-			if (createtimetemp != 0) {
+			if (creationTime != 0) {
 				mCreatTime.text = clientTime.ToString ("yyyy-MM-dd HH:mm:ss");
 			} else {
 				mCreatTime.text = "";
 			}
 
-			uint stempModificationTime;
-			IntPtr stempModificationTimePrt = new IntPtr((void*)&stempModificationTime);
-			PiMp4Analyzer_GetModificationTime(mAnalyzer, stempModificationTimePrt);
+			uint modificationTime;
+			IntPtr modificationTimePtr = new IntPtr((void*)&modificationTime);
+			PiMp4Analyzer_GetModificationTime(mAnalyzer, modificationTimePtr);
 
 			date1904 = new DateTime (1904, 1, 1);
 
-			date1904 = date1904.AddSeconds (stempModificationTime);
+			date1904 = date1904.AddSeconds (modificationTime);
 
 
 
 			DateTime clientTime2 = date1904.ToLocalTime ();
 
-			if (stempModificationTime != 0) {
+			if (modificationTime != 0) {
 				mModifyTime.text = clientTime2.ToString ("yyyy-MM-dd HH:mm:ss");
 			} else {
 				mModifyTime.text = "";
@@ -338,31 +338,31 @@ public class VideoInfoView : MonoBehaviour
 
 			uint duration;
 
-			IntPtr outf = new IntPtr((void*)&duration);
-			PiMp4Analyzer_GetDuration(mAnalyzer, outf);
+			IntPtr durationPtr = new IntPtr((void*)&duration);
+			PiMp4Analyzer_GetDuration(mAnalyzer, durationPtr);
 
 			mDuration.text = ParseTimeSeconds ((int)duration / 1000);
 		
-			IntPtr fileSize;
-			long temFileSize;
+			IntPtr fileSizePtr;
+			long fileSize;
 		
-			fileSize = new IntPtr((void*)&temFileSize);
-			PiMp4Analyzer_GetFileSize (mAnalyzer, fileSize);
+			fileSizePtr = new IntPtr((void*)&fileSize);
+			PiMp4Analyzer_GetFileSize (mAnalyzer, fileSizePtr);
 			
-			if (temFileSize > 1024 * 1024 * 1024) {
-				mSize.text = HardwareInterface.HardwareInterfaceManager.getFileSizeInByte2G (temFileSize);
+			if (fileSize > 1024 * 1024 * 1024) {
+				mSize.text = HardwareInterface.HardwareInterfaceManager.getFileSizeInByte2G (fileSize);
 			}
 			else {
-				mSize.text = HardwareInterface.HardwareInterfaceManager.getFileSizeInByte2M (temFileSize);
+				mSize.text = HardwareInterface.HardwareInterfaceManager.getFileSizeInByte2M (fileSize);
 			}
 
 		
 			int width, height;
 
-			IntPtr widthf = new IntPtr((void*)&width);
-			IntPtr heightf = new IntPtr((void*)&height);
+			IntPtr widthPtr = new IntPtr((void*)&width);
+			IntPtr heightPtr = new IntPtr((void*)&height);
 
-			PiMp4Analyzer_GetResolution (mAnalyzer, widthf, heightf);
+			PiMp4Analyzer_GetResolution (mAnalyzer, widthPtr, heightPtr);
 
 			mResolution.text = width+"*"+height;
 
@@ -373,7 +373,7 @@ public class VideoInfoView : MonoBehaviour
 
 			mFps.text = fpsrate.ToString ("f2") + " fps";
 
-			float fsize2 = (temFileSize * 8L / 1024f / 1024f);
+			float fsize2 = (fileSize * 8L / 1024f / 1024f);
 			float ftime2 = (float)duration / 1000f;
 
 			mBitrate.text = (fsize2 / ftime2).ToString ("f2") + " Mbps";
