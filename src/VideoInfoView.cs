@@ -310,10 +310,10 @@ public class VideoInfoView : MonoBehaviour
 
 
 
-			DateTime clientTime = date1904.ToLocalTime ();
+			DateTime creationLocalTime = date1904.ToLocalTime ();
 
 			if (creationTime != 0) {
-				mCreatTime.text = clientTime.ToString ("yyyy-MM-dd HH:mm:ss");
+				mCreatTime.text = creationLocalTime.ToString ("yyyy-MM-dd HH:mm:ss");
 			} else {
 				mCreatTime.text = "";
 			}
@@ -328,10 +328,10 @@ public class VideoInfoView : MonoBehaviour
 
 
 
-			DateTime clientTime2 = date1904.ToLocalTime ();
+			DateTime modificationLocalTime = date1904.ToLocalTime ();
 
 			if (modificationTime != 0) {
-				mModifyTime.text = clientTime2.ToString ("yyyy-MM-dd HH:mm:ss");
+				mModifyTime.text = modificationLocalTime.ToString ("yyyy-MM-dd HH:mm:ss");
 			} else {
 				mModifyTime.text = "";
 			}
