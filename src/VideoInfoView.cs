@@ -373,10 +373,10 @@ public class VideoInfoView : MonoBehaviour
 
 			mFps.text = fpsrate.ToString ("f2") + " fps";
 
-			float fsize2 = (fileSize * 8L / 1024f / 1024f);
-			float ftime2 = (float)duration / 1000f;
+			float sizeMbit = (fileSize * 8L / 1024f / 1024f);
+			float durationSeconds = (float)duration / 1000f;
 
-			mBitrate.text = (fsize2 / ftime2).ToString ("f2") + " Mbps";
+			mBitrate.text = (sizeMbit / durationSeconds).ToString ("f2") + " Mbps";
 
 						
 			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (mAnalyzer)).IsNullOrEmpty()){
