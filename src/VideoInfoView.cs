@@ -374,7 +374,7 @@ public class VideoInfoView : MonoBehaviour
 			mFps.text = fpsrate.ToString ("f2") + " fps";
 
 			float sizeMbit = (fileSize * 8L / 1024f / 1024f);
-			float durationSeconds = (float)duration / 1000f;
+			float durationSeconds = duration / 1000f;
 
 			mBitrate.text = (sizeMbit / durationSeconds).ToString ("f2") + " Mbps";
 
