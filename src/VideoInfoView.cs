@@ -178,35 +178,35 @@ public class VideoInfoView : MonoBehaviour
 	}
 
 	public static string ParseTimeSeconds(int duration) {
-		TimeSpan t = new TimeSpan(0, 0, duration);
+		TimeSpan span = new TimeSpan(0, 0, duration);
 
-		int days = 0;
-		if (t.Days > 0) {
-			days = t.Days * 24;
+		int dayHours = 0;
+		if (span.Days > 0) {
+			dayHours = span.Days * 24;
 		}
 
 		string timeSeconds = "";
-		if (t.Hours > 0)
-			timeSeconds = String.Format("{0:00}", t.Hours + days) + ":" + String.Format("{0:00}", t.Minutes)
-				+ ":" + String.Format("{0:00}", t.Seconds);
+		if (span.Hours > 0)
+			timeSeconds = String.Format("{0:00}", span.Hours + dayHours) + ":" + String.Format("{0:00}", span.Minutes)
+				+ ":" + String.Format("{0:00}", span.Seconds);
 
-		if (t.Hours == 0 && t.Minutes > 0) {
+		if (span.Hours == 0 && span.Minutes > 0) {
 			timeSeconds = "00:";
 
-			if (days > 0) {
-				timeSeconds =  String.Format("{0:00}", t.Hours + days) + ":";
+			if (dayHours > 0) {
+				timeSeconds =  String.Format("{0:00}", span.Hours + dayHours) + ":";
 			}
 
-			timeSeconds += String.Format("{0:00}", t.Minutes)
-				+ ":" + String.Format("{0:00}", t.Seconds);
+			timeSeconds += String.Format("{0:00}", span.Minutes)
+				+ ":" + String.Format("{0:00}", span.Seconds);
 		}
 
-		if (t.Hours == 0 && t.Minutes == 0) {
+		if (span.Hours == 0 && span.Minutes == 0) {
 			timeSeconds = "00";
-			if (days > 0) {
-				timeSeconds = String.Format("{0:00}", t.Hours + days);
+			if (dayHours > 0) {
+				timeSeconds = String.Format("{0:00}", span.Hours + dayHours);
 			}
-			timeSeconds += ":00" + ":" + String.Format("{0:00}", t.Seconds);
+			timeSeconds += ":00" + ":" + String.Format("{0:00}", span.Seconds);
 		}
 
 		return timeSeconds;
