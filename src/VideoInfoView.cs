@@ -421,14 +421,14 @@ public class VideoInfoView : MonoBehaviour
 				mProjectionType.text = "";
 			}
 			
-			string tempStitchFocus;
-			tempStitchFocus = PiFileInfo.GetStitchFocus (mFilePath);
+			string stitchFocus;
+			stitchFocus = PiFileInfo.GetStitchFocus (mFilePath);
 
-			if (!tempStitchFocus.IsNullOrEmpty ()) {
-				if (Convert.ToSingle (tempStitchFocus, CultureInfo.InvariantCulture) == -1) {
+			if (!stitchFocus.IsNullOrEmpty ()) {
+				if (Convert.ToSingle (stitchFocus, CultureInfo.InvariantCulture) == -1) {
 					mStitchFocus.text = Singleton<LocalizationConfig>.Instance.GetStringByName ("info_value_auto");
 				} else {
-					mStitchFocus.text = tempStitchFocus;
+					mStitchFocus.text = stitchFocus;
 				}
 			} else {
 				mStitchFocus.text = null;
