@@ -493,8 +493,7 @@ public class VideoInfoView : MonoBehaviour
 		while (timeDiff < 1)
 		{
 			timeDiff = (Time.time - time) * moveSpeed;
-			Vector2 pos = Vector2.Lerp(_showPos,_hidePos,timeDiff);
-			_rectTransfrom.anchoredPosition = pos;
+			_rectTransfrom.anchoredPosition = Vector2.Lerp(_showPos,_hidePos,timeDiff);
 			yield return new WaitForEndOfFrame();
 		}
 	}
@@ -506,8 +505,7 @@ public class VideoInfoView : MonoBehaviour
 		while (timeDiff < 1)
 		{
 			timeDiff = (Time.time - time) * moveSpeed;
-			Vector2 pos = Vector2.Lerp(_hidePos,_showPos,timeDiff);
-			_rectTransfrom.anchoredPosition = pos;
+			_rectTransfrom.anchoredPosition = Vector2.Lerp(_hidePos,_showPos,timeDiff);
 			yield return new WaitForEndOfFrame();
 		}	
 		_isShow = true;
