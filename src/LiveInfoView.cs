@@ -200,8 +200,7 @@ public class LiveInfoView : MonoBehaviour
         while (timeDiff < 1f)
         {
             timeDiff = (Time.time - time) * moveSpeed;
-            var pos = Vector2.Lerp(_showPos, _hidePos, timeDiff);
-            _rectTransfrom.anchoredPosition = pos;
+            _rectTransfrom.anchoredPosition = Vector2.Lerp(_showPos, _hidePos, timeDiff);
             yield return new WaitForEndOfFrame();
         }
     }
@@ -213,8 +212,7 @@ public class LiveInfoView : MonoBehaviour
         while (timeDiff < 1f)
         {
             timeDiff = (Time.time - time) * moveSpeed;
-            var pos = Vector2.Lerp(_hidePos, _showPos, timeDiff);
-            _rectTransfrom.anchoredPosition = pos;
+            _rectTransfrom.anchoredPosition = Vector2.Lerp(_hidePos, _showPos, timeDiff);
             yield return new WaitForEndOfFrame();
         }
         _isShow = true;
