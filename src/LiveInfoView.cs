@@ -65,8 +65,8 @@ public class LiveInfoView : MonoBehaviour
             {
                 if (!MultiFisheyePlayer.mSN.IsNullOrEmpty())
                 {
-                    string _Sn = MultiFisheyePlayer.mSN.Substring(0, 1);
-                    switch (_Sn)
+                    string snPrefix = MultiFisheyePlayer.mSN.Substring(0, 1);
+                    switch (snPrefix)
                     {
                         case "P":
                             mMoledCamera.text = "Pilot Era";
