@@ -23,8 +23,7 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
         if(CalculateLengthOfText(input,text) > maxWidth)
         {
             suffixWidth = CalculateLengthOfText(suffix, text);
-            var str = StripLength(input, maxWidth - suffixWidth, text) + suffix;
-            return str;
+            return StripLength(input, maxWidth - suffixWidth, text) + suffix;
         }else{
             return input;
         }
