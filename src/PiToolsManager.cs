@@ -44,17 +44,17 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
         foreach (var c in chars)
         {
             font.GetCharacterInfo(c, out characterInfo, text.fontSize);
-            int temp = currentWidth + characterInfo.advance;
-            if(temp > maxWidth)
+            int nextWidth = currentWidth + characterInfo.advance;
+            if(nextWidth > maxWidth)
             {
                 // The character that crosses the limit is kept when its overshoot is no larger
                 // than the gap left. With maxWidth 97, width 90 and advance 12, the overshoot is 5
                 // and the gap 7, so it stays and the result is 102 wide.
-                if(Mathf.Abs(temp - maxWidth) > Mathf.Abs(maxWidth - currentWidth))
+                if(Mathf.Abs(nextWidth - maxWidth) > Mathf.Abs(maxWidth - currentWidth))
                 {
                     
                 }else{
-                    currentWidth = temp;
+                    currentWidth = nextWidth;
                     index++; 
                 }
                 break;    
