@@ -135,15 +135,15 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
             info.id = 0;
             info.url = str;
 
-            LinkInfos linkInfos2 = JsonUtility.FromJson<LinkInfos>(jsonStr);
+            LinkInfos linkInfos = JsonUtility.FromJson<LinkInfos>(jsonStr);
             // Older entries age by one, and an entry reaching 20 is dropped. At a duplicate URL
             // the old copy is removed and the loop stops, because entries after it were older
             // anyway and keep their rank.
-            for (int i = 0; i < linkInfos2.infos.Count; i++)
+            for (int i = 0; i < linkInfos.infos.Count; i++)
             {
-                if (str == linkInfos2.infos[i].url)
+                if (str == linkInfos.infos[i].url)
                 {
-                    linkInfos2.infos.Remove(linkInfos2.infos[i]);
+                    linkInfos.infos.Remove(linkInfos.infos[i]);
                     mIsSameUrl = true;
                 }
                 if (mIsSameUrl)
@@ -152,20 +152,20 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
                     mIsSameUrl = false;
                     break;
                 }
-                linkInfos2.infos[i].id++;
-                if (linkInfos2.infos[i].id >= 20)
+                linkInfos.infos[i].id++;
+                if (linkInfos.infos[i].id >= 20)
                 {
                     // 最多只记录20条URL数据
-                    linkInfos2.infos.Remove(linkInfos2.infos[i]);
+                    linkInfos.infos.Remove(linkInfos.infos[i]);
                 }
             }
 
             // Inserted only after the ranks are shifted, so it is not aged itself.
-            linkInfos2.infos.Insert(0,info);
+            linkInfos.infos.Insert(0,info);
             DeleteLinkDataFile();
 
             Stream s = new FileStream(Application.persistentDataPath + "/main/LinkRecodData.txt", FileMode.Create);
-            string json = JsonUtility.ToJson(linkInfos2);
+            string json = JsonUtility.ToJson(linkInfos);
             byte[] bytes = new UTF8Encoding().GetBytes(json);
             s.Write(bytes, 0, bytes.Length);
             s.Close();
