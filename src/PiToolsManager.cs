@@ -121,11 +121,11 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
             linkInfos.infos.Add(info);
 
             string json = JsonUtility.ToJson(linkInfos);
-            Stream s = new FileStream(Application.persistentDataPath + "/main/LinkRecodData.txt", FileMode.Create);
+            Stream stream = new FileStream(Application.persistentDataPath + "/main/LinkRecodData.txt", FileMode.Create);
             byte[] bytes = new UTF8Encoding().GetBytes(json);
-            s.Write(bytes, 0, bytes.Length);
-            s.Close();
-            s.Dispose();
+            stream.Write(bytes, 0, bytes.Length);
+            stream.Close();
+            stream.Dispose();
         }
         else
         {
@@ -164,12 +164,12 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
             linkInfos.infos.Insert(0,info);
             DeleteLinkDataFile();
 
-            Stream s = new FileStream(Application.persistentDataPath + "/main/LinkRecodData.txt", FileMode.Create);
+            Stream stream = new FileStream(Application.persistentDataPath + "/main/LinkRecodData.txt", FileMode.Create);
             string json = JsonUtility.ToJson(linkInfos);
             byte[] bytes = new UTF8Encoding().GetBytes(json);
-            s.Write(bytes, 0, bytes.Length);
-            s.Close();
-            s.Dispose();
+            stream.Write(bytes, 0, bytes.Length);
+            stream.Close();
+            stream.Dispose();
             jsonStr = "";
         }
     }
