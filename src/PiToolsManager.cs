@@ -102,7 +102,7 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
         }
     }
 
-    public void SaveLinkData(int id, string str)
+    public void SaveLinkData(int id, string url)
     {
         checkDir(Application.persistentDataPath + "/main");
 
@@ -114,7 +114,7 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
             LinkInfo info = new LinkInfo();
             // id is the age rank. The newest link is always 0.
             info.id = 0;
-            info.url = str;
+            info.url = url;
 
             LinkInfos linkInfos = new LinkInfos();
             linkInfos.infos = new List<LinkInfo>();
@@ -133,7 +133,7 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
             jsonStr = ReadLinkData();
             LinkInfo info = new LinkInfo();
             info.id = 0;
-            info.url = str;
+            info.url = url;
 
             LinkInfos linkInfos = JsonUtility.FromJson<LinkInfos>(jsonStr);
             // Older entries age by one, and an entry reaching 20 is dropped. At a duplicate URL
@@ -141,7 +141,7 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
             // anyway and keep their rank.
             for (int i = 0; i < linkInfos.infos.Count; i++)
             {
-                if (str == linkInfos.infos[i].url)
+                if (url == linkInfos.infos[i].url)
                 {
                     linkInfos.infos.Remove(linkInfos.infos[i]);
                     mIsSameUrl = true;
