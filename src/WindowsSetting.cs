@@ -55,12 +55,12 @@ public class WindowsSetting : MonoBehaviour
 		
 	}
 
-	public void OnValueChange(bool b)
+	public void OnValueChange(bool isOn)
 	{
 		if (Screen.fullScreen)
 			return;
-		Debug.Log("OnValueChange:" + mWindowsType + "----isOn:" + b);
-		if (b == false) {
+		Debug.Log("OnValueChange:" + mWindowsType + "----isOn:" + isOn);
+		if (isOn == false) {
 			if (PlayerPrefs.GetString ("WindowsType", "_16_9")
 				== mWindowsType.ToString ()) {
 				mBG.gameObject.SetActive (true);
@@ -119,7 +119,7 @@ public class WindowsSetting : MonoBehaviour
 			PlayerPrefs.SetInt ("PlayerHeight", Screen.height);
 			PlayerPrefs.Save ();
 
-			mWindowsSetToggle.isOn = b;
+			mWindowsSetToggle.isOn = isOn;
 
 		}
 	}
