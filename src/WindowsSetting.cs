@@ -23,7 +23,7 @@ public class WindowsSetting : MonoBehaviour
 	int mMaxWidth,mTempValue;
 	float mUpdateTime;
 	int mLastWidth = -1,mLastHeight = -1;
-	float[] mDefinAry = { 16.0f / 9.0f, 16.0f / 10.0f, 2.0f, 4.0f / 3.0f, 1, 0.8f, 0.625f, 0.5625f };
+	float[] mAspectRatios = { 16.0f / 9.0f, 16.0f / 10.0f, 2.0f, 4.0f / 3.0f, 1, 0.8f, 0.625f, 0.5625f };
 
 	void Awake()
 	{
@@ -165,10 +165,10 @@ public class WindowsSetting : MonoBehaviour
 			}
 		}
 
-		float mScreenDef = (float)mWidth / (float)mHeight;
+		float mScreenRatio = (float)mWidth / (float)mHeight;
 		bool mIsMatch = false;
-		foreach (float item in mDefinAry) {
-			if (Mathf.Abs (mScreenDef - item) < 0.01) {
+		foreach (float item in mAspectRatios) {
+			if (Mathf.Abs (mScreenRatio - item) < 0.01) {
 				mIsMatch = true;
 			}
 		}
