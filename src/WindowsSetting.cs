@@ -20,7 +20,7 @@ public class WindowsSetting : MonoBehaviour
 	public RawImage mBG;
 	Toggle mWindowsSetToggle;
 	int mWidth,mHeight;
-	int mMaxWidth,mTempValue;
+	int mMaxWidth,mFitWidth;
 	float mUpdateTime;
 	int mLastWidth = -1,mLastHeight = -1;
 	float[] mAspectRatios = { 16.0f / 9.0f, 16.0f / 10.0f, 2.0f, 4.0f / 3.0f, 1, 0.8f, 0.625f, 0.5625f };
@@ -127,11 +127,11 @@ public class WindowsSetting : MonoBehaviour
 	void ToDestWindows(int mDestW,int mDestH,bool mToPortraitScreen)
 	{
 		if (!mToPortraitScreen) {
-			mTempValue = mHeight * mDestW / mDestH;
-			if (mTempValue > mMaxWidth) {
+			mFitWidth = mHeight * mDestW / mDestH;
+			if (mFitWidth > mMaxWidth) {
 				Screen.SetResolution (mMaxWidth, mMaxWidth * mDestH / mDestW, false);
 			} else {
-				Screen.SetResolution (mTempValue, mHeight, false);
+				Screen.SetResolution (mFitWidth, mHeight, false);
 			}
 		}
 	}
