@@ -165,7 +165,7 @@ public class WindowsSetting : MonoBehaviour
 			}
 		}
 
-		float mScreenRatio = (float)mWidth / (float)mHeight;
+		float mScreenRatio = (float)mWidth / mHeight;
 		bool mIsMatch = false;
 		foreach (float item in mAspectRatios) {
 			if (Mathf.Abs (mScreenRatio - item) < 0.01) {
