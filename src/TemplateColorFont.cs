@@ -156,15 +156,15 @@ public class TemplateColorFont : MonoBehaviour
             {
                 return Color.black;
             }
-            byte p = byte.Parse(hex.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);//截取字符串参数进制转换每两位为一个单位
-            byte h3 = byte.Parse(hex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
-            byte h4 = byte.Parse(hex.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
-            byte h5 = byte.Parse(hex.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
+            byte r = byte.Parse(hex.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);//截取字符串参数进制转换每两位为一个单位
+            byte g = byte.Parse(hex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
+            byte b = byte.Parse(hex.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
+            byte a = byte.Parse(hex.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
             if (hex.Length == 8)
             {
-                h5 = byte.Parse(hex.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
+                a = byte.Parse(hex.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
             }
-            return new Color32(p, h3, h4, h5);// 返回结果
+            return new Color32(r, g, b, a);// 返回结果
         }
         catch (Exception e)
         {
