@@ -139,8 +139,7 @@ public class TemplateColorFont : MonoBehaviour
     {
         // Alpha is left out, so this output does not round-trip through hexToColor, which needs 8
         // digits.
-        string hex = color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
-        return hex;
+        return color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
     }
 
     public static Color hexToColor(string hex)
