@@ -110,25 +110,25 @@ public class TemplateColorFont : MonoBehaviour
             hexToColor(typeResult);
             // For buttons the value is split as image colour, highlighted, pressed and disabled.
             // Normal is set to white, so the image colour shows unchanged.
-            string[] fontInfo = typeResult.Split('-');
-            if (fontInfo.Length > 0)
+            string[] colorInfo = typeResult.Split('-');
+            if (colorInfo.Length > 0)
             {
                 //-colorhex
-                Color currenhtColor = hexToColor(fontInfo[0]);
+                Color currenhtColor = hexToColor(colorInfo[0]);
                 _Image.color = currenhtColor;
                 CB.normalColor = Color.white;
             }
-            if (fontInfo.Length > 1)
+            if (colorInfo.Length > 1)
             {
-                CB.highlightedColor = hexToColor(fontInfo[1]);
+                CB.highlightedColor = hexToColor(colorInfo[1]);
             }
-            if (fontInfo.Length > 2)
+            if (colorInfo.Length > 2)
             {
-                CB.pressedColor = hexToColor(fontInfo[2]);
+                CB.pressedColor = hexToColor(colorInfo[2]);
             }
-            if (fontInfo.Length > 3)
+            if (colorInfo.Length > 3)
             {
-                CB.disabledColor = hexToColor(fontInfo[3]);
+                CB.disabledColor = hexToColor(colorInfo[3]);
             }
             _Button.colors = CB;
         }
