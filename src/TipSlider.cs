@@ -10,7 +10,7 @@ public class TipSlider : Slider
     public GameObject _Tip = null;
     public int _EndTime;
     public int _CurTime;
-    private bool _IsPitchOn = false;
+    private bool _IsPressed = false;
 
     public System.Action<bool> OnControl;
 
@@ -35,7 +35,7 @@ public class TipSlider : Slider
 
     public override void OnPointerEnter(PointerEventData eventData)
     {
-        if (!_IsPitchOn)
+        if (!_IsPressed)
         {
             _Tip.SetActive(true);
         }
@@ -44,7 +44,7 @@ public class TipSlider : Slider
 
     public override void OnPointerExit(PointerEventData eventData)
     {
-        if (!_IsPitchOn)
+        if (!_IsPressed)
         {
             _Tip.SetActive(false);
         }
@@ -66,18 +66,18 @@ public class TipSlider : Slider
 
     public bool GetFocusStatus()
     {
-        return _IsPitchOn;
+        return _IsPressed;
     }
 
     void HideSlider()
     {
-        _IsPitchOn = false;
+        _IsPressed = false;
         _Tip.SetActive(false);
     }
 
     void ShowSlider()
     {
-        _IsPitchOn = true;
+        _IsPressed = true;
         _Tip.SetActive(true);
     }
 
@@ -93,7 +93,7 @@ public class TipSlider : Slider
     {
         // While the tooltip is open by hover rather than by pressing, it mirrors the label so it
         // follows outside changes.
-        if(_Tip.activeSelf && !_IsPitchOn)
+        if(_Tip.activeSelf && !_IsPressed)
         {
             _TipValue.text = _ValueFrom.text;
         }
