@@ -105,9 +105,9 @@ public class TipSlider : Slider
 	{
         // Milliseconds are shown as MM:SS, and minutes do not wrap. For example, 125000 gives
         // "02:05" and 3600000 gives "60:00".
-        int RemainingPauseTime = (timeMs / 1000);
-        int RemainingPauseTimeSeconds = RemainingPauseTime % 60;
-        int RemainingPauseTimeMin = RemainingPauseTime / 60;
-        return string.Format("{0:D2}:{1:D2}", RemainingPauseTimeMin, RemainingPauseTimeSeconds);
+        int totalSeconds = (timeMs / 1000);
+        int seconds = totalSeconds % 60;
+        int minutes = totalSeconds / 60;
+        return string.Format("{0:D2}:{1:D2}", minutes, seconds);
 	}
 }
