@@ -14,14 +14,14 @@ public class MultiStateToggleImage : MonoBehaviour {
   /// </summary>
   public static int _CurrentState = 0;
   public Image currentImage;
-  static bool isbool = false;
+  static bool _IsOn = false;
   private string value;
 
   void Awake() {
     _Toggle = GetComponent<Toggle>();
     // At least two sprites are needed: 0 for off and 1 for on.
     currentImage.sprite = _StateSprites[_CurrentState];
-    _Toggle.isOn = isbool;
+    _Toggle.isOn = _IsOn;
   }
 
   void OnEnable() {
@@ -37,12 +37,12 @@ public class MultiStateToggleImage : MonoBehaviour {
 
     if(ison) {
         currentImage.sprite = _StateSprites[1];
-        isbool = true;
+        _IsOn = true;
         _CurrentState = 1;
     }
     else {
         currentImage.sprite = _StateSprites[0];
-        isbool = false;
+        _IsOn = false;
         _CurrentState = 0;
     }
   }
