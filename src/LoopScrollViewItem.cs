@@ -11,8 +11,8 @@ public class LoopScrollViewItem : LoopControlItem {
   public Image _Img;
   Text _Text;
   private int _IndexInView;
-  private Vector3 p;
-  private Vector3 s;
+  private Vector3 position;
+  private Vector3 scale;
   [HideInInspector]
   public float sv;
   private Color color;
@@ -44,15 +44,15 @@ public class LoopScrollViewItem : LoopControlItem {
   /// </summary>
   public override void AddDragV(float value){
     base.AddDragV(value);
-		p = parent.GetPosition(_DragV);
-		rect.localPosition = p;
+		position = parent.GetPosition(_DragV);
+		rect.localPosition = position;
 		color.a = parent.GetAlpha(_DragV);
 		if (_Img) _Img.color = color;
     sv = parent.GetScale(_DragV);
-    s.x = sv;
-    s.y = sv;
-    s.z = 1;
-    rect.localScale = s;
+    scale.x = sv;
+    scale.y = sv;
+    scale.z = 1;
+    rect.localScale = scale;
   }
 
   public override void OnSort(int index){
