@@ -66,15 +66,15 @@ public class LoopScrollViewItem : LoopControlItem {
   void OnClickBtn() {
     // Only reacts while the item sits within 0.05 slots of the centre.
     if(System.Math.Abs(_DragV) <= 0.05f) {
-      float rt = 0.1f;
+      float delay = 0.1f;
       DOTweenAnimation ani = GetComponent<DOTweenAnimation>();
       if(ani) {
           ani.DORestart(true);
           ani.DOPlay();
           // The delay covers all loops of the tween; it is 0.1 s when there is none.
-          rt = ani.loops * ani.duration;
+          delay = ani.loops * ani.duration;
       }
-      StartCoroutine(DoClickEvent(rt));
+      StartCoroutine(DoClickEvent(delay));
     }
   }
 
