@@ -6,9 +6,9 @@ public class ScrollCurveSize : MonoBehaviour {
     // Use this for initialization
     void Start () {
         // Only children active at Start get linked; ProcessScale skips items without a Parent.
-        foreach (ScrollCurveSizeItem i in this.GetComponentsInChildren<ScrollCurveSizeItem> () )
+        foreach (ScrollCurveSizeItem item in this.GetComponentsInChildren<ScrollCurveSizeItem> () )
         {
-            i.Parent = this;
+            item.Parent = this;
         }
     }
 
@@ -17,9 +17,9 @@ public class ScrollCurveSize : MonoBehaviour {
     /// </summary>
     public void ProcessScale()
     {
-        foreach (ScrollCurveSizeItem i in this.GetComponentsInChildren<ScrollCurveSizeItem>())
+        foreach (ScrollCurveSizeItem item in this.GetComponentsInChildren<ScrollCurveSizeItem>())
         {
-            i.ProcessScale();
+            item.ProcessScale();
         }
     }
 }
