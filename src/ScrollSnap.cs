@@ -88,7 +88,7 @@ public class ScrollSnap : MonoBehaviour, IEndDragHandler, IDragHandler
             // Each child's position is one equal share of the preferred width plus spacing below
             // the previous one. For example, width 600, 3 children and no spacing give 300, 100,
             // -100.
-            width -= ((layout.preferredWidth) / _container.childCount + (layout as HorizontalOrVerticalLayoutGroup).spacing);
+            width -= ((layout.preferredWidth) / _container.childCount + layout.spacing);
             _childrenPos.Add(width);
             _MinPos = Mathf.Min(width,_MinPos);
             _MaxPos = Mathf.Max(width,_MaxPos);
