@@ -180,11 +180,11 @@ public class ScrollSnap : MonoBehaviour, IEndDragHandler, IDragHandler
         for (int i = 0; i < _childrenPos.Count; i++)
         {
             float childPos = _childrenPos[i];
-            float found = Mathf.Abs(childPos - currentPos);
+            float childDistance = Mathf.Abs(childPos - currentPos);
 
-            if (found < distance)
+            if (childDistance < distance)
             {
-                distance = found;
+                distance = childDistance;
                 closest = childPos;
                 closestPosIndex = i;
             }
