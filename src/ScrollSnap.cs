@@ -76,9 +76,9 @@ public class ScrollSnap : MonoBehaviour, IEndDragHandler, IDragHandler
 
         var scrollViewRect = _scrollView.GetComponent<RectTransform>().rect;
 
-        var width = (layout.preferredWidth * 0.5f);
+        var childPos = (layout.preferredWidth * 0.5f);
         //Add first
-        _childrenPos.Add(width);
+        _childrenPos.Add(childPos);
 
         _MinPos = float.MaxValue;
         _MaxPos = float.MinValue;
@@ -88,10 +88,10 @@ public class ScrollSnap : MonoBehaviour, IEndDragHandler, IDragHandler
             // Each child's position is one equal share of the preferred width plus spacing below
             // the previous one. For example, width 600, 3 children and no spacing give 300, 100,
             // -100.
-            width -= ((layout.preferredWidth) / _container.childCount + layout.spacing);
-            _childrenPos.Add(width);
-            _MinPos = Mathf.Min(width,_MinPos);
-            _MaxPos = Mathf.Max(width,_MaxPos);
+            childPos -= ((layout.preferredWidth) / _container.childCount + layout.spacing);
+            _childrenPos.Add(childPos);
+            _MinPos = Mathf.Min(childPos,_MinPos);
+            _MaxPos = Mathf.Max(childPos,_MaxPos);
         }
 
         _centering = true;
