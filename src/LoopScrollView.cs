@@ -97,12 +97,12 @@ public class LoopScrollView : MonoBehaviour,
 
   public Vector3 GetPosition(float v){
     // The curve gives a fraction of Width.
-    var p = PositionCurve.Evaluate(Items.NormalizeV(v)) * this.Width;
+    var pos = PositionCurve.Evaluate(Items.NormalizeV(v)) * this.Width;
     Vector3 res = Vector3.zero;
     if (_dir == EScrollDirection.ESD_HORIZENTAL) {
-      res.x = p;
+      res.x = pos;
     } else if (_dir == EScrollDirection.ESD_VERTICAL) {
-      res.y = p;
+      res.y = pos;
     }
     return res;
   }
