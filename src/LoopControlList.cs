@@ -112,14 +112,14 @@ public class LoopControlList<T> where T : LoopControlItem {
   }
 
   /// <summary>
-  /// Returns 1 when obj1 is nearer the centre, which places it later.
+  /// Returns 1 when item1 is nearer the centre, which places it later.
   /// </summary>
-  int SortCompare(LoopControlItem obj1, LoopControlItem obj2){// 0 equal, 1 up, -1 down
-    if(Mathf.Abs(obj1._DragV) == Mathf.Abs(obj2._DragV))
+  int SortCompare(LoopControlItem item1, LoopControlItem item2){// 0 equal, 1 up, -1 down
+    if(Mathf.Abs(item1._DragV) == Mathf.Abs(item2._DragV))
       return 0;
-    if(Mathf.Abs(obj1._DragV) < Mathf.Abs(obj2._DragV))
+    if(Mathf.Abs(item1._DragV) < Mathf.Abs(item2._DragV))
       return 1;
-    if(Mathf.Abs(obj1._DragV) > Mathf.Abs(obj2._DragV))
+    if(Mathf.Abs(item1._DragV) > Mathf.Abs(item2._DragV))
       return -1;
     return 0;
   }
