@@ -163,9 +163,9 @@ public class DropDownControl : MonoBehaviour
 		_Items.Clear();
 	}
 
-	public void SetEnable(bool b)
+	public void SetEnable(bool enable)
 	{
-		gameObject.SetActive(b);
+		gameObject.SetActive(enable);
 	}
 
 	/// <summary>
