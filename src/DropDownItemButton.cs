@@ -52,14 +52,14 @@ public class DropDownItemButton : MonoBehaviour
         _Parent.Close();
     }
 
-    public void SetText(string s)
+    public void SetText(string localizationName)
     {
-        _Text.SetLocalizationName(s);
+        _Text.SetLocalizationName(localizationName);
     }
 
-    public void SetImage(Sprite sp)
+    public void SetImage(Sprite sprite)
     {
-        _Image.sprite = sp;
+        _Image.sprite = sprite;
     }
 
 
