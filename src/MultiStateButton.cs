@@ -166,15 +166,15 @@ public class MultiStateButton : MonoBehaviour
             _CurrentState = 0;
     }
 
-    public void setInteractable(bool b) {
-        if(b)
+    public void setInteractable(bool interactable) {
+        if(interactable)
             this._Button.interactable = true;
         else
             this._Button.interactable = false;
     }
 
-    public void setActive(bool b) {
-        this._Button.gameObject.SetActive(b);
+    public void setActive(bool active) {
+        this._Button.gameObject.SetActive(active);
     }
 
 }
