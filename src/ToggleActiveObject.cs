@@ -37,12 +37,12 @@ public class ToggleActiveObject : MonoBehaviour {
         }
     }
 
-    void OnToggle(bool b)
+    void OnToggle(bool isOn)
     {
         // Every target follows the toggle state together.
         foreach (var item in _TargetObjects)
         {
-            item.SetActive(b);
+            item.SetActive(isOn);
         }
     }
 
