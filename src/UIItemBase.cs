@@ -28,13 +28,13 @@ public class UIItemBase : UIView
         _Data = data;
     }
     
-    public void EnableEvent(bool b)
+    public void EnableEvent(bool enable)
     {
         // Only 3D Colliders are switched. UI raycast targets are left as they are.
         var cols = GetComponentsInChildren<Collider>();
         foreach (var item in cols)
         {
-            item.enabled = b;
+            item.enabled = enable;
         }
     }
     
@@ -57,11 +57,11 @@ public class UIItemBase : UIView
 		if(tog)
 		{
 			tog.onValueChanged.RemoveAllListeners();
-			tog.onValueChanged.AddListener((v) => { OnToggleItem(v, _Data); });
+			tog.onValueChanged.AddListener((isOn) => { OnToggleItem(isOn, _Data); });
 		}
     }
 
-	public void OnToggleItem(bool v, object data)
+	public void OnToggleItem(bool isOn, object data)
 	{
         // _ParentCollection must already be set, which CreateItem and AddItem do.
         _ParentCollection._CurrentSelect = this;
