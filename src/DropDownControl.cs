@@ -99,18 +99,18 @@ public class DropDownControl : MonoBehaviour
 	/// <summary>
 	/// 設定選擇結果
 	/// </summary>
-	public void SetValue(int v)
+	public void SetValue(int value)
 	{
-		_CurrentValue = v;
+		_CurrentValue = value;
 		// An out-of-range value is still stored but changes no label or icon. _OnImages and
 		// _OffImages need at least as many entries as _Values.
-		if (v >= 0 && _Values.Count > v)
+		if (value >= 0 && _Values.Count > value)
 		{
-			_Text.SetLocalizationName(_Values[v]);
+			_Text.SetLocalizationName(_Values[value]);
 			int i = 0;
 			foreach (DropDownItemButton item in _Items)
 			{
-				if (i == v)
+				if (i == value)
 				{
 					item.SetImage(_OnImages[i]);
 					_Image.sprite = _OnImages[i];
