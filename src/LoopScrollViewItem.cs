@@ -11,8 +11,8 @@ public class LoopScrollViewItem : LoopControlItem {
   public Image _Img;
   Text _Text;
   private int _IndexInView;
-  private Vector3 p;
-  private Vector3 s;
+  private Vector3 position;
+  private Vector3 scale;
   [HideInInspector]
   public float sv;
   private Color color;
@@ -44,15 +44,15 @@ public class LoopScrollViewItem : LoopControlItem {
   /// </summary>
   public override void AddDragV(float value){
     base.AddDragV(value);
-		p = parent.GetPosition(_DragV);
-		rect.localPosition = p;
+		position = parent.GetPosition(_DragV);
+		rect.localPosition = position;
 		color.a = parent.GetAlpha(_DragV);
 		if (_Img) _Img.color = color;
     sv = parent.GetScale(_DragV);
-    s.x = sv;
-    s.y = sv;
-    s.z = 1;
-    rect.localScale = s;
+    scale.x = sv;
+    scale.y = sv;
+    scale.z = 1;
+    rect.localScale = scale;
   }
 
   public override void OnSort(int index){
@@ -66,15 +66,15 @@ public class LoopScrollViewItem : LoopControlItem {
   void OnClickBtn() {
     // Only reacts while the item sits within 0.05 slots of the centre.
     if(System.Math.Abs(_DragV) <= 0.05f) {
-      float rt = 0.1f;
+      float delay = 0.1f;
       DOTweenAnimation ani = GetComponent<DOTweenAnimation>();
       if(ani) {
           ani.DORestart(true);
           ani.DOPlay();
           // The delay covers all loops of the tween; it is 0.1 s when there is none.
-          rt = ani.loops * ani.duration;
+          delay = ani.loops * ani.duration;
       }
-      StartCoroutine(DoClickEvent(rt));
+      StartCoroutine(DoClickEvent(delay));
     }
   }
 

@@ -110,25 +110,25 @@ public class TemplateColorFont : MonoBehaviour
             hexToColor(typeResult);
             // For buttons the value is split as image colour, highlighted, pressed and disabled.
             // Normal is set to white, so the image colour shows unchanged.
-            string[] fontInfo = typeResult.Split('-');
-            if (fontInfo.Length > 0)
+            string[] colorInfo = typeResult.Split('-');
+            if (colorInfo.Length > 0)
             {
                 //-colorhex
-                Color currenhtColor = hexToColor(fontInfo[0]);
+                Color currenhtColor = hexToColor(colorInfo[0]);
                 _Image.color = currenhtColor;
                 CB.normalColor = Color.white;
             }
-            if (fontInfo.Length > 1)
+            if (colorInfo.Length > 1)
             {
-                CB.highlightedColor = hexToColor(fontInfo[1]);
+                CB.highlightedColor = hexToColor(colorInfo[1]);
             }
-            if (fontInfo.Length > 2)
+            if (colorInfo.Length > 2)
             {
-                CB.pressedColor = hexToColor(fontInfo[2]);
+                CB.pressedColor = hexToColor(colorInfo[2]);
             }
-            if (fontInfo.Length > 3)
+            if (colorInfo.Length > 3)
             {
-                CB.disabledColor = hexToColor(fontInfo[3]);
+                CB.disabledColor = hexToColor(colorInfo[3]);
             }
             _Button.colors = CB;
         }
@@ -139,8 +139,7 @@ public class TemplateColorFont : MonoBehaviour
     {
         // Alpha is left out, so this output does not round-trip through hexToColor, which needs 8
         // digits.
-        string hex = color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
-        return hex;
+        return color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
     }
 
     public static Color hexToColor(string hex)
@@ -156,15 +155,15 @@ public class TemplateColorFont : MonoBehaviour
             {
                 return Color.black;
             }
-            byte p = byte.Parse(hex.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);//截取字符串参数进制转换每两位为一个单位
-            byte h3 = byte.Parse(hex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
-            byte h4 = byte.Parse(hex.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
-            byte h5 = byte.Parse(hex.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
+            byte r = byte.Parse(hex.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);//截取字符串参数进制转换每两位为一个单位
+            byte g = byte.Parse(hex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
+            byte b = byte.Parse(hex.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
+            byte a = byte.Parse(hex.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
             if (hex.Length == 8)
             {
-                h5 = byte.Parse(hex.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
+                a = byte.Parse(hex.Substring(6, 2), System.Globalization.NumberStyles.HexNumber);
             }
-            return new Color32(p, h3, h4, h5);// 返回结果
+            return new Color32(r, g, b, a);// 返回结果
         }
         catch (Exception e)
         {
