@@ -65,8 +65,8 @@ public class LiveInfoView : MonoBehaviour
             {
                 if (!MultiFisheyePlayer.mSN.IsNullOrEmpty())
                 {
-                    string _Sn = MultiFisheyePlayer.mSN.Substring(0, 1);
-                    switch (_Sn)
+                    string snPrefix = MultiFisheyePlayer.mSN.Substring(0, 1);
+                    switch (snPrefix)
                     {
                         case "P":
                             mMoledCamera.text = "Pilot Era";
@@ -200,8 +200,7 @@ public class LiveInfoView : MonoBehaviour
         while (timeDiff < 1f)
         {
             timeDiff = (Time.time - time) * moveSpeed;
-            var pos = Vector2.Lerp(_showPos, _hidePos, timeDiff);
-            _rectTransfrom.anchoredPosition = pos;
+            _rectTransfrom.anchoredPosition = Vector2.Lerp(_showPos, _hidePos, timeDiff);
             yield return new WaitForEndOfFrame();
         }
     }
@@ -213,8 +212,7 @@ public class LiveInfoView : MonoBehaviour
         while (timeDiff < 1f)
         {
             timeDiff = (Time.time - time) * moveSpeed;
-            var pos = Vector2.Lerp(_hidePos, _showPos, timeDiff);
-            _rectTransfrom.anchoredPosition = pos;
+            _rectTransfrom.anchoredPosition = Vector2.Lerp(_hidePos, _showPos, timeDiff);
             yield return new WaitForEndOfFrame();
         }
         _isShow = true;

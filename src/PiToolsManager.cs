@@ -23,8 +23,7 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
         if(CalculateLengthOfText(input,text) > maxWidth)
         {
             suffixWidth = CalculateLengthOfText(suffix, text);
-            var str = StripLength(input, maxWidth - suffixWidth, text) + suffix;
-            return str;
+            return StripLength(input, maxWidth - suffixWidth, text) + suffix;
         }else{
             return input;
         }
@@ -45,17 +44,17 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
         foreach (var c in chars)
         {
             font.GetCharacterInfo(c, out characterInfo, text.fontSize);
-            int temp = currentWidth + characterInfo.advance;
-            if(temp > maxWidth)
+            int nextWidth = currentWidth + characterInfo.advance;
+            if(nextWidth > maxWidth)
             {
                 // The character that crosses the limit is kept when its overshoot is no larger
                 // than the gap left. With maxWidth 97, width 90 and advance 12, the overshoot is 5
                 // and the gap 7, so it stays and the result is 102 wide.
-                if(Mathf.Abs(temp - maxWidth) > Mathf.Abs(maxWidth - currentWidth))
+                if(Mathf.Abs(nextWidth - maxWidth) > Mathf.Abs(maxWidth - currentWidth))
                 {
                     
                 }else{
-                    currentWidth = temp;
+                    currentWidth = nextWidth;
                     index++; 
                 }
                 break;    
@@ -103,7 +102,7 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
         }
     }
 
-    public void SaveLinkData(int id, string str)
+    public void SaveLinkData(int id, string url)
     {
         checkDir(Application.persistentDataPath + "/main");
 
@@ -115,18 +114,18 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
             LinkInfo info = new LinkInfo();
             // id is the age rank. The newest link is always 0.
             info.id = 0;
-            info.url = str;
+            info.url = url;
 
             LinkInfos linkInfos = new LinkInfos();
             linkInfos.infos = new List<LinkInfo>();
             linkInfos.infos.Add(info);
 
             string json = JsonUtility.ToJson(linkInfos);
-            Stream s = new FileStream(Application.persistentDataPath + "/main/LinkRecodData.txt", FileMode.Create);
+            Stream stream = new FileStream(Application.persistentDataPath + "/main/LinkRecodData.txt", FileMode.Create);
             byte[] bytes = new UTF8Encoding().GetBytes(json);
-            s.Write(bytes, 0, bytes.Length);
-            s.Close();
-            s.Dispose();
+            stream.Write(bytes, 0, bytes.Length);
+            stream.Close();
+            stream.Dispose();
         }
         else
         {
@@ -134,17 +133,17 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
             jsonStr = ReadLinkData();
             LinkInfo info = new LinkInfo();
             info.id = 0;
-            info.url = str;
+            info.url = url;
 
-            LinkInfos linkInfos2 = JsonUtility.FromJson<LinkInfos>(jsonStr);
+            LinkInfos linkInfos = JsonUtility.FromJson<LinkInfos>(jsonStr);
             // Older entries age by one, and an entry reaching 20 is dropped. At a duplicate URL
             // the old copy is removed and the loop stops, because entries after it were older
             // anyway and keep their rank.
-            for (int i = 0; i < linkInfos2.infos.Count; i++)
+            for (int i = 0; i < linkInfos.infos.Count; i++)
             {
-                if (str == linkInfos2.infos[i].url)
+                if (url == linkInfos.infos[i].url)
                 {
-                    linkInfos2.infos.Remove(linkInfos2.infos[i]);
+                    linkInfos.infos.Remove(linkInfos.infos[i]);
                     mIsSameUrl = true;
                 }
                 if (mIsSameUrl)
@@ -153,24 +152,24 @@ public class PiToolsManager : MonoSingleton<PiToolsManager>
                     mIsSameUrl = false;
                     break;
                 }
-                linkInfos2.infos[i].id++;
-                if (linkInfos2.infos[i].id >= 20)
+                linkInfos.infos[i].id++;
+                if (linkInfos.infos[i].id >= 20)
                 {
                     // 最多只记录20条URL数据
-                    linkInfos2.infos.Remove(linkInfos2.infos[i]);
+                    linkInfos.infos.Remove(linkInfos.infos[i]);
                 }
             }
 
             // Inserted only after the ranks are shifted, so it is not aged itself.
-            linkInfos2.infos.Insert(0,info);
+            linkInfos.infos.Insert(0,info);
             DeleteLinkDataFile();
 
-            Stream s = new FileStream(Application.persistentDataPath + "/main/LinkRecodData.txt", FileMode.Create);
-            string json = JsonUtility.ToJson(linkInfos2);
+            Stream stream = new FileStream(Application.persistentDataPath + "/main/LinkRecodData.txt", FileMode.Create);
+            string json = JsonUtility.ToJson(linkInfos);
             byte[] bytes = new UTF8Encoding().GetBytes(json);
-            s.Write(bytes, 0, bytes.Length);
-            s.Close();
-            s.Dispose();
+            stream.Write(bytes, 0, bytes.Length);
+            stream.Close();
+            stream.Dispose();
             jsonStr = "";
         }
     }

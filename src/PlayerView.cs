@@ -731,8 +731,8 @@ public class PlayerView : UIView
             MultiFisheyePlayer.Error error;
             MultiFisheyePlayer.GetState(out state, out error);
 
-            int width, height, decodeCount;
-            MultiFisheyePlayer.GetDebugInfo(out width, out decodeCount, out height);
+            int rtmpCount, decodedAudioCount, decodeCount;
+            MultiFisheyePlayer.GetDebugInfo(out rtmpCount, out decodeCount, out decodedAudioCount);
 
             if (state == MultiFisheyePlayer.State.PLAYING && !mLivingSuccessed)
             {
@@ -757,8 +757,7 @@ public class PlayerView : UIView
                     //声道设置
                     if (PlayerPrefs.GetInt("toggleValue", 1) == 0)
                     {
-                        var value = PlayerPrefs.GetFloat("SoundValue", 1);
-                        mSoundSlider.value = value;
+                        mSoundSlider.value = PlayerPrefs.GetFloat("SoundValue", 1);
                         mSoundToggle.isOn = true;
                         MultiFisheyePlayer.mAudioSource.volume = 0;
                     }
@@ -841,13 +840,13 @@ public class PlayerView : UIView
         }
     }
 
-    private void ShowOrHideRetryObj(bool b)
+    private void ShowOrHideRetryObj(bool show)
     {
         switch (AppMain.Instance.mCurrentScreenType)
         {
             case AppMain.SCREENTYPE._1K:
                 {
-                    if (b)
+                    if (show)
                     {
                         mRetryObj[0].SetActive(true);
                     }
@@ -861,7 +860,7 @@ public class PlayerView : UIView
                 }
             case AppMain.SCREENTYPE._2K:
                 {
-                    if (b)
+                    if (show)
                     {
                         mRetryObj[1].SetActive(true);
                     }
@@ -874,7 +873,7 @@ public class PlayerView : UIView
                 }
             case AppMain.SCREENTYPE._4K:
                 {
-                    if (b)
+                    if (show)
                     {
                         mRetryObj[2].SetActive(true);
                     }
@@ -1611,13 +1610,13 @@ public class PlayerView : UIView
         _PlayerDecoder.SetSeekBarValue(progress);
     }
 
-    public void SetProgressValue(float v)
+    public void SetProgressValue(float progress)
     {
         mProgress.onValueChanged.RemoveAllListeners();
-        mProgress.value = v;
+        mProgress.value = progress;
         mProgress.onValueChanged.AddListener(OnProgressChanged);
     }
-    private void OnSliderValueChanged(float f)
+    private void OnSliderValueChanged(float volume)
     {
         if (PiPlayerService.mInstance.GetPlayerType() != PiPlayerService.PlayerFileType.TYPE_RTMP)
             return;
@@ -1659,13 +1658,13 @@ public class PlayerView : UIView
         OnShowOrHideCompass(true);
         CompassInfo.mInstace.mMeshAngle = 0;
 
-        string photofileurl = PiPlayerService.mInstance.mPlayerFileUrl;
+        string videofileurl = PiPlayerService.mInstance.mPlayerFileUrl;
         if (!PiPlayerService.mInstance.mIsPreOrNextFile)
         {
             PIPanoView.Instance.FlipY(false);
             PIPanoView.Instance.UpdatePositionRaw();
-            string filedir = photofileurl.Substring(0, photofileurl.LastIndexOfAny(new char[] { '/', '\\' }));
-            ControllerInstance<MediaPlayerController>().InitPlayVideoList(filedir, photofileurl);
+            string filedir = videofileurl.Substring(0, videofileurl.LastIndexOfAny(new char[] { '/', '\\' }));
+            ControllerInstance<MediaPlayerController>().InitPlayVideoList(filedir, videofileurl);
         }
         else
         {
@@ -1861,18 +1860,18 @@ public class PlayerView : UIView
     /// <summary>
     /// 打开对比文件
     /// </summary>
-    /// <param name="mFilePath"></param>
-    private void OpenCompareFile(string mFilePath)
+    /// <param name="filePath"></param>
+    private void OpenCompareFile(string filePath)
     {
-        if (!mFilePath.IsNullOrEmpty())
+        if (!filePath.IsNullOrEmpty())
         {
-            string fileExtension = HardwareInterfaceManager.getExtensionName(mFilePath.ToLower());
+            string fileExtension = HardwareInterfaceManager.getExtensionName(filePath.ToLower());
             if (PHOTO.Contains(fileExtension))
             {
                 if (PiPlayerService.mInstance.playerType == PiPlayerService.PlayerFileType.TYPE_PHOTO)
                 {
                     PIWaitingView.mInstance.StartWaitAddText(10000, Singleton<LocalizationConfig>.Instance.GetStringByName("open_loading"));
-                    LoadByIO(mFilePath);
+                    LoadByIO(filePath);
                 }
                 else
                 {
@@ -1889,7 +1888,7 @@ public class PlayerView : UIView
                 {
                     OnCampare(0);
                     mCompareFileName.text = null;
-                    PiPlayerService.mInstance.PlayerFile(mFilePath);
+                    PiPlayerService.mInstance.PlayerFile(filePath);
                     if (PiPlayerService.mInstance.lastPlayType == PiPlayerService.PlayerFileType.TYPE_PHOTO)
                     {
                         mCommonObj.transform.localPosition = new Vector3(mCommonObj.transform.localPosition.x, mCommonObj.transform.localPosition.y + 10, mCommonObj.transform.localPosition.z);
@@ -1925,11 +1924,11 @@ public class PlayerView : UIView
             FileStream fs = new FileStream(url, FileMode.Open, FileAccess.Read);
             fs.Seek(0, SeekOrigin.Begin);
 
-            byte[] bytes1 = new byte[fs.Length];
-            fs.Read(bytes1, 0, (int)fs.Length);
+            byte[] bytes = new byte[fs.Length];
+            fs.Read(bytes, 0, (int)fs.Length);
             fs.Dispose();
             Texture2D t2d = new Texture2D(4, 4, TextureFormat.ARGB32, false);
-            t2d.LoadImage(bytes1);
+            t2d.LoadImage(bytes);
             if (_CurrentTexture)
             {
                 Destroy(_CurrentTexture);
@@ -1966,10 +1965,10 @@ public class PlayerView : UIView
     /// <summary>
     /// 显示或隐藏指南针，并平移FPS和文件名称
     /// </summary>
-    /// <param name="b"></param>
-    private void OnShowOrHideCompass(bool b)
+    /// <param name="show"></param>
+    private void OnShowOrHideCompass(bool show)
     {
-        if (b)
+        if (show)
         {
             if (mViewModeBtn._CurrentState != 0)
                 return;

@@ -72,9 +72,9 @@ public class VideoInfoView : MonoBehaviour
 
 	public UIFade mToast;
 
-	private IntPtr OutObj;
+	private IntPtr mAnalyzer;
 
-	Mp4File f;
+	Mp4File mMp4File;
 
 	bool mIsFinishOpen = false;
 
@@ -171,42 +171,42 @@ public class VideoInfoView : MonoBehaviour
 	
 	void OpenVideoFile()
 	{
-		f = new Mp4File ();
-		f.Open (mFilePath);
+		mMp4File = new Mp4File ();
+		mMp4File.Open (mFilePath);
 		mIsFinishOpen = true;
 
 	}
 
 	public static string ParseTimeSeconds(int duration) {
-		TimeSpan t = new TimeSpan(0, 0, duration);
+		TimeSpan span = new TimeSpan(0, 0, duration);
 
-		int days = 0;
-		if (t.Days > 0) {
-			days = t.Days * 24;
+		int dayHours = 0;
+		if (span.Days > 0) {
+			dayHours = span.Days * 24;
 		}
 
 		string timeSeconds = "";
-		if (t.Hours > 0)
-			timeSeconds = String.Format("{0:00}", t.Hours + days) + ":" + String.Format("{0:00}", t.Minutes)
-				+ ":" + String.Format("{0:00}", t.Seconds);
+		if (span.Hours > 0)
+			timeSeconds = String.Format("{0:00}", span.Hours + dayHours) + ":" + String.Format("{0:00}", span.Minutes)
+				+ ":" + String.Format("{0:00}", span.Seconds);
 
-		if (t.Hours == 0 && t.Minutes > 0) {
+		if (span.Hours == 0 && span.Minutes > 0) {
 			timeSeconds = "00:";
 
-			if (days > 0) {
-				timeSeconds =  String.Format("{0:00}", t.Hours + days) + ":";
+			if (dayHours > 0) {
+				timeSeconds =  String.Format("{0:00}", span.Hours + dayHours) + ":";
 			}
 
-			timeSeconds += String.Format("{0:00}", t.Minutes)
-				+ ":" + String.Format("{0:00}", t.Seconds);
+			timeSeconds += String.Format("{0:00}", span.Minutes)
+				+ ":" + String.Format("{0:00}", span.Seconds);
 		}
 
-		if (t.Hours == 0 && t.Minutes == 0) {
+		if (span.Hours == 0 && span.Minutes == 0) {
 			timeSeconds = "00";
-			if (days > 0) {
-				timeSeconds = String.Format("{0:00}", t.Hours + days);
+			if (dayHours > 0) {
+				timeSeconds = String.Format("{0:00}", span.Hours + dayHours);
 			}
-			timeSeconds += ":00" + ":" + String.Format("{0:00}", t.Seconds);
+			timeSeconds += ":00" + ":" + String.Format("{0:00}", span.Seconds);
 		}
 
 		return timeSeconds;
@@ -293,116 +293,116 @@ public class VideoInfoView : MonoBehaviour
 		UTF8Encoding convert = new UTF8Encoding();
 		mFilePath = convert.GetString(convert.GetBytes(mFilePath));
 
-		OutObj =new IntPtr();
+		mAnalyzer =new IntPtr();
 		
 		IntPtr pathPtr = Marshal.StringToHGlobalAnsi(mFilePath);
-		int createRet = PiMp4Analyzer_Create(out OutObj, pathPtr);
+		int createRet = PiMp4Analyzer_Create(out mAnalyzer, pathPtr);
 		Marshal.FreeHGlobal(pathPtr);
 		if (createRet == 0) {
-			uint createtimetemp;
+			uint creationTime;
 
-			IntPtr createtimeptr = new IntPtr((void*)&createtimetemp);
-			PiMp4Analyzer_GetCreateionTime (OutObj, createtimeptr);
+			IntPtr creationTimePtr = new IntPtr((void*)&creationTime);
+			PiMp4Analyzer_GetCreateionTime (mAnalyzer, creationTimePtr);
 
 			DateTime date1904 = new DateTime (1904, 1, 1);
 
-			date1904 = date1904.AddSeconds (createtimetemp);
+			date1904 = date1904.AddSeconds (creationTime);
 
 
 
-			DateTime clientTime = date1904.ToLocalTime ();
+			DateTime creationLocalTime = date1904.ToLocalTime ();
 
-			if (createtimetemp != 0) {
-				mCreatTime.text = clientTime.ToString ("yyyy-MM-dd HH:mm:ss");
+			if (creationTime != 0) {
+				mCreatTime.text = creationLocalTime.ToString ("yyyy-MM-dd HH:mm:ss");
 			} else {
 				mCreatTime.text = "";
 			}
 
-			uint stempModificationTime;
-			IntPtr stempModificationTimePrt = new IntPtr((void*)&stempModificationTime);
-			PiMp4Analyzer_GetModificationTime(OutObj, stempModificationTimePrt);
+			uint modificationTime;
+			IntPtr modificationTimePtr = new IntPtr((void*)&modificationTime);
+			PiMp4Analyzer_GetModificationTime(mAnalyzer, modificationTimePtr);
 
 			date1904 = new DateTime (1904, 1, 1);
 
-			date1904 = date1904.AddSeconds (stempModificationTime);
+			date1904 = date1904.AddSeconds (modificationTime);
 
 
 
-			DateTime clientTime2 = date1904.ToLocalTime ();
+			DateTime modificationLocalTime = date1904.ToLocalTime ();
 
-			if (stempModificationTime != 0) {
-				mModifyTime.text = clientTime2.ToString ("yyyy-MM-dd HH:mm:ss");
+			if (modificationTime != 0) {
+				mModifyTime.text = modificationLocalTime.ToString ("yyyy-MM-dd HH:mm:ss");
 			} else {
 				mModifyTime.text = "";
 			}
 
 			uint duration;
 
-			IntPtr outf = new IntPtr((void*)&duration);
-			PiMp4Analyzer_GetDuration(OutObj, outf);
+			IntPtr durationPtr = new IntPtr((void*)&duration);
+			PiMp4Analyzer_GetDuration(mAnalyzer, durationPtr);
 
 			mDuration.text = ParseTimeSeconds ((int)duration / 1000);
 		
-			IntPtr fileSize;
-			long temFileSize;
+			IntPtr fileSizePtr;
+			long fileSize;
 		
-			fileSize = new IntPtr((void*)&temFileSize);
-			PiMp4Analyzer_GetFileSize (OutObj, fileSize);
+			fileSizePtr = new IntPtr((void*)&fileSize);
+			PiMp4Analyzer_GetFileSize (mAnalyzer, fileSizePtr);
 			
-			if (temFileSize > 1024 * 1024 * 1024) {
-				mSize.text = HardwareInterface.HardwareInterfaceManager.getFileSizeInByte2G (temFileSize);
+			if (fileSize > 1024 * 1024 * 1024) {
+				mSize.text = HardwareInterface.HardwareInterfaceManager.getFileSizeInByte2G (fileSize);
 			}
 			else {
-				mSize.text = HardwareInterface.HardwareInterfaceManager.getFileSizeInByte2M (temFileSize);
+				mSize.text = HardwareInterface.HardwareInterfaceManager.getFileSizeInByte2M (fileSize);
 			}
 
 		
 			int width, height;
 
-			IntPtr widthf = new IntPtr((void*)&width);
-			IntPtr heightf = new IntPtr((void*)&height);
+			IntPtr widthPtr = new IntPtr((void*)&width);
+			IntPtr heightPtr = new IntPtr((void*)&height);
 
-			PiMp4Analyzer_GetResolution (OutObj, widthf, heightf);
+			PiMp4Analyzer_GetResolution (mAnalyzer, widthPtr, heightPtr);
 
 			mResolution.text = width+"*"+height;
 
 			double fpsrate;
 			IntPtr pfpsrate = new IntPtr((void*)&fpsrate);
-			PiMp4Analyzer_GetFps (OutObj, pfpsrate);
+			PiMp4Analyzer_GetFps (mAnalyzer, pfpsrate);
 
 
 			mFps.text = fpsrate.ToString ("f2") + " fps";
 
-			float fsize2 = (temFileSize * 8L / 1024f / 1024f);
-			float ftime2 = (float)duration / 1000f;
+			float sizeMbit = (fileSize * 8L / 1024f / 1024f);
+			float durationSeconds = duration / 1000f;
 
-			mBitrate.text = (fsize2 / ftime2).ToString ("f2") + " Mbps";
+			mBitrate.text = (sizeMbit / durationSeconds).ToString ("f2") + " Mbps";
 
 						
-			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (OutObj)).IsNullOrEmpty()){
-				if (Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (OutObj)) == "avc1")
+			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (mAnalyzer)).IsNullOrEmpty()){
+				if (Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (mAnalyzer)) == "avc1")
 					mCodeType.text = "H.264";
-				else if (Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (OutObj)) == "hvc1")
+				else if (Marshal.PtrToStringAnsi (PiMp4Analyzer_GetVideoCode (mAnalyzer)) == "hvc1")
 					mCodeType.text = "H.265";
 				}
 			else{
 				mCodeType.text = "";
 			}
 
-			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMod (OutObj)).IsNullOrEmpty()){
-				mMoledCamera.text = Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMod (OutObj));
+			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMod (mAnalyzer)).IsNullOrEmpty()){
+				mMoledCamera.text = Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMod (mAnalyzer));
 			}else{
 				mMoledCamera.text = "";
 			}
 
 			mSN.text = Marshal.PtrToStringAnsi (PiFileInfo.getDeviceSN (mFilePath));
-			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMak (OutObj)).IsNullOrEmpty()){
-				mMake.text = Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMak (OutObj));
+			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMak (mAnalyzer)).IsNullOrEmpty()){
+				mMake.text = Marshal.PtrToStringAnsi (PiMp4Analyzer_GetMak (mAnalyzer));
 			}else{
 				mMake.text = "";
 			}
-			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetFirm (OutObj)).IsNullOrEmpty()){
-				mSoftware.text = Marshal.PtrToStringAnsi (PiMp4Analyzer_GetFirm (OutObj));
+			if(!Marshal.PtrToStringAnsi (PiMp4Analyzer_GetFirm (mAnalyzer)).IsNullOrEmpty()){
+				mSoftware.text = Marshal.PtrToStringAnsi (PiMp4Analyzer_GetFirm (mAnalyzer));
 			}else{
 				mSoftware.text = "";
 			}
@@ -421,14 +421,14 @@ public class VideoInfoView : MonoBehaviour
 				mProjectionType.text = "";
 			}
 			
-			string tempStitchFocus;
-			tempStitchFocus = PiFileInfo.GetStitchFocus (mFilePath);
+			string stitchFocus;
+			stitchFocus = PiFileInfo.GetStitchFocus (mFilePath);
 
-			if (!tempStitchFocus.IsNullOrEmpty ()) {
-				if (Convert.ToSingle (tempStitchFocus, CultureInfo.InvariantCulture) == -1) {
+			if (!stitchFocus.IsNullOrEmpty ()) {
+				if (Convert.ToSingle (stitchFocus, CultureInfo.InvariantCulture) == -1) {
 					mStitchFocus.text = Singleton<LocalizationConfig>.Instance.GetStringByName ("info_value_auto");
 				} else {
-					mStitchFocus.text = tempStitchFocus;
+					mStitchFocus.text = stitchFocus;
 				}
 			} else {
 				mStitchFocus.text = null;
@@ -460,7 +460,7 @@ public class VideoInfoView : MonoBehaviour
 				mCopyBtn.gameObject.SetActive (false);
 			}
 
-			PiMp4Analyzer_Release (OutObj);
+			PiMp4Analyzer_Release (mAnalyzer);
 
 			mLodingObj.SetActive (false);
 			mScrollViewObj.SetActive (true);
@@ -493,8 +493,7 @@ public class VideoInfoView : MonoBehaviour
 		while (timeDiff < 1)
 		{
 			timeDiff = (Time.time - time) * moveSpeed;
-			Vector2 pos = Vector2.Lerp(_showPos,_hidePos,timeDiff);
-			_rectTransfrom.anchoredPosition = pos;
+			_rectTransfrom.anchoredPosition = Vector2.Lerp(_showPos,_hidePos,timeDiff);
 			yield return new WaitForEndOfFrame();
 		}
 	}
@@ -506,8 +505,7 @@ public class VideoInfoView : MonoBehaviour
 		while (timeDiff < 1)
 		{
 			timeDiff = (Time.time - time) * moveSpeed;
-			Vector2 pos = Vector2.Lerp(_hidePos,_showPos,timeDiff);
-			_rectTransfrom.anchoredPosition = pos;
+			_rectTransfrom.anchoredPosition = Vector2.Lerp(_hidePos,_showPos,timeDiff);
 			yield return new WaitForEndOfFrame();
 		}	
 		_isShow = true;

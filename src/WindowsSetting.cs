@@ -20,10 +20,10 @@ public class WindowsSetting : MonoBehaviour
 	public RawImage mBG;
 	Toggle mWindowsSetToggle;
 	int mWidth,mHeight;
-	int mMaxWidth,mTempValue;
+	int mMaxWidth,mFitWidth;
 	float mUpdateTime;
 	int mLastWidth = -1,mLastHeight = -1;
-	float[] mDefinAry = { 16.0f / 9.0f, 16.0f / 10.0f, 2.0f, 4.0f / 3.0f, 1, 0.8f, 0.625f, 0.5625f };
+	float[] mAspectRatios = { 16.0f / 9.0f, 16.0f / 10.0f, 2.0f, 4.0f / 3.0f, 1, 0.8f, 0.625f, 0.5625f };
 
 	void Awake()
 	{
@@ -55,12 +55,12 @@ public class WindowsSetting : MonoBehaviour
 		
 	}
 
-	public void OnValueChange(bool b)
+	public void OnValueChange(bool isOn)
 	{
 		if (Screen.fullScreen)
 			return;
-		Debug.Log("OnValueChange:" + mWindowsType + "----isOn:" + b);
-		if (b == false) {
+		Debug.Log("OnValueChange:" + mWindowsType + "----isOn:" + isOn);
+		if (isOn == false) {
 			if (PlayerPrefs.GetString ("WindowsType", "_16_9")
 				== mWindowsType.ToString ()) {
 				mBG.gameObject.SetActive (true);
@@ -119,7 +119,7 @@ public class WindowsSetting : MonoBehaviour
 			PlayerPrefs.SetInt ("PlayerHeight", Screen.height);
 			PlayerPrefs.Save ();
 
-			mWindowsSetToggle.isOn = b;
+			mWindowsSetToggle.isOn = isOn;
 
 		}
 	}
@@ -127,11 +127,11 @@ public class WindowsSetting : MonoBehaviour
 	void ToDestWindows(int mDestW,int mDestH,bool mToPortraitScreen)
 	{
 		if (!mToPortraitScreen) {
-			mTempValue = mHeight * mDestW / mDestH;
-			if (mTempValue > mMaxWidth) {
+			mFitWidth = mHeight * mDestW / mDestH;
+			if (mFitWidth > mMaxWidth) {
 				Screen.SetResolution (mMaxWidth, mMaxWidth * mDestH / mDestW, false);
 			} else {
-				Screen.SetResolution (mTempValue, mHeight, false);
+				Screen.SetResolution (mFitWidth, mHeight, false);
 			}
 		}
 	}
@@ -165,10 +165,10 @@ public class WindowsSetting : MonoBehaviour
 			}
 		}
 
-		float mScreenDef = (float)mWidth / (float)mHeight;
+		float mScreenRatio = (float)mWidth / mHeight;
 		bool mIsMatch = false;
-		foreach (float item in mDefinAry) {
-			if (Mathf.Abs (mScreenDef - item) < 0.01) {
+		foreach (float item in mAspectRatios) {
+			if (Mathf.Abs (mScreenRatio - item) < 0.01) {
 				mIsMatch = true;
 			}
 		}
