@@ -52,7 +52,7 @@ typedef struct Player {
 static Player *g_players[MAXP];
 static pthread_mutex_t g_mu = PTHREAD_MUTEX_INITIALIZER;
 static uintptr_t g_next_id = 0x5a000;
-static void *g_failed_ctx; /* the decode context whose open failure was last reported */
+static void *g_failed_ctx; /* the decode context whose open failure was last reported; a stop forgets it */
 static pthread_once_t g_once = PTHREAD_ONCE_INIT;
 
 static void init_once(void) { av_log_set_level(AV_LOG_ERROR); avformat_network_init(); }
@@ -314,7 +314,8 @@ EXPORT int MediaPlayer_Create(void **out, const char *url, int timeout_ms, state
     }
     /* Failures the caller's retry cannot cure (a local file, no video, no decoder) are also reported through the
        state callback so the player's error dialog appears, once: the retries of the same caller (its decode
-       context) fail silently. Connection failures are left to the retry loop. */
+       context) fail silently until a stop, after which that context may be handed to the next open. Connection
+       failures are left to the retry loop. */
     int is_file = p->is_file;
     destroy(p);
     if (scb && (is_file || (r != E_CANNOT_CONNECT && r != E_NO_MORE_INPUT))) {
@@ -330,6 +331,7 @@ EXPORT int MediaPlayer_Create(void **out, const char *url, int timeout_ms, state
 /* Stops and frees the player; returns only after the worker (and any decode callback) has finished. */
 EXPORT int MediaPlayer_Stop(void *h) {
     pthread_mutex_lock(&g_mu);
+    g_failed_ctx = NULL;
     Player *p = find(h);
     for (int i = 0; p && i < MAXP; i++) if (g_players[i] == p) g_players[i] = NULL;
     pthread_mutex_unlock(&g_mu);

@@ -66,13 +66,15 @@ namespace PiPlayer.Tests
         {
             using (var host = new TestHost())
             {
-                string screen = host.Run("drop " + Path.Combine(host.DataDir, "gone.mp4") + "\nwait 2.5\nscreen\nclick UI/PIChoiceMessageView/_BlueButton[0]\nwait 0.5\nscreen\nquit");
+                string screen = host.Run("drop " + Path.Combine(host.DataDir, "gone.mp4") + "\nwait 2.5\nscreen\nclick UI/PIChoiceMessageView/_BlueButton[0]\nwait 0.5\nscreen\ndrop " + Path.Combine(host.DataDir, "lost.mp4") + "\nwait 0.5\nscreen\nquit");
                 string[] parts = screen.Split("\nAppMain\n");
                 // The player's retries of the open, one a second, do not show the dialog again.
                 Assert.Single(parts[0].Split("Hardware Decoder error").Skip(1));
                 Assert.Contains("UI/PIChoiceMessageView/_Title", parts[1]);
                 Assert.Contains("UI/PIMainNavView/HomePageView\n", parts[2]);
                 Assert.DoesNotContain("UI/PIChoiceMessageView", parts[2]);
+                // A second missing file after the first shows its dialog again.
+                Assert.Contains("UI/PIChoiceMessageView/_Title", parts[3]);
             }
         }
 
